@@ -1,0 +1,9 @@
+namespace CaltaTix.Legion.Dom
+{
+    public enum AuthorizationService
+    {
+        GooglePlay,
+        Facebook,
+        Guest
+    }
+}

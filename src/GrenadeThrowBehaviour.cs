@@ -1,0 +1,37 @@
+using UnityEngine;
+
+public class GrenadeThrowBehaviour : MonoBehaviour
+{
+    private Animator animator;
+
+    /// <summary>
+    /// ThrowGrenade becomes true when the animation calls OnThrow, and is cleared on each Launch.
+    /// </summary>
+    public bool ThrowGrenade { get; private set; }
+
+    public bool IsRunnning { get; private set; }
+
+    private void Awake()
+    {
+        animator = GetComponent<Animator>();
+    }
+
+    private void Update()
+    {
+        IsRunnning = animator.GetCurrentAnimatorStateInfo(0).IsName("Throw");
+    }
+
+    public void Launch()
+    {
+        // Set immediately because the Animator state changes only on a later frame; Update would
+        // otherwise report false until then.
+        IsRunnning = true;
+        ThrowGrenade = false;
+        animator.SetTrigger("throw_trigger");
+    }
+
+    private void OnThrow()
+    {
+        ThrowGrenade = true;
+    }
+}
