@@ -1,6 +1,5 @@
 using I2.Loc;
 using CaltaTix.Legion;
-using Legion = CaltaTix.Legion;
 using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
@@ -41,7 +40,7 @@ public class MainMenuUiLevelLoader : LegionBehaviour
 	/// The round type key is used twice: as is for the title suffix, and with "Description"
 	/// appended for the description line.
 	/// </summary>
-	public void SetInfo(Legion.Dom.Map map, Legion.Quark.QuarkRoomType type)
+	public void SetInfo(CaltaTix.Legion.Dom.Map map, CaltaTix.Legion.Quark.QuarkRoomType type)
 	{
 		string roundTypeLocalizationString = Utilities.GetRoundTypeLocalizationString(type);
 		_mapNameText.text = ScriptLocalization.Get(map.Name) + " <color=white>" + ScriptLocalization.Get(roundTypeLocalizationString) + "</color>";

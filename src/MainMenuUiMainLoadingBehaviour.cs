@@ -1,6 +1,5 @@
 using I2.Loc;
 using CaltaTix.Legion;
-using Legion = CaltaTix.Legion;
 using System;
 using System.Collections;
 using UnityEngine;
@@ -137,7 +136,7 @@ public class MainMenuUiMainLoadingBehaviour : LegionBehaviour
 		Application.Quit();
 	}
 	
-	private void OnConnectionError(Legion.Quark.QuarkError error, string message)
+	private void OnConnectionError(CaltaTix.Legion.Quark.QuarkError error, string message)
 	{
 		// Only the error kinds listed in the switch raise a box, and accepting it reloads the
 		// application. Any other kind is ignored here.
@@ -146,33 +145,33 @@ public class MainMenuUiMainLoadingBehaviour : LegionBehaviour
 		string translatedMessage = string.Empty;
 		switch (error)
 		{
-		case Legion.Quark.QuarkError.ConnectionError:
+		case CaltaTix.Legion.Quark.QuarkError.ConnectionError:
 			flag = true;
 			translatedMessage = ScriptLocalization.Get("QuarkErrorConnection");
 			break;
-		case Legion.Quark.QuarkError.InvalidEncryption:
+		case CaltaTix.Legion.Quark.QuarkError.InvalidEncryption:
 			flag = true;
 			translatedMessage = "Invalid Encryption";
 			break;
-		case Legion.Quark.QuarkError.InvalidMessageFormat:
+		case CaltaTix.Legion.Quark.QuarkError.InvalidMessageFormat:
 			flag = true;
 			translatedMessage = ScriptLocalization.Get("QuarkErrorValidation");
 			break;
-		case Legion.Quark.QuarkError.InvalidCommand:
+		case CaltaTix.Legion.Quark.QuarkError.InvalidCommand:
 			flag = true;
 			translatedMessage = ScriptLocalization.Get("QuarkErrorInvalidCommand");
 			break;
-		case Legion.Quark.QuarkError.InvalidAuthorizationToken:
+		case CaltaTix.Legion.Quark.QuarkError.InvalidAuthorizationToken:
 			flag = true;
 			translatedMessage = ScriptLocalization.Get("QuarkErrorInvalidToken");
 			break;
-		case Legion.Quark.QuarkError.UserDoesNotExist:
+		case CaltaTix.Legion.Quark.QuarkError.UserDoesNotExist:
 			flag = true;
 			translatedMessage = ScriptLocalization.Get("QuarkErrorUserDoesNotExist");
 			break;
 		}
 		// The raw server message is appended only for ReadWriteError.
-		string text = (error != Legion.Quark.QuarkError.ReadWriteError) ? string.Empty : (": " + message);
+		string text = (error != CaltaTix.Legion.Quark.QuarkError.ReadWriteError) ? string.Empty : (": " + message);
 		if (flag)
 		{
 			mainMenuUiMessageBox.ShowMessageBox(ScriptLocalization.Get("Error"), translatedMessage + " - " + error + text, MainMenuUiMessageBoxType.Message, delegate()

@@ -1,6 +1,5 @@
 using I2.Loc;
 using CaltaTix.Legion;
-using Legion = CaltaTix.Legion;
 using System;
 using System.Collections;
 using System.Linq;
@@ -51,7 +50,7 @@ public class MainMenuUiMainPanelBehaviour : MainMenuUiPanelBase
 		CoreModel.Quark.JoinedRoom += OnRoomJoin;
 	}
 	
-	public void OnRoomJoin(Legion.Quark.CreateRoomRequest request)
+	public void OnRoomJoin(CaltaTix.Legion.Quark.CreateRoomRequest request)
 	{
 		MainMenuUiLoadingBoxBehaviour mainMenuUiLoadingBoxBehaviour = UnityEngine.Object.FindObjectOfType<MainMenuUiLoadingBoxBehaviour>();
 		mainMenuUiLoadingBoxBehaviour.StateLoading(false);
@@ -136,7 +135,7 @@ public class MainMenuUiMainPanelBehaviour : MainMenuUiPanelBase
 		int num = 0;
 		int num2 = 0;
 		bool flag = true;
-		foreach (Legion.Dom.WeaponProfile item in from profile in CoreModel.Profile.Weapons.Values
+		foreach (CaltaTix.Legion.Dom.WeaponProfile item in from profile in CoreModel.Profile.Weapons.Values
 		where profile.Durability < 0.5f
 		select profile)
 		{
@@ -144,7 +143,7 @@ public class MainMenuUiMainPanelBehaviour : MainMenuUiPanelBase
 			{
 				continue;
 			}
-			Legion.Dom.ShopOffer repairOffer = CoreModel.Shop.GetRepairOffer(item.Id);
+			CaltaTix.Legion.Dom.ShopOffer repairOffer = CoreModel.Shop.GetRepairOffer(item.Id);
 			int repairAmountPrice = item.GetRepairAmountPrice(repairOffer);
 			if (!CoreModel.Profile.HaveMoney(repairOffer, ViewSettings.GetCurrencyView(repairOffer.Currency), repairAmountPrice))
 			{

@@ -1,5 +1,4 @@
 using CaltaTix.Legion;
-using Legion = CaltaTix.Legion;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -99,7 +98,7 @@ public class MainMenuUiMessageBox : LegionBehaviour
 		return window;
 	}
 	
-	public MainMenuUiMessageBoxWindow ShowMessageChest(Legion.Dom.ChestTemplate chest, Legion.Dom.ShopOffer offer, Action onMessageClickButton = null)
+	public MainMenuUiMessageBoxWindow ShowMessageChest(CaltaTix.Legion.Dom.ChestTemplate chest, CaltaTix.Legion.Dom.ShopOffer offer, Action onMessageClickButton = null)
 	{
 		MainMenuUiMessageBoxWindow window = null;
 		this._poolMessages.Enqueue(delegate
@@ -111,7 +110,7 @@ public class MainMenuUiMessageBox : LegionBehaviour
 		return window;
 	}
 	
-	public MainMenuUiMessageBoxWindow ShowMessageReward(string header, string message, Legion.Dom.ChestTemplate chest, Action onMessageClickButton = null, string buttonName = "", bool showExitButton = false)
+	public MainMenuUiMessageBoxWindow ShowMessageReward(string header, string message, CaltaTix.Legion.Dom.ChestTemplate chest, Action onMessageClickButton = null, string buttonName = "", bool showExitButton = false)
 	{
 		MainMenuUiMessageBoxWindow window = null;
 		this._poolMessages.Enqueue(delegate
@@ -123,7 +122,7 @@ public class MainMenuUiMessageBox : LegionBehaviour
 		return window;
 	}
 	
-	public MainMenuUiMessageBoxWindow ShowMessageReward(string header, string message, int amount, Legion.Dom.ShopCurrency currency, Action onMessageClickButton = null, string buttonName = "", bool showExitButton = false)
+	public MainMenuUiMessageBoxWindow ShowMessageReward(string header, string message, int amount, CaltaTix.Legion.Dom.ShopCurrency currency, Action onMessageClickButton = null, string buttonName = "", bool showExitButton = false)
 	{
 		MainMenuUiMessageBoxWindow window = null;
 		this._poolMessages.Enqueue(delegate
@@ -135,7 +134,7 @@ public class MainMenuUiMessageBox : LegionBehaviour
 		return window;
 	}
 	
-	public MainMenuUiMessageBoxWindow ShowMessageReward(string header, string message, Legion.Dom.IItem item, Action onMessageClickButton = null, string buttonName = "", bool showExitButton = false)
+	public MainMenuUiMessageBoxWindow ShowMessageReward(string header, string message, CaltaTix.Legion.Dom.IItem item, Action onMessageClickButton = null, string buttonName = "", bool showExitButton = false)
 	{
 		MainMenuUiMessageBoxWindow window = null;
 		this._poolMessages.Enqueue(delegate
@@ -147,7 +146,7 @@ public class MainMenuUiMessageBox : LegionBehaviour
 		return window;
 	}
 	
-	public MainMenuUiMessageBoxWindow ShowMessageReward(string header, string message, Legion.Dom.UserReward reward, Action onMessageClickButton = null, string buttonName = "", bool showExitButton = false)
+	public MainMenuUiMessageBoxWindow ShowMessageReward(string header, string message, CaltaTix.Legion.Dom.UserReward reward, Action onMessageClickButton = null, string buttonName = "", bool showExitButton = false)
 	{
 		MainMenuUiMessageBoxWindow window = null;
 		this._poolMessages.Enqueue(delegate

@@ -11,6 +11,7 @@ namespace CaltaTix.Legion.Quark
 		TeamSquad,
 		HardcoreSquad,
 		BeginnerTdm,
-		BombMode
+		BombMode,
+		Training
 	}
 }

@@ -1,0 +1,143 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Threading;
+using LegionServers;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+namespace LegionPlayer
+{
+    /// <summary>
+    /// The start: does Unity's part. Starts the servers' stand-in on 127.0.0.1 (unless
+    /// LEGION_PROXY_ADDRESS points elsewhere), registers the scene builders, loads "Preloader" and
+    /// runs frames, reading commands on standard input.
+    /// </summary>
+    public static class Program
+    {
+        public static int Main(string[] args)
+        {
+            StandInServers servers = null;
+            if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("LEGION_PROXY_ADDRESS")))
+            {
+                servers = StandInServers.Start(0, 0, null);
+                Scenes.ProxyAddress = servers.ProxyAddress;
+            }
+            else
+            {
+                Scenes.ProxyAddress = Environment.GetEnvironmentVariable("LEGION_PROXY_ADDRESS");
+            }
+            try
+            {
+                Scenes.RegisterAll();
+                EngineLoop.LoadScene("Preloader");
+                return new Commands(Console.Out).Run(Console.In);
+            }
+            finally
+            {
+                if (servers != null)
+                    servers.Dispose();
+            }
+        }
+    }
+
+    /// <summary>The stdin commands standing in for the touch screen, the scene's button listeners and the screen.</summary>
+    public class Commands
+    {
+        /// <summary>Frames run between two commands (and while stdin is empty) so that the program keeps going.</summary>
+        public const int IdleFrames = 5;
+
+        private readonly TextWriter _out;
+
+        public Commands(TextWriter output)
+        {
+            _out = output;
+        }
+
+        /// <summary>Runs until "quit", the end of input or Application.Quit; returns the exit code.</summary>
+        public int Run(TextReader input)
+        {
+            EngineLoop.RealTime = true;
+            string line;
+            while (!EngineLoop.QuitRequested && (line = input.ReadLine()) != null)
+            {
+                EngineLoop.RunFrames(IdleFrames);
+                if (!Execute(line))
+                    return 0;
+            }
+            return 0;
+        }
+
+        /// <summary>Carries out one command; false for "quit".</summary>
+        public bool Execute(string line)
+        {
+            string[] words = line.Trim().Split(new[] { ' ' }, 4, StringSplitOptions.RemoveEmptyEntries);
+            if (words.Length == 0)
+                return true;
+            switch (words[0])
+            {
+                case "quit":
+                    return false;
+                case "wait":
+                    EngineLoop.RunFrames(words.Length > 1 ? int.Parse(words[1]) : 1);
+                    break;
+                case "screen":
+                    _out.Write(Screen());
+                    break;
+                case "click":
+                    Click(Find(words.ElementAtOrDefault(1)));
+                    break;
+                case "send":
+                    GameObject target = Find(words.ElementAtOrDefault(1));
+                    if (target != null && words.Length > 2)
+                    {
+                        if (words.Length > 3)
+                            target.SendMessage(words[2], words[3], SendMessageOptions.DontRequireReceiver);
+                        else
+                            target.SendMessage(words[2], SendMessageOptions.DontRequireReceiver);
+                    }
+                    break;
+                default:
+                    _out.WriteLine("unknown command: " + words[0]);
+                    break;
+            }
+            return true;
+        }
+
+        /// <summary>An active object by its path from a root ("Canvas/Panel/Button") or by its name.</summary>
+        public GameObject Find(string path)
+        {
+            GameObject found = string.IsNullOrEmpty(path) ? null : GameObject.Find(path);
+            if (found == null)
+                _out.WriteLine("no active object: " + path);
+            return found;
+        }
+
+        public static void Click(GameObject target)
+        {
+            if (target != null)
+                ExecuteEvents.Execute(target, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+        }
+
+        public static string PathOf(Transform t)
+        {
+            return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
+        }
+
+        /// <summary>What a person would see: every active Text with its text and every active Image with its sprite.</summary>
+        public static string Screen()
+        {
+            var screen = new StringBuilder();
+            foreach (Text text in UnityEngine.Object.FindObjectsOfType<Text>())
+                if (text.isActiveAndEnabled && !string.IsNullOrEmpty(text.text))
+                    screen.AppendLine(PathOf(text.transform) + ": \"" + text.text + "\"");
+            foreach (Image image in UnityEngine.Object.FindObjectsOfType<Image>())
+                if (image.isActiveAndEnabled && image.sprite != null)
+                    screen.AppendLine(PathOf(image.transform) + ": [" + image.sprite.name + "]");
+            return screen.ToString();
+        }
+    }
+}

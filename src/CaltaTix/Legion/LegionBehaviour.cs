@@ -1,0 +1,66 @@
+namespace CaltaTix.Legion
+{
+    using UnityEngine;
+    using UI;
+
+    /// <summary>
+    /// Base of the game's components: a Photon behaviour (photonView) that reaches the Model held by
+    /// the scene's LegionCoreHolder and the view data beside it. The holder is looked up once and
+    /// cached for every component until DropReference.
+    /// </summary>
+    public class LegionBehaviour : Photon.MonoBehaviour
+    {
+        private static LegionCoreHolder _holder;
+
+        private static ViewDataHolder _viewDataHolder;
+
+        private static LegionCoreHolder Holder
+        {
+            get
+            {
+                if (_holder == null)
+                {
+                    _holder = Object.FindObjectOfType<LegionCoreHolder>();
+                }
+                return _holder;
+            }
+        }
+
+        /// <summary>
+        /// The Model of the scene's LegionCoreHolder; null while there is none.
+        /// </summary>
+        protected Model CoreModel
+        {
+            get
+            {
+                LegionCoreHolder holder = Holder;
+                return holder != null ? holder.CoreModel : null;
+            }
+        }
+
+        /// <summary>
+        /// The view data of the ViewDataHolder that sits beside the LegionCoreHolder.
+        /// </summary>
+        protected ViewData ViewSettings
+        {
+            get
+            {
+                if (_viewDataHolder == null)
+                {
+                    LegionCoreHolder holder = Holder;
+                    _viewDataHolder = holder != null ? holder.GetComponent<ViewDataHolder>() : null;
+                }
+                return _viewDataHolder != null ? _viewDataHolder.ViewSettings : null;
+            }
+        }
+
+        /// <summary>
+        /// Forgets the cached holder, so that the next access finds the holder of the new scene.
+        /// </summary>
+        public static void DropReference()
+        {
+            _holder = null;
+            _viewDataHolder = null;
+        }
+    }
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Effect a medkit applies.
+/// </summary>
+public enum MedKitEffectType
+{
+    HEALING
+}

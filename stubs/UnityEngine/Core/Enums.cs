@@ -1,0 +1,56 @@
+// Stand-in for the Unity engine: small enums (SendMessageOptions, HideFlags, PrimitiveType, Space) and UnityException.
+using System;
+
+namespace UnityEngine
+{
+    public enum SendMessageOptions
+    {
+        RequireReceiver = 0,
+        DontRequireReceiver = 1
+    }
+
+    [Flags]
+    public enum HideFlags
+    {
+        None = 0,
+        HideInHierarchy = 1,
+        HideInInspector = 2,
+        DontSaveInEditor = 4,
+        NotEditable = 8,
+        DontSaveInBuild = 16,
+        DontUnloadUnusedAsset = 32,
+        DontSave = 52,
+        HideAndDontSave = 61
+    }
+
+    public enum PrimitiveType
+    {
+        Sphere = 0,
+        Capsule = 1,
+        Cylinder = 2,
+        Cube = 3,
+        Plane = 4,
+        Quad = 5
+    }
+
+    public enum Space
+    {
+        World = 0,
+        Self = 1
+    }
+
+    public class UnityException : Exception
+    {
+        public UnityException()
+        {
+        }
+
+        public UnityException(string message) : base(message)
+        {
+        }
+
+        public UnityException(string message, Exception innerException) : base(message, innerException)
+        {
+        }
+    }
+}

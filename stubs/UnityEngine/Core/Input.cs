@@ -1,0 +1,152 @@
+// Stand-in for the Unity engine: Input as a device with no keys pressed, axes at 0 and no touches.
+using System;
+
+namespace UnityEngine
+{
+    public enum TouchPhase
+    {
+        Began = 0,
+        Moved = 1,
+        Stationary = 2,
+        Ended = 3,
+        Canceled = 4
+    }
+
+    public struct Touch
+    {
+        public int fingerId { get; set; }
+
+        public Vector2 position { get; set; }
+
+        public Vector2 rawPosition { get; set; }
+
+        public Vector2 deltaPosition { get; set; }
+
+        public float deltaTime { get; set; }
+
+        public int tapCount { get; set; }
+
+        public TouchPhase phase { get; set; }
+    }
+
+    public sealed class Input
+    {
+        public static bool GetKey(KeyCode key)
+        {
+            return false;
+        }
+
+        public static bool GetKey(string name)
+        {
+            return false;
+        }
+
+        public static bool GetKeyDown(KeyCode key)
+        {
+            return false;
+        }
+
+        public static bool GetKeyDown(string name)
+        {
+            return false;
+        }
+
+        public static bool GetKeyUp(KeyCode key)
+        {
+            return false;
+        }
+
+        public static bool GetKeyUp(string name)
+        {
+            return false;
+        }
+
+        public static bool GetButton(string buttonName)
+        {
+            return false;
+        }
+
+        public static bool GetButtonDown(string buttonName)
+        {
+            return false;
+        }
+
+        public static bool GetButtonUp(string buttonName)
+        {
+            return false;
+        }
+
+        public static float GetAxis(string axisName)
+        {
+            return 0f;
+        }
+
+        public static float GetAxisRaw(string axisName)
+        {
+            return 0f;
+        }
+
+        public static bool GetMouseButton(int button)
+        {
+            return false;
+        }
+
+        public static bool GetMouseButtonDown(int button)
+        {
+            return false;
+        }
+
+        public static bool GetMouseButtonUp(int button)
+        {
+            return false;
+        }
+
+        public static Vector3 mousePosition
+        {
+            get { return Vector3.zero; }
+        }
+
+        public static Vector2 mouseScrollDelta
+        {
+            get { return Vector2.zero; }
+        }
+
+        public static bool anyKey
+        {
+            get { return false; }
+        }
+
+        public static bool anyKeyDown
+        {
+            get { return false; }
+        }
+
+        public static int touchCount
+        {
+            get { return 0; }
+        }
+
+        public static Touch[] touches
+        {
+            get { return new Touch[0]; }
+        }
+
+        public static bool touchSupported
+        {
+            get { return true; }
+        }
+
+        public static bool multiTouchEnabled { get; set; } = true;
+
+        public static Vector3 acceleration
+        {
+            get { return Vector3.zero; }
+        }
+
+        /// <summary>There are no touches, so any index is out of bounds (as Unity).</summary>
+        public static Touch GetTouch(int index)
+        {
+            throw new ArgumentException("Index out of bounds.");
+        }
+    }
+}
