@@ -63,7 +63,7 @@ public class AchievementsBehaviour : LegionBehaviour
     private IEnumerator WaitForLoadingMenu()
     {
         // Relies on the State enum being ordered so that every loading stage compares below Menu.
-        while (UiState.UiState < MainMenuUiState.State.Menu)
+        while (UiState.UiState < MainMenuUiState.UserInterfaceState.MainMenu)
             yield return null;
 
         CheckGoogleAgent();

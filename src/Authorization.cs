@@ -181,7 +181,7 @@ public class Authorization : LegionBehaviour
         _uiBehaviour.GetPanelById("Authorization").ClosePanel(true);
         // Only falls back to the connection screen if main loading has not yet reached user
         // statistics.
-        if (MainLoadingBehaviour != null && MainLoadingBehaviour.GetLoadingStage() < MainMenuUiMainLoadingBehaviour.MainMenuLoadingStage.LoadingUserStatistics)
+        if (MainLoadingBehaviour != null && MainLoadingBehaviour.GetLoadingStage() < MainMenuLoadingStages.WaitingProfile)
         {
             _uiState.ChangeState(MainMenuUiState.UserInterfaceState.Connection);
         }

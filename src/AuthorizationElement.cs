@@ -82,7 +82,7 @@ public class AuthorizationElement : LegionBehaviour
                     // Sign-out runs only if the user confirms the choice box.
                     _message.ShowMessageBox(ScriptLocalization.Get("LeaveGoogleAccountHeader"), ScriptLocalization.Get("LeaveGoogleAccountMessage"), MainMenuUiMessageBoxType.MessageChoose, OnSignOutFacebook);
                 }
-                else if (serv == AuthorizationService.PlayGames)
+                else if (serv == AuthorizationService.GooglePlay)
                 {
                     _message.ShowMessageBox(ScriptLocalization.Get("LeaveGoogleAccountHeader"), ScriptLocalization.Get("LeaveGoogleAccountMessage"), MainMenuUiMessageBoxType.MessageChoose, OnSignOutPlayGames);
                 }
@@ -94,7 +94,7 @@ public class AuthorizationElement : LegionBehaviour
                 {
                     _authorization.LinkFacebook();
                 }
-                else if (serv == AuthorizationService.PlayGames)
+                else if (serv == AuthorizationService.GooglePlay)
                 {
                     _authorization.LinkPlayGames();
                 }

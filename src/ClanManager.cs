@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using CaltaTix.Legion;
 using CaltaTix.Legion.Dom;
+using Quark = CaltaTix.Legion.Quark;
 using UnityEngine;
 
 /// <summary>

@@ -47,7 +47,7 @@ public class ClansUi : LegionBehaviour
         _tabPanel.SetVisibleTab(TAB_INVITE_LIST, !CoreModel.IsInClan());
         _tabPanel.SetVisibleTab(TAB_CLAN_INFO, CoreModel.IsInClan());
         _tabPanel.SetVisibleTab(TAB_CLAN_CHAT, CoreModel.IsInClan());
-        _tabPanel.SetVisibleTab(TAB_CLAN_INVITE, CoreModel.ClanRole <= ClanRoleType.Leader);
+        _tabPanel.SetVisibleTab(TAB_CLAN_INVITE, CoreModel.ClanRole <= ClanRole.Moderator);
     // Keeps the tab the player was on if it is still visible; otherwise falls back to clan info
     // when in a clan, or to the clan list.
     if (prevTab >= 0 && _tabPanel.IsTabVisible(prevTab))

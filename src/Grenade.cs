@@ -1,4 +1,3 @@
-using Legion.PunBasic;
 using UnityEngine;
 
 public class Grenade : Explosible 

@@ -1,8 +1,6 @@
-using Legion.PunBasic;
 using CaltaTix.Legion;
 using CaltaTix.Legion.Dom;
 using CaltaTix.Legion.UI;
-using CaltaTix.Legion.Utils;
 using UnityEngine;
 
 public class GrenadeHandSpawner : LegionBehaviour {

@@ -51,7 +51,7 @@ public class LeaderboardPanel : MonoBehaviour
         // Each enable starts a fresh request; rows from the last one were already destroyed in
         // OnDisable.
         _noAuthorizedPanel.SetActive(false);
-        if (_type == AuthorizationService.Google)
+        if (_type == AuthorizationService.GooglePlay)
         {
             if (!Social.localUser.authenticated)
             {

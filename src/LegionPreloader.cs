@@ -1,6 +1,5 @@
 using I2.Loc;
 using CaltaTix.Legion;
-using CaltaTix.Legion.Ffa;
 using System.Collections;
 using UnityEngine;
 using UnityEngine.SceneManagement;

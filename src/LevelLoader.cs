@@ -1,11 +1,8 @@
 using System;
 using System.Collections;
 using CaltaTix.Legion;
-using CaltaTix.Legion.Ffa;
 using CaltaTix.Legion.Quark;
 using UnityEngine;
-using CaltaTix.Legion.Extensions;
-using CaltaTix.Legion.Events;
 using I2.Loc;
 
 /// <summary>

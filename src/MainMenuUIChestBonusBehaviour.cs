@@ -262,7 +262,7 @@ public class MainMenuUIChestBonusBehaviour : MainMenuUiPanelBase
                         }
                         if (!allClosed)
                         {
-                            _messageBox.ShowMessageBox(ScriptLocalization.Get("Warning", false), ScriptLocalization.Get("CanOpenChestWhenOpenInProgress", false), MainMenuUiMessageBoxType.Message, null, autoClose: true);
+                            _messageBox.ShowMessageBox(ScriptLocalization.Get("Warning", false), ScriptLocalization.Get("CanOpenChestWhenOpenInProgress", false), MainMenuUiMessageBoxType.Message, null, showExitButton: true);
                             return;
                         }
                     }

@@ -15,7 +15,7 @@ public class MainMenuUiLoadingBoxBehaviour : MonoBehaviour
 	/// Showing the overlay also blocks escape handling on the player panel, and hiding it unblocks
 	/// it, so the two always change together.
 	/// </summary>
-	public void StateLoading(string message, bool state)
+	public void StateLoading(string message, bool state = true)
 	{
 		this._loadingHeaderText.text = message;
 		this._loadingPanelRoot.gameObject.SetActive(state);

@@ -70,7 +70,7 @@ public class MainMenuUiMessageBox : LegionBehaviour
 		});
 	}
 	
-	public void ShowMessageBox(string header, string message, MainMenuUiMessageBoxType type, Action onMessageClickOkay = null, bool showExitButton = true)
+	public void ShowMessageBox(string header, string message, MainMenuUiMessageBoxType type = MainMenuUiMessageBoxType.Message, Action onMessageClickOkay = null, bool showExitButton = true)
 	{
 		MainMenuUiMessageBoxWindow mainMenuUiMessageBoxWindow = this.ShowMessageBoxWithCallbacks(header, message, type, onMessageClickOkay, null, showExitButton);
 		this._activeMessageBoxWindow = mainMenuUiMessageBoxWindow;

@@ -98,13 +98,20 @@ public class MainMenuUiScrollViewItem : LegionBehaviour
     }
 
     /// <summary>
-    /// Background by selection, lock over blocked rows, a dimmed icon for blocked ones.
+    /// Background by selection, lock over blocked rows, a dimmed icon for blocked ones; rows
+    /// without a background or icon image skip those.
     /// </summary>
     public virtual void UpdateImages()
     {
-        _background.color = _isSelected ? _selectedColor : _defaultColor;
+        if (_background != null)
+        {
+            _background.color = _isSelected ? _selectedColor : _defaultColor;
+        }
+        if (_icon != null)
+        {
+            _icon.color = new Color(_icon.color.r, _icon.color.g, _icon.color.b, IsBlocked ? 0.5f : 1f);
+        }
         _lock.gameObject.SetActive(IsBlocked || IsLocked);
-        _icon.color = new Color(_icon.color.r, _icon.color.g, _icon.color.b, IsBlocked ? 0.5f : 1f);
         if (_discountRoot != null)
         {
             _discountRoot.gameObject.SetActive(false);

@@ -1,5 +1,4 @@
 using UnityEngine;
-using CaltaTix.Legion.Shop;
 using CaltaTix.Legion.Dom;
 using CaltaTix.Legion;
 using CodeStage.AntiCheat.ObscuredTypes;
@@ -45,7 +44,7 @@ public class MainMenuUiShopBehaviour : LegionBehaviour
         CoreModel.ExchangeError += HandleError;
     }
 
-    public void BuyItemRequest(ShopOffer offer, Action<ShopOffer> onSuccesEvent, Action onFailedEvent)
+    public void BuyItemRequest(ShopOffer offer, Action<ShopOffer> onSuccesEvent = null, Action onFailedEvent = null)
     {
         if (offer == null)
         {

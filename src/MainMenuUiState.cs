@@ -1,6 +1,5 @@
 using UnityEngine;
 using DG.Tweening;
-using CaltaTix.Legion.Authorization;
 using CaltaTix.Legion;
 
 /// <summary>

@@ -7,7 +7,6 @@ using UnityEngine.UI;
 using CaltaTix.Legion.Dom;
 using Object = UnityEngine.Object;
 using CaltaTix.Legion;
-using CaltaTix.Legion.Dom.Services;
 
 public class MainMenuUiWeaponCustomizationBehaviour : MainMenuUiPanelBase
 {

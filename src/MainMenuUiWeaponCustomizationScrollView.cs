@@ -1,5 +1,4 @@
 using System;
-using CaltaTix.Legion.Core;
 using CaltaTix.Legion.Dom;
 using UnityEngine;
 using System.Linq;

@@ -1,4 +1,5 @@
 using System;
+using CaltaTix.Legion;
 using CaltaTix.Legion.Dom;
 using UnityEngine;
 using UnityEngine.UI;

@@ -7,7 +7,6 @@ using CaltaTix.Legion.UI;
 using UnityEngine;
 using UnityEngine.Analytics;
 using System.Collections.Generic;
-using CaltaTix.Legion.Utils;
 using Random = UnityEngine.Random;
 
 public class NetworkPlayer : LegionBehaviour, IPunObservable

@@ -6,8 +6,7 @@ using CaltaTix.Legion.Dom;
 using Photon;
 using UnityEngine;
 using System.Linq;
-using CaltaTix.Legion.GameMode;
-using CaltaTix.Legion.NetPlayer;
+using CaltaTix.Legion.Quark;
 
 #endregion
 

@@ -7,7 +7,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using XD;
 
 /// <summary>
 /// Main menu side of joining matches. It turns Quark room results into Photon rooms, shows the

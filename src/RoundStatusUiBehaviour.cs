@@ -2,6 +2,7 @@ using System.Collections;
 using System.Linq;
 using I2.Loc;
 using CaltaTix.Legion;
+using CaltaTix.Legion.Dom;
 using CaltaTix.Legion.UI;
 using UnityEngine;
 using UnityEngine.UI;

@@ -3,8 +3,8 @@ using System.Collections;
 using CaltaTix.Legion;
 using CaltaTix.Legion.UI;
 using System.Collections.Generic;
-using AndroidAds;
 using CaltaTix.Legion.Gameplay;
+using Dom = CaltaTix.Legion.Dom;
 
 public class ThirdPersonController : LegionBehaviour {
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using CaltaTix.Legion;
 using CaltaTix.Legion.UI;
-using CaltaTix.Legion.AudioUtil;
 using CaltaTix.Legion.Dom;
 using UnityEngine;
 

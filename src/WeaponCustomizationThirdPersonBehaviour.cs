@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using CaltaTix.Legion;
 using CaltaTix.Legion.Dom;
-using CaltaTix.Legion.Infrastructure;
 using UnityEngine;
 using System;
 

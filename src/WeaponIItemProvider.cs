@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using CaltaTix.Legion;
 using CaltaTix.Legion.Dom;
 
 /// <summary>

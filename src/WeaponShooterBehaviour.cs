@@ -664,6 +664,14 @@ public class WeaponShooterBehaviour : WeaponBehaviour
         return _bullet;
     }
 
+    public void DecreaseBullets()
+    {
+        if (_bullet > 0)
+        {
+            _bullet--;
+        }
+    }
+
     /// <summary>
     /// The HaveAmmo.
     /// </summary>

@@ -20,7 +20,9 @@ namespace CaltaTix.Legion
             {
                 if (_holder == null)
                 {
+                    // A new holder brings its own view data.
                     _holder = Object.FindObjectOfType<LegionCoreHolder>();
+                    _viewDataHolder = null;
                 }
                 return _holder;
             }
@@ -45,13 +47,26 @@ namespace CaltaTix.Legion
         {
             get
             {
-                if (_viewDataHolder == null)
+                LegionCoreHolder holder = Holder;
+                if (_viewDataHolder == null && holder != null)
                 {
-                    LegionCoreHolder holder = Holder;
-                    _viewDataHolder = holder != null ? holder.GetComponent<ViewDataHolder>() : null;
+                    _viewDataHolder = holder.GetComponent<ViewDataHolder>();
                 }
                 return _viewDataHolder != null ? _viewDataHolder.ViewSettings : null;
             }
+        }
+
+        protected bool IsCoreModelExists
+        {
+            get { return CoreModel != null; }
+        }
+
+        /// <summary>
+        /// True once the view data can be built (the model's data load is complete).
+        /// </summary>
+        protected bool IsViewLoaded
+        {
+            get { return IsCoreModelExists && CoreModel.IsDataLoadComplete && ViewSettings != null; }
         }
 
         /// <summary>

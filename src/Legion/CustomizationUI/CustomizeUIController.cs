@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Game.Multiplayer;
-using Legion.PopupNotifications;
 using I2.Loc;
 using UnityEngine;
 using UnityEngine.UI;
@@ -172,7 +170,7 @@ namespace Legion.CustomizationUI
             foreach (KeyValuePair<string, BattleItem> item in _items)
             {
                 // Only Base controls and the socle are stored.
-                if (item.Value.Type != CustomizationUIType.Base && !item.Value.IsSocle)
+                if (item.Value.Type != CustomizationUIType.InteractibleControl && !item.Value.IsSocle)
                 {
                     continue;
                 }

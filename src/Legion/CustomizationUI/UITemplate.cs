@@ -105,7 +105,7 @@ namespace Legion.CustomizationUI
             if (_isSelected)
             {
                 // Shown only for a selected Base control that can scale and is not being dragged.
-                _scaleBar.gameObject.SetActive(CustomizeItem.Type == CustomizationUIType.Base && CustomizeItem.CanScale && !CustomizeItem.IsDragProcess);
+                _scaleBar.gameObject.SetActive(CustomizeItem.Type == CustomizationUIType.InteractibleControl && CustomizeItem.CanScale && !CustomizeItem.IsDragProcess);
             }
             else
             {

@@ -4,6 +4,7 @@ namespace CaltaTix.Legion.Dom
     {
         GooglePlay,
         Facebook,
-        Guest
+        Guest,
+        GameCenter
     }
 }

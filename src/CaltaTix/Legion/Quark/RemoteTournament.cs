@@ -147,7 +147,7 @@ namespace CaltaTix.Legion.Quark
         /// state, kill or join event would hit a null _room or _playersArray.
         /// </summary>
         private void HandleEvent(RoomEvent roomEvent, SimpleJSON.JSONNode rawData) {
-            if (roomEvent == RoomEvent.Error) {
+            if (roomEvent == RoomEvent.UnexpectedError) {
                 UnexpectedError = true;
             } else if (roomEvent == RoomEvent.StateToWait) {
                 _room.Status = QuarkRoomState.Wait;

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using CaltaTix.Legion.Dom;
-using CaltaTix.Legion.MainMenu.UI;
-using CaltaTix.Legion.MainMenu.UI.WeaponShop;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,5 +1,4 @@
 using CaltaTix.Legion.Dom;
-using CaltaTix.Legion.MainMenu.UI;
 using UnityEngine;
 using UnityEngine.UI;
 

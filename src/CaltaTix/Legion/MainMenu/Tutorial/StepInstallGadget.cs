@@ -1,6 +1,5 @@
 using System;
 using CaltaTix.Legion.Dom;
-using CaltaTix.Legion.MainMenu.UI.WeaponShop;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -185,7 +185,7 @@ namespace CaltaTix.Legion.UI.Statistics
         private IEnumerator UpdateAvatarImage()
         {
             var authType = FindObjectOfType<Authorization>().AuthorizationType;
-            if (authType == AuthorizationService.Google)
+            if (authType == AuthorizationService.GooglePlay)
             {
                 var user = (PlayGamesLocalUser)Social.localUser;
                 var tempAvatarUrl = user.AvatarURL;
