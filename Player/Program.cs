@@ -30,6 +30,8 @@ namespace LegionPlayer
             {
                 Scenes.ProxyAddress = Environment.GetEnvironmentVariable("LEGION_PROXY_ADDRESS");
             }
+            // The device's answer to the storage permission: LEGION_STORAGE_PERMISSION=denied refuses it.
+            AndroidPermissionsStandIn.Grant = Environment.GetEnvironmentVariable("LEGION_STORAGE_PERMISSION") != "denied";
             try
             {
                 Scenes.RegisterAll();
@@ -88,7 +90,11 @@ namespace LegionPlayer
                     _out.Write(Screen());
                     break;
                 case "click":
-                    Click(Find(words.ElementAtOrDefault(1)));
+                    string path = line.Trim().Substring(5).Trim();
+                    if (path.StartsWith(DialogPath))
+                        AnswerDialog(path.Substring(DialogPath.Length));
+                    else
+                        Click(Find(path));
                     break;
                 case "send":
                     GameObject target = Find(words.ElementAtOrDefault(1));
@@ -105,6 +111,20 @@ namespace LegionPlayer
                     break;
             }
             return true;
+        }
+
+        /// <summary>The open Android dialog is clicked by this path and the text of its button.</summary>
+        public const string DialogPath = "AndroidDialog/";
+
+        /// <summary>Presses the button of the newest open Android dialog whose text is given (its first button answers YES).</summary>
+        public void AnswerDialog(string button)
+        {
+            AndroidMessage dialog = AndroidMessage.Last;
+            int index = dialog == null ? -1 : Array.IndexOf(dialog.Buttons, button);
+            if (index < 0)
+                _out.WriteLine("no dialog button: " + button);
+            else
+                dialog.Answer(index == 0 ? AndroidDialogResult.YES : AndroidDialogResult.NO);
         }
 
         /// <summary>An active object by its path from a root ("Canvas/Panel/Button") or by its name.</summary>
@@ -131,6 +151,8 @@ namespace LegionPlayer
         public static string Screen()
         {
             var screen = new StringBuilder();
+            foreach (AndroidMessage dialog in AndroidMessage.Open)
+                screen.AppendLine(DialogPath + dialog.Title + ": \"" + dialog.Message + "\" [" + string.Join("] [", dialog.Buttons) + "]");
             foreach (Text text in UnityEngine.Object.FindObjectsOfType<Text>())
                 if (text.isActiveAndEnabled && !string.IsNullOrEmpty(text.text))
                     screen.AppendLine(PathOf(text.transform) + ": \"" + text.text + "\"");

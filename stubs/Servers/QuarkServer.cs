@@ -28,6 +28,15 @@ namespace LegionServers
             _store = store;
             _commands["Auth"] = Auth;
             _commands["User"] = (connection, parameters) => connection.Send("UpdateProfile", _store.Profile.DeepClone());
+            // Registrations the client reports; nothing is pushed back for them.
+            _commands["PushSession"] = (connection, parameters) => { };
+            _commands["UserEmails"] = (connection, parameters) => { };
+            ShellCommands.Register(this, store);
+            ShopCommands.Register(this, store);
+            ChestCommands.Register(this, store);
+            SocialCommands.Register(this, store);
+            RoomCommands.Register(this, store);
+            BattleCommands.Register(this, store);
             _listener = new TcpListener(IPAddress.Loopback, port);
             _listener.Start();
             Port = ((IPEndPoint)_listener.LocalEndpoint).Port;
@@ -43,6 +52,12 @@ namespace LegionServers
                 catch (Exception) { return; }
                 _ = Task.Run(() => new QuarkConnection(client, this).Run());
             }
+        }
+
+        /// <summary>Sets the answer to a command (its parameters are the request's "params").</summary>
+        public void On(string command, Action<QuarkConnection, JsonObject> handler)
+        {
+            _commands[command] = handler;
         }
 
         private void Auth(QuarkConnection connection, JsonObject parameters)

@@ -18,6 +18,7 @@ namespace GooglePlayGames
         private static PlayGamesPlatform _instance;
 
         private readonly PlayGamesLocalUser _localUser;
+        private static bool _signedInBefore;
 
         private PlayGamesPlatform()
         {
@@ -53,21 +54,25 @@ namespace GooglePlayGames
         /// <summary>
         /// Signs the local user in and answers at once with success.
         /// </summary>
+        /// <summary>
+        /// A silent sign-in succeeds only once the local user has signed in with the dialog before
+        /// (in this run); a sign-in with the dialog always succeeds.
+        /// </summary>
         public void Authenticate(Action<bool> callback, bool silent)
         {
-            _localUser.Authenticated = true;
-            if (callback != null)
-            {
-                callback(true);
-            }
+            Authenticate((success, error) => { if (callback != null) callback(success); }, silent);
         }
 
         public void Authenticate(Action<bool, string> callback, bool silent)
         {
-            _localUser.Authenticated = true;
+            if (!silent)
+            {
+                _signedInBefore = true;
+            }
+            _localUser.Authenticated = _signedInBefore;
             if (callback != null)
             {
-                callback(true, string.Empty);
+                callback(_signedInBefore, _signedInBefore ? string.Empty : "Not signed in");
             }
         }
 
@@ -84,6 +89,7 @@ namespace GooglePlayGames
         public void SignOut()
         {
             _localUser.Authenticated = false;
+            _signedInBefore = false;
         }
 
         public string GetIdToken()
