@@ -31,6 +31,26 @@ namespace Legion.Tests
             Scenes.RegisterAll();
         }
 
+        /// <summary>The Model of the scene's LegionCoreHolder, or null.</summary>
+        public static CaltaTix.Legion.Model CoreModel()
+        {
+            CaltaTix.Legion.LegionCoreHolder holder = UnityEngine.Object.FindObjectOfType<CaltaTix.Legion.LegionCoreHolder>();
+            return holder != null ? holder.CoreModel : null;
+        }
+
+        /// <summary>
+        /// Loads MainMenu as a returning guest and runs frames until the player is signed in and the
+        /// menu shows its main panel; returns the Model.
+        /// </summary>
+        public CaltaTix.Legion.Model SignIn()
+        {
+            PlayerPrefs.SetInt("AUTHORIZATION_ACCEPTED", 1);
+            EngineLoop.LoadScene("MainMenu");
+            Xunit.Assert.True(EngineLoop.RunUntil(() => CoreModel() != null && CoreModel().IsDataLoadComplete
+                && UnityEngine.Object.FindObjectOfType<MainMenuUiState>().UiState == MainMenuUiState.UserInterfaceState.MainMenu, 3000));
+            return CoreModel();
+        }
+
         public void Dispose()
         {
             EngineLoop.Reset();

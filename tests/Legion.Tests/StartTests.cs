@@ -20,8 +20,7 @@ namespace Legion.Tests
 
         private static Model CoreModel()
         {
-            LegionCoreHolder holder = Object.FindObjectOfType<LegionCoreHolder>();
-            return holder != null ? holder.CoreModel : null;
+            return ProgramFixture.CoreModel();
         }
 
         [Fact]
@@ -86,8 +85,7 @@ namespace Legion.Tests
         [Fact]
         public void ServerErrorsReachTheModelsErrorEvents()
         {
-            EngineLoop.LoadScene("MainMenu");
-            Assert.True(EngineLoop.RunUntil(() => CoreModel() != null && CoreModel().IsDataLoadComplete, 2000));
+            _program.SignIn();
             var apiErrors = new List<int>();
             var quarkErrors = new List<QuarkError>();
             CoreModel().OnApiError += (code, message) => apiErrors.Add(code);
