@@ -35,7 +35,8 @@ namespace LegionPlayer
             try
             {
                 Scenes.RegisterAll();
-                EngineLoop.LoadScene("Preloader");
+                // LEGION_START_SCENE starts another registered scene (e.g. "Balance", the balance tool).
+                EngineLoop.LoadScene(Environment.GetEnvironmentVariable("LEGION_START_SCENE") ?? "Preloader");
                 return new Commands(Console.Out).Run(Console.In);
             }
             finally

@@ -92,6 +92,7 @@ namespace LegionPlayer
             MainMenuUiMainLoadingBehaviour loadingBehaviour = loading.gameObject.AddComponent<MainMenuUiMainLoadingBehaviour>();
             loadingBehaviour._versionText = Label("Version", loading);
             loadingBehaviour._serverText = Label("Server", loading);
+            loadingBehaviour._statusMessageText = Label("Status", loading);
 
             canvas.gameObject.AddComponent<Authorization>();
 
@@ -110,6 +111,7 @@ namespace LegionPlayer
             BuildChests(canvas);
             BuildSocial(canvas);
             BuildMatchmaking(canvas);
+            BuildHudCustomization(canvas);
         }
 
         /// <summary>The message box: its root (with the background animator) and one window of each type.</summary>

@@ -1,4 +1,9 @@
+using System.Collections.Generic;
+using System.Reflection;
+using CaltaTix.Legion.Dom;
+using CaltaTix.Legion.UI;
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace LegionPlayer
 {
@@ -6,5 +11,400 @@ namespace LegionPlayer
     {
         /// <summary>Clans, chat, friends, leaderboards, achievements, account linking.</summary>
         static partial void BuildSocial(Transform canvas);
+
+        /// <summary>The Google Play leaderboards the Model reports to, each with a panel on the profile screen.</summary>
+        public static readonly string[] Leaderboards = { "LEADERBOARD_KILLS_ID", "LEADERBOARD_KD_ID" };
+
+        /// <summary>
+        /// The clan manager and the chat listener beside the panels; the "Clans" panel with its six
+        /// tabs (clan list, invites, create, own clan, clan chat, send invite); the sign-in screens
+        /// ("Authorization", "LinkAccount") and the sign-in button on the main panel; achievements,
+        /// friends and leaderboards on the profile screen. Rows are cloned from templates that sit
+        /// first in their containers.
+        /// </summary>
+        static partial void BuildSocial(Transform canvas)
+        {
+            Create("ClanManager", canvas, typeof(ClanManager));
+            ChatUi clanChat = BuildClans(canvas.Find("Clans"));
+            Create("ChatListener", canvas, typeof(ChatListener)).GetComponent<ChatListener>().SetSocial("_chatPanel", clanChat);
+            BuildSignIn(canvas);
+            BuildProfileSocial(canvas.Find("ProfileMenu"));
+            Create("Achievements", canvas, typeof(AchievementsBehaviour));
+            // The rate box asks on every start of the menu (no other condition) and would stand in
+            // front of every other box, so the checker waits inactive until activated.
+            GameObject rate = Create("RateChecker", canvas, typeof(RectTransform));
+            rate.SetActive(false);
+            rate.AddComponent<RateChecker>();
+        }
+
+        private static ChatUi BuildClans(Transform panel)
+        {
+            TabPanel tabs = panel.gameObject.AddComponent<TabPanel>();
+            var tabList = new List<TabPanel.Tab>();
+            string[] names = { "ClanList", "InviteList", "CreateClan", "ClanInfo", "ClanChat", "ClanInvite" };
+            Transform row = Create("Tabs", panel, typeof(RectTransform), typeof(ToggleGroup)).transform;
+            foreach (string name in names)
+            {
+                var tab = new TabPanel.Tab();
+                tab.Toggle = Create(name + "Tab", row, typeof(RectTransform), typeof(Image), typeof(Toggle)).GetComponent<Toggle>();
+                Label("Text", tab.Toggle.transform).text = name;
+                tab.Page = Create(name, panel, typeof(RectTransform));
+                tab.Page.SetActive(false);
+                tabList.Add(tab);
+            }
+            tabs.SetSocial("_tabs", tabList.ToArray());
+            ClansUi clans = panel.gameObject.AddComponent<ClansUi>();
+            clans.SetSocial("_notifyInvite", SocialNotify(tabList[ClansUi.TAB_INVITE_LIST].Toggle.transform));
+            clans.SetSocial("_notifyChat", SocialNotify(tabList[ClansUi.TAB_CLAN_CHAT].Toggle.transform));
+            Text label;
+            ButtonWithLabel("Close", panel, () => Object.FindObjectOfType<MainMenuUiState>().ChangeState(MainMenuUiState.UserInterfaceState.MainMenu), out label);
+
+            BuildClanList(tabList[ClansUi.TAB_CLAN_LIST].Page.transform);
+            BuildInviteList(tabList[ClansUi.TAB_INVITE_LIST].Page.transform);
+            BuildCreateClan(tabList[ClansUi.TAB_CREATE_CLAN].Page.transform, tabs);
+            ChatUi chat = BuildClanChat(tabList[ClansUi.TAB_CLAN_CHAT].Page.transform);
+            BuildClanInfo(tabList[ClansUi.TAB_CLAN_INFO].Page.transform, chat);
+            BuildSendInvite(tabList[ClansUi.TAB_CLAN_INVITE].Page.transform);
+            return chat;
+        }
+
+        private static NotifyComponent SocialNotify(Transform parent)
+        {
+            NotifyComponent notify = Create("Notify", parent, typeof(RectTransform), typeof(NotifyComponent)).GetComponent<NotifyComponent>();
+            GameObject root = Create("Root", notify.transform, typeof(RectTransform), typeof(Image));
+            notify.SetSocial("_rootObject", root);
+            notify.SetSocial("_countText", Label("Count", root.transform));
+            return notify;
+        }
+
+        private static void BuildClanList(Transform page)
+        {
+            ClansLeaderboard list = page.gameObject.AddComponent<ClansLeaderboard>();
+            Transform container = Create("List", page, typeof(RectTransform)).transform;
+            ClanElementUi clan = Create("Clan", container, typeof(RectTransform), typeof(ClanElementUi)).GetComponent<ClanElementUi>();
+            clan.SetSocial("_clanName", Label("Name", clan.transform));
+            clan.SetSocial("_membersText", Label("Members", clan.transform));
+            clan.SetSocial("_scoreText", Label("Score", clan.transform));
+            clan.SetSocial("_isMyClanImage", Create("MyClan", clan.transform, typeof(RectTransform), typeof(Image)).GetComponent<Image>());
+            SocialRowButton("Info", clan.transform, list, "OnClickClanInfoButton", clan);
+            list.SetSocial("_container", container);
+            list.SetSocial("_template", clan.gameObject);
+            list.SetSocial("_loading", Create("Loading", page, typeof(RectTransform)));
+
+            ClanAboutInfoUi about = Create("ClanInfoWindow", page, typeof(RectTransform), typeof(ClanAboutInfoUi)).GetComponent<ClanAboutInfoUi>();
+            about.SetSocial("_clanName", Label("Name", about.transform));
+            about.SetSocial("_clanMembersCount", Label("MembersCount", about.transform));
+            Transform members = Create("Members", about.transform, typeof(RectTransform)).transform;
+            about.SetSocial("_membersContainer", members);
+            about.SetSocial("_memberTemplate", ClanMemberRow(members, null).gameObject);
+            Text label;
+            ButtonWithLabel("Close", about.transform, () => about.gameObject.SetActive(false), out label);
+            list.SetSocial("_clanInfoWindow", about);
+        }
+
+        /// <summary>A member row; with a clan info panel, clicking the row opens that member's window.</summary>
+        private static ClanMemberUi ClanMemberRow(Transform container, ClanInfoUi info)
+        {
+            ClanMemberUi member = Create("Member", container, typeof(RectTransform), typeof(Image), typeof(Button), typeof(ClanMemberUi)).GetComponent<ClanMemberUi>();
+            member.SetSocial("_rankImage", Create("Rank", member.transform, typeof(RectTransform), typeof(Image)).GetComponent<Image>());
+            member.SetSocial("_nameText", Label("Name", member.transform));
+            member.SetSocial("_levelText", Label("Level", member.transform));
+            member.SetSocial("_roleText", Label("Role", member.transform));
+            member.SetSocial("_onlineText", Label("Online", member.transform));
+            member.SetSocial("_isMeImage", Create("IsMe", member.transform, typeof(RectTransform), typeof(Image)).GetComponent<Image>());
+            if (info != null)
+                SocialListen(member.gameObject, info, "OnClanMemberSelected", member);
+            return member;
+        }
+
+        private static void BuildInviteList(Transform page)
+        {
+            ClanInviteListUi invites = page.gameObject.AddComponent<ClanInviteListUi>();
+            Transform container = Create("List", page, typeof(RectTransform)).transform;
+            InviteClanElementUi invite = Create("Invite", container, typeof(RectTransform), typeof(InviteClanElementUi)).GetComponent<InviteClanElementUi>();
+            invite.SetSocial("_clanName", Label("ClanName", invite.transform));
+            invite.SetSocial("_descText", Label("Description", invite.transform));
+            SocialRowButton("Accept", invite.transform, invite, "AcceptInvite", invite);
+            SocialRowButton("Reject", invite.transform, invite, "RejectInvite", invite);
+            invites.SetSocial("_container", container);
+            invites.SetSocial("_template", invite.gameObject);
+            invites.SetSocial("_loading", Create("Loading", page, typeof(RectTransform)));
+            GameObject none = Create("NoInvites", page, typeof(RectTransform));
+            Label("Text", none.transform).text = "Clans/NoInvites";
+            invites.SetSocial("_noInvitesObject", none);
+        }
+
+        private static void BuildCreateClan(Transform page, TabPanel tabs)
+        {
+            CreateClanUi create = page.gameObject.AddComponent<CreateClanUi>();
+            create.SetSocial("_clanName", SocialField("Name", page));
+            create.SetSocial("_clanTag", SocialField("Tag", page));
+            Transform cost = Create("Cost", page, typeof(RectTransform)).transform;
+            create.SetSocial("_goldCost", Label("Gold", cost));
+            create.SetSocial("_silverCost", Label("Silver", cost));
+            create.SetSocial("_tabPanel", tabs);
+            Text label;
+            ButtonWithLabel("Create", page, create.OnClickCreateClan, out label);
+            label.text = "Clans/CreateClan";
+        }
+
+        private static InputField SocialField(string name, Transform parent)
+        {
+            InputField field = Create(name, parent, typeof(RectTransform), typeof(Image), typeof(InputField)).GetComponent<InputField>();
+            field.textComponent = Label("Text", field.transform);
+            return field;
+        }
+
+        private static ChatUi BuildClanChat(Transform page)
+        {
+            // On the page itself: a message that comes while the page is hidden waits until it opens.
+            ChatUi chat = page.gameObject.AddComponent<ChatUi>();
+            ScrollRect scroll = Create("Scroll", chat.transform, typeof(RectTransform), typeof(ScrollRect)).GetComponent<ScrollRect>();
+            chat.SetSocial("_scrollRect", scroll);
+            chat.SetSocial("_text", Label("Text", scroll.transform));
+            InputField field = SocialField("Field", chat.transform);
+            chat.SetSocial("_field", field);
+            chat.SetSocial("_toggleGroup", Create("Channels", chat.transform, typeof(RectTransform), typeof(ToggleGroup)).GetComponent<ToggleGroup>());
+            Text label;
+            ButtonWithLabel("Send", chat.transform, chat.SendChatMessage, out label);
+
+            // The clan's online members, each with a mute button.
+            ChatClanPlayerListUi players = Create("Players", page, typeof(RectTransform), typeof(ChatClanPlayerListUi)).GetComponent<ChatClanPlayerListUi>();
+            Transform container = Create("List", players.transform, typeof(RectTransform)).transform;
+            PlayerChatElement player = Create("Player", container, typeof(RectTransform), typeof(PlayerChatElement)).GetComponent<PlayerChatElement>();
+            player.SetSocial("_nicknameField", Label("Nickname", player.transform));
+            player.SetSocial("_rankIcon", Create("Rank", player.transform, typeof(RectTransform), typeof(Image)).GetComponent<Image>());
+            Button mute = SocialRowButton("Mute", player.transform, player, "MuteToggle", player);
+            player.SetSocial("_buttonMute", mute.gameObject);
+            player.SetSocial("_buttonMuteImage", mute.GetComponent<Image>());
+            player.SetSocial("_iconMute", SocialSprite("Muted"));
+            player.SetSocial("_iconUnmute", SocialSprite("Unmuted"));
+            players.SetSocial("_container", container);
+            players.SetSocial("_template", player.gameObject);
+            return chat;
+        }
+
+        private static Sprite SocialSprite(string name)
+        {
+            Sprite sprite = UnityEngine.Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
+            sprite.name = name;
+            return sprite;
+        }
+
+        private static void BuildClanInfo(Transform page, ChatUi chat)
+        {
+            ClanInfoUi info = page.gameObject.AddComponent<ClanInfoUi>();
+            info.SetSocial("_clanName", Label("Name", page));
+            info.SetSocial("_clanMembersCount", Label("MembersCount", page));
+            InputField status = SocialField("Status", page);
+            status.onEndEdit.AddListener(text => info.OnStatusMessageEditEnd());
+            info.SetSocial("_clanStatusMessage", status);
+            Transform members = Create("Members", page, typeof(RectTransform)).transform;
+            info.SetSocial("_membersContainer", members);
+            info.SetSocial("_memberTemplate", ClanMemberRow(members, info).gameObject);
+            info.SetSocial("_chatUi", chat);
+
+            ClanMemberInfoUi window = Create("MemberWindow", page, typeof(RectTransform), typeof(ClanMemberInfoUi)).GetComponent<ClanMemberInfoUi>();
+            info.SetSocial("_memberWindow", window.gameObject);
+            window.SetSocial("_playerName", Label("Name", window.transform));
+            window.SetSocial("_playerRole", Label("Role", window.transform));
+            window.SetSocial("_roleDescription", Label("RoleDescription", window.transform));
+            GameObject roles = Create("Roles", window.transform, typeof(RectTransform));
+            window.SetSocial("_roleColumnObject", roles);
+            window.SetSocial("_selectionBox", ClanRoleBox(roles.transform, window));
+            Text label;
+            window.SetSocial("_leaveButton", ButtonWithLabel("Leave", window.transform, window.OnClickLeaveButton, out label).gameObject);
+            window.SetSocial("_kickButton", ButtonWithLabel("Kick", window.transform, window.OnClickKickPlayerButton, out label).gameObject);
+            window.SetSocial("_deleteButton", ButtonWithLabel("Delete", window.transform, window.OnClickDeleteClanButton, out label).gameObject);
+            ButtonWithLabel("Close", window.transform, () => info.OpenMemberInfo(false), out label);
+        }
+
+        private static SelectionBox ClanRoleBox(Transform parent, ClanMemberInfoUi window)
+        {
+            SelectionBox box = Create("RoleBox", parent, typeof(RectTransform), typeof(SelectionBox)).GetComponent<SelectionBox>();
+            box._scrollRect = Create("Scroll", box.transform, typeof(RectTransform), typeof(ScrollRect)).GetComponent<ScrollRect>();
+            box._scrollRect.viewport = Create("Viewport", box._scrollRect.transform, typeof(RectTransform)).GetComponent<RectTransform>();
+            box._dropdownContainer = Create("Options", box._scrollRect.viewport, typeof(RectTransform));
+            SelectBoxElement option = Create("Option", box.transform, typeof(RectTransform), typeof(Image), typeof(Button), typeof(SelectBoxElement)).GetComponent<SelectBoxElement>();
+            option._textField = Label("Text", option.transform);
+            option._background = option.GetComponent<Image>();
+            option._checkmark = Create("Checkmark", option.transform, typeof(RectTransform), typeof(Image)).GetComponent<Image>();
+            SocialListen(option.gameObject, box, "OnElementClick", option);
+            box._optionElementDefault = option.gameObject;
+            Text label;
+            box._upScrollButton = ButtonWithLabel("Up", box.transform, () => box.ScrollUp(true), out label).gameObject;
+            box._downScrollButton = ButtonWithLabel("Down", box.transform, () => box.ScrollDown(true), out label).gameObject;
+            box._onChanged.AddListener(window.OnRoleSelectionChanged);
+            return box;
+        }
+
+        private static void BuildSendInvite(Transform page)
+        {
+            SendInviteClanUi invite = page.gameObject.AddComponent<SendInviteClanUi>();
+            invite.SetSocial("_inputField", SocialField("UserId", page));
+            Text label;
+            ButtonWithLabel("Invite", page, invite.InvitePlayer, out label);
+        }
+
+        /// <summary>
+        /// The sign-in screen's service buttons, the account-linking screen (one row per service and
+        /// its close button) and, on the main panel, the sign-in button and the clans button.
+        /// </summary>
+        private static void BuildSignIn(Transform canvas)
+        {
+            Authorization authorization = canvas.GetComponent<Authorization>();
+            Transform signIn = canvas.Find("Authorization");
+            signIn.gameObject.AddComponent<AuthenticationBehaviour>();
+            Text label;
+            ButtonWithLabel("GooglePlay", signIn, authorization.AuthorizeAtGooglePlay, out label);
+            ButtonWithLabel("Facebook", signIn, authorization.AuthorizeAtFacebook, out label).gameObject.SetActive(FacebookAuth.Enabled);
+            ButtonWithLabel("Guest", signIn, authorization.AuthorizeAsGuest, out label);
+
+            Transform link = canvas.Find("LinkAccount");
+            AuthorizationUi accounts = link.gameObject.AddComponent<AuthorizationUi>();
+            accounts.SetSocial("_googlePlay", LinkAccountRow(link, "GooglePlay", "Google Play", AuthorizationServiceUtils.GOOGLE_PLAY));
+            accounts.SetSocial("_facebook", LinkAccountRow(link, "Facebook", "Facebook", AuthorizationServiceUtils.FACEBOOK));
+            LinkAccountUi linkUi = link.gameObject.AddComponent<LinkAccountUi>();
+            ButtonWithLabel("Close", link, linkUi.Close, out label);
+
+            Transform main = canvas.Find("MainMenu");
+            SocialSignUi social = Create("SocialSign", main, typeof(RectTransform), typeof(SocialSignUi)).GetComponent<SocialSignUi>();
+            social.SetSocial("_signInButton", ButtonWithLabel("SignIn", social.transform, social.SignIn, out label).gameObject);
+            Create("SocialNetworks", main, typeof(RectTransform), typeof(MainMenuSocialNetworks));
+            ButtonWithLabel("ClansButton", main, () => Object.FindObjectOfType<MainMenuUiState>().ChangeState(MainMenuUiState.UserInterfaceState.Clans), out label);
+            Transform clanBadge = main.Find("Clans");
+            if (clanBadge != null)
+                Create("ClanName", clanBadge, typeof(RectTransform), typeof(ClanNameUi)).GetComponent<ClanNameUi>().SetSocial("_clanName", Label("Text", clanBadge));
+        }
+
+        private static AuthorizationElement LinkAccountRow(Transform parent, string name, string serviceName, string authType)
+        {
+            AuthorizationElement row = Create(name, parent, typeof(RectTransform), typeof(AuthorizationElement)).GetComponent<AuthorizationElement>();
+            row.SetSocial("_serviceName", serviceName);
+            row.SetSocial("_statusText", Label("Status", row.transform));
+            Text buttonText;
+            ButtonWithLabel("Button", row.transform, () => row.ClickButton(authType), out buttonText);
+            row.SetSocial("_buttonText", buttonText);
+            return row;
+        }
+
+        /// <summary>The profile screen's achievements, Google Play friends and leaderboards.</summary>
+        private static void BuildProfileSocial(Transform panel)
+        {
+            AchievementsPanel achievements = Create("Achievements", panel, typeof(RectTransform), typeof(AchievementsPanel)).GetComponent<AchievementsPanel>();
+            Transform list = Create("List", achievements.transform, typeof(RectTransform), typeof(ToggleGroup)).transform;
+            AchievementElement element = Create("Achievement", list, typeof(RectTransform), typeof(Toggle), typeof(AchievementElement)).GetComponent<AchievementElement>();
+            element.SetSocial("_icon", Create("Icon", element.transform, typeof(RectTransform), typeof(Image)).GetComponent<Image>());
+            element.SetSocial("_title", Label("Title", element.transform));
+            element.SetSocial("_progressText", Label("Progress", element.transform));
+            element.SetSocial("_progressSlider", Create("Slider", element.transform, typeof(RectTransform), typeof(Slider)).GetComponent<Slider>());
+            element.GetComponent<Toggle>().isOn = false;
+            SocialListen(element.gameObject, element, "OnSelectedItem", element);
+            achievements.SetSocial("_achievementTemplate", element.GetComponent<RectTransform>());
+            AchievementView view = Create("View", achievements.transform, typeof(RectTransform), typeof(AchievementView)).GetComponent<AchievementView>();
+            view.Title = Label("Title", view.transform);
+            view.Description = Label("Description", view.transform);
+            view.ProgressText = Label("Progress", view.transform);
+            view.ProgressSlider = Create("Slider", view.transform, typeof(RectTransform), typeof(Slider)).GetComponent<Slider>();
+            view.Icon = Create("Icon", view.transform, typeof(RectTransform), typeof(Image)).GetComponent<Image>();
+            achievements.SetSocial("_achievementView", view);
+            achievements.SetSocial("_loadingPanel", Create("Loading", achievements.transform, typeof(RectTransform)));
+            achievements.SetSocial("_noAuthorizedPanel", SocialNotice("NoAuthorized", achievements.transform, "NotAuthorized"));
+
+            FriendsPanel friends = Create("Friends", panel, typeof(RectTransform), typeof(FriendsPanel)).GetComponent<FriendsPanel>();
+            friends.SetSocial("_type", AuthorizationService.GameCenter);
+            Transform friendList = Create("List", friends.transform, typeof(RectTransform)).transform;
+            FriendElement friend = Create("Friend", friendList, typeof(RectTransform), typeof(FriendElement)).GetComponent<FriendElement>();
+            friend.Avatar = Create("Avatar", friend.transform, typeof(RectTransform), typeof(Image)).GetComponent<Image>();
+            friend.Nickname = Label("Nickname", friend.transform);
+            friend.Status = Label("Status", friend.transform);
+            friends.SetSocial("_friendTemplate", friend.GetComponent<RectTransform>());
+            friends.SetSocial("_noFriendsPanel", SocialNotice("NoFriends", friends.transform, "NoFriends"));
+            friends.SetSocial("_loadingPanel", Create("Loading", friends.transform, typeof(RectTransform)));
+            friends.SetSocial("_noAuthorizedPanel", SocialNotice("NoAuthorized", friends.transform, "NotAuthorized"));
+
+            foreach (string board in Leaderboards)
+            {
+                LeaderboardPanel leaderboard = Create(board, panel, typeof(RectTransform), typeof(LeaderboardPanel)).GetComponent<LeaderboardPanel>();
+                leaderboard.SetSocial("_type", AuthorizationService.GooglePlay);
+                leaderboard.SetSocial("_leaderboardId", board);
+                Transform scores = Create("List", leaderboard.transform, typeof(RectTransform)).transform;
+                ScoreElement score = Create("Score", scores, typeof(RectTransform), typeof(ScoreElement)).GetComponent<ScoreElement>();
+                score.Avatar = Create("Avatar", score.transform, typeof(RectTransform), typeof(Image)).GetComponent<Image>();
+                score.Nickname = Label("Nickname", score.transform);
+                score.Score = Label("Score", score.transform);
+                leaderboard.SetSocial("_scoreTemplate", score.GetComponent<RectTransform>());
+                leaderboard.SetSocial("_noScoresPanel", SocialNotice("NoScores", leaderboard.transform, "NoScores"));
+                leaderboard.SetSocial("_loadingPanel", Create("Loading", leaderboard.transform, typeof(RectTransform)));
+                leaderboard.SetSocial("_noAuthorizedPanel", SocialNotice("NoAuthorized", leaderboard.transform, "NotAuthorized"));
+                leaderboard.SetSocial("_tempFacebookOnbject", Create("Facebook", leaderboard.transform, typeof(RectTransform)));
+            }
+        }
+
+        private static GameObject SocialNotice(string name, Transform parent, string text)
+        {
+            GameObject notice = Create(name, parent, typeof(RectTransform));
+            Label("Text", notice.transform).text = text;
+            return notice;
+        }
+
+        /// <summary>A row's button whose click calls target.method(argument), as the row prefab's persistent listener would.</summary>
+        private static Button SocialRowButton(string name, Transform row, Component target, string method, Component argument)
+        {
+            Button button = Create(name, row, typeof(RectTransform), typeof(Image), typeof(Button)).GetComponent<Button>();
+            Label("Text", button.transform).text = name;
+            SocialListen(button.gameObject, target, method, argument);
+            return button;
+        }
+
+        private static void SocialListen(GameObject clickable, Component target, string method, Component argument)
+        {
+            SocialRowCall call = clickable.AddComponent<SocialRowCall>();
+            call.Target = target;
+            call.Method = method;
+            call.Argument = argument;
+        }
+
+        /// <summary>Sets a component's serialized field, as the scene file would.</summary>
+        private static void SetSocial(this Component component, string field, object value)
+        {
+            component.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(component, value);
+        }
+    }
+
+    /// <summary>
+    /// Stands in for a persistent listener of a row template (a Button's click, or a Toggle turned
+    /// on): calls Target's Method with Argument (or its GameObject) when the method takes one.
+    /// Instantiate copies it with its references pointing into the copy, so each row calls its own.
+    /// </summary>
+    public class SocialRowCall : MonoBehaviour
+    {
+        public Component Target;
+        public string Method;
+        public Component Argument;
+
+        private void Awake()
+        {
+            Button button = GetComponent<Button>();
+            if (button != null)
+                button.onClick.AddListener(Call);
+            Toggle toggle = GetComponent<Toggle>();
+            if (toggle != null)
+            {
+                toggle.onValueChanged.AddListener(on => { if (on) Call(); });
+                // A persistent listener hears the toggle even while its row sleeps: a row turned on
+                // before it woke has its call now.
+                if (toggle.isOn)
+                    Call();
+            }
+        }
+
+        public void Call()
+        {
+            MethodInfo method = Target.GetType().GetMethod(Method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            ParameterInfo[] parameters = method.GetParameters();
+            object argument = parameters.Length == 1 && parameters[0].ParameterType == typeof(GameObject) ? (object)Argument.gameObject : Argument;
+            method.Invoke(Target, parameters.Length == 0 ? null : new[] { argument });
+        }
     }
 }

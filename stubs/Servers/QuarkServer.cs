@@ -23,6 +23,12 @@ namespace LegionServers
 
         public int Port { get; private set; }
 
+        /// <summary>Every client connection taken so far (closed ones stay; lock it to read).</summary>
+        public readonly List<QuarkConnection> Connections = new List<QuarkConnection>();
+
+        /// <summary>Raised after a client's Auth is answered (for the pushes a sign-in brings, such as the clan and notifications).</summary>
+        public event Action<QuarkConnection> Authorized;
+
         public QuarkServer(Store store, int port)
         {
             _store = store;
@@ -50,7 +56,10 @@ namespace LegionServers
                 TcpClient client;
                 try { client = await _listener.AcceptTcpClientAsync(); }
                 catch (Exception) { return; }
-                _ = Task.Run(() => new QuarkConnection(client, this).Run());
+                var connection = new QuarkConnection(client, this);
+                lock (Connections)
+                    Connections.Add(connection);
+                _ = Task.Run(() => connection.Run());
             }
         }
 
@@ -71,6 +80,8 @@ namespace LegionServers
             connection.CryptoKey = key;
             connection.Send("ServerTime", new JsonObject { ["time"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds() });
             connection.Send("UpdateProfile", _store.Profile.DeepClone());
+            if (Authorized != null)
+                Authorized(connection);
         }
 
         internal void Handle(QuarkConnection connection, string message, bool encrypted)

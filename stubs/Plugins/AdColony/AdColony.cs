@@ -1,4 +1,7 @@
 // Stand-in for the AdColony SDK: AdColony, where every zone has an ad and each ad shown plays to its end at once.
+//
+// Test hook: AdColony.StandInAdAvailable (default true). Only a test sets it false: then no zone
+// has an ad (IsVideoAvailable and IsV4VCAvailable answer false).
 using UnityEngine;
 
 public class AdColony
@@ -23,18 +26,21 @@ public class AdColony
 
     public static AdAvailabilityChangeDelegate OnAdAvailabilityChange;
 
+    /// <summary>Whether the zones have an ad; only tests set it (see the file's top).</summary>
+    public static bool StandInAdAvailable = true;
+
     public static void Configure(string appVersion, string appId, params string[] zoneIds)
     {
     }
 
     public static bool IsVideoAvailable(string zoneId)
     {
-        return true;
+        return StandInAdAvailable;
     }
 
     public static bool IsV4VCAvailable(string zoneId)
     {
-        return true;
+        return StandInAdAvailable;
     }
 
     /// <summary>

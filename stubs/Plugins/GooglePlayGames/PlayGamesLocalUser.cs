@@ -1,4 +1,4 @@
-// Stand-in for Google Play Games: PlayGamesLocalUser, the local player, signed in through PlayGamesPlatform.Authenticate; no friends.
+// Stand-in for Google Play Games: PlayGamesLocalUser, the local player, signed in through PlayGamesPlatform.Authenticate, with two friends.
 using System;
 using UnityEngine.SocialPlatforms;
 
@@ -29,9 +29,15 @@ namespace GooglePlayGames
             get { return Authenticated ? UserState.Online : UserState.Offline; }
         }
 
+        private static readonly IUserProfile[] Friends =
+        {
+            new PlayGamesUserProfile("Friend One", "friend-1", "local://friend-1"),
+            new PlayGamesUserProfile("Friend Two", "friend-2", "local://friend-2")
+        };
+
         public IUserProfile[] friends
         {
-            get { return new IUserProfile[0]; }
+            get { return Authenticated ? Friends : new IUserProfile[0]; }
         }
 
         public void Authenticate(Action<bool> callback)

@@ -1,5 +1,7 @@
-// Stand-in for Google Play Games: PlayGamesPlatform, sign-in gives a local signed-in user; scores and achievements are not recorded and load empty.
+// Stand-in for Google Play Games: PlayGamesPlatform, sign-in gives a local signed-in user; the scores and achievements reported while signed in are kept (in this run) and load back.
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using GooglePlayGames.BasicApi;
 using UnityEngine;
 using UnityEngine.SocialPlatforms;
@@ -17,7 +19,12 @@ namespace GooglePlayGames
 
         private static PlayGamesPlatform _instance;
 
+        /// <summary>Steps of an incremental achievement (the console's count is not known here).</summary>
+        public const int IncrementalSteps = 100;
+
         private readonly PlayGamesLocalUser _localUser;
+        private readonly Dictionary<string, PlayGamesAchievement> _achievements = new Dictionary<string, PlayGamesAchievement>();
+        private readonly Dictionary<string, long> _scores = new Dictionary<string, long>();
         private static bool _signedInBefore;
 
         private PlayGamesPlatform()
@@ -109,17 +116,52 @@ namespace GooglePlayGames
 
         public void ReportProgress(string achievementID, double progress, Action<bool> callback)
         {
+            if (IsAuthenticated())
+            {
+                PlayGamesAchievement achievement = Achievement(achievementID, false);
+                achievement.percentCompleted = Math.Max(achievement.percentCompleted, Math.Min(progress, 100.0));
+                achievement.completed = achievement.percentCompleted >= 100.0;
+            }
             Answer(callback, IsAuthenticated());
         }
 
         public void IncrementAchievement(string achievementID, int steps, Action<bool> callback)
         {
+            if (IsAuthenticated())
+            {
+                PlayGamesAchievement achievement = Achievement(achievementID, true);
+                achievement.currentSteps = Math.Min(achievement.currentSteps + steps, achievement.totalSteps);
+                achievement.percentCompleted = 100.0 * achievement.currentSteps / achievement.totalSteps;
+                achievement.completed = achievement.currentSteps >= achievement.totalSteps;
+            }
             Answer(callback, IsAuthenticated());
         }
 
+        /// <summary>Keeps the local user's best score on the board.</summary>
         public void ReportScore(long score, string board, Action<bool> callback)
         {
+            if (IsAuthenticated())
+            {
+                long best;
+                _scores[board] = _scores.TryGetValue(board, out best) ? Math.Max(best, score) : score;
+            }
             Answer(callback, IsAuthenticated());
+        }
+
+        private PlayGamesAchievement Achievement(string id, bool incremental)
+        {
+            PlayGamesAchievement achievement;
+            if (!_achievements.TryGetValue(id, out achievement))
+            {
+                achievement = new PlayGamesAchievement();
+                achievement.id = id;
+                achievement.title = id;
+                achievement.achievedDescription = id;
+                achievement.isIncremental = incremental;
+                achievement.totalSteps = incremental ? IncrementalSteps : 0;
+                _achievements[id] = achievement;
+            }
+            return achievement;
         }
 
         /// <summary>
@@ -135,11 +177,12 @@ namespace GooglePlayGames
             callback(asksLocalUser ? new IUserProfile[] { _localUser } : new IUserProfile[0]);
         }
 
+        /// <summary>The achievements reported so far.</summary>
         public void LoadAchievements(Action<IAchievement[]> callback)
         {
             if (callback != null)
             {
-                callback(new IAchievement[0]);
+                callback(_achievements.Values.ToArray<IAchievement>());
             }
         }
 
@@ -147,7 +190,7 @@ namespace GooglePlayGames
         {
             if (callback != null)
             {
-                callback(new IAchievementDescription[0]);
+                callback(_achievements.Values.ToArray<IAchievementDescription>());
             }
         }
 
@@ -155,7 +198,9 @@ namespace GooglePlayGames
         {
             if (callback != null)
             {
-                callback(new LeaderboardScoreData(leaderboardId, new IScore[0]));
+                long score;
+                IScore[] scores = _scores.TryGetValue(leaderboardId, out score) ? new IScore[] { new PlayGamesScore(_localUser.id, score) } : new IScore[0];
+                callback(new LeaderboardScoreData(leaderboardId, scores));
             }
         }
 

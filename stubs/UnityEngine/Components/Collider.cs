@@ -117,7 +117,8 @@ namespace UnityEngine
         public bool convex { get; set; }
     }
 
-    // Move moves the transform by the motion as given; the controller is always on the ground.
+    // Move moves the transform by the motion (never down: the controller is always on the ground) and
+    // sends the trigger messages of the trigger colliders it enters and leaves.
     public class CharacterController : Collider
     {
         private float m_Radius = 0.5f;
@@ -153,11 +154,49 @@ namespace UnityEngine
 
         public CollisionFlags Move(Vector3 motion)
         {
+            // The ground holds the controller: a downward motion stops there.
+            if (motion.y < 0f)
+            {
+                motion.y = 0f;
+            }
             transform.position += motion;
             float dt = Time.deltaTime;
             velocity = dt > 0f ? motion / dt : Vector3.zero;
             collisionFlags = CollisionFlags.Below;
+            UpdateTriggers();
             return collisionFlags;
+        }
+
+        // The trigger colliders the controller's box is in: entering one sends OnTriggerEnter, leaving
+        // one OnTriggerExit, to both objects.
+        private readonly System.Collections.Generic.List<Collider> m_Triggers = new System.Collections.Generic.List<Collider>();
+
+        private void UpdateTriggers()
+        {
+            Bounds box = bounds;
+            foreach (Collider other in Object.FindObjectsOfType<Collider>())
+            {
+                if (other == this || !other.isTrigger || !other.enabled || m_Triggers.Contains(other) || !box.Intersects(other.bounds))
+                {
+                    continue;
+                }
+                m_Triggers.Add(other);
+                gameObject.SendMessage("OnTriggerEnter", other, SendMessageOptions.DontRequireReceiver);
+                other.gameObject.SendMessage("OnTriggerEnter", this, SendMessageOptions.DontRequireReceiver);
+            }
+            foreach (Collider other in m_Triggers.ToArray())
+            {
+                if (other != null && other.enabled && other.gameObject.activeInHierarchy && box.Intersects(other.bounds))
+                {
+                    continue;
+                }
+                m_Triggers.Remove(other);
+                if (other != null)
+                {
+                    gameObject.SendMessage("OnTriggerExit", other, SendMessageOptions.DontRequireReceiver);
+                    other.gameObject.SendMessage("OnTriggerExit", this, SendMessageOptions.DontRequireReceiver);
+                }
+            }
         }
 
         public bool SimpleMove(Vector3 speed)

@@ -1,0 +1,257 @@
+using System.Linq;
+using CaltaTix.Legion;
+using CaltaTix.Legion.Dom;
+using CaltaTix.Legion.UI;
+using LegionPlayer;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Legion.Tests
+{
+    [Collection("Program")]
+    public class BattleTests
+    {
+        private readonly ProgramFixture _program;
+
+        public BattleTests(ProgramFixture program)
+        {
+            _program = program;
+            _program.ResetEngine();
+        }
+
+        /// <summary>
+        /// Signs in, enters a Photon room as Photon_MainMenu does (which loads the map), and runs
+        /// frames until the room's data has come and the local player object is up; returns it.
+        /// </summary>
+        private NetworkPlayer EnterBattle(out Model model)
+        {
+            model = _program.SignIn();
+            Assert.True(EngineLoop.RunUntil(() => PhotonNetwork.insideLobby, 3000));
+            model.LoadMapName = "Map_Dust";
+            PhotonNetwork.CreateRoom("1_r", new RoomOptions { maxPlayers = 10 }, null);
+            Model m = model;
+            Assert.True(EngineLoop.RunUntil(() => Object.FindObjectOfType<NetworkPlayer>() != null && m.QuarkTournament.IsRoomReady, 3000));
+            return Object.FindObjectOfType<NetworkPlayer>();
+        }
+
+        /// <summary>Presses the observer's respawn button and runs frames until the player is alive in the map.</summary>
+        private static void Spawn(NetworkPlayer player)
+        {
+            Assert.True(EngineLoop.RunUntil(() => GameObject.Find("BattleCanvas/ObservePanel/Respawn") != null, 1500));
+            Commands.Click(GameObject.Find("BattleCanvas/ObservePanel/Respawn"));
+            Assert.True(EngineLoop.RunUntil(() => !player.IsSpectator && player.MspFps.enabled && player.MspFps.CurrentWeapon != null, 3000));
+        }
+
+        /// <summary>
+        /// Another player in the room, standing in for another client: in Photon's and Quark's room,
+        /// with its player object (view ids of its owner) in front of the local player.
+        /// </summary>
+        private NetworkPlayer AddRemotePlayer(Model model, NetworkPlayer local, float distance)
+        {
+            PhotonPlayer other = PhotonNetwork.StandIn.AddPlayer("Enemy");
+            LegionServers.BattleCommands.AddRoomPlayer(_program.Servers.Quark, 2, "Enemy", 1, other.ID);
+            Assert.True(EngineLoop.RunUntil(() => model.QuarkTournament.IsPlayerInQuarkRoom(other.ID), 3000));
+            GameObject prefab = Resources.Load<GameObject>("NetworkFPSPlayer");
+            prefab.SetActive(false);
+            Transform eye = local.MspFps.transform;
+            GameObject remote = (GameObject)Object.Instantiate(prefab, eye.position + eye.forward * distance, Quaternion.identity);
+            prefab.SetActive(true);
+            remote.GetComponent<PhotonView>().viewID = other.ID * PhotonNetwork.MAX_VIEW_IDS + 1;
+            remote.SetActive(true);
+            EngineLoop.RunFrames(2);
+            return remote.GetComponent<NetworkPlayer>();
+        }
+
+        private static InputHandler Input()
+        {
+            return Object.FindObjectOfType<InputHandler>();
+        }
+
+        [Fact]
+        public void SpawnPlacesThePlayerWithTheKitsWeaponsHealthAndArmor()
+        {
+            Model model;
+            NetworkPlayer player = EnterBattle(out model);
+            Spawn(player);
+            Assert.Equal(2, player.MspFps.CurrentWeapon.Template.Id);
+            Assert.Equal(100, model.PlayerBattleState.Health);
+            Assert.Equal(100, model.PlayerBattleState.Armor);
+            Assert.Contains(Object.FindObjectOfType<PW_SpawnSystem>().FirstTeamSpawnPoints, point => Vector3.Distance(point.position, player.MspFps.transform.position) < 0.1f);
+            Assert.True(EngineLoop.RunUntil(() => player.MspFps.GetComponent<SimpleCrosshair>().showCrosshair, 100));
+        }
+    
+
+        [Fact]
+        public void ShootingSpendsAmmoAndReloadRefillsFromTheBelt()
+        {
+            Model model;
+            NetworkPlayer player = EnterBattle(out model);
+            Spawn(player);
+            WeaponShooterBehaviour gun = player.MspFps.ShooterBehaviour;
+            Input().SendMessage("OnFireDown");
+            Assert.True(EngineLoop.RunUntil(() => gun.GetBulletCount() <= 25, 200));
+            Input().SendMessage("OnFireUp");
+            EngineLoop.RunFrames(5);
+            int shot = 30 - gun.GetBulletCount();
+            Assert.Equal((30 - shot).ToString(), GameObject.Find("BattleCanvas/PlayerPanel/Ammo").GetComponent<Text>().text);
+
+            Input().SendMessage("OnReloadButton");
+            Assert.True(EngineLoop.RunUntil(() => !player.MspFps.IsReloading && gun.GetBulletCount() == 30, 500));
+            Assert.Equal(120 - shot, (int)gun.GetClipsCount());
+        }
+
+        [Fact]
+        public void HitsGoThroughTheDamageRpcAndArmorTakesItsShareFirst()
+        {
+            Model model;
+            NetworkPlayer player = EnterBattle(out model);
+            Spawn(player);
+            NetworkPlayer enemy = AddRemotePlayer(model, player, 2f);
+            Animator doll = enemy.ThirdPersonController.GetComponent<Animator>();
+
+            Input().SendMessage("OnFireDown");
+            Assert.True(EngineLoop.RunUntil(() => doll.GetCurrentAnimatorStateInfo(3).IsName("Hit"), 200));
+            Input().SendMessage("OnFireUp");
+
+            // Past the spawn's invincibility, the enemy's AK12 hit (30): the vest (20 %) takes 6 of it.
+            Assert.True(EngineLoop.RunUntil(() => !player.IsInvincible, 500));
+            enemy.OnHit(2, 30, player.MspFps.transform, enemy.transform.position, Vector3.back, false);
+            Assert.Equal(94, model.PlayerBattleState.Armor);
+            Assert.Equal(76, model.PlayerBattleState.Health);
+            EngineLoop.RunFrames(2);
+            Assert.Equal("76", GameObject.Find("BattleCanvas/PlayerPanel/HealthBar/Health").GetComponent<Text>().text);
+            Assert.Equal("94", GameObject.Find("BattleCanvas/PlayerPanel/HealthBar/Armor").GetComponent<Text>().text);
+        }
+    
+
+        [Fact]
+        public void DeathDropsTheWeaponAndRespawnRestoresThePlayer()
+        {
+            Model model;
+            NetworkPlayer player = EnterBattle(out model);
+            Spawn(player);
+            NetworkPlayer enemy = AddRemotePlayer(model, player, 2f);
+            Assert.True(EngineLoop.RunUntil(() => !player.IsInvincible, 500));
+
+            enemy.OnHit(6, 200, player.MspFps.transform, enemy.transform.position, Vector3.back, false);
+            Assert.True(model.PlayerBattleState.IsDead);
+            DroppedWeapon drop = Object.FindObjectOfType<DroppedWeapon>();
+            Assert.Equal(2, drop.Weapon.Id);
+
+            Spawn(player);
+            Assert.Equal(100, model.PlayerBattleState.Health);
+            Assert.True(model.LocalQuarkPlayer.IsActive);
+        }
+
+        [Fact]
+        public void AKillIsReportedToQuarkAndTheVictimsWeaponCanBePickedUp()
+        {
+            Model model;
+            NetworkPlayer player = EnterBattle(out model);
+            Spawn(player);
+            NetworkPlayer enemy = AddRemotePlayer(model, player, 2f);
+
+            // The enemy's client drops its UZI where the local player stands and reports its death by him.
+            GameObject prefab = Resources.Load<GameObject>("DroppedWeaponContainer");
+            prefab.SetActive(false);
+            GameObject drop = (GameObject)Object.Instantiate(prefab, player.MspFps.transform.position, Quaternion.identity);
+            prefab.SetActive(true);
+            drop.GetComponent<PhotonView>().viewID = enemy.NetworkView.ownerId * PhotonNetwork.MAX_VIEW_IDS + 2;
+            drop.SetActive(true);
+            drop.GetComponent<PhotonView>().RPC("SetupDrop", PhotonTargets.All, "drop-1", 3, -1, "Enemy");
+            enemy.NetworkView.RPC("OnDeath", PhotonTargets.All, 2, 30, player.transform.position, Vector3.forward,
+                PhotonNetwork.player.ID, false, new int[0], "drop-1", 3);
+            Assert.True(EngineLoop.RunUntil(() => model.LocalQuarkPlayer.KillCount == 1, 3000));
+            Assert.Equal(1, model.QuarkTournament.GetRoomPlayer(2).DeathCount);
+
+            Assert.True(EngineLoop.RunUntil(() => GameObject.Find("BattleCanvas/PlayerPanel/ItemDetection/WeaponDetect/PickUp") != null, 100));
+            Commands.Click(GameObject.Find("BattleCanvas/PlayerPanel/ItemDetection/WeaponDetect/PickUp"));
+            Assert.True(EngineLoop.RunUntil(() => player.MspFps.CurrentWeapon.Template.Id == 3, 3000));
+        }
+    
+
+        [Fact]
+        public void MoveCrouchAimAndZoomFollowTheInputHandler()
+        {
+            Model model;
+            NetworkPlayer player = EnterBattle(out model);
+            Spawn(player);
+            MSPFps fps = player.MspFps;
+            float z = fps.transform.position.z;
+            Input().SendMessage("SetMovement", new Vector2(0f, 1f));
+            EngineLoop.RunFrames(20);
+            Input().SendMessage("SetMovement", Vector2.zero);
+            Assert.True(fps.transform.position.z > z + 0.5f);
+
+            Input().SendMessage("OnCrouchButton");
+            EngineLoop.RunFrames(1);
+            Assert.True(fps.GetCrouchingController().IsCrouched);
+
+            Input().SendMessage("OnAimButton");
+            Assert.True(EngineLoop.RunUntil(() => fps.IsAiming && fps.ZoomStateDraw && fps.FPSCamera.fieldOfView < 46f, 200));
+        }
+
+        [Fact]
+        public void TheNextWeaponButtonTakesTheKnifeWhichStrikesTheEnemy()
+        {
+            Model model;
+            NetworkPlayer player = EnterBattle(out model);
+            Spawn(player);
+            NetworkPlayer enemy = AddRemotePlayer(model, player, 1f);
+            Input().SendMessage("OnNextWeaponButton");
+            Assert.True(EngineLoop.RunUntil(() => player.MspFps.CurrentWeapon.Template.Slot == WeaponSlot.Melee, 200));
+            EngineLoop.RunFrames(60);
+            Assert.Null(GameObject.Find("BattleCanvas/PlayerPanel/Ammo"));
+
+            Input().SendMessage("OnFireDown");
+            Animator doll = enemy.ThirdPersonController.GetComponent<Animator>();
+            Assert.True(EngineLoop.RunUntil(() => doll.GetCurrentAnimatorStateInfo(3).IsName("Hit"), 200));
+        }
+
+        [Fact]
+        public void ThePauseMenuLeavesTheBattleForTheMainMenu()
+        {
+            Model model;
+            NetworkPlayer player = EnterBattle(out model);
+            Commands.Click(GameObject.Find("BattleCanvas/Pause"));
+            EngineLoop.RunFrames(1);
+            Commands.Click(GameObject.Find("BattleCanvas/PauseMenu/Exit"));
+            Assert.True(EngineLoop.RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "MainMenu", 3000));
+            Assert.False(model.QuarkTournament.IsRoomReady);
+        }
+
+        [Fact]
+        public void ControlsSettingsShowAndKeepWhatIsSwitched()
+        {
+            Model model;
+            EnterBattle(out model);
+            Commands.Click(GameObject.Find("BattleCanvas/Pause"));
+            EngineLoop.RunFrames(1);
+            Commands.Click(GameObject.Find("BattleCanvas/PauseMenu/Settings"));
+            EngineLoop.RunFrames(1);
+            Commands.Click(GameObject.Find("BattleCanvas/SettingsPanel/AutoShoot"));
+            EngineLoop.RunFrames(1);
+            Assert.True(model.GameSettings.AutoShoot);
+            Commands.Click(GameObject.Find("BattleCanvas/SettingsPanel/Close"));
+            model.GameSettings.SmartSwitch = true;
+            Commands.Click(GameObject.Find("BattleCanvas/PauseMenu/Settings"));
+            EngineLoop.RunFrames(1);
+            Assert.True(GameObject.Find("BattleCanvas/SettingsPanel/SmartSwitch").GetComponent<Toggle>().isOn);
+            Assert.True(GameObject.Find("BattleCanvas/SettingsPanel/AutoShoot").GetComponent<Toggle>().isOn);
+        }
+
+        [Fact]
+        public void AnUnknownDropIsRefusedAndAMissingItemCannotBeUsed()
+        {
+            Model model;
+            EnterBattle(out model);
+            var errors = new System.Collections.Generic.List<CaltaTix.Legion.Quark.QuarkError>();
+            model.Quark.OnError += (error, text) => errors.Add(error);
+            model.Quark.PickWeapon("no-such-drop");
+            model.Quark.SpendItem(99);
+            Assert.True(EngineLoop.RunUntil(() => errors.Count == 2, 3000));
+            Assert.Equal(new[] { CaltaTix.Legion.Quark.QuarkError.WeaponPickFailed, CaltaTix.Legion.Quark.QuarkError.CannotUseItem }, errors);
+        }
+    }
+}

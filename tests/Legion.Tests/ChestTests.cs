@@ -1,0 +1,272 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.Json.Nodes;
+using CaltaTix.Legion;
+using CaltaTix.Legion.Dom;
+using CaltaTix.Legion.Quark;
+using CaltaTix.Legion.UI;
+using LegionPlayer;
+using UnityEngine;
+using UnityEngine.Advertisements;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Legion.Tests
+{
+    [Collection("Program")]
+    public class ChestTests
+    {
+        private readonly ProgramFixture _program;
+
+        public ChestTests(ProgramFixture program)
+        {
+            _program = program;
+            _program.ResetEngine();
+        }
+
+        private void ServerProfile(System.Action<JsonObject> change)
+        {
+            _program.Servers.Store.UpdateProfile(change);
+        }
+
+        private static void Open(MainMenuUiState.UserInterfaceState state)
+        {
+            Object.FindObjectOfType<MainMenuUiState>().ChangeState(state);
+            EngineLoop.RunFrames(15);
+        }
+
+        private static void Click(string path)
+        {
+            GameObject target = GameObject.Find(path);
+            Assert.True(target != null, "no active " + path);
+            Commands.Click(target);
+        }
+
+        private static string Text(string path)
+        {
+            return GameObject.Find(path).GetComponent<Text>().text;
+        }
+
+        private static ChestUiItem Tile(ChestLimitedType type)
+        {
+            return Object.FindObjectsOfType<ChestUiItem>().First(t => t._myRoadMap._limitedType == type);
+        }
+
+        /// <summary>Clicks a chest tile, then the window's Open; returns once the drop is shown and the profile has changed.</summary>
+        private static void OpenFromWindow(Model model, ChestUiItem tile)
+        {
+            PlayerProfile before = model.Profile;
+            tile.gameObject.SendMessage("OnClick");
+            EngineLoop.RunFrames(2);
+            string shown = Text("Canvas/ChestBonus/ChestWindow/ItemName");
+            Click("Canvas/ChestBonus/ChestWindow/Open");
+            Assert.True(EngineLoop.RunUntil(() => model.Profile != before && Text("Canvas/ChestBonus/ChestWindow/ItemName") != shown, 500));
+            // The opening animation runs its half second.
+            EngineLoop.RunFrames(30);
+        }
+
+        [Fact]
+        public void ChestShopListsChestsAndFreePaidAndLimitedChestsDropIntoTheWindow()
+        {
+            ServerProfile(p => p["free_chest_date"] = 0);
+            Model model = _program.SignIn();
+            Open(MainMenuUiState.UserInterfaceState.PremiumMenu);
+            Click("Canvas/PremiumMenu/Tabs/ChestsTab");
+            EngineLoop.RunFrames(2);
+            Assert.Equal(new[] { "Chest_Gold", "Chest_Battle" },
+                Object.FindObjectsOfType<ChestShopElementUI>().Select(e => e.GetChestTemplate().Name).ToArray());
+
+            Open(MainMenuUiState.UserInterfaceState.ChestBonus);
+            int soft = model.Profile.SoftMoney;
+            OpenFromWindow(model, Tile(ChestLimitedType.Daily));
+            Assert.Equal("+200", Text("Canvas/ChestBonus/ChestWindow/ItemValue"));
+            Assert.Equal(soft + 200, model.Profile.SoftMoney);
+            Assert.True(model.Profile.FreeChestTime > ServerUtcTime.Seconds);
+            Click("Canvas/ChestBonus/ChestWindow/Close");
+            EngineLoop.RunFrames(2);
+
+            // The gold chest drops its weapon.
+            OpenFromWindow(model, Tile(ChestLimitedType.Unlimited));
+            Assert.True(model.Profile.HaveWeapon(4));
+            Click("Canvas/ChestBonus/ChestWindow/Close");
+            EngineLoop.RunFrames(2);
+
+            // The limited battle chest starts its timer first, and opens once it has run.
+            ChestUiItem battle = Tile(ChestLimitedType.Limited);
+            battle.gameObject.SendMessage("OnClick");
+            Assert.True(EngineLoop.RunUntil(() => battle.Status == ChestStatus.OPENPROGRESS, 300));
+            EngineLoop.RealTime = true;
+            try
+            {
+                Assert.True(EngineLoop.RunUntil(() => battle.Status == ChestStatus.READY, 250));
+            }
+            finally
+            {
+                EngineLoop.RealTime = false;
+            }
+            soft = model.Profile.SoftMoney;
+            OpenFromWindow(model, battle);
+            Assert.Equal(soft + 300, model.Profile.SoftMoney);
+            Assert.Empty(model.Profile.Chests.Limited);
+        }
+
+        [Fact]
+        public void CalendarOpensOnTheCurrentDayAndTheBonusIsCreditedOnce()
+        {
+            ServerProfile(p => p["daily_bonus"]["taken"] = false);
+            Model model = _program.SignIn();
+            var errors = new List<QuarkError>();
+            model.ExchangeError += (error, message) => errors.Add(error);
+
+            // The main panel's CheckOffers brings the calendar; the checker opens it after three seconds.
+            Assert.True(EngineLoop.RunUntil(() => Object.FindObjectOfType<MainMenuUiDailyBonusBehaviour>() != null, 400));
+            Assert.Equal(MainMenuUiState.UserInterfaceState.DialyRewards, Object.FindObjectOfType<MainMenuUiState>().UiState);
+            MainMenuUiDailyBonusBehaviour daily = Object.FindObjectOfType<MainMenuUiDailyBonusBehaviour>();
+            Assert.Equal(7, daily._scrollViewItems.Count);
+            Assert.Equal(DailyRewardHighlighType.HIGHLIGHT, daily._scrollViewItems[2].Highlight);
+            Assert.True(daily._scrollViewItems[1]._checkedGameObject.activeSelf);
+            Assert.False(daily._scrollViewItems[2]._checkedGameObject.activeSelf);
+
+            // Declining the double takes the plain bonus; asking again is refused.
+            int soft = model.Profile.SoftMoney;
+            daily.gameObject.SendMessage("TryClaimRewardByItem", daily._scrollViewItems[2]);
+            EngineLoop.RunFrames(5);
+            Click("Canvas/MessageBox/Root/MessageChoose/Close");
+            Assert.True(EngineLoop.RunUntil(() => model.Profile.SoftMoney != soft, 300));
+            Assert.Equal(soft + 1000, model.Profile.SoftMoney);
+            model.Quark.GiveDailyBonus();
+            Assert.True(EngineLoop.RunUntil(() => errors.Count > 0, 300));
+            Assert.Equal(QuarkError.CannotGiveDailyBonus, errors[0]);
+            Assert.Equal(soft + 1000, model.Profile.SoftMoney);
+
+            // On another day the doubled bonus (after an advert) is twice the day's reward.
+            ServerProfile(p => p["daily_bonus"]["taken"] = false);
+            model.CheckOffers();
+            Assert.True(EngineLoop.RunUntil(() => daily.isActiveAndEnabled, 400));
+            daily.gameObject.SendMessage("TryClaimRewardByItem", daily._scrollViewItems[2]);
+            EngineLoop.RunFrames(5);
+            Click("Canvas/MessageBox/Root/MessageChoose/Ok");
+            Assert.True(EngineLoop.RunUntil(() => model.Profile.SoftMoney != soft + 1000, 300));
+            Assert.Equal(soft + 3000, model.Profile.SoftMoney);
+        }
+
+        [Fact]
+        public void GoldForAdsAndTheAdChestRunAnAdvertAndPay()
+        {
+            ServerProfile(p =>
+            {
+                p["advertising_date"] = 0;
+                p["timers"]["advertising_chest"]["active"] = false;
+                p["timers"]["advertising_chest"]["available_date"] = 0;
+            });
+            Model model = _program.SignIn();
+            Open(MainMenuUiState.UserInterfaceState.PremiumMenu);
+            Click("Canvas/PremiumMenu/Tabs/GoldTab");
+            EngineLoop.RunFrames(2);
+            int hard = model.Profile.HardMoney;
+            Assert.Equal("+5", Text("Canvas/PremiumMenu/GoldPage/FreeGoldOffer/Advert/Watch/Text"));
+            Click("Canvas/PremiumMenu/GoldPage/FreeGoldOffer/Advert/Watch");
+            Assert.True(EngineLoop.RunUntil(() => model.Profile.HardMoney == hard + 5, 300));
+            Assert.True(EngineLoop.RunUntil(() => GameObject.Find("Canvas/PremiumMenu/GoldPage/FreeGoldOffer/Timer") != null, 10));
+
+            // The advertising chest: confirm the advert, which readies the chest, then open it.
+            Open(MainMenuUiState.UserInterfaceState.ChestBonus);
+            int soft = model.Profile.SoftMoney;
+            Tile(ChestLimitedType.Ads).gameObject.SendMessage("OnClick");
+            EngineLoop.RunFrames(5);
+            Click("Canvas/MessageBox/Root/MessageChoose/Ok");
+            Assert.True(EngineLoop.RunUntil(() => GameObject.Find("Canvas/ChestBonus/ChestWindow") != null, 500));
+            Click("Canvas/ChestBonus/ChestWindow/Open");
+            Assert.True(EngineLoop.RunUntil(() => model.Profile.SoftMoney == soft + 150, 300));
+            Assert.False(model.Profile.Timers.Chest.Active);
+        }
+
+        [Fact]
+        public void WithNoAdvertTheAdChestShowsItCannotShowAds()
+        {
+            ServerProfile(p => p["timers"]["advertising_chest"]["available_date"] = 0);
+            Model model = _program.SignIn();
+            Advertisement.StandInAdAvailable = false;
+            AdColony.StandInAdAvailable = false;
+            try
+            {
+                Open(MainMenuUiState.UserInterfaceState.PremiumMenu);
+                Click("Canvas/PremiumMenu/Tabs/ChestsTab");
+                EngineLoop.RunFrames(2);
+                int soft = model.Profile.SoftMoney;
+                Click("Canvas/PremiumMenu/ChestsPage/AdsChest/Play");
+                Assert.True(EngineLoop.RunUntil(() => GameObject.Find("Canvas/MessageBox/Root/Message") != null, 300));
+                Assert.Equal("CantShowAdsErrorHeader", Text("Canvas/MessageBox/Root/Message/Header"));
+                EngineLoop.RunFrames(30);
+                Assert.Null(GameObject.Find("Canvas/ChestBonus/ChestWindow"));
+                Assert.Equal(soft, model.Profile.SoftMoney);
+            }
+            finally
+            {
+                Advertisement.StandInAdAvailable = true;
+                AdColony.StandInAdAvailable = true;
+            }
+        }
+
+        [Fact]
+        public void InappPacksAreListedAndAnUnpaidPurchaseShowsTheFailure()
+        {
+            Model model = _program.SignIn();
+            Open(MainMenuUiState.UserInterfaceState.PremiumMenu);
+            Click("Canvas/PremiumMenu/Tabs/GoldTab");
+            EngineLoop.RunFrames(2);
+            InappShopUI shop = Object.FindObjectOfType<InappShopUI>();
+            InappElementUI[] packs = shop._buttonsContainer.GetComponentsInChildren<InappElementUI>(true);
+            Assert.Equal(new[] { "gold_pack_1", "gold_pack_2", "gold_pack_3", "gold_pack_4" }, packs.Select(p => p.GetData().InappId).ToArray());
+            // Before any payment the two dearest packs are hidden.
+            Assert.Equal(2, packs.Count(p => p.gameObject.activeSelf));
+            Assert.Equal("USD 0.01", packs[0]._realPrice.text);
+
+            int hard = model.Profile.HardMoney;
+            shop.gameObject.SendMessage("HandleElementClicked", packs[0]);
+            Assert.True(EngineLoop.RunUntil(() => GameObject.Find("Canvas/MessageBox/Root/Message") != null, 300));
+            Assert.Contains("PaymentDeclined", Text("Canvas/MessageBox/Root/Message/Message"));
+            Assert.Equal(hard, model.Profile.HardMoney);
+        }
+
+        [Fact]
+        public void GrantedOfferShowsTheWidgetAndTheWindowAndItsPurchaseFails()
+        {
+            Model model = _program.SignIn();
+            Assert.True(EngineLoop.RunUntil(() => GameObject.Find("Canvas/MainMenu/SpecialOffer") != null, 300));
+            Assert.Equal(1, model.SpecialOffer.SpecialOfferCode);
+            EngineLoop.RunFrames(2);
+            Assert.StartsWith("1:59:", Text("Canvas/MainMenu/SpecialOffer/Timer"));
+
+            Click("Canvas/MainMenu/SpecialOffer");
+            EngineLoop.RunFrames(2);
+            Assert.Equal("USD 0.01", Text("Canvas/SpecialOfferWindow/Buy/Text"));
+            Assert.StartsWith("1:59:", Text("Canvas/SpecialOfferWindow/Timer"));
+            Assert.Equal(new[] { "500", "20000" },
+                Object.FindObjectsOfType<SpecialOfferUIElement>().Select(e => e.GetComponentInChildren<Text>().text).ToArray());
+
+            int hard = model.Profile.HardMoney;
+            bool failed = false;
+            model.Billing.OnInappError += reason => failed = true;
+            Click("Canvas/SpecialOfferWindow/Buy");
+            Assert.True(EngineLoop.RunUntil(() => failed, 300));
+            Assert.Null(GameObject.Find("Canvas/SpecialOfferWindow"));
+            Assert.NotNull(GameObject.Find("Canvas/MainMenu/SpecialOffer"));
+            Assert.Equal(1, model.SpecialOffer.SpecialOfferCode);
+            Assert.Equal(hard, model.Profile.HardMoney);
+        }
+
+        [Fact]
+        public void ServerRefusesAChestOrAdvertThatIsNotReady()
+        {
+            ServerProfile(p => p["advertising_date"] = System.DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 600);
+            Model model = _program.SignIn();
+            var errors = new List<QuarkError>();
+            model.ExchangeError += (error, message) => errors.Add(error);
+            model.Quark.OpenChest(99, ChestLimitedType.Limited);
+            model.Quark.AdvertStart();
+            Assert.True(EngineLoop.RunUntil(() => errors.Count == 2, 300));
+            Assert.Equal(new[] { QuarkError.CanNotOpenChest, QuarkError.AdvertisingError }, errors.ToArray());
+        }
+    }
+}
