@@ -100,12 +100,7 @@ namespace LegionPlayer
                 case "send":
                     GameObject target = Find(words.ElementAtOrDefault(1));
                     if (target != null && words.Length > 2)
-                    {
-                        if (words.Length > 3)
-                            target.SendMessage(words[2], words[3], SendMessageOptions.DontRequireReceiver);
-                        else
-                            target.SendMessage(words[2], SendMessageOptions.DontRequireReceiver);
-                    }
+                        Send(target, words[2], words.Length > 3 ? words[3] : null);
                     break;
                 default:
                     _out.WriteLine("unknown command: " + words[0]);
@@ -137,10 +132,49 @@ namespace LegionPlayer
             return found;
         }
 
+        /// <summary>A tap: the pointer goes down and up on the object, which is a click.</summary>
         public static void Click(GameObject target)
         {
-            if (target != null)
-                ExecuteEvents.Execute(target, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+            if (target == null)
+                return;
+            var pointer = new PointerEventData(EventSystem.current);
+            ExecuteEvents.Execute(target, pointer, ExecuteEvents.pointerDownHandler);
+            ExecuteEvents.Execute(target, pointer, ExecuteEvents.pointerUpHandler);
+            ExecuteEvents.Execute(target, pointer, ExecuteEvents.pointerClickHandler);
+        }
+
+        /// <summary>
+        /// Calls the named method of the object's components with the argument converted to the
+        /// method's parameter type (int, float, bool, enum, "x,y" for a Vector2, else text), as a
+        /// button's persistent listener passes its typed argument.
+        /// </summary>
+        public void Send(GameObject target, string method, string argument)
+        {
+            foreach (MonoBehaviour component in target.GetComponents<MonoBehaviour>())
+            {
+                System.Reflection.MethodInfo info = component.GetType().GetMethods(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic)
+                    .FirstOrDefault(m => m.Name == method && m.GetParameters().Length == (argument == null ? 0 : 1));
+                if (info == null)
+                    continue;
+                object[] args = argument == null ? null : new[] { Convert(argument, info.GetParameters()[0].ParameterType) };
+                info.Invoke(component, args);
+                return;
+            }
+            _out.WriteLine("no method " + method + " on " + target.name);
+        }
+
+        private static object Convert(string text, Type type)
+        {
+            if (type == typeof(Vector2))
+            {
+                string[] xy = text.Split(',');
+                return new Vector2(float.Parse(xy[0], System.Globalization.CultureInfo.InvariantCulture), float.Parse(xy[1], System.Globalization.CultureInfo.InvariantCulture));
+            }
+            if (type.IsEnum)
+                return Enum.Parse(type, text);
+            if (type == typeof(string) || type == typeof(object))
+                return text;
+            return System.Convert.ChangeType(text, type, System.Globalization.CultureInfo.InvariantCulture);
         }
 
         public static string PathOf(Transform t)

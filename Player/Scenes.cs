@@ -74,6 +74,8 @@ namespace LegionPlayer
             Create("LegionStateMachine", null, typeof(LegionStateMachine));
             Create("AudioSystem", null, typeof(PW_AudioSys));
             Create("Main Camera", null, typeof(Camera), typeof(AudioListener)).tag = "MainCamera";
+            // Sends a player who has not done the tutorial there.
+            Create("TutorialLoader", null, typeof(CaltaTix.Legion.Tutorial.TutorialLoader));
 
             Transform canvas = Create("Canvas", null, typeof(RectTransform), typeof(Canvas),
                 typeof(MainMenuUiState), typeof(MainMenuUiBehaviour), typeof(ErrorHandler), typeof(SystemUi)).transform;

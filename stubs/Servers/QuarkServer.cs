@@ -43,6 +43,7 @@ namespace LegionServers
             SocialCommands.Register(this, store);
             RoomCommands.Register(this, store);
             BattleCommands.Register(this, store);
+            ModeCommands.Register(this, store);
             _listener = new TcpListener(IPAddress.Loopback, port);
             _listener.Start();
             Port = ((IPEndPoint)_listener.LocalEndpoint).Port;

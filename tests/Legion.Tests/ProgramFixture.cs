@@ -28,6 +28,8 @@ namespace Legion.Tests
             PhotonNetwork.StandIn.Reset();
             PlayerPrefs.DeleteAll();
             GooglePlayGames.PlayGamesPlatform.Instance.SignOut();
+            // Statics that a new run of the program starts without.
+            typeof(Authorization).GetField("_authorizedAsGuest", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
             Scenes.RegisterAll();
         }
 

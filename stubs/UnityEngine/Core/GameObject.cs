@@ -174,7 +174,16 @@ namespace UnityEngine
             m_Transform = replacement;
             replacement.m_LocalRotation = old.m_LocalRotation;
             replacement.m_LocalScale = old.m_LocalScale;
-            replacement.localPosition = old.localPosition;
+            // A new RectTransform starts at anchoredPosition zero, as in Unity (not at the anchors' opposite).
+            RectTransform rect = replacement as RectTransform;
+            if (rect != null)
+            {
+                rect.anchoredPosition3D = old.localPosition;
+            }
+            else
+            {
+                replacement.localPosition = old.localPosition;
+            }
             old.m_Destroyed = true;
         }
 

@@ -82,7 +82,10 @@ namespace UnityEngine
                 items.CopyTo(array, 0);
                 return array;
             }
-            object result = Activator.CreateInstance(type, true);
+            // As Unity, a class without a parameterless constructor is made without running one.
+            object result = type.IsValueType || type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+                ? Activator.CreateInstance(type, true)
+                : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
             JsonObject obj = node.AsObject();
             foreach (FieldInfo field in Fields(type))
                 if (obj.ContainsKey(field.Name))

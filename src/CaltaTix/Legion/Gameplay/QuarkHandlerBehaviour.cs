@@ -11,6 +11,7 @@ namespace CaltaTix.Legion.Gameplay
     {
         private BombModeControllerBehaviour _bombMode;
         private bool _bombSetupPending;
+        private bool _roomKnown;
 
         public RemoteTournament CurrentTournament
         {
@@ -20,10 +21,11 @@ namespace CaltaTix.Legion.Gameplay
         private void Start()
         {
             _bombMode = GetComponent<BombModeControllerBehaviour>();
-            if (_bombMode == null)
-            {
-                return;
-            }
+        }
+
+        /// <summary>Once the room's data is there: a bomb-mode room sets the bomb controller up, any other switches it off.</summary>
+        private void SetUpBombMode()
+        {
             if (CurrentTournament.GameType != QuarkRoomType.BombMode)
             {
                 _bombMode.enabled = false;
@@ -49,6 +51,11 @@ namespace CaltaTix.Legion.Gameplay
 
         private void Update()
         {
+            if (!_roomKnown && _bombMode != null && CurrentTournament.IsRoomReady)
+            {
+                _roomKnown = true;
+                SetUpBombMode();
+            }
             if (_bombSetupPending && _bombMode.enabled && CurrentTournament.IsStarted && Utilities.CurrentPlayer != null)
             {
                 // Retried every frame until the map's bomb set points are there.

@@ -228,7 +228,6 @@ namespace CaltaTix.Legion.Quark
                 _room = newRoom;
                 _roomUpdatedTimestamp = UnityEngine.Time.time;
                 UpatePlayersCache();
-                // Needs the cache first because the new frag array is sized from _teamIds.
                 UpdateTeamFrags();
             } else if (roomEvent == RoomEvent.PlayerRespawn) {
                 int playerId = rawData["id"].AsInt;
@@ -304,7 +303,7 @@ namespace CaltaTix.Legion.Quark
             }
             // Team scores start at Scores[1]; Scores[0] holds the score needed to win, as
             // GetPointsLeftToEnd reads it. Two teams copy Scores[1] and Scores[2].
-            _teamFragScores = new int[_teamIds.Length];
+            _teamFragScores = new int[_room.Scores.Count - 1];
             for (int i = 0; i < _teamFragScores.Length; i++) {
                 _teamFragScores[i] = _room.Scores[i + 1];
             }
@@ -604,7 +603,7 @@ namespace CaltaTix.Legion.Quark
         public void HandleBombActionEvent(SimpleJSON.JSONNode rawData) {
             BombActionType bombActionType = (BombActionType)rawData["bomb_event"].AsInt;
             // -1 marks fields the given bomb event does not carry: only PickBomb sets the player
-            // and only BombTimerUpdate sets position and seconds.
+            // and only PlantBomb and BombTimerUpdate set position and seconds.
             int offenderId = -1;
             float timerSecs = -1;
             int pos = -1;
@@ -612,7 +611,7 @@ namespace CaltaTix.Legion.Quark
             if (bombActionType == BombActionType.PickBomb) {
                 offenderId = rawData["params"]["user_id"].AsInt;
             }
-            if (bombActionType == BombActionType.BombTimerUpdate) {
+            if (bombActionType == BombActionType.PlantBomb || bombActionType == BombActionType.BombTimerUpdate) {
                 pos = rawData["params"]["position"].AsInt;
                 timerSecs = rawData["params"]["seconds"].AsFloat;
             }

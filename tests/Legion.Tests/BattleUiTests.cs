@@ -1,0 +1,210 @@
+using System.Linq;
+using System.Text.Json.Nodes;
+using CaltaTix.Legion;
+using CaltaTix.Legion.Quark;
+using LegionPlayer;
+using LegionServers;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Legion.Tests
+{
+    [Collection("Program")]
+    public class BattleUiTests
+    {
+        private readonly ProgramFixture _program;
+
+        public BattleUiTests(ProgramFixture program)
+        {
+            _program = program;
+            _program.ResetEngine();
+        }
+
+        /// <summary>Signs in and enters a Photon room alone, which loads Map_Dust with Quark's deathmatch room.</summary>
+        private Model EnterBattle()
+        {
+            Model model = _program.SignIn();
+            Assert.True(EngineLoop.RunUntil(() => PhotonNetwork.insideLobby, 3000));
+            model.LoadMapName = "Map_Dust";
+            PhotonNetwork.CreateRoom("1_r", new RoomOptions { maxPlayers = 10 }, null);
+            Assert.True(EngineLoop.RunUntil(() => Object.FindObjectOfType<NetworkPlayer>() != null && model.QuarkTournament.IsRoomReady, 3000));
+            return model;
+        }
+
+        /// <summary>
+        /// Starts a custom team deathmatch from the menu; "Other" joins the other team and kills the
+        /// local player (the room's events as the servers' stand-in pushes them).
+        /// </summary>
+        private Model EnterTeamGameKilledByOther()
+        {
+            Model model = _program.SignIn();
+            foreach (string path in new[] { "Canvas/MainMenu/Multiplayer", "Canvas/Multiplayer/CustomGames", "Canvas/CustomGames/Settings/RoundType/Right", "Canvas/CustomGames/Settings/Start" })
+            {
+                Assert.True(EngineLoop.RunUntil(() => GameObject.Find(path) != null && Photon_MainMenu.instance.ReadyToPlay, 500));
+                EngineLoop.RunFrame();
+                Commands.Click(GameObject.Find(path));
+            }
+            Assert.True(EngineLoop.RunUntil(() => model.QuarkTournament.IsRoomReady && Object.FindObjectOfType<NetworkPlayer>() != null, 2000));
+            Assert.Equal(QuarkRoomLogic.TeamDeathMatch, model.QuarkTournament.GameLogic);
+            PhotonPlayer other = PhotonNetwork.StandIn.AddPlayer("Other");
+            RoomCommands.AddOtherPlayer(_program.Servers.Quark, model.QuarkTournament.RoomId, 2, "Other", other.ID);
+            Assert.True(EngineLoop.RunUntil(() => model.QuarkTournament.IsPlayerInQuarkRoom(other.ID), 300));
+            Kill(2, model.LocalQuarkPlayer.Id, 2, 1);
+            Assert.True(EngineLoop.RunUntil(() => model.LocalQuarkPlayer.DeathCount == 1, 300));
+            return model;
+        }
+
+        /// <summary>Another player in Photon's and Quark's room with its player object (standing in for its client).</summary>
+        private NetworkPlayer AddRemotePlayer(Model model, int id, string name, Vector3 position)
+        {
+            PhotonPlayer other = PhotonNetwork.StandIn.AddPlayer(name);
+            BattleCommands.AddRoomPlayer(_program.Servers.Quark, id, name, 1, other.ID);
+            Assert.True(EngineLoop.RunUntil(() => model.QuarkTournament.IsPlayerInQuarkRoom(other.ID), 3000));
+            GameObject prefab = Resources.Load<GameObject>("NetworkFPSPlayer");
+            prefab.SetActive(false);
+            GameObject remote = (GameObject)Object.Instantiate(prefab, position, Quaternion.identity);
+            prefab.SetActive(true);
+            remote.GetComponent<PhotonView>().viewID = other.ID * PhotonNetwork.MAX_VIEW_IDS + 1;
+            remote.SetActive(true);
+            EngineLoop.RunFrames(2);
+            return remote.GetComponent<NetworkPlayer>();
+        }
+
+        /// <summary>The server's PlayerKill, as another client's RoomKill brings it.</summary>
+        private void Kill(int killer, int victim, int weapon, int killEvent)
+        {
+            ShellCommands.Push(_program.Servers.Quark, "RoomEvent", new JsonObject
+            {
+                ["event"] = (int)RoomEvent.PlayerKill,
+                ["data"] = new JsonObject { ["user_id"] = killer, ["killed_user_id"] = victim, ["weapon_id"] = weapon, ["kill_event"] = killEvent }
+            });
+        }
+
+        private static string Text(string path)
+        {
+            GameObject go = GameObject.Find(path);
+            return go != null ? go.GetComponent<Text>().text : null;
+        }
+
+        private static void Click(string path)
+        {
+            Assert.True(EngineLoop.RunUntil(() => GameObject.Find(path) != null, 1500));
+            Commands.Click(GameObject.Find(path));
+        }
+
+        [Fact]
+        public void TheScoreTableListsEachTeamsPlayersWithKillsAndDeaths()
+        {
+            Model model = EnterTeamGameKilledByOther();
+            Click("BattleCanvas/ScorePanel/Scores");
+            EngineLoop.RunFrames(2);
+
+            const string table = "BattleCanvas/ScorePanel/Table/";
+            Assert.Equal(model.LocalQuarkPlayer.Name, Text(table + "Team/Row(Clone)/Name"));
+            Assert.Equal("0", Text(table + "Team/Row(Clone)/Kills"));
+            Assert.Equal("1", Text(table + "Team/Row(Clone)/Deaths"));
+            Assert.Equal("Other", Text(table + "Opponents/Team/Row(Clone)/Name"));
+            Assert.Equal("1", Text(table + "Opponents/Team/Row(Clone)/Kills"));
+            Assert.Equal("0", Text(table + "Opponents/Team/Row(Clone)/Deaths"));
+        }
+
+        [Fact]
+        public void TheRoundStatusShowsTimeAndTeamScoresAndTheRoundsEndItsResult()
+        {
+            Model model = EnterTeamGameKilledByOther();
+            NetworkPlayer player = Object.FindObjectOfType<NetworkPlayer>();
+            Click("BattleCanvas/ObservePanel/Respawn");
+            Assert.True(EngineLoop.RunUntil(() => !player.IsSpectator, 3000));
+            int[] shown = Text("BattleCanvas/ScorePanel/Time").Split(':').Select(int.Parse).ToArray();
+            Assert.InRange(shown[0] * 60 + shown[1] - model.QuarkTournament.RemainingSeconds, 0, 1);
+            Assert.Equal("0", Text("BattleCanvas/ScorePanel/TeamDeathMatch/Team1Score"));
+            Assert.Equal("1", Text("BattleCanvas/ScorePanel/TeamDeathMatch/Team2Score"));
+
+            // The round is over: the player leaves the map and the other team's win is shown with the wait for the next round.
+            ShellCommands.Push(_program.Servers.Quark, "RoomEvent", new JsonObject
+            {
+                ["event"] = (int)RoomEvent.StateToReset, ["data"] = new JsonObject { ["seconds"] = 300, ["map_id"] = 2 }
+            });
+            Assert.True(EngineLoop.RunUntil(() => Text("BattleCanvas/RoundStatus/RoundComplete/TeamResult") == "TeamLose", 300));
+            Assert.True(player.IsSpectator);
+            Assert.NotNull(GameObject.Find("BattleCanvas/RoundStatus/RoundEnded"));
+            Assert.Contains(Text("BattleCanvas/RoundStatus/RoundComplete/Timer"), new[] { "0:10", "0:09" });
+        }
+
+        [Fact]
+        public void TheKillLogShowsKillerWeaponAndVictimAndOldLinesGo()
+        {
+            Model model = EnterBattle();
+            AddRemotePlayer(model, 2, "Enemy", new Vector3(0f, 1f, 5f));
+            AddRemotePlayer(model, 3, "Other", new Vector3(0f, 1f, 10f));
+            Kill(2, 3, 2, 11);
+            Assert.True(EngineLoop.RunUntil(() => GameObject.Find("BattleCanvas/KillLog/Kill(Clone)") != null, 300));
+            Assert.Equal("Enemy", Text("BattleCanvas/KillLog/Kill(Clone)/Killer"));
+            Assert.Equal("Other", Text("BattleCanvas/KillLog/Kill(Clone)/Victim"));
+            Image weapon = GameObject.Find("BattleCanvas/KillLog/Kill(Clone)/Weapon").GetComponent<Image>();
+            Assert.Equal(model.StaticGameData.GetWeapon(2).Name, weapon.sprite.name);
+            Assert.NotNull(GameObject.Find("BattleCanvas/KillLog/Kill(Clone)/Headshot"));
+
+            // A suicide: a death but no kill, shown as such on the newest line.
+            Kill(3, 3, 2, 1);
+            Assert.True(EngineLoop.RunUntil(() => model.QuarkTournament.GetRoomPlayer(3).DeathCount == 2, 300));
+            EngineLoop.RunFrame();
+            Transform newest = GameObject.Find("BattleCanvas/KillLog").transform.GetChild(0);
+            Assert.Equal("SucidedSelf", newest.Find("Victim").GetComponent<Text>().text);
+            Assert.Equal(0, model.QuarkTournament.GetRoomPlayer(3).KillCount);
+
+            EngineLoop.RunFrames(320);
+            Assert.Null(GameObject.Find("BattleCanvas/KillLog/Kill(Clone)"));
+        }
+
+        [Fact]
+        public void TheDeathScreenShowsTheKillerThenTheRespawnCountdown()
+        {
+            Model model = EnterBattle();
+            NetworkPlayer player = Object.FindObjectOfType<NetworkPlayer>();
+            Click("BattleCanvas/ObservePanel/Respawn");
+            Assert.True(EngineLoop.RunUntil(() => !player.IsSpectator && player.MspFps.CurrentWeapon != null && !player.IsInvincible, 3000));
+            Transform eye = player.MspFps.transform;
+            NetworkPlayer enemy = AddRemotePlayer(model, 2, "Enemy", eye.position + eye.forward * 2f);
+
+            enemy.OnHit(2, 200, player.MspFps.transform, enemy.transform.position, Vector3.back, false);
+            EngineLoop.RunFrames(2);
+            Assert.Equal("Enemy", Text("BattleCanvas/DeathPanel/Killer"));
+            Assert.Equal("Weapons/WeaponNameAK12", Text("BattleCanvas/DeathPanel/Weapon"));
+
+            // After the death screen the observer counts down to the forced respawn.
+            Assert.True(EngineLoop.RunUntil(() => Text("BattleCanvas/ObservePanel/Respawn/Text") == "BATTLE 14", 500));
+            Assert.Null(GameObject.Find("BattleCanvas/DeathPanel"));
+            Assert.True(EngineLoop.RunUntil(() => Text("BattleCanvas/ObservePanel/Respawn/Text") == "BATTLE 13", 60));
+        }
+
+        [Fact]
+        public void TheObserverFollowsThePlayersInTurnAndTheKillCameraShowsTheKiller()
+        {
+            Model model = EnterBattle();
+            NetworkPlayer player = Object.FindObjectOfType<NetworkPlayer>();
+            NetworkPlayer first = AddRemotePlayer(model, 2, "Enemy", new Vector3(0f, 1f, 5f));
+            NetworkPlayer second = AddRemotePlayer(model, 3, "Other", new Vector3(0f, 1f, 10f));
+            ObserverKillCameraBehaviour camera = Object.FindObjectOfType<ObserverKillCameraBehaviour>();
+
+            var followed = new System.Collections.Generic.List<Transform>();
+            for (int i = 0; i < 3; i++)
+            {
+                Click("BattleCanvas/ObservePanel/NextPlayer");
+                EngineLoop.RunFrame();
+                Assert.True(camera.GetComponent<Camera>().enabled);
+                followed.Add(camera.target);
+            }
+            Assert.Equal(new[] { second.transform, first.transform, second.transform }, followed);
+
+            // The local player dies: the kill camera turns from the body to the killer.
+            Click("BattleCanvas/ObservePanel/Respawn");
+            Assert.True(EngineLoop.RunUntil(() => !player.IsSpectator && !player.IsInvincible, 3000));
+            first.OnHit(2, 200, player.MspFps.transform, first.transform.position, Vector3.back, false);
+            EngineLoop.RunFrame();
+            Assert.True(camera.GetComponent<Camera>().enabled);
+            Assert.Same(first.transform, camera.killerTarget);
+        }
+    }
+}

@@ -1,0 +1,106 @@
+using CaltaTix.Legion;
+using Legion.CustomizationUI;
+using LegionPlayer;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Legion.Tests
+{
+    [Collection("Program")]
+    public class HudCustomizationTests
+    {
+        private const string Fire = "Canvas/CustomizationUI/ScreenBounds/Fire(Clone)";
+
+        private readonly ProgramFixture _program;
+
+        public HudCustomizationTests(ProgramFixture program)
+        {
+            _program = program;
+            _program.ResetEngine();
+        }
+
+        /// <summary>Opens the editor through the settings screen and runs its first frames.</summary>
+        private static GameObject OpenEditor()
+        {
+            EngineLoop.RunFrames(2);
+            Commands.Click(GameObject.Find("Canvas/MainMenu/Settings"));
+            EngineLoop.RunFrames(2);
+            Commands.Click(GameObject.Find("Canvas/Settings/CustomizationUI"));
+            Assert.True(EngineLoop.RunUntil(() => GameObject.Find(Fire) != null, 100));
+            EngineLoop.RunFrames(2);
+            return GameObject.Find(Fire);
+        }
+
+        /// <summary>Presses the control, drags it by the delta in one move and lets it go.</summary>
+        private static void Drag(GameObject control, float x, float y)
+        {
+            var data = new PointerEventData(EventSystem.current);
+            ExecuteEvents.Execute(control, data, ExecuteEvents.pointerDownHandler);
+            ExecuteEvents.Execute(control, data, ExecuteEvents.beginDragHandler);
+            data.delta = new Vector2(x, y);
+            data.position = (Vector2)control.transform.position + data.delta;
+            ExecuteEvents.Execute(control, data, ExecuteEvents.dragHandler);
+            ExecuteEvents.Execute(control, data, ExecuteEvents.endDragHandler);
+        }
+
+        [Fact]
+        public void ADraggedAndScaledControlIsKeptOnLeavingAndShownThereAgain()
+        {
+            Model model = _program.SignIn();
+            GameObject fire = OpenEditor();
+            Vector3 start = fire.transform.position;
+            Drag(fire, -100f, 50f);
+            UITemplate template = fire.GetComponentInChildren<UITemplate>();
+            Slider slider = template.GetComponentInChildren<Slider>(true);
+            Assert.True(slider.gameObject.activeInHierarchy);
+            slider.value = 1.5f;
+            template.SendMessage("OnScaleChange", slider.value);
+            Assert.Equal(new Vector2(210f, 210f), ((RectTransform)fire.transform).sizeDelta);
+
+            // Leaving the editor stores the layout in the game settings, not yet in PlayerPrefs:
+            // only the inventory's buy dialog calls Settings.Save.
+            Commands.Click(GameObject.Find("Canvas/PlayerPanel/Back"));
+            Assert.Equal(MainMenuUiState.UserInterfaceState.Settings, Object.FindObjectOfType<MainMenuUiState>().UiState);
+            Vector3 saved = new Vector3(start.x - 100f, start.y + 50f, 1.5f);
+            Assert.Equal(saved, model.GameSettings.CustomizeItems["Fire"]);
+            Assert.False(PlayerPrefs.HasKey("customize_items"));
+            model.GameSettings.Save();
+            Assert.Equal(saved, new Settings().CustomizeItems["Fire"]);
+
+            // A new menu scene builds new copies, placed and sized from the settings.
+            EngineLoop.LoadScene("MainMenu");
+            Assert.True(EngineLoop.RunUntil(() => Object.FindObjectOfType<MainMenuUiState>().UiState == MainMenuUiState.UserInterfaceState.MainMenu, 3000));
+            fire = OpenEditor();
+            Assert.Equal(new Vector2(saved.x, saved.y), (Vector2)fire.transform.position);
+            Assert.Equal(new Vector2(210f, 210f), ((RectTransform)fire.transform).sizeDelta);
+        }
+
+        [Fact]
+        public void AMovePastTheEdgeOrOntoAnotherControlIsUndoneAndResetClearsTheLayout()
+        {
+            Model model = _program.SignIn();
+            GameObject fire = OpenEditor();
+            Vector3 start = fire.transform.position;
+            Drag(fire, 200f, 0f);
+            Assert.Equal(start, fire.transform.position);
+            Drag(fire, 0f, 150f);
+            Assert.Equal(start, fire.transform.position);
+
+            Drag(fire, -300f, 0f);
+            Commands.Click(GameObject.Find("Canvas/PlayerPanel/Back"));
+            Assert.True(model.GameSettings.CustomizeItems.ContainsKey("Fire"));
+            EngineLoop.RunFrames(2);
+            Commands.Click(GameObject.Find("Canvas/Settings/CustomizationUI"));
+            EngineLoop.RunFrames(2);
+            Commands.Click(GameObject.Find("Canvas/MessageBox/Root/Message/Ok"));
+            Commands.Click(GameObject.Find("Canvas/CustomizationUI/Reset"));
+            Assert.True(EngineLoop.RunUntil(() => GameObject.Find("Canvas/MessageBox/Root/MessageChoose/Ok") != null, 100));
+            EngineLoop.RunFrames(1);
+            Commands.Click(GameObject.Find("Canvas/MessageBox/Root/MessageChoose/Ok"));
+            Assert.Equal(start, fire.transform.position);
+            Assert.Null(model.GameSettings.CustomizeItems);
+        }
+    }
+}
