@@ -192,8 +192,8 @@ namespace LegionPlayer
                 if (text.isActiveAndEnabled && !string.IsNullOrEmpty(text.text))
                     screen.AppendLine(PathOf(text.transform) + ": \"" + text.text + "\"");
             foreach (Image image in UnityEngine.Object.FindObjectsOfType<Image>())
-                if (image.isActiveAndEnabled && image.sprite != null)
-                    screen.AppendLine(PathOf(image.transform) + ": [" + image.sprite.name + "]");
+                if (image.isActiveAndEnabled)
+                    screen.AppendLine(PathOf(image.transform) + ": [" + (image.sprite != null ? image.sprite.name : "no sprite") + "]");
             return screen.ToString();
         }
     }

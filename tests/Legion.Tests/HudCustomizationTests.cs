@@ -66,6 +66,7 @@ namespace Legion.Tests
             Vector3 saved = new Vector3(start.x - 100f, start.y + 50f, 1.5f);
             Assert.Equal(saved, model.GameSettings.CustomizeItems["Fire"]);
             Assert.False(PlayerPrefs.HasKey("customize_items"));
+            // Save (the buy dialog's call) writes it as JSON; a new Settings (the next start) reads it back.
             model.GameSettings.Save();
             Assert.Equal(saved, new Settings().CustomizeItems["Fire"]);
 

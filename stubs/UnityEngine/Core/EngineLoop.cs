@@ -283,6 +283,11 @@ namespace UnityEngine
                     return true;
                 }
                 RunFrame();
+                // While waiting, other threads (sockets, the servers' stand-in) get time to answer.
+                if (!RealTime)
+                {
+                    Thread.Sleep(1);
+                }
             }
             return condition();
         }

@@ -26,7 +26,8 @@ namespace CaltaTix.Legion.Gameplay
         /// <summary>Once the room's data is there: a bomb-mode room sets the bomb controller up, any other switches it off.</summary>
         private void SetUpBombMode()
         {
-            if (CurrentTournament.GameType != QuarkRoomType.BombMode)
+            // A custom bomb game is a TeamSquad room with the bomb flag set.
+            if (CurrentTournament.GameType != QuarkRoomType.BombMode && !CurrentTournament.Room.Params.BombMode)
             {
                 _bombMode.enabled = false;
                 _bombMode = null;
