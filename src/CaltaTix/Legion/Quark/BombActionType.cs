@@ -10,6 +10,5 @@ namespace CaltaTix.Legion.Quark
         PickBomb = 2,
         RespawnBomb = 3,
         ExplodeBomb = 4,
-        BombTimerUpdate = 5,
     }
 }

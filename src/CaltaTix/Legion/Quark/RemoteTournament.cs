@@ -603,7 +603,7 @@ namespace CaltaTix.Legion.Quark
         public void HandleBombActionEvent(SimpleJSON.JSONNode rawData) {
             BombActionType bombActionType = (BombActionType)rawData["bomb_event"].AsInt;
             // -1 marks fields the given bomb event does not carry: only PickBomb sets the player
-            // and only PlantBomb and BombTimerUpdate set position and seconds.
+            // and only PlantBomb sets position and seconds.
             int offenderId = -1;
             float timerSecs = -1;
             int pos = -1;
@@ -611,7 +611,7 @@ namespace CaltaTix.Legion.Quark
             if (bombActionType == BombActionType.PickBomb) {
                 offenderId = rawData["params"]["user_id"].AsInt;
             }
-            if (bombActionType == BombActionType.PlantBomb || bombActionType == BombActionType.BombTimerUpdate) {
+            if (bombActionType == BombActionType.PlantBomb) {
                 pos = rawData["params"]["position"].AsInt;
                 timerSecs = rawData["params"]["seconds"].AsFloat;
             }
