@@ -58,6 +58,7 @@ namespace LegionPlayer
             spawn.SecondTeamSpawnPoints = new[] { SpawnPoint("B1", spawn.transform, 20f, 0f), SpawnPoint("B2", spawn.transform, 20f, 5f) };
 
             Create("AudioSystem", null, typeof(PW_AudioSys));
+            Create("Advice", null, typeof(AdviceBehaviour));
             Create("WeaponCustomizationController", null, typeof(WeaponCustomizationController));
             foreach (ObserverCameraType type in new[] { ObserverCameraType.STANDART, ObserverCameraType.ANIMATION, ObserverCameraType.KILLCAMERA })
             {

@@ -129,11 +129,6 @@ public class PhotonStream
         return obj;
     }
 
-    public object[] ToArray()
-    {
-        return data.ToArray();
-    }
-
     public void Serialize(ref bool value)
     {
         SerializeValue(ref value);

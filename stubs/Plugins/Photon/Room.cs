@@ -89,18 +89,4 @@ public class Room : RoomInfo
     internal Room(string roomName, RoomOptions options) : base(roomName, options)
     {
     }
-
-    /// <summary>
-    /// Merges the string keys into the room's properties (a null value removes its key) and sends
-    /// OnPhotonCustomRoomPropertiesChanged at once, as PUN does for the client that sets them.
-    /// </summary>
-    public void SetCustomProperties(Hashtable propertiesToSet)
-    {
-        if (propertiesToSet == null)
-        {
-            return;
-        }
-        PhotonPlayer.MergeStringKeys(customProperties, propertiesToSet);
-        PhotonHandler.SendMonoMessage("OnPhotonCustomRoomPropertiesChanged", propertiesToSet);
-    }
 }
