@@ -119,6 +119,8 @@ namespace LegionPlayer
         private static void BuildBattleCanvas()
         {
             Transform canvas = Create("BattleCanvas", null, typeof(RectTransform), typeof(Canvas), typeof(UIBattleInterface)).transform;
+            // The touch controls, laid out as the player customized them (UIModel applies the saved layout).
+            UnityEngine.Object.Instantiate(Resources.Load<GameObject>(BattleControlsPath), canvas, false);
             BuildMessageBox(canvas);
             UIBattleInterface hud = canvas.GetComponent<UIBattleInterface>();
             hud.PanelList = new List<InterfacePanel>();

@@ -67,8 +67,11 @@ namespace Legion.Tests
             Assert.Equal(saved, model.GameSettings.CustomizeItems["Fire"]);
             Assert.False(PlayerPrefs.HasKey("customize_items"));
             // Save (the buy dialog's call) writes it as JSON; a new Settings (the next start) reads it back.
+            // The controls settings (set by the battle's ControlsSettings page) go the same way.
+            model.GameSettings.AutoShoot = !model.GameSettings.AutoShoot;
             model.GameSettings.Save();
             Assert.Equal(saved, new Settings().CustomizeItems["Fire"]);
+            Assert.Equal(model.GameSettings.AutoShoot, new Settings().AutoShoot);
 
             // A new menu scene builds new copies, placed and sized from the settings.
             EngineLoop.LoadScene("MainMenu");
@@ -76,6 +79,12 @@ namespace Legion.Tests
             fire = OpenEditor();
             Assert.Equal(new Vector2(saved.x, saved.y), (Vector2)fire.transform.position);
             Assert.Equal(new Vector2(210f, 210f), ((RectTransform)fire.transform).sizeDelta);
+
+            // The battle's touch controls are laid out the same way.
+            EngineLoop.LoadScene("Map_Dust");
+            EngineLoop.RunFrames(3);
+            GameObject battleFire = GameObject.Find("BattleCanvas/BattleControls(Clone)/Fire");
+            Assert.Equal(new Vector2(saved.x, saved.y), (Vector2)battleFire.transform.position);
         }
 
         [Fact]
