@@ -960,39 +960,6 @@ public static class PhotonNetwork
         }
 
         /// <summary>
-        /// Another client leaves the server's room now (OnPhotonPlayerDisconnected, OnMasterClientSwitched).
-        /// </summary>
-        public static void RemovePlayer(PhotonPlayer other)
-        {
-            RemoveRemotePlayer(other);
-        }
-
-        /// <summary>
-        /// The connection drops now: OnConnectionFail(cause), OnLeftRoom or OnLeftLobby, OnDisconnectedFromPhoton.
-        /// </summary>
-        public static void LoseConnection(DisconnectCause cause)
-        {
-            if (peerState == ConnectionState.Disconnected)
-            {
-                return;
-            }
-            session++;
-            DisconnectedCleanup(cause);
-        }
-
-        /// <summary>
-        /// Hands every queued answer to the game now (also those that these answers queue), unless
-        /// the message queue is paused.
-        /// </summary>
-        public static void Dispatch()
-        {
-            while (incoming.Count > 0 && isMessageQueueRunning)
-            {
-                DispatchIncoming();
-            }
-        }
-
-        /// <summary>
         /// Back to the state at start: disconnected, no room, default settings, nothing queued.
         /// </summary>
         public static void Reset()

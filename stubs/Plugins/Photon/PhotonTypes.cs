@@ -97,36 +97,9 @@ public class PhotonStream
         get { return write; }
     }
 
-    public bool isReading
-    {
-        get { return !write; }
-    }
-
     public int Count
     {
         get { return data.Count; }
-    }
-
-    public void SendNext(object obj)
-    {
-        if (!write)
-        {
-            Debug.LogError("Error: you cannot write/send to a stream that is in read mode");
-            return;
-        }
-        data.Add(obj);
-    }
-
-    public object ReceiveNext()
-    {
-        if (write)
-        {
-            Debug.LogError("Error: you cannot read this stream that you are writing!");
-            return null;
-        }
-        object obj = data[readPos];
-        readPos++;
-        return obj;
     }
 
     public void Serialize(ref bool value)

@@ -30,10 +30,8 @@ namespace UnityEngine
 
         public float length { get; set; }
         public float frameRate { get; set; }
-        public WrapMode wrapMode { get; set; }
         public bool legacy { get; set; }
         public bool empty { get { return length <= 0f; } }
-        public Bounds localBounds { get; set; }
     }
 
     public sealed class AnimationState
@@ -54,7 +52,6 @@ namespace UnityEngine
         public float time { get; set; }
         public float normalizedTime { get; set; }
         public int layer { get; set; }
-        public WrapMode wrapMode { get; set; }
         public float length { get { return clip != null ? clip.length : 0f; } }
     }
 
@@ -70,8 +67,6 @@ namespace UnityEngine
 
         public AnimationClip clip { get; set; }
         public bool playAutomatically { get; set; }
-        public WrapMode wrapMode { get; set; }
-        public bool animatePhysics { get; set; }
 
         public bool isPlaying { get { return m_Playing != null; } }
 
@@ -80,36 +75,9 @@ namespace UnityEngine
             get { return Find(name); }
         }
 
-        public int GetClipCount()
-        {
-            return m_States.Count;
-        }
-
-        public void AddClip(AnimationClip clip, string newName)
-        {
-            RemoveClip(newName);
-            m_States.Add(new AnimationState(clip, newName));
-        }
-
-        public void RemoveClip(string clipName)
-        {
-            m_States.RemoveAll(s => s.name == clipName);
-        }
-
-        public AnimationClip GetClip(string name)
-        {
-            AnimationState state = Find(name);
-            return state != null ? state.clip : null;
-        }
-
         public bool Play()
         {
             return clip != null && Play(clip.name);
-        }
-
-        public bool Play(PlayMode mode)
-        {
-            return Play();
         }
 
         // A clip name not added to this component plays all the same: clips are not kept here.
@@ -134,33 +102,9 @@ namespace UnityEngine
             return true;
         }
 
-        public bool Play(string animation, PlayMode mode)
-        {
-            return Play(animation);
-        }
-
         public void CrossFade(string animation)
         {
             Play(animation);
-        }
-
-        public void CrossFade(string animation, float fadeLength)
-        {
-            Play(animation);
-        }
-
-        public void CrossFade(string animation, float fadeLength, PlayMode mode)
-        {
-            Play(animation);
-        }
-
-        public AnimationState PlayQueued(string animation)
-        {
-            if (m_Playing == null)
-            {
-                Play(animation);
-            }
-            return Find(animation);
         }
 
         public void Stop()
@@ -182,20 +126,6 @@ namespace UnityEngine
             if (m_Playing == name)
             {
                 m_Playing = null;
-            }
-        }
-
-        public bool IsPlaying(string name)
-        {
-            return m_Playing == name;
-        }
-
-        public void Rewind()
-        {
-            foreach (AnimationState state in m_States)
-            {
-                state.time = 0f;
-                state.normalizedTime = 0f;
             }
         }
 

@@ -40,25 +40,16 @@ namespace UnityEngine
             m_Loop = loop;
         }
 
-        public int shortNameHash { get { return m_Name; } }
-        public int nameHash { get { return m_FullPath; } }
         public int fullPathHash { get { return m_FullPath; } }
-        public int tagHash { get { return m_Tag; } }
         public float normalizedTime { get { return m_NormalizedTime; } }
         public float length { get { return m_Length; } }
         public float speed { get { return m_Speed; } }
-        public float speedMultiplier { get { return 1f; } }
         public bool loop { get { return m_Loop; } }
 
         public bool IsName(string name)
         {
             int hash = Animator.StringToHash(name);
             return m_Name != 0 && (hash == m_Name || hash == m_FullPath);
-        }
-
-        public bool IsTag(string tag)
-        {
-            return Animator.StringToHash(tag) == m_Tag;
         }
     }
 
@@ -67,8 +58,6 @@ namespace UnityEngine
         protected RuntimeAnimatorController()
         {
         }
-
-        public AnimationClip[] animationClips { get { return new AnimationClip[0]; } }
     }
 
     public class AnimatorOverrideController : RuntimeAnimatorController
@@ -126,13 +115,9 @@ namespace UnityEngine
 
         public RuntimeAnimatorController runtimeAnimatorController { get; set; }
         public Avatar avatar { get; set; }
-        public bool applyRootMotion { get; set; }
         public AnimatorCullingMode cullingMode { get; set; }
-        public AnimatorUpdateMode updateMode { get; set; }
         public bool isInitialized { get { return true; } }
-        public bool hasBoundPlayables { get { return runtimeAnimatorController != null; } }
         public float speed { get { return m_Speed; } set { m_Speed = value; } }
-        public int layerCount { get { return Math.Max(1, m_Layers.Count); } }
 
         public static int StringToHash(string name)
         {
@@ -151,44 +136,14 @@ namespace UnityEngine
         public void SetFloat(string name, float value) { SetFloat(StringToHash(name), value); }
         public void SetFloat(int id, float value) { m_Floats[id] = value; }
         public void SetFloat(string name, float value, float dampTime, float deltaTime) { SetFloat(name, value); }
-        public void SetFloat(int id, float value, float dampTime, float deltaTime) { SetFloat(id, value); }
-        public float GetFloat(string name) { return GetFloat(StringToHash(name)); }
-
-        public float GetFloat(int id)
-        {
-            float value;
-            return m_Floats.TryGetValue(id, out value) ? value : 0f;
-        }
-
-        public void SetInteger(string name, int value) { SetInteger(StringToHash(name), value); }
-        public void SetInteger(int id, int value) { m_Ints[id] = value; }
-        public int GetInteger(string name) { return GetInteger(StringToHash(name)); }
-
-        public int GetInteger(int id)
-        {
-            int value;
-            return m_Ints.TryGetValue(id, out value) ? value : 0;
-        }
 
         public void SetBool(string name, bool value) { SetBool(StringToHash(name), value); }
         public void SetBool(int id, bool value) { m_Bools[id] = value; }
-        public bool GetBool(string name) { return GetBool(StringToHash(name)); }
-
-        public bool GetBool(int id)
-        {
-            bool value;
-            return m_Bools.TryGetValue(id, out value) && value;
-        }
 
         public void SetTrigger(string name)
         {
             m_Bools[StringToHash(name)] = true;
             Enter(0, name, 0f);
-        }
-
-        public void SetTrigger(int id)
-        {
-            m_Bools[id] = true;
         }
 
         public void ResetTrigger(string name) { ResetTrigger(StringToHash(name)); }
@@ -209,31 +164,6 @@ namespace UnityEngine
             Enter(layer, stateName, float.IsNegativeInfinity(normalizedTime) ? 0f : normalizedTime);
         }
 
-        public void CrossFade(string stateName, float transitionDuration)
-        {
-            Play(stateName, -1, float.NegativeInfinity);
-        }
-
-        public void CrossFade(string stateName, float transitionDuration, int layer)
-        {
-            Play(stateName, layer, float.NegativeInfinity);
-        }
-
-        public void CrossFade(string stateName, float transitionDuration, int layer, float normalizedTime)
-        {
-            Play(stateName, layer, normalizedTime);
-        }
-
-        public void CrossFadeInFixedTime(string stateName, float transitionDuration)
-        {
-            Play(stateName, -1, float.NegativeInfinity);
-        }
-
-        public void CrossFadeInFixedTime(string stateName, float transitionDuration, int layer)
-        {
-            Play(stateName, layer, float.NegativeInfinity);
-        }
-
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
             LayerState state = Layer(layerIndex);
@@ -245,43 +175,8 @@ namespace UnityEngine
             return new AnimatorStateInfo(StringToHash(state.Name), StringToHash(LayerName(layerIndex) + "." + state.Name), normalized, StateLength, m_Speed, false);
         }
 
-        public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex)
-        {
-            return new AnimatorStateInfo(0, 0, 0f, 0f, m_Speed, false);
-        }
-
-        public bool IsInTransition(int layerIndex)
-        {
-            return false;
-        }
-
-        public string GetLayerName(int layerIndex)
-        {
-            return LayerName(layerIndex);
-        }
-
-        public int GetLayerIndex(string layerName)
-        {
-            return layerName == "Base Layer" ? 0 : -1;
-        }
-
-        public float GetLayerWeight(int layerIndex)
-        {
-            return layerIndex == 0 ? 1f : Layer(layerIndex).Weight;
-        }
-
-        public void SetLayerWeight(int layerIndex, float weight)
-        {
-            Layer(layerIndex).Weight = weight;
-        }
-
         public void Stop()
         {
-        }
-
-        public void Rebind()
-        {
-            m_Layers.Clear();
         }
 
         public void Update(float deltaTime)
@@ -318,8 +213,5 @@ namespace UnityEngine
         protected Avatar()
         {
         }
-
-        public bool isValid { get { return true; } }
-        public bool isHuman { get { return false; } }
     }
 }

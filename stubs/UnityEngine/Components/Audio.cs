@@ -16,17 +16,6 @@ namespace UnityEngine
         public int channels { get; private set; }
         public int frequency { get; private set; }
         public float length { get { return frequency > 0 ? (float)samples / frequency : 0f; } }
-        public bool loadInBackground { get { return false; } }
-
-        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
-        {
-            AudioClip clip = new AudioClip();
-            clip.name = name;
-            clip.samples = lengthSamples;
-            clip.channels = channels;
-            clip.frequency = frequency;
-            return clip;
-        }
 
         public bool SetData(float[] data, int offsetSamples)
         {
@@ -73,15 +62,10 @@ namespace UnityEngine
         public float time { get; set; }
         public bool playOnAwake { get; set; }
         public bool ignoreListenerPause { get; set; }
-        public bool ignoreListenerVolume { get; set; }
-        public bool bypassEffects { get; set; }
-        public float spatialBlend { get; set; }
-        public float panStereo { get; set; }
         public float minDistance { get; set; }
         public float maxDistance { get; set; }
         public int priority { get; set; }
         public float dopplerLevel { get; set; }
-        public AudioRolloffMode rolloffMode { get; set; }
 
         public bool isPlaying { get { return m_Playing && !m_Paused; } }
 
@@ -94,16 +78,6 @@ namespace UnityEngine
             m_Playing = true;
             m_Paused = false;
             time = 0f;
-        }
-
-        public void Play(ulong delay)
-        {
-            Play();
-        }
-
-        public void PlayDelayed(float delay)
-        {
-            Play();
         }
 
         public void PlayOneShot(AudioClip clip)
@@ -119,24 +93,6 @@ namespace UnityEngine
             m_Playing = false;
             m_Paused = false;
             time = 0f;
-        }
-
-        public void Pause()
-        {
-            m_Paused = true;
-        }
-
-        public void UnPause()
-        {
-            m_Paused = false;
-        }
-
-        public static void PlayClipAtPoint(AudioClip clip, Vector3 position)
-        {
-        }
-
-        public static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume)
-        {
         }
     }
 

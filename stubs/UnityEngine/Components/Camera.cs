@@ -48,16 +48,12 @@ namespace UnityEngine
         public float orthographicSize { get; set; }
         public float depth { get; set; }
         public int cullingMask { get; set; }
-        public int eventMask { get; set; }
         public CameraClearFlags clearFlags { get; set; }
         public Color backgroundColor { get; set; }
         public RenderTexture targetTexture { get; set; }
         public Rect rect { get; set; }
         public RenderingPath renderingPath { get; set; }
         public bool useOcclusionCulling { get; set; }
-        public bool hdr { get; set; }
-        public bool allowHDR { get { return hdr; } set { hdr = value; } }
-        public bool layerCullSpherical { get; set; }
 
         public float[] layerCullDistances
         {
@@ -75,9 +71,6 @@ namespace UnityEngine
             }
         }
 
-        public int pixelWidth { get { return (int)pixelRect.width; } }
-        public int pixelHeight { get { return (int)pixelRect.height; } }
-
         public float aspect
         {
             get
@@ -90,11 +83,6 @@ namespace UnityEngine
                 return r.height > 0f ? r.width / r.height : 1f;
             }
             set { m_Aspect = value; }
-        }
-
-        public void ResetAspect()
-        {
-            m_Aspect = -1f;
         }
 
         // The first enabled camera tagged MainCamera.
@@ -131,12 +119,6 @@ namespace UnityEngine
             }
         }
 
-        public static int allCamerasCount { get { return allCameras.Length; } }
-
-        public void Render()
-        {
-        }
-
         // Half the view's height and width at distance 1 (perspective) or in world units (orthographic).
         private Vector2 HalfExtents()
         {
@@ -169,11 +151,6 @@ namespace UnityEngine
             float scale = orthographic ? 1f : position.z;
             Vector3 local = new Vector3((position.x * 2f - 1f) * half.x * scale, (position.y * 2f - 1f) * half.y * scale, position.z);
             return transform.position + transform.rotation * local;
-        }
-
-        public Vector3 ScreenToWorldPoint(Vector3 position)
-        {
-            return ViewportToWorldPoint(ScreenToViewportPoint(position));
         }
 
         public Vector3 ViewportToScreenPoint(Vector3 position)

@@ -21,7 +21,6 @@ namespace UnityEngine
 
         public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
         public bool isTrigger { get; set; }
-        public float contactOffset { get; set; }
 
         public Rigidbody attachedRigidbody { get { return GetComponentInParent<Rigidbody>(); } }
 
@@ -45,21 +44,6 @@ namespace UnityEngine
                 return new Bounds(transform.TransformPoint(center), worldSize);
             }
         }
-
-        public Vector3 ClosestPointOnBounds(Vector3 position)
-        {
-            return bounds.ClosestPoint(position);
-        }
-
-        public Vector3 ClosestPoint(Vector3 position)
-        {
-            return bounds.ClosestPoint(position);
-        }
-
-        public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
-        {
-            return Physics.CastAgainst(this, ray, 0f, maxDistance, out hitInfo);
-        }
     }
 
     public class BoxCollider : Collider
@@ -76,44 +60,8 @@ namespace UnityEngine
         }
     }
 
-    public class SphereCollider : Collider
-    {
-        private float m_Radius = 0.5f;
-
-        public Vector3 center { get; set; }
-        public float radius { get { return m_Radius; } set { m_Radius = value; } }
-
-        internal override void GetLocalBox(out Vector3 localCenter, out Vector3 localSize)
-        {
-            localCenter = center;
-            localSize = Vector3.one * (2f * m_Radius);
-        }
-    }
-
-    public class CapsuleCollider : Collider
-    {
-        private float m_Radius = 0.5f;
-        private float m_Height = 2f;
-        private int m_Direction = 1;
-
-        public Vector3 center { get; set; }
-        public float radius { get { return m_Radius; } set { m_Radius = value; } }
-        public float height { get { return m_Height; } set { m_Height = value; } }
-
-        // 0, 1, 2: the capsule's axis is X, Y or Z.
-        public int direction { get { return m_Direction; } set { m_Direction = value; } }
-
-        internal override void GetLocalBox(out Vector3 localCenter, out Vector3 localSize)
-        {
-            localCenter = center;
-            localSize = Vector3.one * (2f * m_Radius);
-            localSize[Mathf.Clamp(m_Direction, 0, 2)] = Math.Max(m_Height, 2f * m_Radius);
-        }
-    }
-
     public class MeshCollider : Collider
     {
-        public Mesh sharedMesh { get; set; }
         public bool convex { get; set; }
     }
 
@@ -141,7 +89,6 @@ namespace UnityEngine
         public float skinWidth { get; set; }
         public float minMoveDistance { get; set; }
         public bool detectCollisions { get; set; }
-        public bool enableOverlapRecovery { get; set; }
         public Vector3 velocity { get; private set; }
         public bool isGrounded { get { return true; } }
         public CollisionFlags collisionFlags { get; private set; }

@@ -41,14 +41,10 @@ namespace UnityEngine
         public LightType type { get; set; }
         public Color color { get; set; }
         public float intensity { get; set; }
-        public float bounceIntensity { get; set; }
         public float range { get; set; }
         public float spotAngle { get; set; }
         public int cullingMask { get; set; }
-        public LightShadows shadows { get; set; }
         public float shadowStrength { get; set; }
-        public LightRenderMode renderMode { get; set; }
-        public Texture cookie { get; set; }
     }
 
     public sealed class LensFlare : Behaviour
@@ -82,7 +78,6 @@ namespace UnityEngine
         public float aspectRatio { get; set; }
         public bool orthographic { get; set; }
         public float orthographicSize { get; set; }
-        public int ignoreLayers { get; set; }
         public Material material { get; set; }
     }
 }

@@ -65,24 +65,6 @@ namespace UnityEngine
             set { SetTexture("_MainTex", value); }
         }
 
-        public Vector2 mainTextureOffset
-        {
-            get { return GetTextureOffset("_MainTex"); }
-            set { SetTextureOffset("_MainTex", value); }
-        }
-
-        public Vector2 mainTextureScale
-        {
-            get { return GetTextureScale("_MainTex"); }
-            set { SetTextureScale("_MainTex", value); }
-        }
-
-        public string[] shaderKeywords
-        {
-            get { return new List<string>(m_Keywords).ToArray(); }
-            set { m_Keywords = new HashSet<string>(value ?? new string[0]); }
-        }
-
         public void CopyPropertiesFromMaterial(Material mat)
         {
             shader = mat.shader;
@@ -107,35 +89,8 @@ namespace UnityEngine
             return m_Floats.ContainsKey(nameID) || m_Colors.ContainsKey(nameID) || m_Vectors.ContainsKey(nameID) || m_Textures.ContainsKey(nameID);
         }
 
-        public void EnableKeyword(string keyword)
-        {
-            m_Keywords.Add(keyword);
-        }
-
-        public void DisableKeyword(string keyword)
-        {
-            m_Keywords.Remove(keyword);
-        }
-
-        public bool IsKeywordEnabled(string keyword)
-        {
-            return m_Keywords.Contains(keyword);
-        }
-
         public void SetFloat(string propertyName, float value) { SetFloat(Shader.PropertyToID(propertyName), value); }
         public void SetFloat(int nameID, float value) { m_Floats[nameID] = value; }
-        public float GetFloat(string propertyName) { return GetFloat(Shader.PropertyToID(propertyName)); }
-
-        public float GetFloat(int nameID)
-        {
-            float value;
-            return m_Floats.TryGetValue(nameID, out value) ? value : 0f;
-        }
-
-        public void SetInt(string propertyName, int value) { SetFloat(propertyName, value); }
-        public void SetInt(int nameID, int value) { SetFloat(nameID, value); }
-        public int GetInt(string propertyName) { return (int)GetFloat(propertyName); }
-        public int GetInt(int nameID) { return (int)GetFloat(nameID); }
 
         public void SetColor(string propertyName, Color value) { SetColor(Shader.PropertyToID(propertyName), value); }
         public void SetColor(int nameID, Color value) { m_Colors[nameID] = value; }
@@ -147,16 +102,6 @@ namespace UnityEngine
             return m_Colors.TryGetValue(nameID, out value) ? value : Color.white;
         }
 
-        public void SetVector(string propertyName, Vector4 value) { SetVector(Shader.PropertyToID(propertyName), value); }
-        public void SetVector(int nameID, Vector4 value) { m_Vectors[nameID] = value; }
-        public Vector4 GetVector(string propertyName) { return GetVector(Shader.PropertyToID(propertyName)); }
-
-        public Vector4 GetVector(int nameID)
-        {
-            Vector4 value;
-            return m_Vectors.TryGetValue(nameID, out value) ? value : Vector4.zero;
-        }
-
         public void SetTexture(string propertyName, Texture value) { SetTexture(Shader.PropertyToID(propertyName), value); }
         public void SetTexture(int nameID, Texture value) { m_Textures[nameID] = value; }
         public Texture GetTexture(string propertyName) { return GetTexture(Shader.PropertyToID(propertyName)); }
@@ -165,22 +110,6 @@ namespace UnityEngine
         {
             Texture value;
             return m_Textures.TryGetValue(nameID, out value) ? value : null;
-        }
-
-        public void SetTextureOffset(string propertyName, Vector2 offset) { m_Offsets[Shader.PropertyToID(propertyName)] = offset; }
-
-        public Vector2 GetTextureOffset(string propertyName)
-        {
-            Vector2 value;
-            return m_Offsets.TryGetValue(Shader.PropertyToID(propertyName), out value) ? value : Vector2.zero;
-        }
-
-        public void SetTextureScale(string propertyName, Vector2 scale) { m_Scales[Shader.PropertyToID(propertyName)] = scale; }
-
-        public Vector2 GetTextureScale(string propertyName)
-        {
-            Vector2 value;
-            return m_Scales.TryGetValue(Shader.PropertyToID(propertyName), out value) ? value : Vector2.one;
         }
     }
 
@@ -202,19 +131,6 @@ namespace UnityEngine
 
         public bool isSupported { get { return true; } }
 
-        // No shader sources here: any name gives a blank shader of that name, the same one each time.
-        public static Shader Find(string name)
-        {
-            Shader shader;
-            if (!s_Shaders.TryGetValue(name, out shader))
-            {
-                shader = new Shader();
-                shader.name = name;
-                s_Shaders[name] = shader;
-            }
-            return shader;
-        }
-
         public static int PropertyToID(string name)
         {
             lock (s_Ids)
@@ -230,42 +146,7 @@ namespace UnityEngine
         }
 
         public static void SetGlobalFloat(string propertyName, float value) { s_Floats[PropertyToID(propertyName)] = value; }
-        public static void SetGlobalFloat(int nameID, float value) { s_Floats[nameID] = value; }
-        public static void SetGlobalInt(string propertyName, int value) { SetGlobalFloat(propertyName, value); }
         public static void SetGlobalVector(string propertyName, Vector4 value) { s_Vectors[PropertyToID(propertyName)] = value; }
-        public static void SetGlobalVector(int nameID, Vector4 value) { s_Vectors[nameID] = value; }
-        public static void SetGlobalColor(string propertyName, Color value) { s_Colors[PropertyToID(propertyName)] = value; }
-        public static void SetGlobalColor(int nameID, Color value) { s_Colors[nameID] = value; }
         public static void SetGlobalTexture(string propertyName, Texture value) { s_Textures[PropertyToID(propertyName)] = value; }
-        public static void SetGlobalTexture(int nameID, Texture value) { s_Textures[nameID] = value; }
-
-        public static float GetGlobalFloat(string propertyName)
-        {
-            float value;
-            return s_Floats.TryGetValue(PropertyToID(propertyName), out value) ? value : 0f;
-        }
-
-        public static int GetGlobalInt(string propertyName)
-        {
-            return (int)GetGlobalFloat(propertyName);
-        }
-
-        public static Vector4 GetGlobalVector(string propertyName)
-        {
-            Vector4 value;
-            return s_Vectors.TryGetValue(PropertyToID(propertyName), out value) ? value : Vector4.zero;
-        }
-
-        public static Color GetGlobalColor(string propertyName)
-        {
-            Color value;
-            return s_Colors.TryGetValue(PropertyToID(propertyName), out value) ? value : Color.clear;
-        }
-
-        public static Texture GetGlobalTexture(string propertyName)
-        {
-            Texture value;
-            return s_Textures.TryGetValue(PropertyToID(propertyName), out value) ? value : null;
-        }
     }
 }

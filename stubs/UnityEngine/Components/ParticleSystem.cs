@@ -59,9 +59,6 @@ namespace UnityEngine
             public float duration { get { return m_Data.Duration; } set { m_Data.Duration = value; } }
             public bool loop { get { return m_Data.Loop; } set { m_Data.Loop = value; } }
             public bool playOnAwake { get { return m_Data.PlayOnAwake; } set { m_Data.PlayOnAwake = value; } }
-            public float simulationSpeed { get { return m_Data.SimulationSpeed; } set { m_Data.SimulationSpeed = value; } }
-            public int maxParticles { get { return m_Data.MaxParticles; } set { m_Data.MaxParticles = value; } }
-            public ParticleSystemSimulationSpace simulationSpace { get { return m_Data.SimulationSpace; } set { m_Data.SimulationSpace = value; } }
         }
 
         public struct EmissionModule
@@ -85,28 +82,17 @@ namespace UnityEngine
         }
 
         public MainModule main { get { return new MainModule(m_Main); } }
-        public EmissionModule emission { get { return new EmissionModule(m_Emission); } }
 
         public bool isPlaying { get { return m_Playing && !m_Paused; } }
-        public bool isPaused { get { return m_Paused; } }
-        public bool isStopped { get { return !m_Playing; } }
-        public bool isEmitting { get { return isPlaying && m_Emission.Enabled; } }
-        public int particleCount { get { return m_ParticleCount; } }
         public float time { get; set; }
 
         public float duration { get { return m_Main.Duration; } }
         public bool loop { get { return m_Main.Loop; } set { m_Main.Loop = value; } }
         public bool playOnAwake { get { return m_Main.PlayOnAwake; } set { m_Main.PlayOnAwake = value; } }
-        public bool enableEmission { get { return m_Emission.Enabled; } set { m_Emission.Enabled = value; } }
-        public int maxParticles { get { return m_Main.MaxParticles; } set { m_Main.MaxParticles = value; } }
-        public float playbackSpeed { get { return m_Main.SimulationSpeed; } set { m_Main.SimulationSpeed = value; } }
-        public ParticleSystemSimulationSpace simulationSpace { get { return m_Main.SimulationSpace; } set { m_Main.SimulationSpace = value; } }
-        public float startDelay { get; set; }
         public float startLifetime { get; set; }
         public float startSpeed { get; set; }
         public float startSize { get; set; }
         public Color startColor { get; set; }
-        public float startRotation { get; set; }
         public Vector3 startRotation3D { get; set; }
 
         public void Play()
@@ -123,71 +109,9 @@ namespace UnityEngine
             }
         }
 
-        public void Stop()
-        {
-            Stop(true);
-        }
-
-        public void Stop(bool withChildren)
-        {
-            foreach (ParticleSystem system in Systems(withChildren))
-            {
-                system.m_Playing = false;
-                system.m_Paused = false;
-                system.time = 0f;
-            }
-        }
-
-        public void Pause()
-        {
-            Pause(true);
-        }
-
-        public void Pause(bool withChildren)
-        {
-            foreach (ParticleSystem system in Systems(withChildren))
-            {
-                system.m_Paused = true;
-            }
-        }
-
-        public void Clear()
-        {
-            Clear(true);
-        }
-
-        public void Clear(bool withChildren)
-        {
-            foreach (ParticleSystem system in Systems(withChildren))
-            {
-                system.m_ParticleCount = 0;
-            }
-        }
-
-        public bool IsAlive()
-        {
-            return IsAlive(true);
-        }
-
-        public bool IsAlive(bool withChildren)
-        {
-            foreach (ParticleSystem system in Systems(withChildren))
-            {
-                if (system.m_Playing || system.m_ParticleCount > 0)
-                {
-                    return true;
-                }
-            }
-            return false;
-        }
-
         public void Emit(int count)
         {
             m_ParticleCount = Math.Min(m_Main.MaxParticles, m_ParticleCount + Math.Max(0, count));
-        }
-
-        public void Simulate(float t)
-        {
         }
 
         private ParticleSystem[] Systems(bool withChildren)
@@ -203,7 +127,6 @@ namespace UnityEngine
             maxParticleSize = 0.5f;
         }
 
-        public ParticleSystemRenderMode renderMode { get; set; }
         public Mesh mesh { get; set; }
         public float maxParticleSize { get; set; }
     }

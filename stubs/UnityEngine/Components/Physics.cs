@@ -28,11 +28,6 @@ namespace UnityEngine
         public static Vector3 gravity { get; set; }
         public static bool queriesHitTriggers { get; set; }
 
-        public static void IgnoreLayerCollision(int layer1, int layer2)
-        {
-            IgnoreLayerCollision(layer1, layer2, true);
-        }
-
         public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore)
         {
             if (layer1 < 0 || layer1 > 31 || layer2 < 0 || layer2 > 31)
@@ -44,51 +39,16 @@ namespace UnityEngine
             s_IgnoredLayers[layer2, layer1] = ignore;
         }
 
-        public static bool GetIgnoreLayerCollision(int layer1, int layer2)
-        {
-            return s_IgnoredLayers[layer1 & 31, layer2 & 31];
-        }
-
-        public static void IgnoreCollision(Collider collider1, Collider collider2)
-        {
-        }
-
-        public static void IgnoreCollision(Collider collider1, Collider collider2, bool ignore)
-        {
-        }
-
         // Raycast
-
-        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-        {
-            RaycastHit hit;
-            return Cast(new Ray(origin, direction), 0f, maxDistance, layerMask, queryTriggerInteraction, out hit);
-        }
 
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
         {
             return Cast(new Ray(origin, direction), 0f, maxDistance, layerMask, queryTriggerInteraction, out hitInfo);
         }
 
-        public static bool Raycast(Ray ray, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-        {
-            RaycastHit hit;
-            return Cast(ray, 0f, maxDistance, layerMask, queryTriggerInteraction, out hit);
-        }
-
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
         {
             return Cast(ray, 0f, maxDistance, layerMask, queryTriggerInteraction, out hitInfo);
-        }
-
-        public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-        {
-            return CastAll(ray, 0f, maxDistance, layerMask, queryTriggerInteraction);
-        }
-
-        public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-        {
-            return CastAll(new Ray(origin, direction), 0f, maxDistance, layerMask, queryTriggerInteraction);
         }
 
         // Linecast
@@ -107,58 +67,7 @@ namespace UnityEngine
 
         // SphereCast: a ray against the boxes grown by the radius.
 
-        public static bool SphereCast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-        {
-            return Cast(new Ray(origin, direction), radius, maxDistance, layerMask, queryTriggerInteraction, out hitInfo);
-        }
-
-        public static bool SphereCast(Ray ray, float radius, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-        {
-            RaycastHit hit;
-            return Cast(ray, radius, maxDistance, layerMask, queryTriggerInteraction, out hit);
-        }
-
-        public static bool SphereCast(Ray ray, float radius, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-        {
-            return Cast(ray, radius, maxDistance, layerMask, queryTriggerInteraction, out hitInfo);
-        }
-
-        public static RaycastHit[] SphereCastAll(Vector3 origin, float radius, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-        {
-            return CastAll(new Ray(origin, direction), radius, maxDistance, layerMask, queryTriggerInteraction);
-        }
-
-        public static RaycastHit[] SphereCastAll(Ray ray, float radius, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-        {
-            return CastAll(ray, radius, maxDistance, layerMask, queryTriggerInteraction);
-        }
-
         // Overlap
-
-        public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = AllLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-        {
-            List<Collider> result = new List<Collider>();
-            foreach (Collider collider in Colliders(layerMask, queryTriggerInteraction))
-            {
-                if (collider.bounds.SqrDistance(position) <= radius * radius)
-                {
-                    result.Add(collider);
-                }
-            }
-            return result.ToArray();
-        }
-
-        public static bool CheckSphere(Vector3 position, float radius, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-        {
-            foreach (Collider collider in Colliders(layerMask, queryTriggerInteraction))
-            {
-                if (collider.bounds.SqrDistance(position) <= radius * radius)
-                {
-                    return true;
-                }
-            }
-            return false;
-        }
 
         // The colliders a query sees: enabled, on an active object, in the layer mask.
         private static List<Collider> Colliders(int layerMask, QueryTriggerInteraction queryTriggerInteraction)

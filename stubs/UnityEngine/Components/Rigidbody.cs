@@ -60,11 +60,7 @@ namespace UnityEngine
         public float angularDrag { get; set; }
         public float maxAngularVelocity { get; set; }
         public bool detectCollisions { get; set; }
-        public bool freezeRotation { get; set; }
-        public RigidbodyConstraints constraints { get; set; }
         public RigidbodyInterpolation interpolation { get; set; }
-        public CollisionDetectionMode collisionDetectionMode { get; set; }
-        public Vector3 centerOfMass { get; set; }
 
         public Vector3 position
         {
@@ -78,41 +74,13 @@ namespace UnityEngine
             set { transform.rotation = value; }
         }
 
-        public void MovePosition(Vector3 position)
-        {
-            transform.position = position;
-        }
-
-        public void MoveRotation(Quaternion rot)
-        {
-            transform.rotation = rot;
-        }
-
-        public bool IsSleeping() { return false; }
         public void Sleep() { }
-        public void WakeUp() { }
 
         public void AddForce(Vector3 force) { }
         public void AddForce(Vector3 force, ForceMode mode) { }
-        public void AddForce(float x, float y, float z) { }
-        public void AddForce(float x, float y, float z, ForceMode mode) { }
         public void AddRelativeForce(Vector3 force) { }
-        public void AddRelativeForce(Vector3 force, ForceMode mode) { }
-        public void AddRelativeForce(float x, float y, float z) { }
-        public void AddRelativeForce(float x, float y, float z, ForceMode mode) { }
-        public void AddTorque(Vector3 torque) { }
-        public void AddTorque(Vector3 torque, ForceMode mode) { }
-        public void AddTorque(float x, float y, float z) { }
-        public void AddTorque(float x, float y, float z, ForceMode mode) { }
-        public void AddRelativeTorque(Vector3 torque) { }
-        public void AddRelativeTorque(Vector3 torque, ForceMode mode) { }
         public void AddRelativeTorque(float x, float y, float z) { }
-        public void AddRelativeTorque(float x, float y, float z, ForceMode mode) { }
-        public void AddForceAtPosition(Vector3 force, Vector3 position) { }
         public void AddForceAtPosition(Vector3 force, Vector3 position, ForceMode mode) { }
-        public void AddExplosionForce(float explosionForce, Vector3 explosionPosition, float explosionRadius) { }
-        public void AddExplosionForce(float explosionForce, Vector3 explosionPosition, float explosionRadius, float upwardsModifier) { }
-        public void AddExplosionForce(float explosionForce, Vector3 explosionPosition, float explosionRadius, float upwardsModifier, ForceMode mode) { }
     }
 
     public struct ContactPoint
@@ -150,7 +118,6 @@ namespace UnityEngine
 
         public Collider collider { get; private set; }
         public Vector3 relativeVelocity { get; private set; }
-        public Vector3 impulse { get { return Vector3.zero; } }
         public ContactPoint[] contacts { get { return m_Contacts; } }
         public Rigidbody rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
         public Transform transform { get { return collider != null ? collider.transform : null; } }

@@ -58,9 +58,6 @@ namespace UnityEngine
 
         public virtual int width { get { return m_Width; } set { m_Width = value; } }
         public virtual int height { get { return m_Height; } set { m_Height = value; } }
-        public FilterMode filterMode { get; set; }
-        public TextureWrapMode wrapMode { get; set; }
-        public int anisoLevel { get; set; }
     }
 
     public sealed class Texture2D : Texture
@@ -94,38 +91,6 @@ namespace UnityEngine
         public override int width { get { return base.width; } set { throw new UnityException("Texture2D.width is read-only"); } }
         public override int height { get { return base.height; } set { throw new UnityException("Texture2D.height is read-only"); } }
 
-        public static Texture2D whiteTexture
-        {
-            get
-            {
-                Texture2D t = new Texture2D(4, 4);
-                for (int i = 0; i < t.m_Pixels.Length; i++)
-                {
-                    t.m_Pixels[i] = Color.white;
-                }
-                return t;
-            }
-        }
-
-        public static Texture2D blackTexture
-        {
-            get
-            {
-                Texture2D t = new Texture2D(4, 4);
-                for (int i = 0; i < t.m_Pixels.Length; i++)
-                {
-                    t.m_Pixels[i] = Color.black;
-                }
-                return t;
-            }
-        }
-
-        public bool Resize(int width, int height)
-        {
-            Allocate(width, height);
-            return true;
-        }
-
         // Out-of-range coordinates are clamped, as a texture in Clamp mode does.
         public Color GetPixel(int x, int y)
         {
@@ -136,15 +101,6 @@ namespace UnityEngine
             x = Mathf.Clamp(x, 0, width - 1);
             y = Mathf.Clamp(y, 0, height - 1);
             return m_Pixels[y * width + x];
-        }
-
-        public void SetPixel(int x, int y, Color color)
-        {
-            if (x < 0 || y < 0 || x >= width || y >= height)
-            {
-                return;
-            }
-            m_Pixels[y * width + x] = color;
         }
 
         public Color GetPixelBilinear(float u, float v)
@@ -164,120 +120,9 @@ namespace UnityEngine
             return Color.LerpUnclamped(bottom, top, ty);
         }
 
-        public Color[] GetPixels()
-        {
-            return (Color[])m_Pixels.Clone();
-        }
-
-        public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight)
-        {
-            Color[] block = new Color[blockWidth * blockHeight];
-            for (int j = 0; j < blockHeight; j++)
-            {
-                for (int i = 0; i < blockWidth; i++)
-                {
-                    block[j * blockWidth + i] = GetPixel(x + i, y + j);
-                }
-            }
-            return block;
-        }
-
-        public void SetPixels(Color[] colors)
-        {
-            SetPixels(0, 0, width, height, colors);
-        }
-
-        public void SetPixels(int x, int y, int blockWidth, int blockHeight, Color[] colors)
-        {
-            for (int j = 0; j < blockHeight; j++)
-            {
-                for (int i = 0; i < blockWidth; i++)
-                {
-                    SetPixel(x + i, y + j, colors[j * blockWidth + i]);
-                }
-            }
-        }
-
-        public Color32[] GetPixels32()
-        {
-            Color32[] result = new Color32[m_Pixels.Length];
-            for (int i = 0; i < m_Pixels.Length; i++)
-            {
-                result[i] = m_Pixels[i];
-            }
-            return result;
-        }
-
-        public void SetPixels32(Color32[] colors)
-        {
-            for (int i = 0; i < m_Pixels.Length && i < colors.Length; i++)
-            {
-                m_Pixels[i] = colors[i];
-            }
-        }
-
-        public void Apply()
-        {
-        }
-
-        public void Apply(bool updateMipmaps)
-        {
-        }
-
-        public void Apply(bool updateMipmaps, bool makeNoLongerReadable)
-        {
-        }
-
-        // Takes the size from a PNG's header; the pixels stay blank.
-        public bool LoadImage(byte[] data)
-        {
-            if (data == null || data.Length < 24 || data[0] != 0x89 || data[1] != (byte)'P' || data[2] != (byte)'N' || data[3] != (byte)'G')
-            {
-                Allocate(8, 8);
-                return false;
-            }
-            Allocate(ReadBigEndian(data, 16), ReadBigEndian(data, 20));
-            return true;
-        }
-
         private static int ReadBigEndian(byte[] data, int offset)
         {
             return (data[offset] << 24) | (data[offset + 1] << 16) | (data[offset + 2] << 8) | data[offset + 3];
-        }
-
-        // A real RGBA PNG of the kept pixels.
-        public byte[] EncodeToPNG()
-        {
-            MemoryStream raw = new MemoryStream();
-            for (int y = height - 1; y >= 0; y--)
-            {
-                raw.WriteByte(0);
-                for (int x = 0; x < width; x++)
-                {
-                    Color32 c = m_Pixels[y * width + x];
-                    raw.WriteByte(c.r);
-                    raw.WriteByte(c.g);
-                    raw.WriteByte(c.b);
-                    raw.WriteByte(c.a);
-                }
-            }
-            MemoryStream packed = new MemoryStream();
-            using (ZLibStream z = new ZLibStream(packed, CompressionLevel.Optimal, true))
-            {
-                raw.Position = 0;
-                raw.CopyTo(z);
-            }
-            MemoryStream png = new MemoryStream();
-            png.Write(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G', 13, 10, 26, 10 }, 0, 8);
-            byte[] header = new byte[13];
-            WriteBigEndian(header, 0, width);
-            WriteBigEndian(header, 4, height);
-            header[8] = 8;
-            header[9] = 6;
-            WriteChunk(png, "IHDR", header);
-            WriteChunk(png, "IDAT", packed.ToArray());
-            WriteChunk(png, "IEND", new byte[0]);
-            return png.ToArray();
         }
 
         private static void WriteBigEndian(byte[] data, int offset, int value)
@@ -340,9 +185,6 @@ namespace UnityEngine
 
         public int depth { get; set; }
         public RenderTextureFormat format { get; set; }
-        public bool IsCreated() { return true; }
-        public bool Create() { return true; }
-        public void Release() { }
         public static RenderTexture active { get; set; }
     }
 
@@ -385,13 +227,6 @@ namespace UnityEngine
             sprite.pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height);
             sprite.pixelsPerUnit = pixelsPerUnit;
             sprite.name = texture != null ? texture.name : string.Empty;
-            return sprite;
-        }
-
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit, uint extrude, SpriteMeshType meshType, Vector4 border)
-        {
-            Sprite sprite = Create(texture, rect, pivot, pixelsPerUnit);
-            sprite.border = border;
             return sprite;
         }
     }

@@ -85,34 +85,9 @@ namespace UnityEngine
             }
         }
 
-        public static string temporaryCachePath
-        {
-            get
-            {
-                string path = Path.Combine(persistentDataPath, "Cache");
-                Directory.CreateDirectory(path);
-                return path;
-            }
-        }
-
-        public static string dataPath
-        {
-            get { return AppContext.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar); }
-        }
-
-        public static string streamingAssetsPath
-        {
-            get { return Path.Combine(dataPath, "StreamingAssets"); }
-        }
-
         public static string version
         {
             get { return "1.0"; }
-        }
-
-        public static string unityVersion
-        {
-            get { return "5.6.0f3"; }
         }
 
         public static string bundleIdentifier
@@ -125,29 +100,12 @@ namespace UnityEngine
             get { return bundleIdentifier; }
         }
 
-        public static string productName
-        {
-            get { return "Legion"; }
-        }
-
         public static SystemLanguage systemLanguage
         {
             get { return SystemLanguage.English; }
         }
 
-        public static NetworkReachability internetReachability
-        {
-            get { return NetworkReachability.ReachableViaLocalAreaNetwork; }
-        }
-
         public static int targetFrameRate { get; set; } = -1;
-
-        public static bool runInBackground { get; set; }
-
-        public static bool isLoadingLevel
-        {
-            get { return false; }
-        }
 
         /// <summary>Asks the engine loop to stop; it sends OnApplicationQuit and the Player ends.</summary>
         public static void Quit()
@@ -167,29 +125,9 @@ namespace UnityEngine
             get { return EngineLoop.s_LoadedScene; }
         }
 
-        public static string loadedLevelName
-        {
-            get { return EngineLoop.SceneName(EngineLoop.s_LoadedScene); }
-        }
-
-        public static int levelCount
-        {
-            get { return EngineLoop.SceneCount; }
-        }
-
         public static void LoadLevel(string name)
         {
             EngineLoop.RequestLoad(EngineLoop.SceneIndex(name, name), false, null);
-        }
-
-        public static void LoadLevel(int index)
-        {
-            EngineLoop.RequestLoad(EngineLoop.CheckIndex(index), false, null);
-        }
-
-        public static void LoadLevelAdditive(string name)
-        {
-            EngineLoop.RequestLoad(EngineLoop.SceneIndex(name, name), true, null);
         }
 
         public static AsyncOperation LoadLevelAsync(string name)
@@ -197,20 +135,10 @@ namespace UnityEngine
             return EngineLoop.RequestLoadAsync(EngineLoop.SceneIndex(name, name), false);
         }
 
-        public static AsyncOperation LoadLevelAsync(int index)
-        {
-            return EngineLoop.RequestLoadAsync(EngineLoop.CheckIndex(index), false);
-        }
-
         // ---- Log callbacks ----
 
         /// <summary>Unity 4's single log handler (replaced by each call; null removes it).</summary>
         public static void RegisterLogCallback(LogCallback handler)
-        {
-            s_LegacyLogHandler = handler;
-        }
-
-        public static void RegisterLogCallbackThreaded(LogCallback handler)
         {
             s_LegacyLogHandler = handler;
         }

@@ -60,29 +60,9 @@ namespace UnityEngine
             return m_GameObject.CompareTag(tag);
         }
 
-        public Component GetComponent(Type type)
-        {
-            return m_GameObject.GetComponent(type);
-        }
-
         public T GetComponent<T>()
         {
             return m_GameObject.GetComponent<T>();
-        }
-
-        public Component GetComponent(string type)
-        {
-            return m_GameObject.GetComponent(type);
-        }
-
-        public Component GetComponentInChildren(Type t)
-        {
-            return m_GameObject.GetComponentInChildren(t);
-        }
-
-        public Component GetComponentInChildren(Type t, bool includeInactive)
-        {
-            return m_GameObject.GetComponentInChildren(t, includeInactive);
         }
 
         public T GetComponentInChildren<T>()
@@ -95,39 +75,14 @@ namespace UnityEngine
             return m_GameObject.GetComponentInChildren<T>(includeInactive);
         }
 
-        public Component GetComponentInParent(Type t)
-        {
-            return m_GameObject.GetComponentInParent(t);
-        }
-
         public T GetComponentInParent<T>()
         {
             return m_GameObject.GetComponentInParent<T>();
         }
 
-        public Component[] GetComponents(Type type)
-        {
-            return m_GameObject.GetComponents(type);
-        }
-
         public T[] GetComponents<T>()
         {
             return m_GameObject.GetComponents<T>();
-        }
-
-        public void GetComponents<T>(List<T> results)
-        {
-            m_GameObject.GetComponents(results);
-        }
-
-        public Component[] GetComponentsInChildren(Type t)
-        {
-            return m_GameObject.GetComponentsInChildren(t);
-        }
-
-        public Component[] GetComponentsInChildren(Type t, bool includeInactive)
-        {
-            return m_GameObject.GetComponentsInChildren(t, includeInactive);
         }
 
         public T[] GetComponentsInChildren<T>()
@@ -138,41 +93,6 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>(bool includeInactive)
         {
             return m_GameObject.GetComponentsInChildren<T>(includeInactive);
-        }
-
-        public void GetComponentsInChildren<T>(List<T> results)
-        {
-            m_GameObject.GetComponentsInChildren(results);
-        }
-
-        public void GetComponentsInChildren<T>(bool includeInactive, List<T> result)
-        {
-            m_GameObject.GetComponentsInChildren(includeInactive, result);
-        }
-
-        public Component[] GetComponentsInParent(Type t)
-        {
-            return m_GameObject.GetComponentsInParent(t);
-        }
-
-        public Component[] GetComponentsInParent(Type t, bool includeInactive)
-        {
-            return m_GameObject.GetComponentsInParent(t, includeInactive);
-        }
-
-        public T[] GetComponentsInParent<T>()
-        {
-            return m_GameObject.GetComponentsInParent<T>();
-        }
-
-        public T[] GetComponentsInParent<T>(bool includeInactive)
-        {
-            return m_GameObject.GetComponentsInParent<T>(includeInactive);
-        }
-
-        public void GetComponentsInParent<T>(bool includeInactive, List<T> results)
-        {
-            m_GameObject.GetComponentsInParent(includeInactive, results);
         }
 
         public void SendMessage(string methodName)
@@ -193,46 +113,6 @@ namespace UnityEngine
         public void SendMessage(string methodName, object value, SendMessageOptions options)
         {
             m_GameObject.SendMessage(methodName, value, options);
-        }
-
-        public void SendMessageUpwards(string methodName)
-        {
-            m_GameObject.SendMessageUpwards(methodName);
-        }
-
-        public void SendMessageUpwards(string methodName, object value)
-        {
-            m_GameObject.SendMessageUpwards(methodName, value);
-        }
-
-        public void SendMessageUpwards(string methodName, SendMessageOptions options)
-        {
-            m_GameObject.SendMessageUpwards(methodName, options);
-        }
-
-        public void SendMessageUpwards(string methodName, object value, SendMessageOptions options)
-        {
-            m_GameObject.SendMessageUpwards(methodName, value, options);
-        }
-
-        public void BroadcastMessage(string methodName)
-        {
-            m_GameObject.BroadcastMessage(methodName);
-        }
-
-        public void BroadcastMessage(string methodName, object parameter)
-        {
-            m_GameObject.BroadcastMessage(methodName, parameter);
-        }
-
-        public void BroadcastMessage(string methodName, SendMessageOptions options)
-        {
-            m_GameObject.BroadcastMessage(methodName, options);
-        }
-
-        public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
-        {
-            m_GameObject.BroadcastMessage(methodName, parameter, options);
         }
     }
 

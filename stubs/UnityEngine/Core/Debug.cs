@@ -14,31 +14,9 @@ namespace UnityEngine
 
     public class Debug
     {
-        public static bool isDebugBuild
-        {
-            get { return true; }
-        }
-
-        public static bool developerConsoleVisible { get; set; }
-
         public static void Log(object message)
         {
             Write(LogType.Log, message, string.Empty);
-        }
-
-        public static void Log(object message, Object context)
-        {
-            Write(LogType.Log, message, string.Empty);
-        }
-
-        public static void LogFormat(string format, params object[] args)
-        {
-            Write(LogType.Log, string.Format(format, args), string.Empty);
-        }
-
-        public static void LogFormat(Object context, string format, params object[] args)
-        {
-            Write(LogType.Log, string.Format(format, args), string.Empty);
         }
 
         public static void LogWarning(object message)
@@ -46,39 +24,9 @@ namespace UnityEngine
             Write(LogType.Warning, message, string.Empty);
         }
 
-        public static void LogWarning(object message, Object context)
-        {
-            Write(LogType.Warning, message, string.Empty);
-        }
-
-        public static void LogWarningFormat(string format, params object[] args)
-        {
-            Write(LogType.Warning, string.Format(format, args), string.Empty);
-        }
-
-        public static void LogWarningFormat(Object context, string format, params object[] args)
-        {
-            Write(LogType.Warning, string.Format(format, args), string.Empty);
-        }
-
         public static void LogError(object message)
         {
             Write(LogType.Error, message, Environment.StackTrace);
-        }
-
-        public static void LogError(object message, Object context)
-        {
-            Write(LogType.Error, message, Environment.StackTrace);
-        }
-
-        public static void LogErrorFormat(string format, params object[] args)
-        {
-            Write(LogType.Error, string.Format(format, args), Environment.StackTrace);
-        }
-
-        public static void LogErrorFormat(Object context, string format, params object[] args)
-        {
-            Write(LogType.Error, string.Format(format, args), Environment.StackTrace);
         }
 
         public static void LogException(Exception exception)
@@ -86,61 +34,11 @@ namespace UnityEngine
             Write(LogType.Exception, exception.GetType().Name + ": " + exception.Message, exception.ToString());
         }
 
-        public static void LogException(Exception exception, Object context)
-        {
-            LogException(exception);
-        }
-
-        public static void Assert(bool condition)
-        {
-            if (!condition)
-            {
-                Write(LogType.Assert, "Assertion failed", Environment.StackTrace);
-            }
-        }
-
-        public static void Assert(bool condition, object message)
-        {
-            if (!condition)
-            {
-                Write(LogType.Assert, message, Environment.StackTrace);
-            }
-        }
-
-        public static void Assert(bool condition, string message)
-        {
-            Assert(condition, (object)message);
-        }
-
-        public static void DrawLine(Vector3 start, Vector3 end)
-        {
-        }
-
         public static void DrawLine(Vector3 start, Vector3 end, Color color)
         {
         }
 
-        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration)
-        {
-        }
-
-        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration, bool depthTest)
-        {
-        }
-
         public static void DrawRay(Vector3 start, Vector3 dir)
-        {
-        }
-
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color)
-        {
-        }
-
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration)
-        {
-        }
-
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration, bool depthTest)
         {
         }
 

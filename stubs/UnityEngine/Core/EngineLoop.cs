@@ -82,11 +82,6 @@ namespace UnityEngine
             RequestLoad(SceneIndex(name, name), false, null);
         }
 
-        internal static int SceneCount
-        {
-            get { return s_Scenes.Count; }
-        }
-
         internal static string SceneName(int index)
         {
             return index >= 0 && index < s_Scenes.Count ? s_Scenes[index].Name : string.Empty;
@@ -102,16 +97,6 @@ namespace UnityEngine
                 }
             }
             Debug.LogError("Scene '" + label + "' couldn't be loaded because it has not been added to the build settings or the AssetBundle has not been loaded.");
-            return -1;
-        }
-
-        internal static int CheckIndex(int index)
-        {
-            if (index >= 0 && index < s_Scenes.Count)
-            {
-                return index;
-            }
-            Debug.LogError("Scene with build index: " + index + " couldn't be loaded because it has not been added to the build settings.");
             return -1;
         }
 
@@ -351,40 +336,6 @@ namespace UnityEngine
             {
                 World.ReconcileAll();
             }
-        }
-
-        /// <summary>Every GameObject in the scene, active or not.</summary>
-        public static GameObject[] AllObjects
-        {
-            get { return World.Objects.ToArray(); }
-        }
-
-        /// <summary>Every component of the type in the scene, on active and inactive objects.</summary>
-        public static T[] FindAll<T>()
-        {
-            List<T> found = new List<T>();
-            foreach (GameObject go in World.Objects)
-            {
-                foreach (Component component in go.m_Components)
-                {
-                    if (!component.m_Destroyed && component is T)
-                    {
-                        found.Add((T)(object)component);
-                    }
-                }
-            }
-            return found.ToArray();
-        }
-
-        /// <summary>Sends a message (e.g. OnApplicationPause) to every behaviour of every active object.</summary>
-        public static void SendToAll(string message)
-        {
-            Messages.SendToAll(message, null, false);
-        }
-
-        public static void SendToAll(string message, object value)
-        {
-            Messages.SendToAll(message, value, true);
         }
 
         /// <summary>For tests: destroys every object and forgets scenes, prefabs, time, log callbacks and the PlayerPrefs cache.</summary>

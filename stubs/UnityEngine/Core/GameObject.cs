@@ -211,26 +211,6 @@ namespace UnityEngine
             return default(T);
         }
 
-        public Component GetComponent(string type)
-        {
-            foreach (Component component in m_Components)
-            {
-                Type t = component.GetType();
-                if (!component.m_Destroyed && (t.Name == type || t.FullName == type))
-                {
-                    return component;
-                }
-            }
-            return null;
-        }
-
-        public Component[] GetComponents(Type type)
-        {
-            List<Component> results = new List<Component>();
-            Collect(this, type, false, false, true, results);
-            return results.ToArray();
-        }
-
         public T[] GetComponents<T>()
         {
             List<T> results = new List<T>();
@@ -244,16 +224,6 @@ namespace UnityEngine
             Collect(this, typeof(T), false, false, true, results);
         }
 
-        public Component GetComponentInChildren(Type type)
-        {
-            return GetComponentInChildren(type, false);
-        }
-
-        public Component GetComponentInChildren(Type type, bool includeInactive)
-        {
-            return FirstOf<Component>(type, true, false, includeInactive);
-        }
-
         public T GetComponentInChildren<T>()
         {
             return GetComponentInChildren<T>(false);
@@ -262,18 +232,6 @@ namespace UnityEngine
         public T GetComponentInChildren<T>(bool includeInactive)
         {
             return FirstOf<T>(typeof(T), true, false, includeInactive);
-        }
-
-        public Component[] GetComponentsInChildren(Type type)
-        {
-            return GetComponentsInChildren(type, false);
-        }
-
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive)
-        {
-            List<Component> results = new List<Component>();
-            Collect(this, type, true, false, includeInactive, results);
-            return results.ToArray();
         }
 
         public T[] GetComponentsInChildren<T>()
@@ -288,65 +246,15 @@ namespace UnityEngine
             return results.ToArray();
         }
 
-        public void GetComponentsInChildren<T>(List<T> results)
-        {
-            GetComponentsInChildren(false, results);
-        }
-
         public void GetComponentsInChildren<T>(bool includeInactive, List<T> results)
         {
             results.Clear();
             Collect(this, typeof(T), true, false, includeInactive, results);
         }
 
-        public Component GetComponentInParent(Type type)
-        {
-            return FirstOf<Component>(type, false, true, false);
-        }
-
-        public Component GetComponentInParent(Type type, bool includeInactive)
-        {
-            return FirstOf<Component>(type, false, true, includeInactive);
-        }
-
         public T GetComponentInParent<T>()
         {
             return FirstOf<T>(typeof(T), false, true, false);
-        }
-
-        public T GetComponentInParent<T>(bool includeInactive)
-        {
-            return FirstOf<T>(typeof(T), false, true, includeInactive);
-        }
-
-        public Component[] GetComponentsInParent(Type type)
-        {
-            return GetComponentsInParent(type, false);
-        }
-
-        public Component[] GetComponentsInParent(Type type, bool includeInactive)
-        {
-            List<Component> results = new List<Component>();
-            Collect(this, type, false, true, includeInactive, results);
-            return results.ToArray();
-        }
-
-        public T[] GetComponentsInParent<T>()
-        {
-            return GetComponentsInParent<T>(false);
-        }
-
-        public T[] GetComponentsInParent<T>(bool includeInactive)
-        {
-            List<T> results = new List<T>();
-            GetComponentsInParent(includeInactive, results);
-            return results.ToArray();
-        }
-
-        public void GetComponentsInParent<T>(bool includeInactive, List<T> results)
-        {
-            results.Clear();
-            Collect(this, typeof(T), false, true, includeInactive, results);
         }
 
         private T FirstOf<T>(Type type, bool children, bool parents, bool includeInactive)
@@ -390,90 +298,26 @@ namespace UnityEngine
             return World.FindGameObject(name);
         }
 
-        public static GameObject FindWithTag(string tag)
-        {
-            return FindGameObjectWithTag(tag);
-        }
-
-        public static GameObject FindGameObjectWithTag(string tag)
-        {
-            GameObject[] found = FindGameObjectsWithTag(tag);
-            return found.Length > 0 ? found[0] : null;
-        }
-
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            List<GameObject> results = new List<GameObject>();
-            foreach (GameObject go in World.Objects)
-            {
-                if (go.m_Tag == tag && go.activeInHierarchy)
-                {
-                    results.Add(go);
-                }
-            }
-            return results.ToArray();
-        }
-
         // ---- Messages ----
 
         public void SendMessage(string methodName)
         {
-            Messages.SendMessage(this, methodName, null, false, SendMessageOptions.RequireReceiver, 0);
+            Messages.SendMessage(this, methodName, null, false, SendMessageOptions.RequireReceiver);
         }
 
         public void SendMessage(string methodName, object value)
         {
-            Messages.SendMessage(this, methodName, value, true, SendMessageOptions.RequireReceiver, 0);
+            Messages.SendMessage(this, methodName, value, true, SendMessageOptions.RequireReceiver);
         }
 
         public void SendMessage(string methodName, SendMessageOptions options)
         {
-            Messages.SendMessage(this, methodName, null, false, options, 0);
+            Messages.SendMessage(this, methodName, null, false, options);
         }
 
         public void SendMessage(string methodName, object value, SendMessageOptions options)
         {
-            Messages.SendMessage(this, methodName, value, true, options, 0);
-        }
-
-        public void SendMessageUpwards(string methodName)
-        {
-            Messages.SendMessage(this, methodName, null, false, SendMessageOptions.RequireReceiver, -1);
-        }
-
-        public void SendMessageUpwards(string methodName, object value)
-        {
-            Messages.SendMessage(this, methodName, value, true, SendMessageOptions.RequireReceiver, -1);
-        }
-
-        public void SendMessageUpwards(string methodName, SendMessageOptions options)
-        {
-            Messages.SendMessage(this, methodName, null, false, options, -1);
-        }
-
-        public void SendMessageUpwards(string methodName, object value, SendMessageOptions options)
-        {
-            Messages.SendMessage(this, methodName, value, true, options, -1);
-        }
-
-        public void BroadcastMessage(string methodName)
-        {
-            Messages.SendMessage(this, methodName, null, false, SendMessageOptions.RequireReceiver, 1);
-        }
-
-        public void BroadcastMessage(string methodName, object parameter)
-        {
-            Messages.SendMessage(this, methodName, parameter, true, SendMessageOptions.RequireReceiver, 1);
-        }
-
-        public void BroadcastMessage(string methodName, SendMessageOptions options)
-        {
-            Messages.SendMessage(this, methodName, null, false, options, 1);
-        }
-
-        public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
-        {
-            Messages.SendMessage(this, methodName, parameter, true, options, 1);
+            Messages.SendMessage(this, methodName, value, true, options);
         }
     }
 }

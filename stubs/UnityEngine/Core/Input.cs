@@ -14,74 +14,23 @@ namespace UnityEngine
 
     public struct Touch
     {
-        public int fingerId { get; set; }
-
         public Vector2 position { get; set; }
-
-        public Vector2 rawPosition { get; set; }
 
         public Vector2 deltaPosition { get; set; }
 
         public float deltaTime { get; set; }
-
-        public int tapCount { get; set; }
 
         public TouchPhase phase { get; set; }
     }
 
     public sealed class Input
     {
-        public static bool GetKey(KeyCode key)
-        {
-            return false;
-        }
-
-        public static bool GetKey(string name)
-        {
-            return false;
-        }
-
         public static bool GetKeyDown(KeyCode key)
         {
             return false;
         }
 
-        public static bool GetKeyDown(string name)
-        {
-            return false;
-        }
-
-        public static bool GetKeyUp(KeyCode key)
-        {
-            return false;
-        }
-
-        public static bool GetKeyUp(string name)
-        {
-            return false;
-        }
-
-        public static bool GetButton(string buttonName)
-        {
-            return false;
-        }
-
-        public static bool GetButtonDown(string buttonName)
-        {
-            return false;
-        }
-
-        public static bool GetButtonUp(string buttonName)
-        {
-            return false;
-        }
-
         public static float GetAxis(string axisName)
-        {
-            return 0f;
-        }
-
-        public static float GetAxisRaw(string axisName)
         {
             return 0f;
         }
@@ -96,29 +45,9 @@ namespace UnityEngine
             return false;
         }
 
-        public static bool GetMouseButtonUp(int button)
-        {
-            return false;
-        }
-
         public static Vector3 mousePosition
         {
             get { return Vector3.zero; }
-        }
-
-        public static Vector2 mouseScrollDelta
-        {
-            get { return Vector2.zero; }
-        }
-
-        public static bool anyKey
-        {
-            get { return false; }
-        }
-
-        public static bool anyKeyDown
-        {
-            get { return false; }
         }
 
         public static int touchCount
@@ -130,13 +59,6 @@ namespace UnityEngine
         {
             get { return new Touch[0]; }
         }
-
-        public static bool touchSupported
-        {
-            get { return true; }
-        }
-
-        public static bool multiTouchEnabled { get; set; } = true;
 
         public static Vector3 acceleration
         {

@@ -83,11 +83,6 @@ namespace UnityEngine
             return method;
         }
 
-        internal static bool HasMessage(Object target, string name)
-        {
-            return FindNoArgument(target.GetType(), name) != null;
-        }
-
         /// <summary>Sends an engine message (Awake, Update ...) if the object has it; false if it has not.</summary>
         internal static bool Send(Object target, string name)
         {
@@ -97,17 +92,6 @@ namespace UnityEngine
                 return false;
             }
             Call(target, method, null);
-            return true;
-        }
-
-        internal static bool Send(Object target, string name, object value)
-        {
-            MethodInfo method = FindForCall(target.GetType(), name, value, true);
-            if (method == null)
-            {
-                return false;
-            }
-            Call(target, method, value);
             return true;
         }
 
@@ -142,29 +126,13 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>SendMessage (direction 0), BroadcastMessage (1, the subtree) and SendMessageUpwards (-1).</summary>
-        internal static void SendMessage(GameObject go, string name, object value, bool hasValue, SendMessageOptions options, int direction)
+        /// <summary>SendMessage: the MonoBehaviours of an active object that have the method.</summary>
+        internal static void SendMessage(GameObject go, string name, object value, bool hasValue, SendMessageOptions options)
         {
-            List<GameObject> targets = new List<GameObject>();
-            if (direction > 0)
-            {
-                AddSubtree(go, targets);
-            }
-            else
-            {
-                for (Transform t = go.transform; t != null; t = direction < 0 ? t.m_Parent : null)
-                {
-                    targets.Add(t.m_GameObject);
-                }
-            }
             bool received = false;
-            foreach (GameObject target in targets)
+            if (go.activeInHierarchy)
             {
-                if (!target.activeInHierarchy)
-                {
-                    continue;
-                }
-                foreach (Component component in target.m_Components.ToArray())
+                foreach (Component component in go.m_Components.ToArray())
                 {
                     if (component is MonoBehaviour && !component.m_Destroyed)
                     {
@@ -180,15 +148,6 @@ namespace UnityEngine
             if (!received && options == SendMessageOptions.RequireReceiver)
             {
                 Debug.LogError("SendMessage " + name + " has no receiver!");
-            }
-        }
-
-        private static void AddSubtree(GameObject go, List<GameObject> targets)
-        {
-            targets.Add(go);
-            foreach (Transform child in go.transform.m_Children)
-            {
-                AddSubtree(child.m_GameObject, targets);
             }
         }
 

@@ -10,8 +10,6 @@ namespace UnityEngine
         {
         }
 
-        public bool useGUILayout { get; set; } = true;
-
         public static void print(object message)
         {
             Debug.Log(message);
@@ -31,33 +29,6 @@ namespace UnityEngine
                 return null;
             }
             return Scheduler.Start(this, routine, null);
-        }
-
-        public Coroutine StartCoroutine(string methodName)
-        {
-            return StartCoroutine(methodName, null);
-        }
-
-        public Coroutine StartCoroutine(string methodName, object value)
-        {
-            MethodInfo method = Messages.FindForCall(GetType(), methodName, value, value != null);
-            if (method == null || !typeof(IEnumerator).IsAssignableFrom(method.ReturnType))
-            {
-                Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");
-                return null;
-            }
-            if (!CanStartCoroutine())
-            {
-                return null;
-            }
-            object[] args = method.GetParameters().Length == 1 ? new[] { value } : null;
-            IEnumerator routine = (IEnumerator)method.Invoke(this, args);
-            return Scheduler.Start(this, routine, methodName);
-        }
-
-        public Coroutine StartCoroutine_Auto(IEnumerator routine)
-        {
-            return StartCoroutine(routine);
         }
 
         private bool CanStartCoroutine()
@@ -102,24 +73,9 @@ namespace UnityEngine
             Scheduler.AddInvoke(this, methodName, time, repeatRate);
         }
 
-        public void CancelInvoke()
-        {
-            Scheduler.CancelInvokes(this, null);
-        }
-
         public void CancelInvoke(string methodName)
         {
             Scheduler.CancelInvokes(this, methodName);
-        }
-
-        public bool IsInvoking()
-        {
-            return Scheduler.IsInvoking(this, null);
-        }
-
-        public bool IsInvoking(string methodName)
-        {
-            return Scheduler.IsInvoking(this, methodName);
         }
     }
 }

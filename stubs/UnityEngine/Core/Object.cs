@@ -24,8 +24,6 @@ namespace UnityEngine
             set { SetName(value); }
         }
 
-        public HideFlags hideFlags { get; set; }
-
         internal virtual string GetName()
         {
             return m_Name ?? string.Empty;
@@ -122,19 +120,9 @@ namespace UnityEngine
             World.DestroyNow(obj);
         }
 
-        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets)
-        {
-            World.DestroyNow(obj);
-        }
-
         public static void DestroyObject(Object obj)
         {
             Destroy(obj, 0f);
-        }
-
-        public static void DestroyObject(Object obj, float t)
-        {
-            Destroy(obj, t);
         }
 
         public static void DontDestroyOnLoad(Object target)
@@ -153,31 +141,6 @@ namespace UnityEngine
 
         // ---- Instantiate ----
 
-        public static Object Instantiate(Object original)
-        {
-            return Cloner.Instantiate(original, null, true, null, null);
-        }
-
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-        {
-            return Cloner.Instantiate(original, null, true, position, rotation);
-        }
-
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent)
-        {
-            return Cloner.Instantiate(original, parent, true, position, rotation);
-        }
-
-        public static Object Instantiate(Object original, Transform parent)
-        {
-            return Cloner.Instantiate(original, parent, false, null, null);
-        }
-
-        public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace)
-        {
-            return Cloner.Instantiate(original, parent, instantiateInWorldSpace, null, null);
-        }
-
         public static T Instantiate<T>(T original) where T : Object
         {
             return (T)Cloner.Instantiate(original, null, true, null, null);
@@ -191,11 +154,6 @@ namespace UnityEngine
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
         {
             return (T)Cloner.Instantiate(original, parent, true, position, rotation);
-        }
-
-        public static T Instantiate<T>(T original, Transform parent) where T : Object
-        {
-            return (T)Cloner.Instantiate(original, parent, false, null, null);
         }
 
         public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object
@@ -214,11 +172,6 @@ namespace UnityEngine
         public static T FindObjectOfType<T>() where T : Object
         {
             return (T)FindObjectOfType(typeof(T));
-        }
-
-        public static Object[] FindObjectsOfType(Type type)
-        {
-            return World.FindObjects(type, false);
         }
 
         public static T[] FindObjectsOfType<T>() where T : Object

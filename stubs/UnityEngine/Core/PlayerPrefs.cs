@@ -91,11 +91,6 @@ namespace UnityEngine
             return Get(key, 0);
         }
 
-        public static int GetInt(string key, int defaultValue)
-        {
-            return Get(key, defaultValue);
-        }
-
         public static void SetFloat(string key, float value)
         {
             Set(key, value);
@@ -104,11 +99,6 @@ namespace UnityEngine
         public static float GetFloat(string key)
         {
             return Get(key, 0f);
-        }
-
-        public static float GetFloat(string key, float defaultValue)
-        {
-            return Get(key, defaultValue);
         }
 
         public static void SetString(string key, string value)

@@ -136,59 +136,12 @@ namespace UnityEngine
             m_LocalPosition.z = value.z;
         }
 
-        public void GetLocalCorners(Vector3[] fourCornersArray)
-        {
-            if (fourCornersArray == null || fourCornersArray.Length < 4)
-            {
-                Debug.LogError("Calling GetLocalCorners with an array that is null or has less than 4 elements.");
-                return;
-            }
-            Rect r = rect;
-            fourCornersArray[0] = new Vector3(r.xMin, r.yMin, 0f);
-            fourCornersArray[1] = new Vector3(r.xMin, r.yMax, 0f);
-            fourCornersArray[2] = new Vector3(r.xMax, r.yMax, 0f);
-            fourCornersArray[3] = new Vector3(r.xMax, r.yMin, 0f);
-        }
-
-        public void GetWorldCorners(Vector3[] fourCornersArray)
-        {
-            if (fourCornersArray == null || fourCornersArray.Length < 4)
-            {
-                Debug.LogError("Calling GetWorldCorners with an array that is null or has less than 4 elements.");
-                return;
-            }
-            GetLocalCorners(fourCornersArray);
-            for (int i = 0; i < 4; i++)
-            {
-                fourCornersArray[i] = TransformPoint(fourCornersArray[i]);
-            }
-        }
-
         public void SetSizeWithCurrentAnchors(Axis axis, float size)
         {
             int i = (int)axis;
             Vector2 delta = m_SizeDelta;
             delta[i] = size - ParentRect().size[i] * (m_AnchorMax[i] - m_AnchorMin[i]);
             m_SizeDelta = delta;
-        }
-
-        public void SetInsetAndSizeFromParentEdge(Edge edge, float inset, float size)
-        {
-            int i = (edge == Edge.Top || edge == Edge.Bottom) ? 1 : 0;
-            bool fromEnd = edge == Edge.Top || edge == Edge.Right;
-            float anchor = fromEnd ? 1f : 0f;
-            Vector2 min = m_AnchorMin;
-            Vector2 max = m_AnchorMax;
-            Vector2 delta = m_SizeDelta;
-            Vector2 position = m_AnchoredPosition;
-            min[i] = anchor;
-            max[i] = anchor;
-            delta[i] = size;
-            position[i] = fromEnd ? -inset - size * (1f - m_Pivot[i]) : inset + size * m_Pivot[i];
-            m_AnchorMin = min;
-            m_AnchorMax = max;
-            m_SizeDelta = delta;
-            m_AnchoredPosition = position;
         }
     }
 }

@@ -129,11 +129,6 @@ namespace UnityEngine
             }
         }
 
-        public static ResourceRequest LoadAsync(string path)
-        {
-            return LoadAsync(path, typeof(Object));
-        }
-
         public static ResourceRequest LoadAsync<T>(string path) where T : Object
         {
             return LoadAsync(path, typeof(T));
@@ -147,11 +142,6 @@ namespace UnityEngine
             request.m_Progress = 1f;
             request.m_IsDone = true;
             return request;
-        }
-
-        public static Object[] LoadAll(string path)
-        {
-            return LoadAll(path, typeof(Object));
         }
 
         public static T[] LoadAll<T>(string path) where T : Object
@@ -189,10 +179,6 @@ namespace UnityEngine
             operation.m_Progress = 1f;
             operation.m_IsDone = true;
             return operation;
-        }
-
-        public static void UnloadAsset(Object assetToUnload)
-        {
         }
 
         private static string Normalize(string path)

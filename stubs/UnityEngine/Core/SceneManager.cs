@@ -41,33 +41,6 @@ namespace UnityEngine.SceneManagement
             get { return m_Name != null && m_BuildIndex == EngineLoop.s_LoadedScene; }
         }
 
-        public bool IsValid()
-        {
-            return m_Name != null;
-        }
-
-        public int rootCount
-        {
-            get { return GetRootGameObjects().Length; }
-        }
-
-        /// <summary>The scene's root objects (not those kept by DontDestroyOnLoad).</summary>
-        public GameObject[] GetRootGameObjects()
-        {
-            List<GameObject> roots = new List<GameObject>();
-            if (isLoaded)
-            {
-                foreach (GameObject go in World.Objects)
-                {
-                    if (go.transform.m_Parent == null && !go.m_DontDestroyOnLoad)
-                    {
-                        roots.Add(go);
-                    }
-                }
-            }
-            return roots.ToArray();
-        }
-
         public static bool operator ==(Scene lhs, Scene rhs)
         {
             return lhs.m_Name == rhs.m_Name && lhs.m_BuildIndex == rhs.m_BuildIndex;
@@ -93,60 +66,10 @@ namespace UnityEngine.SceneManagement
     {
         public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
 
-        public static int sceneCount
-        {
-            get { return 1; }
-        }
-
-        public static int sceneCountInBuildSettings
-        {
-            get { return EngineLoop.SceneCount; }
-        }
-
         public static Scene GetActiveScene()
         {
             int index = EngineLoop.s_LoadedScene;
             return index < 0 ? new Scene() : new Scene(EngineLoop.SceneName(index), index);
-        }
-
-        public static void LoadScene(string sceneName)
-        {
-            LoadScene(sceneName, LoadSceneMode.Single);
-        }
-
-        public static void LoadScene(string sceneName, LoadSceneMode mode)
-        {
-            EngineLoop.RequestLoad(EngineLoop.SceneIndex(sceneName, sceneName), mode == LoadSceneMode.Additive, null);
-        }
-
-        public static void LoadScene(int sceneBuildIndex)
-        {
-            LoadScene(sceneBuildIndex, LoadSceneMode.Single);
-        }
-
-        public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode)
-        {
-            EngineLoop.RequestLoad(EngineLoop.CheckIndex(sceneBuildIndex), mode == LoadSceneMode.Additive, null);
-        }
-
-        public static AsyncOperation LoadSceneAsync(string sceneName)
-        {
-            return LoadSceneAsync(sceneName, LoadSceneMode.Single);
-        }
-
-        public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
-        {
-            return EngineLoop.RequestLoadAsync(EngineLoop.SceneIndex(sceneName, sceneName), mode == LoadSceneMode.Additive);
-        }
-
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex)
-        {
-            return LoadSceneAsync(sceneBuildIndex, LoadSceneMode.Single);
-        }
-
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode)
-        {
-            return EngineLoop.RequestLoadAsync(EngineLoop.CheckIndex(sceneBuildIndex), mode == LoadSceneMode.Additive);
         }
 
         internal static void RaiseSceneLoaded(Scene scene, LoadSceneMode mode)

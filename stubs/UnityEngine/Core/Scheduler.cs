@@ -280,18 +280,6 @@ namespace UnityEngine
             }
         }
 
-        internal static bool IsInvoking(MonoBehaviour owner, string methodName)
-        {
-            foreach (PendingInvoke invoke in s_Invokes)
-            {
-                if (!invoke.Cancelled && invoke.Owner == (object)owner && (methodName == null || invoke.MethodName == methodName))
-                {
-                    return true;
-                }
-            }
-            return false;
-        }
-
         /// <summary>A destroyed behaviour's coroutines and invokes end.</summary>
         internal static void RemoveOwner(MonoBehaviour owner)
         {

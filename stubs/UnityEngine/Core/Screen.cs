@@ -38,18 +38,6 @@ namespace UnityEngine
         public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
 
         public static bool lockCursor { get; set; }
-
-        public static bool fullScreen { get; set; } = true;
-
-        public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
-
-        public static bool autorotateToPortrait { get; set; }
-
-        public static bool autorotateToPortraitUpsideDown { get; set; }
-
-        public static bool autorotateToLandscapeLeft { get; set; } = true;
-
-        public static bool autorotateToLandscapeRight { get; set; } = true;
     }
 
     public enum CursorLockMode
@@ -62,7 +50,5 @@ namespace UnityEngine
     public class Cursor
     {
         public static bool visible { get; set; } = true;
-
-        public static CursorLockMode lockState { get; set; }
     }
 }

@@ -14,22 +14,6 @@ namespace UnityEngine
             s_Live.Add(this);
         }
 
-        public static ScriptableObject CreateInstance(string className)
-        {
-            foreach (System.Reflection.Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
-            {
-                foreach (Type type in SerializedFields.TypesOf(assembly))
-                {
-                    if (type.Name == className && typeof(ScriptableObject).IsAssignableFrom(type))
-                    {
-                        return CreateInstance(type);
-                    }
-                }
-            }
-            Debug.LogError("Instance of " + className + " couldn't be created because there is no script with that name.");
-            return null;
-        }
-
         public static ScriptableObject CreateInstance(Type type)
         {
             ScriptableObject instance = (ScriptableObject)Activator.CreateInstance(type, true);
@@ -37,15 +21,6 @@ namespace UnityEngine
             Messages.Send(instance, "Awake");
             Messages.Send(instance, "OnEnable");
             return instance;
-        }
-
-        public static T CreateInstance<T>() where T : ScriptableObject
-        {
-            return (T)CreateInstance(typeof(T));
-        }
-
-        public void SetDirty()
-        {
         }
     }
 }

@@ -22,46 +22,6 @@ namespace UnityEngine
                 return s_DeviceId;
             }
         }
-
-        public static string deviceModel
-        {
-            get { return "Stand-in Android device"; }
-        }
-
-        public static string deviceName
-        {
-            get { return Environment.MachineName; }
-        }
-
-        public static string operatingSystem
-        {
-            get { return "Android OS 6.0 / API-23 (stand-in on " + Environment.OSVersion.VersionString + ")"; }
-        }
-
-        public static int processorCount
-        {
-            get { return Environment.ProcessorCount; }
-        }
-
-        public static int systemMemorySize
-        {
-            get { return 2048; }
-        }
-
-        public static int graphicsMemorySize
-        {
-            get { return 512; }
-        }
-
-        public static string graphicsDeviceName
-        {
-            get { return "Stand-in GPU"; }
-        }
-
-        public static bool supportsGyroscope
-        {
-            get { return false; }
-        }
     }
 
     public sealed class QualitySettings
@@ -75,16 +35,9 @@ namespace UnityEngine
 
         public static int vSyncCount { get; set; }
 
-        public static int antiAliasing { get; set; }
-
         public static int GetQualityLevel()
         {
             return s_Level;
-        }
-
-        public static void SetQualityLevel(int index)
-        {
-            SetQualityLevel(index, true);
         }
 
         public static void SetQualityLevel(int index, bool applyExpensiveChanges)

@@ -31,11 +31,6 @@ namespace UnityEngine
             get { return s_FrameStep; }
         }
 
-        public static float unscaledTime
-        {
-            get { return (float)s_UnscaledTime; }
-        }
-
         /// <summary>The frames' unscaled time, so that real-time waits agree with the stepped frames.</summary>
         public static float realtimeSinceStartup
         {
@@ -54,26 +49,14 @@ namespace UnityEngine
             set { s_FixedDeltaTime = value; }
         }
 
-        public static float fixedTime
-        {
-            get { return (float)s_Time; }
-        }
-
         public static float smoothDeltaTime
         {
             get { return deltaTime; }
         }
 
-        public static float maximumDeltaTime { get; set; } = 0.3333333f;
-
         public static int frameCount
         {
             get { return s_FrameCount; }
-        }
-
-        public static float timeSinceLevelLoad
-        {
-            get { return (float)(s_Time - s_LevelLoadTime); }
         }
 
         internal static void Advance()

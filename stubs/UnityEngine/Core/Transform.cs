@@ -102,50 +102,15 @@ namespace UnityEngine
             return m_Parent != null ? m_Parent.TransformPoint(result) : result;
         }
 
-        public Vector3 TransformPoint(float x, float y, float z)
-        {
-            return TransformPoint(new Vector3(x, y, z));
-        }
-
         public Vector3 InverseTransformPoint(Vector3 position)
         {
             Vector3 local = m_Parent != null ? m_Parent.InverseTransformPoint(position) : position;
             return DivideByScale(Quaternion.Inverse(m_LocalRotation) * (local - localPosition), m_LocalScale);
         }
 
-        public Vector3 InverseTransformPoint(float x, float y, float z)
-        {
-            return InverseTransformPoint(new Vector3(x, y, z));
-        }
-
         public Vector3 TransformDirection(Vector3 direction)
         {
             return rotation * direction;
-        }
-
-        public Vector3 TransformDirection(float x, float y, float z)
-        {
-            return TransformDirection(new Vector3(x, y, z));
-        }
-
-        public Vector3 InverseTransformDirection(Vector3 direction)
-        {
-            return Quaternion.Inverse(rotation) * direction;
-        }
-
-        public Vector3 InverseTransformDirection(float x, float y, float z)
-        {
-            return InverseTransformDirection(new Vector3(x, y, z));
-        }
-
-        public Vector3 TransformVector(Vector3 vector)
-        {
-            return TransformPoint(vector) - TransformPoint(Vector3.zero);
-        }
-
-        public Vector3 InverseTransformVector(Vector3 vector)
-        {
-            return InverseTransformPoint(vector) - InverseTransformPoint(Vector3.zero);
         }
 
         internal static Vector3 DivideByScale(Vector3 v, Vector3 scale)
@@ -155,11 +120,6 @@ namespace UnityEngine
 
         // ---- Movement ----
 
-        public void Translate(Vector3 translation)
-        {
-            Translate(translation, Space.Self);
-        }
-
         public void Translate(Vector3 translation, Space relativeTo)
         {
             position += relativeTo == Space.World ? translation : TransformDirection(translation);
@@ -168,16 +128,6 @@ namespace UnityEngine
         public void Translate(float x, float y, float z)
         {
             Translate(new Vector3(x, y, z), Space.Self);
-        }
-
-        public void Translate(float x, float y, float z, Space relativeTo)
-        {
-            Translate(new Vector3(x, y, z), relativeTo);
-        }
-
-        public void Translate(Vector3 translation, Transform relativeTo)
-        {
-            position += relativeTo != null ? relativeTo.TransformDirection(translation) : translation;
         }
 
         public void Rotate(Vector3 eulerAngles)
@@ -203,11 +153,6 @@ namespace UnityEngine
             Rotate(new Vector3(xAngle, yAngle, zAngle), Space.Self);
         }
 
-        public void Rotate(float xAngle, float yAngle, float zAngle, Space relativeTo)
-        {
-            Rotate(new Vector3(xAngle, yAngle, zAngle), relativeTo);
-        }
-
         public void Rotate(Vector3 axis, float angle)
         {
             Rotate(axis, angle, Space.Self);
@@ -219,21 +164,9 @@ namespace UnityEngine
             rotation = Quaternion.AngleAxis(angle, worldAxis) * rotation;
         }
 
-        public void RotateAround(Vector3 point, Vector3 axis, float angle)
-        {
-            Quaternion turn = Quaternion.AngleAxis(angle, axis);
-            position = point + turn * (position - point);
-            rotation = turn * rotation;
-        }
-
         public void LookAt(Transform target)
         {
             LookAt(target.position, Vector3.up);
-        }
-
-        public void LookAt(Transform target, Vector3 worldUp)
-        {
-            LookAt(target.position, worldUp);
         }
 
         public void LookAt(Vector3 worldPosition)
@@ -365,22 +298,9 @@ namespace UnityEngine
             return false;
         }
 
-        public void DetachChildren()
-        {
-            foreach (Transform child in m_Children.ToArray())
-            {
-                child.SetParent(null, true);
-            }
-        }
-
         public void SetAsFirstSibling()
         {
             SetSiblingIndex(0);
-        }
-
-        public void SetAsLastSibling()
-        {
-            SetSiblingIndex(int.MaxValue);
         }
 
         public void SetSiblingIndex(int index)
@@ -392,11 +312,6 @@ namespace UnityEngine
             List<Transform> siblings = m_Parent.m_Children;
             siblings.Remove(this);
             siblings.Insert(Mathf.Clamp(index, 0, siblings.Count), this);
-        }
-
-        public int GetSiblingIndex()
-        {
-            return m_Parent != null ? m_Parent.m_Children.IndexOf(this) : 0;
         }
 
         /// <summary>Walks the children by index, as Unity's enumerator does.</summary>

@@ -151,16 +151,6 @@ namespace UnityEngine
             get { return m_IsDone ? 1f : 0f; }
         }
 
-        public float uploadProgress
-        {
-            get { return m_IsDone ? 1f : 0f; }
-        }
-
-        public int bytesDownloaded
-        {
-            get { return m_IsDone ? m_Bytes.Length : 0; }
-        }
-
         /// <summary>Null when the request succeeded; else the HTTP status or the failure.</summary>
         public string error
         {
@@ -193,33 +183,8 @@ namespace UnityEngine
             m_Cancel.Cancel();
         }
 
-        public static string EscapeURL(string s)
-        {
-            return WebUtility.UrlEncode(s);
-        }
-
-        public static string EscapeURL(string s, Encoding e)
-        {
-            return WebUtility.UrlEncode(s);
-        }
-
-        public static string UnEscapeURL(string s)
-        {
-            return WebUtility.UrlDecode(s);
-        }
-
-        public static string UnEscapeURL(string s, Encoding e)
-        {
-            return WebUtility.UrlDecode(s);
-        }
-
         /// <summary>No cache here: a plain download.</summary>
         public static WWW LoadFromCacheOrDownload(string url, int version)
-        {
-            return new WWW(url);
-        }
-
-        public static WWW LoadFromCacheOrDownload(string url, int version, uint crc)
         {
             return new WWW(url);
         }

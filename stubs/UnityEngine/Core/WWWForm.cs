@@ -28,30 +28,6 @@ namespace UnityEngine
             m_MimeTypes.Add("text/plain; charset=\"" + e.WebName + "\"");
         }
 
-        public void AddField(string fieldName, int i)
-        {
-            AddField(fieldName, i.ToString());
-        }
-
-        public void AddBinaryData(string fieldName, byte[] contents)
-        {
-            AddBinaryData(fieldName, contents, null, null);
-        }
-
-        public void AddBinaryData(string fieldName, byte[] contents, string fileName)
-        {
-            AddBinaryData(fieldName, contents, fileName, null);
-        }
-
-        public void AddBinaryData(string fieldName, byte[] contents, string fileName, string mimeType)
-        {
-            m_ContainsFiles = true;
-            m_Names.Add(fieldName);
-            m_Values.Add(contents);
-            m_FileNames.Add(fileName ?? fieldName + ".dat");
-            m_MimeTypes.Add(mimeType ?? "application/octet-stream");
-        }
-
         public Dictionary<string, string> headers
         {
             get

@@ -27,34 +27,6 @@ namespace UnityEngine
             m_Center = min + m_Extents;
         }
 
-        public void Encapsulate(Vector3 point)
-        {
-            SetMinMax(Vector3.Min(min, point), Vector3.Max(max, point));
-        }
-
-        public void Encapsulate(Bounds bounds)
-        {
-            Encapsulate(bounds.min);
-            Encapsulate(bounds.max);
-        }
-
-        public void Expand(float amount)
-        {
-            m_Extents += new Vector3(amount, amount, amount) * 0.5f;
-        }
-
-        public void Expand(Vector3 amount)
-        {
-            m_Extents += amount * 0.5f;
-        }
-
-        public bool Contains(Vector3 point)
-        {
-            Vector3 lo = min;
-            Vector3 hi = max;
-            return point.x >= lo.x && point.x <= hi.x && point.y >= lo.y && point.y <= hi.y && point.z >= lo.z && point.z <= hi.z;
-        }
-
         public bool Intersects(Bounds bounds)
         {
             Vector3 lo = min;
@@ -62,61 +34,6 @@ namespace UnityEngine
             Vector3 olo = bounds.min;
             Vector3 ohi = bounds.max;
             return lo.x <= ohi.x && hi.x >= olo.x && lo.y <= ohi.y && hi.y >= olo.y && lo.z <= ohi.z && hi.z >= olo.z;
-        }
-
-        public Vector3 ClosestPoint(Vector3 point)
-        {
-            return Vector3.Min(Vector3.Max(point, min), max);
-        }
-
-        public float SqrDistance(Vector3 point)
-        {
-            return (ClosestPoint(point) - point).sqrMagnitude;
-        }
-
-        public bool IntersectRay(Ray ray)
-        {
-            float distance;
-            return IntersectRay(ray, out distance);
-        }
-
-        // Slab test; a ray starting inside the box hits at distance 0.
-        public bool IntersectRay(Ray ray, out float distance)
-        {
-            Vector3 lo = min;
-            Vector3 hi = max;
-            float tMin = 0f;
-            float tMax = float.PositiveInfinity;
-            distance = 0f;
-            for (int i = 0; i < 3; i++)
-            {
-                float o = ray.origin[i];
-                float d = ray.direction[i];
-                if (Math.Abs(d) < 1E-12f)
-                {
-                    if (o < lo[i] || o > hi[i])
-                    {
-                        return false;
-                    }
-                    continue;
-                }
-                float t1 = (lo[i] - o) / d;
-                float t2 = (hi[i] - o) / d;
-                if (t1 > t2)
-                {
-                    float tmp = t1;
-                    t1 = t2;
-                    t2 = tmp;
-                }
-                tMin = Math.Max(tMin, t1);
-                tMax = Math.Min(tMax, t2);
-                if (tMin > tMax)
-                {
-                    return false;
-                }
-            }
-            distance = tMin;
-            return true;
         }
 
         public static bool operator ==(Bounds lhs, Bounds rhs)

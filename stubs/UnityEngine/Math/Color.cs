@@ -40,10 +40,6 @@ namespace UnityEngine
         public static Color grey { get { return new Color(0.5f, 0.5f, 0.5f, 1f); } }
         public static Color clear { get { return new Color(0f, 0f, 0f, 0f); } }
 
-        public float grayscale { get { return 0.299f * r + 0.587f * g + 0.114f * b; } }
-
-        public float maxColorComponent { get { return Mathf.Max(Mathf.Max(r, g), b); } }
-
         public float this[int index]
         {
             get
@@ -166,16 +162,6 @@ namespace UnityEngine
             this.g = g;
             this.b = b;
             this.a = a;
-        }
-
-        public static Color32 Lerp(Color32 a, Color32 b, float t)
-        {
-            t = Mathf.Clamp01(t);
-            return new Color32(
-                (byte)(a.r + (b.r - a.r) * t),
-                (byte)(a.g + (b.g - a.g) * t),
-                (byte)(a.b + (b.b - a.b) * t),
-                (byte)(a.a + (b.a - a.a) * t));
         }
 
         public static implicit operator Color32(Color c)

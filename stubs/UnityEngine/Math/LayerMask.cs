@@ -35,15 +35,6 @@ namespace UnityEngine
             return mask;
         }
 
-        public static string LayerToName(int layer)
-        {
-            if (layer < 0 || layer >= 32)
-            {
-                return string.Empty;
-            }
-            return s_Names[layer] ?? string.Empty;
-        }
-
         public static int NameToLayer(string layerName)
         {
             for (int i = 0; i < 32; i++)

@@ -17,16 +17,11 @@ namespace UnityEngine
         public static float Tan(float f) { return (float)Math.Tan(f); }
         public static float Asin(float f) { return (float)Math.Asin(f); }
         public static float Acos(float f) { return (float)Math.Acos(f); }
-        public static float Atan(float f) { return (float)Math.Atan(f); }
         public static float Atan2(float y, float x) { return (float)Math.Atan2(y, x); }
         public static float Sqrt(float f) { return (float)Math.Sqrt(f); }
         public static float Abs(float f) { return Math.Abs(f); }
         public static int Abs(int value) { return Math.Abs(value); }
         public static float Pow(float f, float p) { return (float)Math.Pow(f, p); }
-        public static float Exp(float power) { return (float)Math.Exp(power); }
-        public static float Log(float f) { return (float)Math.Log(f); }
-        public static float Log(float f, float p) { return (float)Math.Log(f, p); }
-        public static float Log10(float f) { return (float)Math.Log10(f); }
         public static float Ceil(float f) { return (float)Math.Ceiling(f); }
         public static float Floor(float f) { return (float)Math.Floor(f); }
         public static float Round(float f) { return (float)Math.Round(f); }
@@ -39,74 +34,6 @@ namespace UnityEngine
         public static int Min(int a, int b) { return a < b ? a : b; }
         public static float Max(float a, float b) { return a > b ? a : b; }
         public static int Max(int a, int b) { return a > b ? a : b; }
-
-        public static float Min(params float[] values)
-        {
-            if (values.Length == 0)
-            {
-                return 0f;
-            }
-            float m = values[0];
-            for (int i = 1; i < values.Length; i++)
-            {
-                if (values[i] < m)
-                {
-                    m = values[i];
-                }
-            }
-            return m;
-        }
-
-        public static int Min(params int[] values)
-        {
-            if (values.Length == 0)
-            {
-                return 0;
-            }
-            int m = values[0];
-            for (int i = 1; i < values.Length; i++)
-            {
-                if (values[i] < m)
-                {
-                    m = values[i];
-                }
-            }
-            return m;
-        }
-
-        public static float Max(params float[] values)
-        {
-            if (values.Length == 0)
-            {
-                return 0f;
-            }
-            float m = values[0];
-            for (int i = 1; i < values.Length; i++)
-            {
-                if (values[i] > m)
-                {
-                    m = values[i];
-                }
-            }
-            return m;
-        }
-
-        public static int Max(params int[] values)
-        {
-            if (values.Length == 0)
-            {
-                return 0;
-            }
-            int m = values[0];
-            for (int i = 1; i < values.Length; i++)
-            {
-                if (values[i] > m)
-                {
-                    m = values[i];
-                }
-            }
-            return m;
-        }
 
         public static float Clamp(float value, float min, float max)
         {
@@ -131,11 +58,6 @@ namespace UnityEngine
             return Clamp(value, 0f, 1f);
         }
 
-        public static bool Approximately(float a, float b)
-        {
-            return Math.Abs(b - a) < Math.Max(1E-06f * Math.Max(Math.Abs(a), Math.Abs(b)), Epsilon * 8f);
-        }
-
         public static float Lerp(float a, float b, float t)
         {
             return a + (b - a) * Clamp01(t);
@@ -144,47 +66,6 @@ namespace UnityEngine
         public static float LerpUnclamped(float a, float b, float t)
         {
             return a + (b - a) * t;
-        }
-
-        public static float InverseLerp(float a, float b, float value)
-        {
-            return a != b ? Clamp01((value - a) / (b - a)) : 0f;
-        }
-
-        public static float LerpAngle(float a, float b, float t)
-        {
-            float delta = Repeat(b - a, 360f);
-            if (delta > 180f)
-            {
-                delta -= 360f;
-            }
-            return a + delta * Clamp01(t);
-        }
-
-        public static float MoveTowards(float current, float target, float maxDelta)
-        {
-            if (Math.Abs(target - current) <= maxDelta)
-            {
-                return target;
-            }
-            return current + Sign(target - current) * maxDelta;
-        }
-
-        public static float MoveTowardsAngle(float current, float target, float maxDelta)
-        {
-            float delta = DeltaAngle(current, target);
-            if (-maxDelta < delta && delta < maxDelta)
-            {
-                return target;
-            }
-            return MoveTowards(current, current + delta, maxDelta);
-        }
-
-        public static float SmoothStep(float from, float to, float t)
-        {
-            t = Clamp01(t);
-            t = -2f * t * t * t + 3f * t * t;
-            return to * t + from * (1f - t);
         }
 
         public static float Repeat(float t, float length)
@@ -211,11 +92,6 @@ namespace UnityEngine
         public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime)
         {
             return SmoothDamp(current, target, ref currentVelocity, smoothTime, Infinity, Time.deltaTime);
-        }
-
-        public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime, float maxSpeed)
-        {
-            return SmoothDamp(current, target, ref currentVelocity, smoothTime, maxSpeed, Time.deltaTime);
         }
 
         public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime, float maxSpeed, float deltaTime)
@@ -245,11 +121,6 @@ namespace UnityEngine
             return SmoothDampAngle(current, target, ref currentVelocity, smoothTime, Infinity, Time.deltaTime);
         }
 
-        public static float SmoothDampAngle(float current, float target, ref float currentVelocity, float smoothTime, float maxSpeed)
-        {
-            return SmoothDampAngle(current, target, ref currentVelocity, smoothTime, maxSpeed, Time.deltaTime);
-        }
-
         public static float SmoothDampAngle(float current, float target, ref float currentVelocity, float smoothTime, float maxSpeed, float deltaTime)
         {
             target = current + DeltaAngle(current, target);
@@ -259,16 +130,6 @@ namespace UnityEngine
         public static bool IsPowerOfTwo(int value)
         {
             return value > 0 && (value & (value - 1)) == 0;
-        }
-
-        public static int NextPowerOfTwo(int value)
-        {
-            int p = 1;
-            while (p < value)
-            {
-                p <<= 1;
-            }
-            return p;
         }
 
         // Gradient noise on the integer lattice, mapped to about 0..1 as Unity's.

@@ -30,39 +30,6 @@ namespace UnityEngine
             set { this = Euler(value); }
         }
 
-        public Quaternion normalized { get { return Normalize(this); } }
-
-        public void Set(float newX, float newY, float newZ, float newW)
-        {
-            x = newX;
-            y = newY;
-            z = newZ;
-            w = newW;
-        }
-
-        public void SetLookRotation(Vector3 view)
-        {
-            this = LookRotation(view);
-        }
-
-        public void SetLookRotation(Vector3 view, Vector3 up)
-        {
-            this = LookRotation(view, up);
-        }
-
-        public void SetFromToRotation(Vector3 fromDirection, Vector3 toDirection)
-        {
-            this = FromToRotation(fromDirection, toDirection);
-        }
-
-        public void ToAngleAxis(out float angle, out Vector3 axis)
-        {
-            Quaternion q = Normalize(this);
-            angle = 2f * (float)Math.Acos(Mathf.Clamp(q.w, -1f, 1f)) * Mathf.Rad2Deg;
-            float s = (float)Math.Sqrt(Math.Max(0f, 1f - q.w * q.w));
-            axis = s > 0.0001f ? new Vector3(q.x / s, q.y / s, q.z / s) : Vector3.right;
-        }
-
         public static Quaternion Euler(float x, float y, float z)
         {
             float hx = x * Mathf.Deg2Rad * 0.5f;
@@ -228,12 +195,6 @@ namespace UnityEngine
             return a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
         }
 
-        public static float Angle(Quaternion a, Quaternion b)
-        {
-            float dot = Math.Min(Math.Abs(Dot(a, b)), 1f);
-            return dot > 1f - kEpsilon ? 0f : (float)Math.Acos(dot) * 2f * Mathf.Rad2Deg;
-        }
-
         public static Quaternion Slerp(Quaternion a, Quaternion b, float t)
         {
             return SlerpUnclamped(a, b, Mathf.Clamp01(t));
@@ -277,16 +238,6 @@ namespace UnityEngine
                 b = new Quaternion(-b.x, -b.y, -b.z, -b.w);
             }
             return Normalize(new Quaternion(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t, a.w + (b.w - a.w) * t));
-        }
-
-        public static Quaternion RotateTowards(Quaternion from, Quaternion to, float maxDegreesDelta)
-        {
-            float angle = Angle(from, to);
-            if (angle == 0f)
-            {
-                return to;
-            }
-            return SlerpUnclamped(from, to, Math.Min(1f, maxDegreesDelta / angle));
         }
 
         public static Quaternion operator *(Quaternion lhs, Quaternion rhs)

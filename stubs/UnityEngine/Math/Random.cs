@@ -67,15 +67,6 @@ namespace UnityEngine
             return max + 1 + (int)(Next() % (uint)((long)min - max));
         }
 
-        public static Vector3 insideUnitSphere
-        {
-            get
-            {
-                Vector3 v = onUnitSphere;
-                return v * (float)Math.Pow(value, 1.0 / 3.0);
-            }
-        }
-
         public static Vector3 onUnitSphere
         {
             get
@@ -84,16 +75,6 @@ namespace UnityEngine
                 float angle = Range(0f, 2f * Mathf.PI);
                 float r = (float)Math.Sqrt(Math.Max(0f, 1f - z * z));
                 return new Vector3(r * (float)Math.Cos(angle), r * (float)Math.Sin(angle), z);
-            }
-        }
-
-        public static Vector2 insideUnitCircle
-        {
-            get
-            {
-                float angle = Range(0f, 2f * Mathf.PI);
-                float r = (float)Math.Sqrt(value);
-                return new Vector2(r * (float)Math.Cos(angle), r * (float)Math.Sin(angle));
             }
         }
 

@@ -17,11 +17,6 @@ namespace UnityEngine
         public Vector3 origin { get { return m_Origin; } set { m_Origin = value; } }
         public Vector3 direction { get { return m_Direction; } set { m_Direction = value.normalized; } }
 
-        public Vector3 GetPoint(float distance)
-        {
-            return m_Origin + m_Direction * distance;
-        }
-
         public override string ToString()
         {
             return "Origin: " + m_Origin + ", Dir: " + m_Direction;
@@ -47,10 +42,6 @@ namespace UnityEngine
         public Vector3 point { get { return m_Point; } set { m_Point = value; } }
         public Vector3 normal { get { return m_Normal; } set { m_Normal = value; } }
         public float distance { get { return m_Distance; } set { m_Distance = value; } }
-        public Vector3 barycentricCoordinate { get { return Vector3.zero; } set { } }
-        public int triangleIndex { get { return -1; } }
-        public Vector2 textureCoord { get { return Vector2.zero; } }
-        public Vector2 textureCoord2 { get { return Vector2.zero; } }
         public Vector2 lightmapCoord { get { return Vector2.zero; } }
 
         public Transform transform

@@ -33,8 +33,6 @@ namespace UnityEngine
             this = source;
         }
 
-        public static Rect zero { get { return new Rect(0f, 0f, 0f, 0f); } }
-
         public static Rect MinMaxRect(float xmin, float ymin, float xmax, float ymax)
         {
             return new Rect(xmin, ymin, xmax - xmin, ymax - ymin);
@@ -97,14 +95,6 @@ namespace UnityEngine
         {
             get { return m_Height + m_YMin; }
             set { m_Height = value - m_YMin; }
-        }
-
-        public void Set(float x, float y, float width, float height)
-        {
-            m_XMin = x;
-            m_YMin = y;
-            m_Width = width;
-            m_Height = height;
         }
 
         public bool Contains(Vector2 point)

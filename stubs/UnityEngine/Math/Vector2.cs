@@ -42,10 +42,6 @@ namespace UnityEngine
 
         public static Vector2 zero { get { return new Vector2(0f, 0f); } }
         public static Vector2 one { get { return new Vector2(1f, 1f); } }
-        public static Vector2 up { get { return new Vector2(0f, 1f); } }
-        public static Vector2 down { get { return new Vector2(0f, -1f); } }
-        public static Vector2 left { get { return new Vector2(-1f, 0f); } }
-        public static Vector2 right { get { return new Vector2(1f, 0f); } }
 
         public float magnitude { get { return (float)Math.Sqrt(x * x + y * y); } }
         public float sqrMagnitude { get { return x * x + y * y; } }
@@ -60,12 +56,6 @@ namespace UnityEngine
             }
         }
 
-        public void Set(float newX, float newY)
-        {
-            x = newX;
-            y = newY;
-        }
-
         public void Normalize()
         {
             float mag = magnitude;
@@ -77,21 +67,6 @@ namespace UnityEngine
             return (a - b).magnitude;
         }
 
-        public static float Dot(Vector2 lhs, Vector2 rhs)
-        {
-            return lhs.x * rhs.x + lhs.y * rhs.y;
-        }
-
-        public static float Angle(Vector2 from, Vector2 to)
-        {
-            float denominator = (float)Math.Sqrt(from.sqrMagnitude * to.sqrMagnitude);
-            if (denominator < 1E-15f)
-            {
-                return 0f;
-            }
-            return (float)Math.Acos(Mathf.Clamp(Dot(from, to) / denominator, -1f, 1f)) * Mathf.Rad2Deg;
-        }
-
         public static Vector2 Lerp(Vector2 a, Vector2 b, float t)
         {
             return LerpUnclamped(a, b, Mathf.Clamp01(t));
@@ -100,17 +75,6 @@ namespace UnityEngine
         public static Vector2 LerpUnclamped(Vector2 a, Vector2 b, float t)
         {
             return new Vector2(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t);
-        }
-
-        public static Vector2 MoveTowards(Vector2 current, Vector2 target, float maxDistanceDelta)
-        {
-            Vector2 delta = target - current;
-            float dist = delta.magnitude;
-            if (dist <= maxDistanceDelta || dist == 0f)
-            {
-                return target;
-            }
-            return current + delta / dist * maxDistanceDelta;
         }
 
         public static Vector2 ClampMagnitude(Vector2 vector, float maxLength)
@@ -125,16 +89,6 @@ namespace UnityEngine
         public static Vector2 Scale(Vector2 a, Vector2 b)
         {
             return new Vector2(a.x * b.x, a.y * b.y);
-        }
-
-        public static Vector2 Min(Vector2 lhs, Vector2 rhs)
-        {
-            return new Vector2(Mathf.Min(lhs.x, rhs.x), Mathf.Min(lhs.y, rhs.y));
-        }
-
-        public static Vector2 Max(Vector2 lhs, Vector2 rhs)
-        {
-            return new Vector2(Mathf.Max(lhs.x, rhs.x), Mathf.Max(lhs.y, rhs.y));
         }
 
         public static Vector2 operator +(Vector2 a, Vector2 b)

@@ -55,7 +55,6 @@ namespace UnityEngine
         public static Vector3 one { get { return new Vector3(1f, 1f, 1f); } }
         public static Vector3 up { get { return new Vector3(0f, 1f, 0f); } }
         public static Vector3 down { get { return new Vector3(0f, -1f, 0f); } }
-        public static Vector3 left { get { return new Vector3(-1f, 0f, 0f); } }
         public static Vector3 right { get { return new Vector3(1f, 0f, 0f); } }
         public static Vector3 forward { get { return new Vector3(0f, 0f, 1f); } }
         public static Vector3 back { get { return new Vector3(0f, 0f, -1f); } }
@@ -64,23 +63,9 @@ namespace UnityEngine
         public float sqrMagnitude { get { return x * x + y * y + z * z; } }
         public Vector3 normalized { get { return Normalize(this); } }
 
-        public void Set(float newX, float newY, float newZ)
-        {
-            x = newX;
-            y = newY;
-            z = newZ;
-        }
-
         public void Normalize()
         {
             this = Normalize(this);
-        }
-
-        public void Scale(Vector3 scale)
-        {
-            x *= scale.x;
-            y *= scale.y;
-            z *= scale.z;
         }
 
         public static Vector3 Normalize(Vector3 value)
@@ -109,16 +94,6 @@ namespace UnityEngine
             return (a - b).magnitude;
         }
 
-        public static float Magnitude(Vector3 vector)
-        {
-            return vector.magnitude;
-        }
-
-        public static float SqrMagnitude(Vector3 vector)
-        {
-            return vector.sqrMagnitude;
-        }
-
         public static Vector3 Lerp(Vector3 a, Vector3 b, float t)
         {
             return LerpUnclamped(a, b, Mathf.Clamp01(t));
@@ -127,19 +102,6 @@ namespace UnityEngine
         public static Vector3 LerpUnclamped(Vector3 a, Vector3 b, float t)
         {
             return new Vector3(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t);
-        }
-
-        public static Vector3 Slerp(Vector3 a, Vector3 b, float t)
-        {
-            t = Mathf.Clamp01(t);
-            float magA = a.magnitude;
-            float magB = b.magnitude;
-            if (magA < kEpsilon || magB < kEpsilon)
-            {
-                return LerpUnclamped(a, b, t);
-            }
-            Quaternion rot = Quaternion.SlerpUnclamped(Quaternion.identity, Quaternion.FromToRotation(a, b), t);
-            return (rot * (a / magA)) * Mathf.LerpUnclamped(magA, magB, t);
         }
 
         public static Vector3 MoveTowards(Vector3 current, Vector3 target, float maxDistanceDelta)
@@ -153,29 +115,9 @@ namespace UnityEngine
             return current + delta / dist * maxDistanceDelta;
         }
 
-        public static Vector3 RotateTowards(Vector3 current, Vector3 target, float maxRadiansDelta, float maxMagnitudeDelta)
-        {
-            float magCurrent = current.magnitude;
-            float magTarget = target.magnitude;
-            if (magCurrent < kEpsilon || magTarget < kEpsilon)
-            {
-                return MoveTowards(current, target, maxMagnitudeDelta);
-            }
-            float angle = Angle(current, target) * Mathf.Deg2Rad;
-            float t = angle > 0f ? Mathf.Min(1f, maxRadiansDelta / angle) : 1f;
-            Quaternion rot = Quaternion.SlerpUnclamped(Quaternion.identity, Quaternion.FromToRotation(current, target), t);
-            float mag = Mathf.MoveTowards(magCurrent, magTarget, maxMagnitudeDelta);
-            return (rot * (current / magCurrent)) * mag;
-        }
-
         public static Vector3 SmoothDamp(Vector3 current, Vector3 target, ref Vector3 currentVelocity, float smoothTime)
         {
             return SmoothDamp(current, target, ref currentVelocity, smoothTime, float.PositiveInfinity, Time.deltaTime);
-        }
-
-        public static Vector3 SmoothDamp(Vector3 current, Vector3 target, ref Vector3 currentVelocity, float smoothTime, float maxSpeed)
-        {
-            return SmoothDamp(current, target, ref currentVelocity, smoothTime, maxSpeed, Time.deltaTime);
         }
 
         public static Vector3 SmoothDamp(Vector3 current, Vector3 target, ref Vector3 currentVelocity, float smoothTime, float maxSpeed, float deltaTime)
@@ -221,13 +163,6 @@ namespace UnityEngine
             return (float)Math.Acos(dot) * Mathf.Rad2Deg;
         }
 
-        public static float SignedAngle(Vector3 from, Vector3 to, Vector3 axis)
-        {
-            float angle = Angle(from, to);
-            float sign = Mathf.Sign(Dot(axis, Cross(from, to)));
-            return angle * sign;
-        }
-
         public static Vector3 Project(Vector3 vector, Vector3 onNormal)
         {
             float sqrMag = Dot(onNormal, onNormal);
@@ -236,26 +171,6 @@ namespace UnityEngine
                 return zero;
             }
             return onNormal * Dot(vector, onNormal) / sqrMag;
-        }
-
-        public static Vector3 ProjectOnPlane(Vector3 vector, Vector3 planeNormal)
-        {
-            return vector - Project(vector, planeNormal);
-        }
-
-        public static Vector3 Reflect(Vector3 inDirection, Vector3 inNormal)
-        {
-            return -2f * Dot(inNormal, inDirection) * inNormal + inDirection;
-        }
-
-        public static Vector3 Min(Vector3 lhs, Vector3 rhs)
-        {
-            return new Vector3(Mathf.Min(lhs.x, rhs.x), Mathf.Min(lhs.y, rhs.y), Mathf.Min(lhs.z, rhs.z));
-        }
-
-        public static Vector3 Max(Vector3 lhs, Vector3 rhs)
-        {
-            return new Vector3(Mathf.Max(lhs.x, rhs.x), Mathf.Max(lhs.y, rhs.y), Mathf.Max(lhs.z, rhs.z));
         }
 
         public static Vector3 operator +(Vector3 a, Vector3 b)

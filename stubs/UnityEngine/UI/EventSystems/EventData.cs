@@ -29,18 +29,6 @@ namespace UnityEngine.EventSystems
         {
             m_EventSystem = eventSystem;
         }
-
-        public GameObject selectedObject
-        {
-            get { return m_EventSystem != null ? m_EventSystem.currentSelectedGameObject : null; }
-            set
-            {
-                if (m_EventSystem != null)
-                {
-                    m_EventSystem.SetSelectedGameObject(value, this);
-                }
-            }
-        }
     }
 
     public class PointerEventData : BaseEventData
@@ -58,13 +46,9 @@ namespace UnityEngine.EventSystems
             button = InputButton.Left;
         }
 
-        public GameObject pointerPress { get; set; }
-        public GameObject pointerDrag { get; set; }
         public int pointerId { get; set; }
         public Vector2 position { get; set; }
         public Vector2 delta { get; set; }
-        public Vector2 pressPosition { get; set; }
-        public int clickCount { get; set; }
         public bool dragging { get; set; }
         public InputButton button { get; set; }
     }

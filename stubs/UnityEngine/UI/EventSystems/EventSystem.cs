@@ -35,11 +35,6 @@ namespace UnityEngine.EventSystems
             }
         }
 
-        public GameObject currentSelectedGameObject
-        {
-            get { return m_CurrentSelected; }
-        }
-
         public bool alreadySelecting
         {
             get { return m_SelectionGuard; }
@@ -88,11 +83,6 @@ namespace UnityEngine.EventSystems
 
         // Input is a device with no touches and no mouse over anything.
         public bool IsPointerOverGameObject()
-        {
-            return false;
-        }
-
-        public bool IsPointerOverGameObject(int pointerId)
         {
             return false;
         }

@@ -18,16 +18,6 @@ namespace UnityEngine.EventSystems
             return result;
         }
 
-        public static EventFunction<IPointerEnterHandler> pointerEnterHandler
-        {
-            get { return (h, d) => h.OnPointerEnter(ValidateEventData<PointerEventData>(d)); }
-        }
-
-        public static EventFunction<IPointerExitHandler> pointerExitHandler
-        {
-            get { return (h, d) => h.OnPointerExit(ValidateEventData<PointerEventData>(d)); }
-        }
-
         public static EventFunction<IPointerDownHandler> pointerDownHandler
         {
             get { return (h, d) => h.OnPointerDown(ValidateEventData<PointerEventData>(d)); }
@@ -41,11 +31,6 @@ namespace UnityEngine.EventSystems
         public static EventFunction<IPointerClickHandler> pointerClickHandler
         {
             get { return (h, d) => h.OnPointerClick(ValidateEventData<PointerEventData>(d)); }
-        }
-
-        public static EventFunction<IInitializePotentialDragHandler> initializePotentialDrag
-        {
-            get { return (h, d) => h.OnInitializePotentialDrag(ValidateEventData<PointerEventData>(d)); }
         }
 
         public static EventFunction<IBeginDragHandler> beginDragHandler
@@ -63,21 +48,6 @@ namespace UnityEngine.EventSystems
             get { return (h, d) => h.OnEndDrag(ValidateEventData<PointerEventData>(d)); }
         }
 
-        public static EventFunction<IDropHandler> dropHandler
-        {
-            get { return (h, d) => h.OnDrop(ValidateEventData<PointerEventData>(d)); }
-        }
-
-        public static EventFunction<IScrollHandler> scrollHandler
-        {
-            get { return (h, d) => h.OnScroll(ValidateEventData<PointerEventData>(d)); }
-        }
-
-        public static EventFunction<IUpdateSelectedHandler> updateSelectedHandler
-        {
-            get { return (h, d) => h.OnUpdateSelected(d); }
-        }
-
         public static EventFunction<ISelectHandler> selectHandler
         {
             get { return (h, d) => h.OnSelect(d); }
@@ -86,21 +56,6 @@ namespace UnityEngine.EventSystems
         public static EventFunction<IDeselectHandler> deselectHandler
         {
             get { return (h, d) => h.OnDeselect(d); }
-        }
-
-        public static EventFunction<IMoveHandler> moveHandler
-        {
-            get { return (h, d) => h.OnMove(ValidateEventData<AxisEventData>(d)); }
-        }
-
-        public static EventFunction<ISubmitHandler> submitHandler
-        {
-            get { return (h, d) => h.OnSubmit(d); }
-        }
-
-        public static EventFunction<ICancelHandler> cancelHandler
-        {
-            get { return (h, d) => h.OnCancel(d); }
         }
 
         /// <summary>

@@ -56,11 +56,6 @@ namespace UnityEngine.Events
         {
             Calls.Clear();
         }
-
-        public int GetPersistentEventCount()
-        {
-            return 0;
-        }
     }
 
     [Serializable]
@@ -69,11 +64,6 @@ namespace UnityEngine.Events
         public void AddListener(UnityAction call)
         {
             AddCall(call);
-        }
-
-        public void RemoveListener(UnityAction call)
-        {
-            RemoveCall(call);
         }
 
         public void Invoke()
@@ -93,11 +83,6 @@ namespace UnityEngine.Events
             AddCall(call);
         }
 
-        public void RemoveListener(UnityAction<T0> call)
-        {
-            RemoveCall(call);
-        }
-
         public void Invoke(T0 arg0)
         {
             foreach (Delegate call in GetCalls())
@@ -110,16 +95,6 @@ namespace UnityEngine.Events
     [Serializable]
     public abstract class UnityEvent<T0, T1> : UnityEventBase
     {
-        public void AddListener(UnityAction<T0, T1> call)
-        {
-            AddCall(call);
-        }
-
-        public void RemoveListener(UnityAction<T0, T1> call)
-        {
-            RemoveCall(call);
-        }
-
         public void Invoke(T0 arg0, T1 arg1)
         {
             foreach (Delegate call in GetCalls())
@@ -132,16 +107,6 @@ namespace UnityEngine.Events
     [Serializable]
     public abstract class UnityEvent<T0, T1, T2> : UnityEventBase
     {
-        public void AddListener(UnityAction<T0, T1, T2> call)
-        {
-            AddCall(call);
-        }
-
-        public void RemoveListener(UnityAction<T0, T1, T2> call)
-        {
-            RemoveCall(call);
-        }
-
         public void Invoke(T0 arg0, T1 arg1, T2 arg2)
         {
             foreach (Delegate call in GetCalls())

@@ -85,11 +85,6 @@ namespace UnityEngine.UI
             set { m_OnValueChanged = value; }
         }
 
-        public bool isFocused
-        {
-            get { return m_AllowInput; }
-        }
-
         protected override void OnEnable()
         {
             base.OnEnable();

@@ -20,12 +20,6 @@ namespace UnityEngine.UI
             set { m_IgnoreLayout = value; }
         }
 
-        public virtual float preferredWidth
-        {
-            get { return m_PreferredWidth; }
-            set { m_PreferredWidth = value; }
-        }
-
         public virtual float preferredHeight
         {
             get { return m_PreferredHeight; }

@@ -49,12 +49,6 @@ namespace UnityEngine.UI
             set { SetNormalizedPosition(value.x, value.y); }
         }
 
-        public float horizontalNormalizedPosition
-        {
-            get { return m_HorizontalPosition; }
-            set { SetNormalizedPosition(value, m_VerticalPosition); }
-        }
-
         public float verticalNormalizedPosition
         {
             get { return m_VerticalPosition; }

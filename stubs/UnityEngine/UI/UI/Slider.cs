@@ -87,19 +87,6 @@ namespace UnityEngine.UI
             set { Set(value); }
         }
 
-        public float normalizedValue
-        {
-            get
-            {
-                if (Math.Abs(maxValue - minValue) < 1e-6f)
-                {
-                    return 0f;
-                }
-                return Clamp01((value - minValue) / (maxValue - minValue));
-            }
-            set { this.value = minValue + (maxValue - minValue) * Clamp01(value); }
-        }
-
         public SliderEvent onValueChanged
         {
             get { return m_OnValueChanged; }

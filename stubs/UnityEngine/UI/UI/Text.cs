@@ -35,17 +35,5 @@ namespace UnityEngine.UI
             get { return m_FontSize; }
             set { m_FontSize = value; }
         }
-
-        public FontStyle fontStyle
-        {
-            get { return m_FontStyle; }
-            set { m_FontStyle = value; }
-        }
-
-        public TextAnchor alignment
-        {
-            get { return m_Alignment; }
-            set { m_Alignment = value; }
-        }
     }
 }

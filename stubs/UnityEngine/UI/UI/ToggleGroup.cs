@@ -72,23 +72,5 @@ namespace UnityEngine.UI
         {
             return Toggles.Find(x => x.isOn) != null;
         }
-
-        public IEnumerable<Toggle> ActiveToggles()
-        {
-            return Toggles.Where(x => x.isOn);
-        }
-
-        public void SetAllTogglesOff()
-        {
-            bool oldAllowSwitchOff = m_AllowSwitchOff;
-            m_AllowSwitchOff = true;
-
-            foreach (Toggle toggle in Toggles.ToArray())
-            {
-                toggle.isOn = false;
-            }
-
-            m_AllowSwitchOff = oldAllowSwitchOff;
-        }
     }
 }

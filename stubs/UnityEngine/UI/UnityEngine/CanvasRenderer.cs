@@ -9,10 +9,5 @@ namespace UnityEngine
         {
             m_Alpha = alpha;
         }
-
-        public float GetAlpha()
-        {
-            return m_Alpha;
-        }
     }
 }

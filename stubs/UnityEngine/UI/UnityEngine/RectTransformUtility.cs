@@ -24,10 +24,5 @@ namespace UnityEngine
             float y = screenPoint.y - position.y;
             return x >= r.x && x <= r.x + r.width && y >= r.y && y <= r.y + r.height;
         }
-
-        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam)
-        {
-            return RectangleContainsScreenPoint(rect, screenPoint);
-        }
     }
 }
