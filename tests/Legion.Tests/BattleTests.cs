@@ -20,19 +20,9 @@ namespace Legion.Tests
             _program.ResetEngine();
         }
 
-        /// <summary>
-        /// Signs in, enters a Photon room as Photon_MainMenu does (which loads the map), and runs
-        /// frames until the room's data has come and the local player object is up; returns it.
-        /// </summary>
         private NetworkPlayer EnterBattle(out Model model)
         {
-            model = _program.SignIn();
-            Assert.True(EngineLoop.RunUntil(() => PhotonNetwork.insideLobby, 3000));
-            model.LoadMapName = "Map_Dust";
-            PhotonNetwork.CreateRoom("1_r", new RoomOptions { maxPlayers = 10 }, null);
-            Model m = model;
-            Assert.True(EngineLoop.RunUntil(() => Object.FindObjectOfType<NetworkPlayer>() != null && m.QuarkTournament.IsRoomReady, 3000));
-            return Object.FindObjectOfType<NetworkPlayer>();
+            return _program.EnterBattle(out model);
         }
 
         /// <summary>Presses the observer's respawn button and runs frames until the player is alive in the map.</summary>
@@ -43,24 +33,11 @@ namespace Legion.Tests
             Assert.True(EngineLoop.RunUntil(() => !player.IsSpectator && player.MspFps.enabled && player.MspFps.CurrentWeapon != null, 3000));
         }
 
-        /// <summary>
-        /// Another player in the room, standing in for another client: in Photon's and Quark's room,
-        /// with its player object (view ids of its owner) in front of the local player.
-        /// </summary>
+        /// <summary>The enemy, standing in for another client, in front of the local player.</summary>
         private NetworkPlayer AddRemotePlayer(Model model, NetworkPlayer local, float distance)
         {
-            PhotonPlayer other = PhotonNetwork.StandIn.AddPlayer("Enemy");
-            LegionServers.BattleCommands.AddRoomPlayer(_program.Servers.Quark, 2, "Enemy", 1, other.ID);
-            Assert.True(EngineLoop.RunUntil(() => model.QuarkTournament.IsPlayerInQuarkRoom(other.ID), 3000));
-            GameObject prefab = Resources.Load<GameObject>("NetworkFPSPlayer");
-            prefab.SetActive(false);
             Transform eye = local.MspFps.transform;
-            GameObject remote = (GameObject)Object.Instantiate(prefab, eye.position + eye.forward * distance, Quaternion.identity);
-            prefab.SetActive(true);
-            remote.GetComponent<PhotonView>().viewID = other.ID * PhotonNetwork.MAX_VIEW_IDS + 1;
-            remote.SetActive(true);
-            EngineLoop.RunFrames(2);
-            return remote.GetComponent<NetworkPlayer>();
+            return _program.AddRemotePlayer(model, 2, "Enemy", eye.position + eye.forward * distance);
         }
 
         private static InputHandler Input()

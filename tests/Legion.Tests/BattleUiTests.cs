@@ -24,11 +24,8 @@ namespace Legion.Tests
         /// <summary>Signs in and enters a Photon room alone, which loads Map_Dust with Quark's deathmatch room.</summary>
         private Model EnterBattle()
         {
-            Model model = _program.SignIn();
-            Assert.True(EngineLoop.RunUntil(() => PhotonNetwork.insideLobby, 3000));
-            model.LoadMapName = "Map_Dust";
-            PhotonNetwork.CreateRoom("1_r", new RoomOptions { maxPlayers = 10 }, null);
-            Assert.True(EngineLoop.RunUntil(() => Object.FindObjectOfType<NetworkPlayer>() != null && model.QuarkTournament.IsRoomReady, 3000));
+            Model model;
+            _program.EnterBattle(out model);
             return model;
         }
 
@@ -55,20 +52,9 @@ namespace Legion.Tests
             return model;
         }
 
-        /// <summary>Another player in Photon's and Quark's room with its player object (standing in for its client).</summary>
         private NetworkPlayer AddRemotePlayer(Model model, int id, string name, Vector3 position)
         {
-            PhotonPlayer other = PhotonNetwork.StandIn.AddPlayer(name);
-            BattleCommands.AddRoomPlayer(_program.Servers.Quark, id, name, 1, other.ID);
-            Assert.True(EngineLoop.RunUntil(() => model.QuarkTournament.IsPlayerInQuarkRoom(other.ID), 3000));
-            GameObject prefab = Resources.Load<GameObject>("NetworkFPSPlayer");
-            prefab.SetActive(false);
-            GameObject remote = (GameObject)Object.Instantiate(prefab, position, Quaternion.identity);
-            prefab.SetActive(true);
-            remote.GetComponent<PhotonView>().viewID = other.ID * PhotonNetwork.MAX_VIEW_IDS + 1;
-            remote.SetActive(true);
-            EngineLoop.RunFrames(2);
-            return remote.GetComponent<NetworkPlayer>();
+            return _program.AddRemotePlayer(model, id, name, position);
         }
 
         /// <summary>The server's PlayerKill, as another client's RoomKill brings it.</summary>

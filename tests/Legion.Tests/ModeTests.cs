@@ -30,16 +30,9 @@ namespace Legion.Tests
             _program.Servers.Store.UpdateProfile(p => p["kits"][0]["weapons"][2] = weaponId);
         }
 
-        /// <summary>Signs in and enters a Photon room on Map_Dust (a plain deathmatch room), as BattleTests do.</summary>
         private NetworkPlayer EnterBattle(out Model model)
         {
-            model = _program.SignIn();
-            Assert.True(EngineLoop.RunUntil(() => PhotonNetwork.insideLobby, 3000));
-            model.LoadMapName = "Map_Dust";
-            PhotonNetwork.CreateRoom("1_r", new RoomOptions { maxPlayers = 10 }, null);
-            Model m = model;
-            Assert.True(EngineLoop.RunUntil(() => Object.FindObjectOfType<NetworkPlayer>() != null && m.QuarkTournament.IsRoomReady, 3000));
-            return Object.FindObjectOfType<NetworkPlayer>();
+            return _program.EnterBattle(out model);
         }
 
         /// <summary>Signs in and plays a bomb-mode room from the multiplayer panel, on the given team.</summary>
@@ -71,21 +64,11 @@ namespace Legion.Tests
             Assert.True(EngineLoop.RunUntil(() => !player.IsSpectator && player.MspFps.enabled && player.MspFps.CurrentWeapon != null && !player.IsInvincible, 3000));
         }
 
-        /// <summary>Another client's player in the room, in front of the local one (as BattleTests add it).</summary>
+        /// <summary>Another client's player in the room, in front of the local one.</summary>
         private NetworkPlayer AddRemotePlayer(Model model, NetworkPlayer local, float distance)
         {
-            PhotonPlayer other = PhotonNetwork.StandIn.AddPlayer("Enemy");
-            BattleCommands.AddRoomPlayer(_program.Servers.Quark, 2, "Enemy", 1, other.ID);
-            Assert.True(EngineLoop.RunUntil(() => model.QuarkTournament.IsPlayerInQuarkRoom(other.ID), 3000));
-            GameObject prefab = Resources.Load<GameObject>("NetworkFPSPlayer");
-            prefab.SetActive(false);
             Transform eye = local.MspFps.transform;
-            GameObject remote = (GameObject)Object.Instantiate(prefab, eye.position + eye.forward * distance, Quaternion.identity);
-            prefab.SetActive(true);
-            remote.GetComponent<PhotonView>().viewID = other.ID * PhotonNetwork.MAX_VIEW_IDS + 1;
-            remote.SetActive(true);
-            EngineLoop.RunFrames(2);
-            return remote.GetComponent<NetworkPlayer>();
+            return _program.AddRemotePlayer(model, 2, "Enemy", eye.position + eye.forward * distance);
         }
 
         private static void Click(string path)

@@ -19,7 +19,10 @@ namespace Legion.Tests
             Environment.SetEnvironmentVariable("LEGION_DATA_PATH", Path.Combine(Path.GetTempPath(), "LegionTests-" + Guid.NewGuid().ToString("N")));
             Servers = StandInServers.Start(0, 0, null);
             Scenes.ProxyAddress = Servers.ProxyAddress;
+            _storedProfile = Servers.Store.Profile.DeepClone().AsObject();
         }
+
+        private readonly System.Text.Json.Nodes.JsonObject _storedProfile;
 
         /// <summary>A fresh engine (no objects, no prefs, Photon back at its start) with the Player's scenes.</summary>
         public void ResetEngine()
@@ -31,6 +34,13 @@ namespace Legion.Tests
             // Statics that a new run of the program starts without.
             typeof(Authorization).GetField("_authorizedAsGuest", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
             Scenes.RegisterAll();
+            // The servers' stored profile goes back to the data file's, whatever an earlier test changed.
+            Servers.Store.UpdateProfile(p =>
+            {
+                p.Clear();
+                foreach (var field in _storedProfile)
+                    p[field.Key] = field.Value.DeepClone();
+            });
         }
 
         /// <summary>The Model of the scene's LegionCoreHolder, or null.</summary>
@@ -51,6 +61,40 @@ namespace Legion.Tests
             Xunit.Assert.True(EngineLoop.RunUntil(() => CoreModel() != null && CoreModel().IsDataLoadComplete
                 && UnityEngine.Object.FindObjectOfType<MainMenuUiState>().UiState == MainMenuUiState.UserInterfaceState.MainMenu, 3000));
             return CoreModel();
+        }
+
+        /// <summary>
+        /// Signs in and enters a Photon room alone, which loads Map_Dust with Quark's deathmatch room;
+        /// runs frames until the room's data has come and the local player object is up; returns it.
+        /// </summary>
+        public NetworkPlayer EnterBattle(out CaltaTix.Legion.Model model)
+        {
+            model = SignIn();
+            Xunit.Assert.True(EngineLoop.RunUntil(() => PhotonNetwork.insideLobby, 3000));
+            model.LoadMapName = "Map_Dust";
+            PhotonNetwork.CreateRoom("1_r", new RoomOptions { maxPlayers = 10 }, null);
+            CaltaTix.Legion.Model m = model;
+            Xunit.Assert.True(EngineLoop.RunUntil(() => UnityEngine.Object.FindObjectOfType<NetworkPlayer>() != null && m.QuarkTournament.IsRoomReady, 3000));
+            return UnityEngine.Object.FindObjectOfType<NetworkPlayer>();
+        }
+
+        /// <summary>
+        /// Another player in the room, standing in for another client: in Photon's and Quark's room,
+        /// with its player object (view ids of its owner) at the position.
+        /// </summary>
+        public NetworkPlayer AddRemotePlayer(CaltaTix.Legion.Model model, int id, string name, Vector3 position)
+        {
+            PhotonPlayer other = PhotonNetwork.StandIn.AddPlayer(name);
+            BattleCommands.AddRoomPlayer(Servers.Quark, id, name, 1, other.ID);
+            Xunit.Assert.True(EngineLoop.RunUntil(() => model.QuarkTournament.IsPlayerInQuarkRoom(other.ID), 3000));
+            GameObject prefab = Resources.Load<GameObject>("NetworkFPSPlayer");
+            prefab.SetActive(false);
+            GameObject remote = (GameObject)UnityEngine.Object.Instantiate(prefab, position, Quaternion.identity);
+            prefab.SetActive(true);
+            remote.GetComponent<PhotonView>().viewID = other.ID * PhotonNetwork.MAX_VIEW_IDS + 1;
+            remote.SetActive(true);
+            EngineLoop.RunFrames(2);
+            return remote.GetComponent<NetworkPlayer>();
         }
 
         public void Dispose()

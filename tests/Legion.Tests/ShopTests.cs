@@ -12,27 +12,14 @@ using Xunit;
 namespace Legion.Tests
 {
     [Collection("Program")]
-    public class ShopTests : IDisposable
+    public class ShopTests
     {
         private readonly ProgramFixture _program;
-        private readonly JsonObject _storedProfile;
 
         public ShopTests(ProgramFixture program)
         {
             _program = program;
             _program.ResetEngine();
-            _storedProfile = program.Servers.Store.Profile.DeepClone().AsObject();
-        }
-
-        /// <summary>The servers' stored profile goes back to how the test found it.</summary>
-        public void Dispose()
-        {
-            _program.Servers.Store.UpdateProfile(p =>
-            {
-                p.Clear();
-                foreach (var field in _storedProfile)
-                    p[field.Key] = field.Value.DeepClone();
-            });
         }
 
         private static void Open(MainMenuUiState.UserInterfaceState state)

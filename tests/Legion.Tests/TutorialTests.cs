@@ -13,27 +13,14 @@ using Xunit;
 namespace Legion.Tests
 {
     [Collection("Program")]
-    public class TutorialTests : IDisposable
+    public class TutorialTests
     {
         private readonly ProgramFixture _program;
-        private readonly JsonObject _storedProfile;
 
         public TutorialTests(ProgramFixture program)
         {
             _program = program;
             _program.ResetEngine();
-            _storedProfile = program.Servers.Store.Profile.DeepClone().AsObject();
-        }
-
-        /// <summary>The servers' stored profile goes back to how the test found it.</summary>
-        public void Dispose()
-        {
-            _program.Servers.Store.UpdateProfile(p =>
-            {
-                p.Clear();
-                foreach (var field in _storedProfile)
-                    p[field.Key] = field.Value.DeepClone();
-            });
         }
 
         /// <summary>A new player (tutorial step 0) signs in: the menu sends him to the tutorial; returns its player.</summary>
@@ -114,7 +101,8 @@ namespace Legion.Tests
                 EngineLoop.RunFrames(2);
             }
             Assert.True(EngineLoop.RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu", 1000));
-            Assert.Equal(1, ProgramFixture.CoreModel().Profile.TutorialStep);
+            // The server's profile push reaches the Model over the socket.
+            Assert.True(EngineLoop.RunUntil(() => ProgramFixture.CoreModel().Profile.TutorialStep == 1, 300));
             EngineLoop.RunFrames(30);
             Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
         }
