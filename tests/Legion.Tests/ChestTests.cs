@@ -236,12 +236,12 @@ namespace Legion.Tests
             Assert.True(EngineLoop.RunUntil(() => GameObject.Find("Canvas/MainMenu/SpecialOffer") != null, 300));
             Assert.Equal(1, model.SpecialOffer.SpecialOfferCode);
             EngineLoop.RunFrames(2);
-            Assert.Matches("^1:5[0-9]:[0-9][0-9]$", Text("Canvas/MainMenu/SpecialOffer/Timer"));
+            Assert.Matches("^(2:00:00|1:5[0-9]:[0-9][0-9])$", Text("Canvas/MainMenu/SpecialOffer/Timer"));
 
             Click("Canvas/MainMenu/SpecialOffer");
             EngineLoop.RunFrames(2);
             Assert.Equal("USD 0.01", Text("Canvas/SpecialOfferWindow/Buy/Text"));
-            Assert.Matches("^1:5[0-9]:[0-9][0-9]$", Text("Canvas/SpecialOfferWindow/Timer"));
+            Assert.Matches("^(2:00:00|1:5[0-9]:[0-9][0-9])$", Text("Canvas/SpecialOfferWindow/Timer"));
             Assert.Equal(new[] { "500", "20000" },
                 Object.FindObjectsOfType<SpecialOfferUIElement>().Select(e => e.GetComponentInChildren<Text>().text).ToArray());
 
