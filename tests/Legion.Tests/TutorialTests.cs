@@ -90,6 +90,9 @@ namespace Legion.Tests
             Input().SendMessage("SetMovement", new Vector2(-1f, 0f)); // the exit is off to the left
             WaitStage("FinalScreen");
             Assert.True(EngineLoop.RunUntil(() => (int)_program.Servers.Store.Profile["tutorial_step"] == 1, 3000));
+            // The server's profile push reaches the Model over the socket while the boxes are read
+            // (frames run at once here, so the test waits for it as a player's reading would).
+            Assert.True(EngineLoop.RunUntil(() => ProgramFixture.CoreModel().Profile.TutorialStep == 1, 3000));
             Assert.Equal(7, (int)_program.Servers.Store.Profile["progress_marker"]);
             // The boxes: congratulations, then the profile's silver and gold.
             foreach (string box in new[] { "Message", "MessageReward", "MessageReward" })
@@ -101,8 +104,7 @@ namespace Legion.Tests
                 EngineLoop.RunFrames(2);
             }
             Assert.True(EngineLoop.RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu", 1000));
-            // The server's profile push reaches the Model over the socket.
-            Assert.True(EngineLoop.RunUntil(() => ProgramFixture.CoreModel().Profile.TutorialStep == 1, 300));
+            Assert.Equal(1, ProgramFixture.CoreModel().Profile.TutorialStep);
             EngineLoop.RunFrames(30);
             Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
         }
