@@ -37,7 +37,7 @@ namespace LegionPlayer
                 Scenes.RegisterAll();
                 // LEGION_START_SCENE starts another registered scene (e.g. "Balance", the balance tool).
                 EngineLoop.LoadScene(Environment.GetEnvironmentVariable("LEGION_START_SCENE") ?? "Preloader");
-                return new Commands(Console.Out).Run(Console.In);
+                return new Commands(Console.Out, servers).Run(Console.In);
             }
             finally
             {
@@ -54,10 +54,14 @@ namespace LegionPlayer
         public const int IdleFrames = 5;
 
         private readonly TextWriter _out;
+        private readonly StandInServers _servers;
+        private int _opponents;
 
-        public Commands(TextWriter output)
+        /// <summary>The servers are those started in the process, or null when they run elsewhere.</summary>
+        public Commands(TextWriter output, StandInServers servers)
         {
             _out = output;
+            _servers = servers;
         }
 
         /// <summary>Runs until "quit", the end of input or Application.Quit; returns the exit code.</summary>
@@ -102,11 +106,29 @@ namespace LegionPlayer
                     if (target != null && words.Length > 2)
                         Send(target, words[2], words.Length > 3 ? words[3] : null);
                     break;
+                case "opponent":
+                    AddOpponent(words.Length > 1 ? words[1] : "Opponent");
+                    break;
                 default:
                     _out.WriteLine("unknown command: " + words[0]);
                     break;
             }
             return true;
+        }
+
+        /// <summary>Another client's player enters the battle and stands 3 m in front of the spawned local player.</summary>
+        public void AddOpponent(string name)
+        {
+            NetworkPlayer local = UnityEngine.Object.FindObjectsOfType<NetworkPlayer>().FirstOrDefault(p => p.NetworkView.isMine && p.MspFps != null && p.MspFps.enabled);
+            CaltaTix.Legion.LegionCoreHolder holder = UnityEngine.Object.FindObjectOfType<CaltaTix.Legion.LegionCoreHolder>();
+            if (_servers == null || local == null || holder == null)
+            {
+                _out.WriteLine("no opponent: the servers run elsewhere or no local player is in the battle");
+                return;
+            }
+            Transform eye = local.MspFps.transform;
+            if (OpponentClient.Join(_servers.Quark, holder.CoreModel, 1000 + ++_opponents, name, eye.position + eye.forward * 3f) == null)
+                _out.WriteLine("no opponent: Quark's room did not take him");
         }
 
         /// <summary>The open Android dialog is clicked by this path and the text of its button.</summary>

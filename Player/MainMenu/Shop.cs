@@ -188,6 +188,7 @@ namespace LegionPlayer
             offer._nameText = Label("Name", offer.transform);
             offer._discountRedLine = Create("DiscountLine", offer.transform, typeof(RectTransform));
             offer.gameObject.SetActive(false);
+            SocialListen(offer.gameObject, rent, "OnBuy", offer);
             rent._listElementTemplate = offer.gameObject;
             ButtonWithLabel("Close", rentForm.transform, rent.OnClose, out label);
             shop._weaponRentForm = rent;

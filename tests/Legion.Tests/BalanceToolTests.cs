@@ -11,7 +11,7 @@ namespace Legion.Tests
     [Collection("Program")]
     public class BalanceToolTests
     {
-        private readonly Commands _commands = new Commands(TextWriter.Null);
+        private readonly Commands _commands = new Commands(TextWriter.Null, null);
 
         public BalanceToolTests(ProgramFixture program)
         {

@@ -122,6 +122,21 @@ namespace Legion.Tests
         }
 
         [Fact]
+        public void ShootingTheOpponentDownIsAKillInTheLog()
+        {
+            Model model;
+            NetworkPlayer player = EnterBattle(out model);
+            Spawn(player);
+            new Commands(System.IO.TextWriter.Null, _program.Servers).Execute("opponent Bob");
+
+            Input().SendMessage("OnFireDown");
+            Assert.True(EngineLoop.RunUntil(() => model.LocalQuarkPlayer.KillCount == 1, 3000));
+            Input().SendMessage("OnFireUp");
+            Assert.True(EngineLoop.RunUntil(() => GameObject.Find("BattleCanvas/KillLog/Kill(Clone)/Victim") != null, 100));
+            Assert.Equal("Bob", GameObject.Find("BattleCanvas/KillLog/Kill(Clone)/Victim").GetComponent<Text>().text);
+        }
+
+        [Fact]
         public void AKillIsReportedToQuarkAndTheVictimsWeaponCanBePickedUp()
         {
             Model model;

@@ -79,22 +79,14 @@ namespace Legion.Tests
         }
 
         /// <summary>
-        /// Another player in the room, standing in for another client: in Photon's and Quark's room,
-        /// with its player object (view ids of its owner) at the position.
+        /// Another player in the room, standing in for another client (the Player's opponent): in
+        /// Photon's and Quark's room, with its player object at the position.
         /// </summary>
         public NetworkPlayer AddRemotePlayer(CaltaTix.Legion.Model model, int id, string name, Vector3 position)
         {
-            PhotonPlayer other = PhotonNetwork.StandIn.AddPlayer(name);
-            BattleCommands.AddRoomPlayer(Servers.Quark, id, name, 1, other.ID);
-            Xunit.Assert.True(EngineLoop.RunUntil(() => model.QuarkTournament.IsPlayerInQuarkRoom(other.ID), 3000));
-            GameObject prefab = Resources.Load<GameObject>("NetworkFPSPlayer");
-            prefab.SetActive(false);
-            GameObject remote = (GameObject)UnityEngine.Object.Instantiate(prefab, position, Quaternion.identity);
-            prefab.SetActive(true);
-            remote.GetComponent<PhotonView>().viewID = other.ID * PhotonNetwork.MAX_VIEW_IDS + 1;
-            remote.SetActive(true);
-            EngineLoop.RunFrames(2);
-            return remote.GetComponent<NetworkPlayer>();
+            NetworkPlayer remote = OpponentClient.Join(Servers.Quark, model, id, name, position);
+            Xunit.Assert.NotNull(remote);
+            return remote;
         }
 
         public void Dispose()

@@ -78,10 +78,10 @@ namespace Legion.Tests
             return GameObject.Find("Canvas/WeaponShop/Rent/Offers").GetComponentsInChildren<WeaponRentElement>();
         }
 
-        /// <summary>The rent form's row: its button calls WeaponRent.OnBuy with the row.</summary>
+        /// <summary>The rent form's row: a tap on it buys its offer.</summary>
         private static void BuyRentRow(WeaponRentElement row)
         {
-            GameObject.Find("Canvas/WeaponShop/Rent").SendMessage("OnBuy", row);
+            Commands.Click(row.gameObject);
             EngineLoop.RunFrames(3);
         }
 
