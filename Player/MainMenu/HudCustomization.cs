@@ -20,13 +20,14 @@ namespace LegionPlayer
             MainMenuUiState uiState = canvas.GetComponent<MainMenuUiState>();
             Resources.RegisterPrefab(BattleControlsPath, BuildBattleControls);
 
-            // The main panel's settings button (nothing else opens that screen), and the settings
-            // screen's button that opens the editor (its ReturnBack goes back to Settings).
+            // The main panel's settings button (nothing else opens that screen), the settings
+            // screen's button that opens the editor (its ReturnBack goes back to Settings) and its close button.
             Text label;
             ButtonWithLabel("Settings", canvas.Find("MainMenu"),
                 () => uiState.ChangeState(MainMenuUiState.UserInterfaceState.Settings), out label);
             ButtonWithLabel("CustomizationUI", canvas.Find("Settings"),
                 () => uiState.ChangeState(MainMenuUiState.UserInterfaceState.CustomizationUI), out label);
+            ButtonWithLabel("Close", canvas.Find("Settings"), () => uiState.ChangeState(MainMenuUiState.UserInterfaceState.MainMenu), out label);
 
             // The editor spans the screen; the copies of the controls are placed in its screen bounds.
             Transform panel = canvas.Find("CustomizationUI");

@@ -33,7 +33,7 @@ namespace LegionPlayer
             camera.AddComponent<MainMenuCamera>();
 
             BuildShellMainPanel(canvas.Find("MainMenu"), uiState);
-            BuildShellStatistics(canvas.Find("ProfileMenu"));
+            BuildShellStatistics(canvas.Find("ProfileMenu"), uiState);
             BuildShellPremium(canvas.Find("PremiumMenu"));
 
             // The player panel over every screen: its back button asks the open panel to return.
@@ -91,9 +91,11 @@ namespace LegionPlayer
             energy.PlayerFillRectImage = Create("Fill", energy.PlayerEnergySlider.transform, typeof(RectTransform), typeof(Image)).GetComponent<Image>();
         }
 
-        /// <summary>The profile screen: the player's statistics and the nickname field.</summary>
-        private static void BuildShellStatistics(Transform panel)
+        /// <summary>The profile screen: the player's statistics, the nickname field and its close button (it has no ReturnBack).</summary>
+        private static void BuildShellStatistics(Transform panel, MainMenuUiState uiState)
         {
+            Text label;
+            ButtonWithLabel("Close", panel, () => uiState.ChangeState(MainMenuUiState.UserInterfaceState.MainMenu), out label);
             StatisticsPanel statistics = panel.gameObject.AddComponent<StatisticsPanel>();
             foreach (FieldInfo field in typeof(StatisticsPanel).GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))
             {
