@@ -179,7 +179,15 @@ namespace LegionPlayer
                 if (info == null)
                     continue;
                 object[] args = argument == null ? null : new[] { Convert(argument, info.GetParameters()[0].ParameterType) };
-                info.Invoke(component, args);
+                try
+                {
+                    info.Invoke(component, args);
+                }
+                catch (System.Reflection.TargetInvocationException e)
+                {
+                    // Logged, and the program goes on, as with a listener's exception in the engine.
+                    Debug.LogException(e.InnerException);
+                }
                 return;
             }
             _out.WriteLine("no method " + method + " on " + target.name);

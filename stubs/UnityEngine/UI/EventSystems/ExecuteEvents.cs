@@ -86,7 +86,15 @@ namespace UnityEngine.EventSystems
 
             foreach (T handler in handlers)
             {
-                functor(handler, eventData);
+                // A handler's exception is logged and the event goes on, as in the engine.
+                try
+                {
+                    functor(handler, eventData);
+                }
+                catch (System.Exception e)
+                {
+                    Debug.LogException(e);
+                }
             }
             return handlers.Count > 0;
         }
