@@ -1,3 +1,4 @@
+// Stand-in for another client in the battle (the offline Photon stand-in has none): see OpponentClient.
 using CaltaTix.Legion;
 using CaltaTix.Legion.Dom;
 using LegionServers;
