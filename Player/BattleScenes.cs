@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using CaltaTix.Legion;
 using CaltaTix.Legion.Control;
 using CaltaTix.Legion.Gatgets;
@@ -198,8 +197,8 @@ namespace LegionPlayer
             hud.ChatPanel = chat.GetComponent<ChatUiPanel>();
             ChatPlayerListUi players = Create("Players", chat, typeof(RectTransform), typeof(ChatPlayerListUi)).GetComponent<ChatPlayerListUi>();
             hud.ChatPanel._playersWindow = players;
-            SetBattleField(players, "_container", players.transform);
-            SetBattleField(players, "_template", Create("Player", players.transform, typeof(RectTransform), typeof(PlayerChatElement)));
+            SetField(players, "_container", players.transform);
+            SetField(players, "_template", Create("Player", players.transform, typeof(RectTransform), typeof(PlayerChatElement)));
         }
 
         private static SwitchToggle Switch(string name, Transform parent)
@@ -207,11 +206,6 @@ namespace LegionPlayer
             return Create(name, parent, typeof(RectTransform), typeof(Image), typeof(SwitchToggle)).GetComponent<SwitchToggle>();
         }
 
-        /// <summary>Sets a private serialized field, as the scene file would.</summary>
-        private static void SetBattleField(object target, string name, object value)
-        {
-            target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
-        }
 
         /// <summary>
         /// The networked player: the root (NetworkPlayer, PhotonView) with its first-person

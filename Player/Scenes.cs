@@ -58,6 +58,22 @@ namespace LegionPlayer
             return Create(name, parent, typeof(RectTransform), typeof(Text)).GetComponent<Text>();
         }
 
+        /// <summary>Sets a serialized field (private or inherited ones too), as the scene file would.</summary>
+        private static void SetField(this object target, string name, object value)
+        {
+            for (Type type = target.GetType(); type != null; type = type.BaseType)
+            {
+                System.Reflection.FieldInfo field = type.GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public
+                    | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly);
+                if (field != null)
+                {
+                    field.SetValue(target, value);
+                    return;
+                }
+            }
+            throw new MissingFieldException(target.GetType().Name, name);
+        }
+
         private static void BuildPreloader()
         {
             Create("Preloader", null, typeof(LegionPreloader));

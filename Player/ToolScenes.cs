@@ -1,5 +1,4 @@
 using System.Globalization;
-using System.Reflection;
 using CaltaTix.Legion.Lepton;
 using CaltaTix.Legion.Tools;
 using CaltaTix.Legion.UI;
@@ -112,12 +111,6 @@ namespace LegionPlayer
         {
             float value;
             return float.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out value) ? value : previous;
-        }
-
-        /// <summary>Sets a private serialized field, as the scene file would.</summary>
-        private static void SetField(object target, string name, object value)
-        {
-            target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
         }
     }
 }

@@ -46,9 +46,9 @@ namespace LegionPlayer
             GameObject handler = Create("QuarkHandler", null, typeof(QuarkHandlerBehaviour));
             BombModeControllerBehaviour bomb = handler.AddComponent<BombModeControllerBehaviour>();
             bomb.enabled = false;
-            SetBattleField(bomb, "_explosion", Resources.Load<GameObject>("Sfx/BombExplosion"));
-            SetBattleField(bomb, "_explosionLowQuality", Resources.Load<GameObject>("Sfx/BombExplosion"));
-            SetBattleField(bomb, "_explosionLifeTime", 3f);
+            SetField(bomb, "_explosion", Resources.Load<GameObject>("Sfx/BombExplosion"));
+            SetField(bomb, "_explosionLowQuality", Resources.Load<GameObject>("Sfx/BombExplosion"));
+            SetField(bomb, "_explosionLifeTime", 3f);
 
             // A lamp that a blast breaks: its bulb goes out and sparks fly.
             DestructibleProjector lamp = Create("Lamp", null, typeof(DestructibleProjector)).GetComponent<DestructibleProjector>();
@@ -72,14 +72,14 @@ namespace LegionPlayer
 
             Transform popup = Create("Popup", playerPanel, typeof(RectTransform), typeof(PopupMessageBehaviour)).transform;
             GameObject message = Create("Message", popup, typeof(RectTransform));
-            SetBattleField(popup.GetComponent<PopupMessageBehaviour>(), "_panel", message);
-            SetBattleField(popup.GetComponent<PopupMessageBehaviour>(), "_text", Label("Text", message.transform));
-            SetBattleField(hud.PlayerPanel, "_popupMessage", popup.GetComponent<PopupMessageBehaviour>());
-            SetBattleField(hud.PlayerPanel, "_hasBombIcon", Create("BombIcon", playerPanel, typeof(RectTransform), typeof(Image)));
+            SetField(popup.GetComponent<PopupMessageBehaviour>(), "_panel", message);
+            SetField(popup.GetComponent<PopupMessageBehaviour>(), "_text", Label("Text", message.transform));
+            SetField(hud.PlayerPanel, "_popupMessage", popup.GetComponent<PopupMessageBehaviour>());
+            SetField(hud.PlayerPanel, "_hasBombIcon", Create("BombIcon", playerPanel, typeof(RectTransform), typeof(Image)));
             ProgressBarBehaviour progress = Create("Progress", playerPanel, typeof(RectTransform), typeof(ProgressBarBehaviour)).GetComponent<ProgressBarBehaviour>();
             progress.gameObject.SetActive(false);
-            SetBattleField(progress, "_backGroundPanel", progress.GetComponent<RectTransform>());
-            SetBattleField(progress, "_progressPanel", Create("Fill", progress.transform, typeof(RectTransform), typeof(Image)).GetComponent<RectTransform>());
+            SetField(progress, "_backGroundPanel", progress.GetComponent<RectTransform>());
+            SetField(progress, "_progressPanel", Create("Fill", progress.transform, typeof(RectTransform), typeof(Image)).GetComponent<RectTransform>());
             hud.PlayerPanel.GrenadeIcon = Create("GrenadeIcon", playerPanel, typeof(RectTransform), typeof(Image)).GetComponent<Image>();
 
             // The medkit: its button uses the local player's medkit, its overlay counts the cooldown down.
@@ -92,14 +92,14 @@ namespace LegionPlayer
             medkit._reloadText = Label("CooldownSeconds", medkit.transform);
 
             InputHandler input = Object.FindObjectOfType<InputHandler>();
-            SetBattleField(input, "_grenadeButton", ButtonWithLabel("Grenade", canvas, input.OnGrenadeButton, out label).gameObject);
-            SetBattleField(input, "_medkitButton", medkit._MedkitButton.gameObject);
+            SetField(input, "_grenadeButton", ButtonWithLabel("Grenade", canvas, input.OnGrenadeButton, out label).gameObject);
+            SetField(input, "_medkitButton", medkit._MedkitButton.gameObject);
 
             Transform titles = Create("Titles", canvas, typeof(RectTransform), typeof(CanvasTitleController)).transform;
             CanvasTitleController titleController = titles.GetComponent<CanvasTitleController>();
-            SetBattleField(titleController, "_titleTemplate", Label("Title", titles));
-            SetBattleField(titleController, "_bombCarrierIcon", Create("BombCarrier", titles, typeof(RectTransform), typeof(Image)).transform);
-            SetBattleField(titleController, "_bombOnGroundIcon", Create("BombOnGround", titles, typeof(RectTransform), typeof(Image)).transform);
+            SetField(titleController, "_titleTemplate", Label("Title", titles));
+            SetField(titleController, "_bombCarrierIcon", Create("BombCarrier", titles, typeof(RectTransform), typeof(Image)).transform);
+            SetField(titleController, "_bombOnGroundIcon", Create("BombOnGround", titles, typeof(RectTransform), typeof(Image)).transform);
         }
 
         private static void UseMedkit()
@@ -192,11 +192,11 @@ namespace LegionPlayer
             GameObject c4Hands = Hands("C4Hands", arms, null, "throw_trigger", "Throw", "OnThrow", "explosion_trigger", "Explosion", "OnClickButton");
             c4Hands.AddComponent<GrenadeThrowBehaviour>();
             c4Hands.AddComponent<DetonateBehaviour>();
-            SetBattleField(fps, "_grenadeHands", grenadeHands);
-            SetBattleField(fps, "_c4Hands", c4Hands);
-            SetBattleField(fps, "_injectorHands", Hands("InjectorHands", arms, "Inject"));
-            SetBattleField(fps, "_plantBombHands", Hands("PlantBombHands", arms, null));
-            SetBattleField(fps, "_diffuseBombHands", Hands("DiffuseBombHands", arms, null));
+            SetField(fps, "_grenadeHands", grenadeHands);
+            SetField(fps, "_c4Hands", c4Hands);
+            SetField(fps, "_injectorHands", Hands("InjectorHands", arms, "Inject"));
+            SetField(fps, "_plantBombHands", Hands("PlantBombHands", arms, null));
+            SetField(fps, "_diffuseBombHands", Hands("DiffuseBombHands", arms, null));
 
             // The throwable's model is held in the grenade hands; C4 is laid at the feet, half a metre ahead.
             GrenadeHandSpawner spawner = fps.gameObject.AddComponent<GrenadeHandSpawner>();

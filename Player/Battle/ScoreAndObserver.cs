@@ -71,7 +71,7 @@ namespace LegionPlayer
 
             GameObject notice = Create("Notice", log.transform, typeof(RectTransform), typeof(TextLogElementUI));
             notice.SetActive(false);
-            SetBattleField(notice.GetComponent<TextLogElementUI>(), "_text", Label("Text", notice.transform));
+            SetField(notice.GetComponent<TextLogElementUI>(), "_text", Label("Text", notice.transform));
             logUi.defaultTextListElement = notice;
             return log.GetComponent<RectTransform>();
         }
@@ -85,21 +85,21 @@ namespace LegionPlayer
             scores._gameFragsField = Label("Frags", panel);
 
             Transform tdm = Create("TeamDeathMatch", panel, typeof(RectTransform)).transform;
-            SetBattleField(scores, "_tdmPanel", tdm.gameObject);
-            SetBattleField(scores, "_tdmTeam1Score", Label("Team1Score", tdm));
-            SetBattleField(scores, "_tdmTeam2Score", Label("Team2Score", tdm));
+            SetField(scores, "_tdmPanel", tdm.gameObject);
+            SetField(scores, "_tdmTeam1Score", Label("Team1Score", tdm));
+            SetField(scores, "_tdmTeam2Score", Label("Team2Score", tdm));
 
             Transform squad = Create("TeamSquad", panel, typeof(RectTransform)).transform;
-            SetBattleField(scores, "_teamSquadPanel", squad.gameObject);
-            SetBattleField(scores, "_team1Score", Label("Team1Score", squad));
-            SetBattleField(scores, "_team2Score", Label("Team2Score", squad));
-            SetBattleField(scores, "_team1IconPlayerTemplate", PlayerIcon("Team1Icons", squad));
-            SetBattleField(scores, "_team2IconPlayerTemplate", PlayerIcon("Team2Icons", squad));
+            SetField(scores, "_teamSquadPanel", squad.gameObject);
+            SetField(scores, "_team1Score", Label("Team1Score", squad));
+            SetField(scores, "_team2Score", Label("Team2Score", squad));
+            SetField(scores, "_team1IconPlayerTemplate", PlayerIcon("Team1Icons", squad));
+            SetField(scores, "_team2IconPlayerTemplate", PlayerIcon("Team2Icons", squad));
 
             Transform bomb = Create("Bomb", panel, typeof(RectTransform)).transform;
-            SetBattleField(scores, "_bombPanel", bomb.gameObject);
-            SetBattleField(scores, "_bombTeam1Image", Create("Team1", bomb, typeof(RectTransform), typeof(Image)));
-            SetBattleField(scores, "_bombTeam2Image", Create("Team2", bomb, typeof(RectTransform), typeof(Image)));
+            SetField(scores, "_bombPanel", bomb.gameObject);
+            SetField(scores, "_bombTeam1Image", Create("Team1", bomb, typeof(RectTransform), typeof(Image)));
+            SetField(scores, "_bombTeam2Image", Create("Team2", bomb, typeof(RectTransform), typeof(Image)));
 
             Text label;
             ButtonWithLabel("Scores", panel, scores.EnableDisableScorePanel, out label);
@@ -189,9 +189,9 @@ namespace LegionPlayer
         private static void BuildObserverPanel(ObserverUiBehaviour observer, RectTransform killLog)
         {
             Transform panel = observer.transform;
-            SetBattleField(observer, "_killLogUI", killLog);
+            SetField(observer, "_killLogUI", killLog);
             Text label;
-            SetBattleField(observer, "_changeTeamButton", ButtonWithLabel("ChangeTeam", panel, observer.ChangeTeamOpenWindow, out label));
+            SetField(observer, "_changeTeamButton", ButtonWithLabel("ChangeTeam", panel, observer.ChangeTeamOpenWindow, out label));
             ButtonWithLabel("NextPlayer", panel, observer.CallNextObserverPlayer, out label);
             ButtonWithLabel("NextCamera", panel, observer.CallNextObserveCamera, out label);
             ButtonWithLabel("PrevCamera", panel, observer.CallPrevObserveCamera, out label);

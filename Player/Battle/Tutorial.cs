@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Reflection;
 using CaltaTix.Legion;
 using CaltaTix.Legion.Control;
 using CaltaTix.Legion.Tutorial;
@@ -48,7 +47,7 @@ namespace LegionPlayer
             controls.UIButtonDown = Create("Touch", controls.transform, typeof(RectTransform), typeof(Image), typeof(UIButtonDown)).GetComponent<UIButtonDown>();
             LookatTargetUI lookUi = Create("LookatTarget", overlay, typeof(RectTransform), typeof(LookatTargetUI)).GetComponent<LookatTargetUI>();
             lookUi.InterfaceType = TutorialUI.UITutorialType.LookatTarget;
-            SetTutorialField(lookUi, "_targetsText", Label("Targets", lookUi.transform));
+            SetField(lookUi, "_targetsText", Label("Targets", lookUi.transform));
             foreach (TutorialUIBase ui in overlay.GetComponentsInChildren<TutorialUIBase>(true))
                 ui.gameObject.SetActive(false);
 
@@ -70,7 +69,7 @@ namespace LegionPlayer
             kill.TargetList = new List<TutorialTarget>(shootTargets);
             TutorialStage<ReloadWeapon>(stages, "ReloadWeapon", TutorialUI.UITutorialType.None, true, false);
             ZoomWeapon zoom = TutorialStage<ZoomWeapon>(stages, "ZoomWeapon", TutorialUI.UITutorialType.None, true, true);
-            SetTutorialField(zoom, "_zoomState", true);
+            SetField(zoom, "_zoomState", true);
             TutorialStage<ChangeWeapon>(stages, "ChangeWeapon", TutorialUI.UITutorialType.None, true, true);
             TutorialStage<TriggerStage>(stages, "GoToExit", TutorialUI.UITutorialType.None, true, true).Triggers = new[] { exit };
             FinalScreen final = TutorialStage<FinalScreen>(stages, "FinalScreen", TutorialUI.UITutorialType.None, false, false);
@@ -85,7 +84,7 @@ namespace LegionPlayer
             // The last stage's completion ends the tutorial (reported to Quark) before its rewards show.
             var completed = new UnityEngine.Events.UnityEvent();
             completed.AddListener(tutorial.OnTutorialEnd);
-            SetTutorialField(final, "OnStageCompleted", completed);
+            SetField(final, "OnStageCompleted", completed);
         }
 
         /// <summary>
@@ -100,9 +99,9 @@ namespace LegionPlayer
             var settings = new ControlSettings();
             settings.CanFire = settings.CanReloadWeapon = settings.CanZoomAiming = settings.CanThrowGrenade = shooting;
             settings.CanChangeWeapon = switching;
-            SetTutorialField(stage, "_step", stages.Count);
-            SetTutorialField(stage, "_controlSettings", settings);
-            SetTutorialField(stage, "ShowInterface", ui);
+            SetField(stage, "_step", stages.Count);
+            SetField(stage, "_controlSettings", settings);
+            SetField(stage, "ShowInterface", ui);
             return stage;
         }
 
@@ -115,7 +114,7 @@ namespace LegionPlayer
         {
             GameObject root = Create(name, null, typeof(Animator), typeof(TargetAnimationController));
             root.transform.position = position - new Vector3(0f, 1f, 0f);
-            SetTutorialField(root.GetComponent<TargetAnimationController>(), "_animatorDeath", root.GetComponent<Animator>());
+            SetField(root.GetComponent<TargetAnimationController>(), "_animatorDeath", root.GetComponent<Animator>());
             Transform stand = Create("Stand", root.transform).transform;
             GameObject target = Create("Target", stand, typeof(BoxCollider), typeof(Animator), typeof(TargetibleObject), typeof(TutorialTarget));
             target.tag = "EnemyTarget";
@@ -161,20 +160,6 @@ namespace LegionPlayer
             mspFps.FallImpactSounds = new List<AudioClip> { Resources.Load<AudioClip>("Sounds/FallImpact") };
             mspFps.JumpSound = new List<AudioClip> { Resources.Load<AudioClip>("Sounds/Jump") };
             return root;
-        }
-
-        /// <summary>Sets a private or protected serialized field, as the scene file would.</summary>
-        private static void SetTutorialField(object target, string name, object value)
-        {
-            for (System.Type type = target.GetType(); type != null; type = type.BaseType)
-            {
-                FieldInfo field = type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
-                if (field != null)
-                {
-                    field.SetValue(target, value);
-                    return;
-                }
-            }
         }
     }
 }

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using CaltaTix.Legion.Dom;
 using CaltaTix.Legion.UI;
 using UnityEngine;
@@ -62,11 +61,11 @@ namespace LegionPlayer
             GameObject ads = Create("Ads", null, typeof(AdsMediationBehaviour), typeof(AdsMediationDelayTimer));
             GameObject unityAds = Create("UnityAds", ads.transform);
             UnityAdsPartnership unity = unityAds.AddComponent<UnityAdsPartnership>();
-            SetChestField(unity, "_androidGameId", "1000000");
-            SetChestField(unity, "_defaultZoneId", "video");
-            SetChestField(unity, "_rewardedZoneId", "rewardedVideo");
+            SetField(unity, "_androidGameId", "1000000");
+            SetField(unity, "_defaultZoneId", "video");
+            SetField(unity, "_rewardedZoneId", "rewardedVideo");
             AdColonyPartnership colony = Create("AdColony", ads.transform).AddComponent<AdColonyPartnership>();
-            SetChestField(colony, "_androidGameId", "app-standin");
+            SetField(colony, "_androidGameId", "app-standin");
             var zone = new AdColonyVideoZone();
             zone.zoneName = "video";
             zone.zoneId = "vz-standin";
@@ -94,7 +93,7 @@ namespace LegionPlayer
                 tabs[i].Page = Create(PremiumTabs[i].Replace("Tab", "Page"), panel, typeof(RectTransform));
                 tabs[i].Page.SetActive(false);
             }
-            SetChestField(panel.gameObject.AddComponent<TabPanel>(), "_tabs", tabs);
+            SetField(panel.gameObject.AddComponent<TabPanel>(), "_tabs", tabs);
 
             BuildInappShop(tabs[0].Page.transform, templates);
             BuildChestShop(tabs[3].Page.transform, templates);
@@ -151,14 +150,14 @@ namespace LegionPlayer
             GameObject row = Create("ChestOffer", templates, typeof(RectTransform), typeof(Image), typeof(ChestShopElementUI));
             ChestShopElementUI element = row.GetComponent<ChestShopElementUI>();
             Text soft, gold, label;
-            SetChestField(element, "_nameText", Label("Name", row.transform));
-            SetChestField(element, "_icon", Create("Icon", row.transform, typeof(RectTransform), typeof(Image)).GetComponent<Image>());
-            SetChestField(element, "_softGroup", TextGroup("Soft", row.transform, out soft));
-            SetChestField(element, "_goldGroup", TextGroup("Gold", row.transform, out gold));
-            SetChestField(element, "_softText", soft);
-            SetChestField(element, "_goldText", gold);
+            SetField(element, "_nameText", Label("Name", row.transform));
+            SetField(element, "_icon", Create("Icon", row.transform, typeof(RectTransform), typeof(Image)).GetComponent<Image>());
+            SetField(element, "_softGroup", TextGroup("Soft", row.transform, out soft));
+            SetField(element, "_goldGroup", TextGroup("Gold", row.transform, out gold));
+            SetField(element, "_softText", soft);
+            SetField(element, "_goldText", gold);
             ButtonWithLabel("Buy", row.transform, element.OnChestOpen, out label);
-            SetChestField(shop, "_chestItemTemplate", element);
+            SetField(shop, "_chestItemTemplate", element);
 
             AdsChestBehaviour adsChest = Create("AdsChest", page, typeof(RectTransform), typeof(AdsChestBehaviour)).GetComponent<AdsChestBehaviour>();
             ButtonWithLabel("Play", adsChest.transform, adsChest.OnButtonPlayEvent, out label);
@@ -238,21 +237,21 @@ namespace LegionPlayer
         {
             GameObject windowObject = Create("SpecialOfferWindow", canvas, typeof(RectTransform), typeof(SpecialOfferUI));
             SpecialOfferUI window = windowObject.GetComponent<SpecialOfferUI>();
-            SetChestField(window, "_messageText", Label("Message", windowObject.transform));
+            SetField(window, "_messageText", Label("Message", windowObject.transform));
             Text accept, label;
             ButtonWithLabel("Buy", windowObject.transform, window.OnClick, out accept);
-            SetChestField(window, "_acceptButtonText", accept);
+            SetField(window, "_acceptButtonText", accept);
             ButtonWithLabel("Close", windowObject.transform, window.OnCloseClick, out label);
-            SetChestField(window, "_timerText", Label("Timer", windowObject.transform));
-            SetChestField(window, "_previousPriceText", Label("OldPrice", windowObject.transform));
-            SetChestField(window, "_discountPercentText", Label("Discount", windowObject.transform));
-            SetChestField(window, "_offerListContainer", Create("Rewards", windowObject.transform, typeof(RectTransform)));
+            SetField(window, "_timerText", Label("Timer", windowObject.transform));
+            SetField(window, "_previousPriceText", Label("OldPrice", windowObject.transform));
+            SetField(window, "_discountPercentText", Label("Discount", windowObject.transform));
+            SetField(window, "_offerListContainer", Create("Rewards", windowObject.transform, typeof(RectTransform)));
             GameObject reward = Create("Reward", templates, typeof(RectTransform), typeof(SpecialOfferUIElement));
             SpecialOfferUIElement element = reward.GetComponent<SpecialOfferUIElement>();
-            SetChestField(element, "_label", Label("Label", reward.transform));
-            SetChestField(element, "_largeImage", Create("Image", reward.transform, typeof(RectTransform), typeof(Image)).GetComponent<Image>());
-            SetChestField(element, "_smallIcon", Create("Icon", reward.transform, typeof(RectTransform), typeof(Image)).GetComponent<Image>());
-            SetChestField(window, "_offerElementTemplate", reward);
+            SetField(element, "_label", Label("Label", reward.transform));
+            SetField(element, "_largeImage", Create("Image", reward.transform, typeof(RectTransform), typeof(Image)).GetComponent<Image>());
+            SetField(element, "_smallIcon", Create("Icon", reward.transform, typeof(RectTransform), typeof(Image)).GetComponent<Image>());
+            SetField(window, "_offerElementTemplate", reward);
             windowObject.SetActive(false);
 
             GameObject widgetObject = Create("SpecialOffer", mainPanel, typeof(RectTransform), typeof(Image), typeof(Button), typeof(SpecialOfferWidgetUI));
@@ -270,16 +269,6 @@ namespace LegionPlayer
             RectTransform group = Create(name, parent, typeof(RectTransform)).GetComponent<RectTransform>();
             text = Label("Value", group);
             return group;
-        }
-
-        /// <summary>Sets a private serialized field, as the scene file would.</summary>
-        private static void SetChestField(object target, string name, object value)
-        {
-            Type type = target.GetType();
-            FieldInfo field = null;
-            for (; field == null && type != null; type = type.BaseType)
-                field = type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
-            field.SetValue(target, value);
         }
     }
 }

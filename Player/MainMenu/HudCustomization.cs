@@ -40,18 +40,18 @@ namespace LegionPlayer
             Text title = Label("Text", Create("Title", template.transform, typeof(RectTransform)).transform);
             ScaleBar scaleBar = Create("ScaleBar", template.transform, typeof(RectTransform), typeof(ScaleBar)).GetComponent<ScaleBar>();
             ((RectTransform)scaleBar.transform).anchoredPosition = new Vector2(0f, 100f);
-            SetHudField(scaleBar, "_slider", Create("Slider", scaleBar.transform, typeof(RectTransform), typeof(Slider)).GetComponent<Slider>());
-            SetHudField(scaleBar, "_text", Label("Text", scaleBar.transform));
-            SetHudField(template, "_text", title);
-            SetHudField(template, "_scaleBar", scaleBar);
-            SetHudField(template, "_colors", TemplateColors());
+            SetField(scaleBar, "_slider", Create("Slider", scaleBar.transform, typeof(RectTransform), typeof(Slider)).GetComponent<Slider>());
+            SetField(scaleBar, "_text", Label("Text", scaleBar.transform));
+            SetField(template, "_text", title);
+            SetField(template, "_scaleBar", scaleBar);
+            SetField(template, "_colors", TemplateColors());
             // The slider's persistent listener (UITemplate.OnScaleChange on each copy) is the Player's to call: `send`.
 
             CustomizeUIController controller = panel.gameObject.AddComponent<CustomizeUIController>();
-            SetHudField(controller, "_uiBattlePrefab", Resources.Load<GameObject>(BattleControlsPath));
-            SetHudField(controller, "_screenBounds", bounds);
-            SetHudField(controller, "_template", template);
-            SetHudField(controller, "_greenBackground", green);
+            SetField(controller, "_uiBattlePrefab", Resources.Load<GameObject>(BattleControlsPath));
+            SetField(controller, "_screenBounds", bounds);
+            SetField(controller, "_template", template);
+            SetField(controller, "_greenBackground", green);
             ButtonWithLabel("Reset", panel, controller.ResetUI, out label);
         }
 
@@ -119,12 +119,6 @@ namespace LegionPlayer
                 colors.SetValue(color, i);
             }
             return colors;
-        }
-
-        /// <summary>Sets a private serialized field, as the scene file would.</summary>
-        private static void SetHudField(object target, string name, object value)
-        {
-            target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
         }
     }
 }

@@ -78,7 +78,7 @@ namespace LegionPlayer
             main.ShopButton = ButtonWithLabel("Shop", panel, () => uiState.ChangeState(MainMenuUiState.UserInterfaceState.WeaponShop), out label);
             ButtonWithLabel("Profile", panel, () => uiState.ChangeState(MainMenuUiState.UserInterfaceState.Statistics), out label);
             ButtonWithLabel("Premium", panel, () => uiState.ChangeState(MainMenuUiState.UserInterfaceState.PremiumMenu), out label);
-            SetShellField(main, "_clansObject", Create("Clans", panel, typeof(RectTransform)));
+            SetField(main, "_clansObject", Create("Clans", panel, typeof(RectTransform)));
 
             MainMenuUiGoldLabel gold = Create("Gold", panel, typeof(RectTransform), typeof(MainMenuUiGoldLabel)).GetComponent<MainMenuUiGoldLabel>();
             gold._bonusText = Label("Bonus", gold.transform);
@@ -127,12 +127,6 @@ namespace LegionPlayer
             premium.ActivatedPanel = Create("Activated", root.transform, typeof(RectTransform));
             premium.ExpiryTime = Label("ExpiryTime", premium.ActivatedPanel.transform);
             premium.NoActivatedPanel = Create("NotActivated", root.transform, typeof(RectTransform));
-        }
-
-        /// <summary>Sets a private serialized field, as the scene file would.</summary>
-        private static void SetShellField(object target, string name, object value)
-        {
-            target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
         }
     }
 }

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using CaltaTix.Legion;
 using CaltaTix.Legion.Dom;
 using CaltaTix.Legion.Gatgets;
@@ -252,10 +251,10 @@ namespace LegionPlayer
             Text label;
             slot._addButton = ButtonWithLabel("Add", go.transform, slot.OnCallBuyAdditional, out label).gameObject;
             label.text = "+";
-            ShopField(slot, "_slot", slotType);
-            ShopField(slot, "_timeLeft", Label("TimeLeft", go.transform));
-            ShopField(slot, "_amountItems", Label("Amount", go.transform));
-            ShopField(slot, "_emptySlotName", "EmptySlot");
+            SetField(slot, "_slot", slotType);
+            SetField(slot, "_timeLeft", Label("TimeLeft", go.transform));
+            SetField(slot, "_amountItems", Label("Amount", go.transform));
+            SetField(slot, "_emptySlotName", "EmptySlot");
             slot._gadgetSlots = new List<MainMenuUiGadgetSlot>();
             return slot;
         }
@@ -280,12 +279,12 @@ namespace LegionPlayer
 
             GameObject packs = Create("ItemPacks", panel, typeof(RectTransform), typeof(MainMenuUiShopBehaviour));
             GameObject pack = Create("Pack", packs.transform, typeof(RectTransform), typeof(Image), typeof(ItemPackElementUi));
-            ShopField(pack.GetComponent<ItemPackElementUi>(), "_titleText", Label("Title", pack.transform));
-            ShopField(pack.GetComponent<ItemPackElementUi>(), "_costText", Label("Cost", pack.transform));
+            SetField(pack.GetComponent<ItemPackElementUi>(), "_titleText", Label("Title", pack.transform));
+            SetField(pack.GetComponent<ItemPackElementUi>(), "_costText", Label("Cost", pack.transform));
             pack.SetActive(false);
             MainMenuUiItemPacks itemPacks = packs.AddComponent<MainMenuUiItemPacks>();
-            ShopField(itemPacks, "_template", pack);
-            ShopField(itemPacks, "_container", Create("List", packs.transform, typeof(RectTransform)).transform);
+            SetField(itemPacks, "_template", pack);
+            SetField(itemPacks, "_container", Create("List", packs.transform, typeof(RectTransform)).transform);
         }
 
         /// <summary>
@@ -297,7 +296,7 @@ namespace LegionPlayer
         private static void BuildMenuTutorial(Transform canvas)
         {
             GameObject promptObject = Create("TutorialPrompt", canvas, typeof(RectTransform), typeof(Prompt));
-            ShopField(promptObject.GetComponent<Prompt>(), "_text", Label("Text", promptObject.transform));
+            SetField(promptObject.GetComponent<Prompt>(), "_text", Label("Text", promptObject.transform));
             promptObject.SetActive(false);
 
             Func<string, GameObject> panel = id => canvas.Find(id).gameObject;
@@ -322,8 +321,8 @@ namespace LegionPlayer
                 Step("TutorialDone", panel("PremiumMenu"), menu, panel("PremiumMenu"), PromptPosition.Center)
             };
             GameObject tutorial = Create("MenuTutorial", canvas, typeof(RectTransform), typeof(MenuTutorial));
-            ShopField(tutorial.GetComponent<MenuTutorial>(), "_tutorialStepData", steps);
-            ShopField(tutorial.GetComponent<MenuTutorial>(), "_prompt", promptObject.GetComponent<Prompt>());
+            SetField(tutorial.GetComponent<MenuTutorial>(), "_tutorialStepData", steps);
+            SetField(tutorial.GetComponent<MenuTutorial>(), "_prompt", promptObject.GetComponent<Prompt>());
         }
 
         private static TutorialStepData Step(string prompt, GameObject sync, GameObject enable, GameObject point, PromptPosition position)
@@ -351,18 +350,18 @@ namespace LegionPlayer
             view.GetComponent<ScrollRect>().content = content.GetComponent<RectTransform>();
             GameObject row = Create("Item", content.transform, typeof(RectTransform), typeof(Image), typeof(Button), typeof(T));
             T item = row.GetComponent<T>();
-            ShopField(item, "_background", row.GetComponent<Image>());
-            ShopField(item, "_icon", Create("Icon", row.transform, typeof(RectTransform), typeof(Image)).GetComponent<Image>());
-            ShopField(item, "_text", Label("Name", row.transform));
-            ShopField(item, "_lock", Create("Lock", row.transform, typeof(RectTransform), typeof(Image)).GetComponent<Image>());
+            SetField(item, "_background", row.GetComponent<Image>());
+            SetField(item, "_icon", Create("Icon", row.transform, typeof(RectTransform), typeof(Image)).GetComponent<Image>());
+            SetField(item, "_text", Label("Name", row.transform));
+            SetField(item, "_lock", Create("Lock", row.transform, typeof(RectTransform), typeof(Image)).GetComponent<Image>());
             GameObject discount = Create("Discount", row.transform, typeof(RectTransform));
-            ShopField(item, "_discountRoot", discount.transform);
-            ShopField(item, "_discountText", Label("Text", discount.transform));
-            ShopField(item, "_equipedMark", Create("Equipped", row.transform, typeof(RectTransform)));
+            SetField(item, "_discountRoot", discount.transform);
+            SetField(item, "_discountText", Label("Text", discount.transform));
+            SetField(item, "_equipedMark", Create("Equipped", row.transform, typeof(RectTransform)));
             row.SetActive(false);
-            ShopField(list, "_scrollViewItem", item);
-            ShopField(list, "_scrollView", content);
-            ShopField(list, "_scrollRect", view.GetComponent<ScrollRect>());
+            SetField(list, "_scrollViewItem", item);
+            SetField(list, "_scrollView", content);
+            SetField(list, "_scrollRect", view.GetComponent<ScrollRect>());
             return item;
         }
 
@@ -377,24 +376,9 @@ namespace LegionPlayer
                 slider.fillRect = Create("Fill", slider.transform, typeof(RectTransform), typeof(Image)).GetComponent<RectTransform>();
                 sliders.Add(slider);
             }
-            ShopField(group, "_sliders", sliders);
-            ShopField(group, "_valueText", Label("Value", group.transform));
+            SetField(group, "_sliders", sliders);
+            SetField(group, "_valueText", Label("Value", group.transform));
             return group;
-        }
-
-        /// <summary>Sets a serialized field (private ones too) as the scene file would.</summary>
-        private static void ShopField(object target, string name, object value)
-        {
-            for (Type type = target.GetType(); type != null; type = type.BaseType)
-            {
-                FieldInfo field = type.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-                if (field != null)
-                {
-                    field.SetValue(target, value);
-                    return;
-                }
-            }
-            throw new MissingFieldException(target.GetType().Name, name);
         }
     }
 }

@@ -26,7 +26,7 @@ namespace LegionPlayer
         {
             Create("ClanManager", canvas, typeof(ClanManager));
             ChatUi clanChat = BuildClans(canvas.Find("Clans"));
-            Create("ChatListener", canvas, typeof(ChatListener)).GetComponent<ChatListener>().SetSocial("_chatPanel", clanChat);
+            Create("ChatListener", canvas, typeof(ChatListener)).GetComponent<ChatListener>().SetField("_chatPanel", clanChat);
             BuildSignIn(canvas);
             BuildProfileSocial(canvas.Find("ProfileMenu"));
             Create("Achievements", canvas, typeof(AchievementsBehaviour));
@@ -52,10 +52,10 @@ namespace LegionPlayer
                 tab.Page.SetActive(false);
                 tabList.Add(tab);
             }
-            tabs.SetSocial("_tabs", tabList.ToArray());
+            tabs.SetField("_tabs", tabList.ToArray());
             ClansUi clans = panel.gameObject.AddComponent<ClansUi>();
-            clans.SetSocial("_notifyInvite", SocialNotify(tabList[ClansUi.TAB_INVITE_LIST].Toggle.transform));
-            clans.SetSocial("_notifyChat", SocialNotify(tabList[ClansUi.TAB_CLAN_CHAT].Toggle.transform));
+            clans.SetField("_notifyInvite", SocialNotify(tabList[ClansUi.TAB_INVITE_LIST].Toggle.transform));
+            clans.SetField("_notifyChat", SocialNotify(tabList[ClansUi.TAB_CLAN_CHAT].Toggle.transform));
             Text label;
             ButtonWithLabel("Close", panel, () => Object.FindObjectOfType<MainMenuUiState>().ChangeState(MainMenuUiState.UserInterfaceState.MainMenu), out label);
 
@@ -72,8 +72,8 @@ namespace LegionPlayer
         {
             NotifyComponent notify = Create("Notify", parent, typeof(RectTransform), typeof(NotifyComponent)).GetComponent<NotifyComponent>();
             GameObject root = Create("Root", notify.transform, typeof(RectTransform), typeof(Image));
-            notify.SetSocial("_rootObject", root);
-            notify.SetSocial("_countText", Label("Count", root.transform));
+            notify.SetField("_rootObject", root);
+            notify.SetField("_countText", Label("Count", root.transform));
             return notify;
         }
 
@@ -82,36 +82,36 @@ namespace LegionPlayer
             ClansLeaderboard list = page.gameObject.AddComponent<ClansLeaderboard>();
             Transform container = Create("List", page, typeof(RectTransform)).transform;
             ClanElementUi clan = Create("Clan", container, typeof(RectTransform), typeof(ClanElementUi)).GetComponent<ClanElementUi>();
-            clan.SetSocial("_clanName", Label("Name", clan.transform));
-            clan.SetSocial("_membersText", Label("Members", clan.transform));
-            clan.SetSocial("_scoreText", Label("Score", clan.transform));
-            clan.SetSocial("_isMyClanImage", Create("MyClan", clan.transform, typeof(RectTransform), typeof(Image)).GetComponent<Image>());
+            clan.SetField("_clanName", Label("Name", clan.transform));
+            clan.SetField("_membersText", Label("Members", clan.transform));
+            clan.SetField("_scoreText", Label("Score", clan.transform));
+            clan.SetField("_isMyClanImage", Create("MyClan", clan.transform, typeof(RectTransform), typeof(Image)).GetComponent<Image>());
             SocialRowButton("Info", clan.transform, list, "OnClickClanInfoButton", clan);
-            list.SetSocial("_container", container);
-            list.SetSocial("_template", clan.gameObject);
-            list.SetSocial("_loading", Create("Loading", page, typeof(RectTransform)));
+            list.SetField("_container", container);
+            list.SetField("_template", clan.gameObject);
+            list.SetField("_loading", Create("Loading", page, typeof(RectTransform)));
 
             ClanAboutInfoUi about = Create("ClanInfoWindow", page, typeof(RectTransform), typeof(ClanAboutInfoUi)).GetComponent<ClanAboutInfoUi>();
-            about.SetSocial("_clanName", Label("Name", about.transform));
-            about.SetSocial("_clanMembersCount", Label("MembersCount", about.transform));
+            about.SetField("_clanName", Label("Name", about.transform));
+            about.SetField("_clanMembersCount", Label("MembersCount", about.transform));
             Transform members = Create("Members", about.transform, typeof(RectTransform)).transform;
-            about.SetSocial("_membersContainer", members);
-            about.SetSocial("_memberTemplate", ClanMemberRow(members, null).gameObject);
+            about.SetField("_membersContainer", members);
+            about.SetField("_memberTemplate", ClanMemberRow(members, null).gameObject);
             Text label;
             ButtonWithLabel("Close", about.transform, () => about.gameObject.SetActive(false), out label);
-            list.SetSocial("_clanInfoWindow", about);
+            list.SetField("_clanInfoWindow", about);
         }
 
         /// <summary>A member row; with a clan info panel, clicking the row opens that member's window.</summary>
         private static ClanMemberUi ClanMemberRow(Transform container, ClanInfoUi info)
         {
             ClanMemberUi member = Create("Member", container, typeof(RectTransform), typeof(Image), typeof(Button), typeof(ClanMemberUi)).GetComponent<ClanMemberUi>();
-            member.SetSocial("_rankImage", Create("Rank", member.transform, typeof(RectTransform), typeof(Image)).GetComponent<Image>());
-            member.SetSocial("_nameText", Label("Name", member.transform));
-            member.SetSocial("_levelText", Label("Level", member.transform));
-            member.SetSocial("_roleText", Label("Role", member.transform));
-            member.SetSocial("_onlineText", Label("Online", member.transform));
-            member.SetSocial("_isMeImage", Create("IsMe", member.transform, typeof(RectTransform), typeof(Image)).GetComponent<Image>());
+            member.SetField("_rankImage", Create("Rank", member.transform, typeof(RectTransform), typeof(Image)).GetComponent<Image>());
+            member.SetField("_nameText", Label("Name", member.transform));
+            member.SetField("_levelText", Label("Level", member.transform));
+            member.SetField("_roleText", Label("Role", member.transform));
+            member.SetField("_onlineText", Label("Online", member.transform));
+            member.SetField("_isMeImage", Create("IsMe", member.transform, typeof(RectTransform), typeof(Image)).GetComponent<Image>());
             if (info != null)
                 SocialListen(member.gameObject, info, "OnClanMemberSelected", member);
             return member;
@@ -122,27 +122,27 @@ namespace LegionPlayer
             ClanInviteListUi invites = page.gameObject.AddComponent<ClanInviteListUi>();
             Transform container = Create("List", page, typeof(RectTransform)).transform;
             InviteClanElementUi invite = Create("Invite", container, typeof(RectTransform), typeof(InviteClanElementUi)).GetComponent<InviteClanElementUi>();
-            invite.SetSocial("_clanName", Label("ClanName", invite.transform));
-            invite.SetSocial("_descText", Label("Description", invite.transform));
+            invite.SetField("_clanName", Label("ClanName", invite.transform));
+            invite.SetField("_descText", Label("Description", invite.transform));
             SocialRowButton("Accept", invite.transform, invite, "AcceptInvite", invite);
             SocialRowButton("Reject", invite.transform, invite, "RejectInvite", invite);
-            invites.SetSocial("_container", container);
-            invites.SetSocial("_template", invite.gameObject);
-            invites.SetSocial("_loading", Create("Loading", page, typeof(RectTransform)));
+            invites.SetField("_container", container);
+            invites.SetField("_template", invite.gameObject);
+            invites.SetField("_loading", Create("Loading", page, typeof(RectTransform)));
             GameObject none = Create("NoInvites", page, typeof(RectTransform));
             Label("Text", none.transform).text = "Clans/NoInvites";
-            invites.SetSocial("_noInvitesObject", none);
+            invites.SetField("_noInvitesObject", none);
         }
 
         private static void BuildCreateClan(Transform page, TabPanel tabs)
         {
             CreateClanUi create = page.gameObject.AddComponent<CreateClanUi>();
-            create.SetSocial("_clanName", SocialField("Name", page));
-            create.SetSocial("_clanTag", SocialField("Tag", page));
+            create.SetField("_clanName", SocialField("Name", page));
+            create.SetField("_clanTag", SocialField("Tag", page));
             Transform cost = Create("Cost", page, typeof(RectTransform)).transform;
-            create.SetSocial("_goldCost", Label("Gold", cost));
-            create.SetSocial("_silverCost", Label("Silver", cost));
-            create.SetSocial("_tabPanel", tabs);
+            create.SetField("_goldCost", Label("Gold", cost));
+            create.SetField("_silverCost", Label("Silver", cost));
+            create.SetField("_tabPanel", tabs);
             Text label;
             ButtonWithLabel("Create", page, create.OnClickCreateClan, out label);
             label.text = "Clans/CreateClan";
@@ -160,11 +160,11 @@ namespace LegionPlayer
             // On the page itself: a message that comes while the page is hidden waits until it opens.
             ChatUi chat = page.gameObject.AddComponent<ChatUi>();
             ScrollRect scroll = Create("Scroll", chat.transform, typeof(RectTransform), typeof(ScrollRect)).GetComponent<ScrollRect>();
-            chat.SetSocial("_scrollRect", scroll);
-            chat.SetSocial("_text", Label("Text", scroll.transform));
+            chat.SetField("_scrollRect", scroll);
+            chat.SetField("_text", Label("Text", scroll.transform));
             InputField field = SocialField("Field", chat.transform);
-            chat.SetSocial("_field", field);
-            chat.SetSocial("_toggleGroup", Create("Channels", chat.transform, typeof(RectTransform), typeof(ToggleGroup)).GetComponent<ToggleGroup>());
+            chat.SetField("_field", field);
+            chat.SetField("_toggleGroup", Create("Channels", chat.transform, typeof(RectTransform), typeof(ToggleGroup)).GetComponent<ToggleGroup>());
             Text label;
             ButtonWithLabel("Send", chat.transform, chat.SendChatMessage, out label);
 
@@ -172,15 +172,15 @@ namespace LegionPlayer
             ChatClanPlayerListUi players = Create("Players", page, typeof(RectTransform), typeof(ChatClanPlayerListUi)).GetComponent<ChatClanPlayerListUi>();
             Transform container = Create("List", players.transform, typeof(RectTransform)).transform;
             PlayerChatElement player = Create("Player", container, typeof(RectTransform), typeof(PlayerChatElement)).GetComponent<PlayerChatElement>();
-            player.SetSocial("_nicknameField", Label("Nickname", player.transform));
-            player.SetSocial("_rankIcon", Create("Rank", player.transform, typeof(RectTransform), typeof(Image)).GetComponent<Image>());
+            player.SetField("_nicknameField", Label("Nickname", player.transform));
+            player.SetField("_rankIcon", Create("Rank", player.transform, typeof(RectTransform), typeof(Image)).GetComponent<Image>());
             Button mute = SocialRowButton("Mute", player.transform, player, "MuteToggle", player);
-            player.SetSocial("_buttonMute", mute.gameObject);
-            player.SetSocial("_buttonMuteImage", mute.GetComponent<Image>());
-            player.SetSocial("_iconMute", SocialSprite("Muted"));
-            player.SetSocial("_iconUnmute", SocialSprite("Unmuted"));
-            players.SetSocial("_container", container);
-            players.SetSocial("_template", player.gameObject);
+            player.SetField("_buttonMute", mute.gameObject);
+            player.SetField("_buttonMuteImage", mute.GetComponent<Image>());
+            player.SetField("_iconMute", SocialSprite("Muted"));
+            player.SetField("_iconUnmute", SocialSprite("Unmuted"));
+            players.SetField("_container", container);
+            players.SetField("_template", player.gameObject);
             return chat;
         }
 
@@ -194,28 +194,28 @@ namespace LegionPlayer
         private static void BuildClanInfo(Transform page, ChatUi chat)
         {
             ClanInfoUi info = page.gameObject.AddComponent<ClanInfoUi>();
-            info.SetSocial("_clanName", Label("Name", page));
-            info.SetSocial("_clanMembersCount", Label("MembersCount", page));
+            info.SetField("_clanName", Label("Name", page));
+            info.SetField("_clanMembersCount", Label("MembersCount", page));
             InputField status = SocialField("Status", page);
             status.onEndEdit.AddListener(text => info.OnStatusMessageEditEnd());
-            info.SetSocial("_clanStatusMessage", status);
+            info.SetField("_clanStatusMessage", status);
             Transform members = Create("Members", page, typeof(RectTransform)).transform;
-            info.SetSocial("_membersContainer", members);
-            info.SetSocial("_memberTemplate", ClanMemberRow(members, info).gameObject);
-            info.SetSocial("_chatUi", chat);
+            info.SetField("_membersContainer", members);
+            info.SetField("_memberTemplate", ClanMemberRow(members, info).gameObject);
+            info.SetField("_chatUi", chat);
 
             ClanMemberInfoUi window = Create("MemberWindow", page, typeof(RectTransform), typeof(ClanMemberInfoUi)).GetComponent<ClanMemberInfoUi>();
-            info.SetSocial("_memberWindow", window.gameObject);
-            window.SetSocial("_playerName", Label("Name", window.transform));
-            window.SetSocial("_playerRole", Label("Role", window.transform));
-            window.SetSocial("_roleDescription", Label("RoleDescription", window.transform));
+            info.SetField("_memberWindow", window.gameObject);
+            window.SetField("_playerName", Label("Name", window.transform));
+            window.SetField("_playerRole", Label("Role", window.transform));
+            window.SetField("_roleDescription", Label("RoleDescription", window.transform));
             GameObject roles = Create("Roles", window.transform, typeof(RectTransform));
-            window.SetSocial("_roleColumnObject", roles);
-            window.SetSocial("_selectionBox", ClanRoleBox(roles.transform, window));
+            window.SetField("_roleColumnObject", roles);
+            window.SetField("_selectionBox", ClanRoleBox(roles.transform, window));
             Text label;
-            window.SetSocial("_leaveButton", ButtonWithLabel("Leave", window.transform, window.OnClickLeaveButton, out label).gameObject);
-            window.SetSocial("_kickButton", ButtonWithLabel("Kick", window.transform, window.OnClickKickPlayerButton, out label).gameObject);
-            window.SetSocial("_deleteButton", ButtonWithLabel("Delete", window.transform, window.OnClickDeleteClanButton, out label).gameObject);
+            window.SetField("_leaveButton", ButtonWithLabel("Leave", window.transform, window.OnClickLeaveButton, out label).gameObject);
+            window.SetField("_kickButton", ButtonWithLabel("Kick", window.transform, window.OnClickKickPlayerButton, out label).gameObject);
+            window.SetField("_deleteButton", ButtonWithLabel("Delete", window.transform, window.OnClickDeleteClanButton, out label).gameObject);
             ButtonWithLabel("Close", window.transform, () => info.OpenMemberInfo(false), out label);
         }
 
@@ -241,7 +241,7 @@ namespace LegionPlayer
         private static void BuildSendInvite(Transform page)
         {
             SendInviteClanUi invite = page.gameObject.AddComponent<SendInviteClanUi>();
-            invite.SetSocial("_inputField", SocialField("UserId", page));
+            invite.SetField("_inputField", SocialField("UserId", page));
             Text label;
             ButtonWithLabel("Invite", page, invite.InvitePlayer, out label);
         }
@@ -262,29 +262,29 @@ namespace LegionPlayer
 
             Transform link = canvas.Find("LinkAccount");
             AuthorizationUi accounts = link.gameObject.AddComponent<AuthorizationUi>();
-            accounts.SetSocial("_googlePlay", LinkAccountRow(link, "GooglePlay", "Google Play", AuthorizationServiceUtils.GOOGLE_PLAY));
-            accounts.SetSocial("_facebook", LinkAccountRow(link, "Facebook", "Facebook", AuthorizationServiceUtils.FACEBOOK));
+            accounts.SetField("_googlePlay", LinkAccountRow(link, "GooglePlay", "Google Play", AuthorizationServiceUtils.GOOGLE_PLAY));
+            accounts.SetField("_facebook", LinkAccountRow(link, "Facebook", "Facebook", AuthorizationServiceUtils.FACEBOOK));
             LinkAccountUi linkUi = link.gameObject.AddComponent<LinkAccountUi>();
             ButtonWithLabel("Close", link, linkUi.Close, out label);
 
             Transform main = canvas.Find("MainMenu");
             SocialSignUi social = Create("SocialSign", main, typeof(RectTransform), typeof(SocialSignUi)).GetComponent<SocialSignUi>();
-            social.SetSocial("_signInButton", ButtonWithLabel("SignIn", social.transform, social.SignIn, out label).gameObject);
+            social.SetField("_signInButton", ButtonWithLabel("SignIn", social.transform, social.SignIn, out label).gameObject);
             Create("SocialNetworks", main, typeof(RectTransform), typeof(MainMenuSocialNetworks));
             ButtonWithLabel("ClansButton", main, () => Object.FindObjectOfType<MainMenuUiState>().ChangeState(MainMenuUiState.UserInterfaceState.Clans), out label);
             Transform clanBadge = main.Find("Clans");
             if (clanBadge != null)
-                Create("ClanName", clanBadge, typeof(RectTransform), typeof(ClanNameUi)).GetComponent<ClanNameUi>().SetSocial("_clanName", Label("Text", clanBadge));
+                Create("ClanName", clanBadge, typeof(RectTransform), typeof(ClanNameUi)).GetComponent<ClanNameUi>().SetField("_clanName", Label("Text", clanBadge));
         }
 
         private static AuthorizationElement LinkAccountRow(Transform parent, string name, string serviceName, string authType)
         {
             AuthorizationElement row = Create(name, parent, typeof(RectTransform), typeof(AuthorizationElement)).GetComponent<AuthorizationElement>();
-            row.SetSocial("_serviceName", serviceName);
-            row.SetSocial("_statusText", Label("Status", row.transform));
+            row.SetField("_serviceName", serviceName);
+            row.SetField("_statusText", Label("Status", row.transform));
             Text buttonText;
             ButtonWithLabel("Button", row.transform, () => row.ClickButton(authType), out buttonText);
-            row.SetSocial("_buttonText", buttonText);
+            row.SetField("_buttonText", buttonText);
             return row;
         }
 
@@ -294,50 +294,50 @@ namespace LegionPlayer
             AchievementsPanel achievements = Create("Achievements", panel, typeof(RectTransform), typeof(AchievementsPanel)).GetComponent<AchievementsPanel>();
             Transform list = Create("List", achievements.transform, typeof(RectTransform), typeof(ToggleGroup)).transform;
             AchievementElement element = Create("Achievement", list, typeof(RectTransform), typeof(Toggle), typeof(AchievementElement)).GetComponent<AchievementElement>();
-            element.SetSocial("_icon", Create("Icon", element.transform, typeof(RectTransform), typeof(Image)).GetComponent<Image>());
-            element.SetSocial("_title", Label("Title", element.transform));
-            element.SetSocial("_progressText", Label("Progress", element.transform));
-            element.SetSocial("_progressSlider", Create("Slider", element.transform, typeof(RectTransform), typeof(Slider)).GetComponent<Slider>());
+            element.SetField("_icon", Create("Icon", element.transform, typeof(RectTransform), typeof(Image)).GetComponent<Image>());
+            element.SetField("_title", Label("Title", element.transform));
+            element.SetField("_progressText", Label("Progress", element.transform));
+            element.SetField("_progressSlider", Create("Slider", element.transform, typeof(RectTransform), typeof(Slider)).GetComponent<Slider>());
             element.GetComponent<Toggle>().isOn = false;
             SocialListen(element.gameObject, element, "OnSelectedItem", element);
-            achievements.SetSocial("_achievementTemplate", element.GetComponent<RectTransform>());
+            achievements.SetField("_achievementTemplate", element.GetComponent<RectTransform>());
             AchievementView view = Create("View", achievements.transform, typeof(RectTransform), typeof(AchievementView)).GetComponent<AchievementView>();
             view.Title = Label("Title", view.transform);
             view.Description = Label("Description", view.transform);
             view.ProgressText = Label("Progress", view.transform);
             view.ProgressSlider = Create("Slider", view.transform, typeof(RectTransform), typeof(Slider)).GetComponent<Slider>();
             view.Icon = Create("Icon", view.transform, typeof(RectTransform), typeof(Image)).GetComponent<Image>();
-            achievements.SetSocial("_achievementView", view);
-            achievements.SetSocial("_loadingPanel", Create("Loading", achievements.transform, typeof(RectTransform)));
-            achievements.SetSocial("_noAuthorizedPanel", SocialNotice("NoAuthorized", achievements.transform, "NotAuthorized"));
+            achievements.SetField("_achievementView", view);
+            achievements.SetField("_loadingPanel", Create("Loading", achievements.transform, typeof(RectTransform)));
+            achievements.SetField("_noAuthorizedPanel", SocialNotice("NoAuthorized", achievements.transform, "NotAuthorized"));
 
             FriendsPanel friends = Create("Friends", panel, typeof(RectTransform), typeof(FriendsPanel)).GetComponent<FriendsPanel>();
-            friends.SetSocial("_type", AuthorizationService.GameCenter);
+            friends.SetField("_type", AuthorizationService.GameCenter);
             Transform friendList = Create("List", friends.transform, typeof(RectTransform)).transform;
             FriendElement friend = Create("Friend", friendList, typeof(RectTransform), typeof(FriendElement)).GetComponent<FriendElement>();
             friend.Avatar = Create("Avatar", friend.transform, typeof(RectTransform), typeof(Image)).GetComponent<Image>();
             friend.Nickname = Label("Nickname", friend.transform);
             friend.Status = Label("Status", friend.transform);
-            friends.SetSocial("_friendTemplate", friend.GetComponent<RectTransform>());
-            friends.SetSocial("_noFriendsPanel", SocialNotice("NoFriends", friends.transform, "NoFriends"));
-            friends.SetSocial("_loadingPanel", Create("Loading", friends.transform, typeof(RectTransform)));
-            friends.SetSocial("_noAuthorizedPanel", SocialNotice("NoAuthorized", friends.transform, "NotAuthorized"));
+            friends.SetField("_friendTemplate", friend.GetComponent<RectTransform>());
+            friends.SetField("_noFriendsPanel", SocialNotice("NoFriends", friends.transform, "NoFriends"));
+            friends.SetField("_loadingPanel", Create("Loading", friends.transform, typeof(RectTransform)));
+            friends.SetField("_noAuthorizedPanel", SocialNotice("NoAuthorized", friends.transform, "NotAuthorized"));
 
             foreach (string board in Leaderboards)
             {
                 LeaderboardPanel leaderboard = Create(board, panel, typeof(RectTransform), typeof(LeaderboardPanel)).GetComponent<LeaderboardPanel>();
-                leaderboard.SetSocial("_type", AuthorizationService.GooglePlay);
-                leaderboard.SetSocial("_leaderboardId", board);
+                leaderboard.SetField("_type", AuthorizationService.GooglePlay);
+                leaderboard.SetField("_leaderboardId", board);
                 Transform scores = Create("List", leaderboard.transform, typeof(RectTransform)).transform;
                 ScoreElement score = Create("Score", scores, typeof(RectTransform), typeof(ScoreElement)).GetComponent<ScoreElement>();
                 score.Avatar = Create("Avatar", score.transform, typeof(RectTransform), typeof(Image)).GetComponent<Image>();
                 score.Nickname = Label("Nickname", score.transform);
                 score.Score = Label("Score", score.transform);
-                leaderboard.SetSocial("_scoreTemplate", score.GetComponent<RectTransform>());
-                leaderboard.SetSocial("_noScoresPanel", SocialNotice("NoScores", leaderboard.transform, "NoScores"));
-                leaderboard.SetSocial("_loadingPanel", Create("Loading", leaderboard.transform, typeof(RectTransform)));
-                leaderboard.SetSocial("_noAuthorizedPanel", SocialNotice("NoAuthorized", leaderboard.transform, "NotAuthorized"));
-                leaderboard.SetSocial("_tempFacebookOnbject", Create("Facebook", leaderboard.transform, typeof(RectTransform)));
+                leaderboard.SetField("_scoreTemplate", score.GetComponent<RectTransform>());
+                leaderboard.SetField("_noScoresPanel", SocialNotice("NoScores", leaderboard.transform, "NoScores"));
+                leaderboard.SetField("_loadingPanel", Create("Loading", leaderboard.transform, typeof(RectTransform)));
+                leaderboard.SetField("_noAuthorizedPanel", SocialNotice("NoAuthorized", leaderboard.transform, "NotAuthorized"));
+                leaderboard.SetField("_tempFacebookOnbject", Create("Facebook", leaderboard.transform, typeof(RectTransform)));
             }
         }
 
@@ -363,12 +363,6 @@ namespace LegionPlayer
             call.Target = target;
             call.Method = method;
             call.Argument = argument;
-        }
-
-        /// <summary>Sets a component's serialized field, as the scene file would.</summary>
-        private static void SetSocial(this Component component, string field, object value)
-        {
-            component.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(component, value);
         }
     }
 
