@@ -58,6 +58,14 @@ namespace LegionPlayer
             return Create(name, parent, typeof(RectTransform), typeof(Text)).GetComponent<Text>();
         }
 
+        /// <summary>An input field with its text label.</summary>
+        public static InputField InputWithLabel(string name, Transform parent)
+        {
+            InputField field = Create(name, parent, typeof(RectTransform), typeof(Image), typeof(InputField)).GetComponent<InputField>();
+            field.textComponent = Label("Text", field.transform);
+            return field;
+        }
+
         /// <summary>Sets a serialized field (private or inherited ones too), as the scene file would.</summary>
         private static void SetField(this object target, string name, object value)
         {

@@ -100,13 +100,6 @@ namespace LegionPlayer
             return gauge;
         }
 
-        private static InputField InputWithLabel(string name, Transform parent)
-        {
-            InputField field = Create(name, parent, typeof(RectTransform), typeof(Image), typeof(InputField)).GetComponent<InputField>();
-            field.textComponent = Label("Text", field.transform);
-            return field;
-        }
-
         private static float Parse(string text, float previous)
         {
             float value;

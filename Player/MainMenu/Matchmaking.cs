@@ -114,8 +114,7 @@ namespace LegionPlayer
             label.text = "Join";
 
             MainMenuUiJoinGame join = Create("JoinGame", panel, typeof(RectTransform)).AddComponent<MainMenuUiJoinGame>();
-            join.InputField = Create("RoomId", join.transform, typeof(RectTransform), typeof(Image), typeof(InputField)).GetComponent<InputField>();
-            join.InputField.textComponent = Label("Text", join.InputField.transform);
+            join.InputField = InputWithLabel("RoomId", join.transform);
             join.JoinButton = ButtonWithLabel("Join", join.transform, join.Join, out label);
             label.text = "Join";
         }

@@ -104,8 +104,7 @@ namespace LegionPlayer
                 else if (field.FieldType == typeof(Image))
                     field.SetValue(statistics, Create(field.Name, panel, typeof(RectTransform), typeof(Image)).GetComponent<Image>());
             }
-            statistics.NameField = Create("NameField", panel, typeof(RectTransform), typeof(Image), typeof(InputField)).GetComponent<InputField>();
-            statistics.NameField.textComponent = Label("Text", statistics.NameField.transform);
+            statistics.NameField = InputWithLabel("NameField", panel);
             statistics.NameField.onEndEdit.AddListener(name => statistics.OnChangeName());
         }
 

@@ -137,8 +137,8 @@ namespace LegionPlayer
         private static void BuildCreateClan(Transform page, TabPanel tabs)
         {
             CreateClanUi create = page.gameObject.AddComponent<CreateClanUi>();
-            create.SetField("_clanName", SocialField("Name", page));
-            create.SetField("_clanTag", SocialField("Tag", page));
+            create.SetField("_clanName", InputWithLabel("Name", page));
+            create.SetField("_clanTag", InputWithLabel("Tag", page));
             Transform cost = Create("Cost", page, typeof(RectTransform)).transform;
             create.SetField("_goldCost", Label("Gold", cost));
             create.SetField("_silverCost", Label("Silver", cost));
@@ -148,13 +148,6 @@ namespace LegionPlayer
             label.text = "Clans/CreateClan";
         }
 
-        private static InputField SocialField(string name, Transform parent)
-        {
-            InputField field = Create(name, parent, typeof(RectTransform), typeof(Image), typeof(InputField)).GetComponent<InputField>();
-            field.textComponent = Label("Text", field.transform);
-            return field;
-        }
-
         private static ChatUi BuildClanChat(Transform page)
         {
             // On the page itself: a message that comes while the page is hidden waits until it opens.
@@ -162,7 +155,7 @@ namespace LegionPlayer
             ScrollRect scroll = Create("Scroll", chat.transform, typeof(RectTransform), typeof(ScrollRect)).GetComponent<ScrollRect>();
             chat.SetField("_scrollRect", scroll);
             chat.SetField("_text", Label("Text", scroll.transform));
-            InputField field = SocialField("Field", chat.transform);
+            InputField field = InputWithLabel("Field", chat.transform);
             chat.SetField("_field", field);
             chat.SetField("_toggleGroup", Create("Channels", chat.transform, typeof(RectTransform), typeof(ToggleGroup)).GetComponent<ToggleGroup>());
             Text label;
@@ -196,7 +189,7 @@ namespace LegionPlayer
             ClanInfoUi info = page.gameObject.AddComponent<ClanInfoUi>();
             info.SetField("_clanName", Label("Name", page));
             info.SetField("_clanMembersCount", Label("MembersCount", page));
-            InputField status = SocialField("Status", page);
+            InputField status = InputWithLabel("Status", page);
             status.onEndEdit.AddListener(text => info.OnStatusMessageEditEnd());
             info.SetField("_clanStatusMessage", status);
             Transform members = Create("Members", page, typeof(RectTransform)).transform;
@@ -241,7 +234,7 @@ namespace LegionPlayer
         private static void BuildSendInvite(Transform page)
         {
             SendInviteClanUi invite = page.gameObject.AddComponent<SendInviteClanUi>();
-            invite.SetField("_inputField", SocialField("UserId", page));
+            invite.SetField("_inputField", InputWithLabel("UserId", page));
             Text label;
             ButtonWithLabel("Invite", page, invite.InvitePlayer, out label);
         }
