@@ -17,7 +17,6 @@ namespace LegionPlayer
 
         static partial void BuildChests(Transform canvas)
         {
-            AddChestCurrencyViews();
             BuildAdNetworks();
 
             // Clones of the hidden templates below are made by the code; templates stay under this inactive holder.
@@ -32,27 +31,6 @@ namespace LegionPlayer
             Transform mainPanel = canvas.Find("MainMenu");
             MainMenuUIOfferChests offerChests = Create("OfferChests", mainPanel, typeof(RectTransform), typeof(MainMenuUIOfferChests)).GetComponent<MainMenuUIOfferChests>();
             ButtonWithLabel("Open", offerChests.transform, offerChests.OpenChests, out offerChests._chestValueText);
-        }
-
-        /// <summary>The soft and hard currency views of the core's view data (the ones not there yet).</summary>
-        private static void AddChestCurrencyViews()
-        {
-            ViewDataHolder holder = UnityEngine.Object.FindObjectOfType<ViewDataHolder>();
-            if (holder._currencies == null)
-                holder._currencies = new List<CurrencyView>();
-            foreach (ShopCurrency currency in new[] { ShopCurrency.Soft, ShopCurrency.Hard })
-            {
-                if (holder._currencies.Exists(view => view._currency == currency))
-                    continue;
-                var view = new CurrencyView();
-                view._name = currency.ToString();
-                view._currency = currency;
-                view._icon = Sprite.Create(null, new Rect(), Vector2.zero);
-                view._icon.name = currency + "Icon";
-                view._rewardIcon = view._icon;
-                view._color = currency == ShopCurrency.Hard ? new Color(1f, 0.8f, 0.4f) : Color.white;
-                holder._currencies.Add(view);
-            }
         }
 
         /// <summary>The ad mediation with its two networks: Unity Ads and AdColony (one standard video zone).</summary>
