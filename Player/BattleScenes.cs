@@ -80,7 +80,8 @@ namespace LegionPlayer
 
         /// <summary>
         /// The weapons' view settings that the menu's ViewDataHolder lists get the animation sets the
-        /// battle plays (Idle, Shoot, Reload, Wield, Unwield clips) where none is set.
+        /// battle plays (Idle, Shoot, Reload, Wield, Unwield clips) and the icon that the kill log,
+        /// the death screen and the kit rows show (blank art), where none is set.
         /// </summary>
         private static void CompleteWeaponViews()
         {
@@ -93,6 +94,11 @@ namespace LegionPlayer
                     view.WeaponSet = BlankAnimSet();
                 if (view.CameraAnimSet == null)
                     view.CameraAnimSet = BlankAnimSet();
+                if (view.WeaponShopSprite == null)
+                {
+                    view.WeaponShopSprite = Sprite.Create(null, new Rect(), Vector2.zero);
+                    view.WeaponShopSprite.name = view.PrefabName;
+                }
             }
         }
 

@@ -35,20 +35,6 @@ namespace LegionPlayer
                     Object.DestroyImmediate(camera);
             }
             canvas.gameObject.AddComponent<BattleRoundFlow>();
-
-            // The weapons' icons that the kill log, the death screen and the kit rows show (blank art).
-            ViewDataHolder holder = Object.FindObjectOfType<ViewDataHolder>();
-            if (holder != null)
-            {
-                foreach (WeaponViewSettings view in holder._weaponViews)
-                {
-                    if (view.WeaponShopSprite == null)
-                    {
-                        view.WeaponShopSprite = Sprite.Create(null, new Rect(), Vector2.zero);
-                        view.WeaponShopSprite.name = view.PrefabName;
-                    }
-                }
-            }
         }
 
         /// <summary>The kill log: a row per kill (killer, weapon, victim) and a row per notice, newest first.</summary>
