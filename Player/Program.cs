@@ -106,6 +106,12 @@ namespace LegionPlayer
                     if (target != null && words.Length > 2)
                         Send(target, words[2], words.Length > 3 ? words[3] : null);
                     break;
+                case "drag":
+                    object delta;
+                    GameObject dragged = Find(words.ElementAtOrDefault(1));
+                    if (dragged != null && TryConvert(words.ElementAtOrDefault(2) ?? string.Empty, typeof(Vector2), out delta))
+                        Drag(dragged, (Vector2)delta);
+                    break;
                 case "opponent":
                     AddOpponent(words.Length > 1 ? words[1] : "Opponent");
                     break;
@@ -145,13 +151,47 @@ namespace LegionPlayer
                 dialog.Answer(index == 0 ? AndroidDialogResult.YES : AndroidDialogResult.NO);
         }
 
-        /// <summary>An active object by its path from a root ("Canvas/Panel/Button") or by its name.</summary>
+        /// <summary>
+        /// An active object by its path from a root ("Canvas/Panel/Button") or by its name. A name
+        /// ending in "#n" is the n-th active one of that name under the one before it
+        /// ("Offers/Offer(Clone)#2"), as `screen` shows the second and later of same-named siblings.
+        /// </summary>
         public GameObject Find(string path)
         {
-            GameObject found = string.IsNullOrEmpty(path) ? null : GameObject.Find(path);
+            GameObject found = null;
+            if (!string.IsNullOrEmpty(path) && path.IndexOf('#') < 0)
+                found = GameObject.Find(path);
+            else if (!string.IsNullOrEmpty(path))
+            {
+                IEnumerable<Transform> first = UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => !path.StartsWith("/") || t.parent == null);
+                Transform step = FindSteps(first, path.TrimStart('/').Split('/'), 0);
+                found = step == null ? null : step.gameObject;
+            }
             if (found == null)
                 _out.WriteLine("no active object: " + path);
             return found;
+        }
+
+        /// <summary>The path's steps from the index on, among the given objects: each of that name in turn, or only its n-th.</summary>
+        private static Transform FindSteps(IEnumerable<Transform> among, string[] steps, int index)
+        {
+            string name = steps[index];
+            int hash = name.LastIndexOf('#');
+            int nth;
+            if (hash < 0 || !int.TryParse(name.Substring(hash + 1), out nth))
+                nth = 0;
+            else
+                name = name.Substring(0, hash);
+            IEnumerable<Transform> named = among.Where(t => t.name == name && t.gameObject.activeInHierarchy);
+            if (nth > 0)
+                named = named.Skip(nth - 1).Take(1);
+            foreach (Transform t in named)
+            {
+                Transform found = index == steps.Length - 1 ? t : FindSteps(t.Cast<Transform>(), steps, index + 1);
+                if (found != null)
+                    return found;
+            }
+            return null;
         }
 
         /// <summary>A tap: the pointer goes down and up on the object, which is a click.</summary>
@@ -163,6 +203,22 @@ namespace LegionPlayer
             ExecuteEvents.Execute(target, pointer, ExecuteEvents.pointerDownHandler);
             ExecuteEvents.Execute(target, pointer, ExecuteEvents.pointerUpHandler);
             ExecuteEvents.Execute(target, pointer, ExecuteEvents.pointerClickHandler);
+        }
+
+        /// <summary>A touch's drag: the pointer goes down on the object, moves by the delta and goes up.</summary>
+        public static void Drag(GameObject target, Vector2 delta)
+        {
+            var pointer = new PointerEventData(EventSystem.current);
+            pointer.position = target.transform.position;
+            ExecuteEvents.Execute(target, pointer, ExecuteEvents.pointerDownHandler);
+            pointer.dragging = true;
+            ExecuteEvents.Execute(target, pointer, ExecuteEvents.beginDragHandler);
+            pointer.delta = delta;
+            pointer.position += delta;
+            ExecuteEvents.Execute(target, pointer, ExecuteEvents.dragHandler);
+            ExecuteEvents.Execute(target, pointer, ExecuteEvents.pointerUpHandler);
+            pointer.dragging = false;
+            ExecuteEvents.Execute(target, pointer, ExecuteEvents.endDragHandler);
         }
 
         /// <summary>
@@ -178,7 +234,10 @@ namespace LegionPlayer
                     .FirstOrDefault(m => m.Name == method && m.GetParameters().Length == (argument == null ? 0 : 1));
                 if (info == null)
                     continue;
-                object[] args = argument == null ? null : new[] { Convert(argument, info.GetParameters()[0].ParameterType) };
+                object value = null;
+                if (argument != null && !TryConvert(argument, info.GetParameters()[0].ParameterType, out value))
+                    return;
+                object[] args = argument == null ? null : new[] { value };
                 try
                 {
                     info.Invoke(component, args);
@@ -191,6 +250,22 @@ namespace LegionPlayer
                 return;
             }
             _out.WriteLine("no method " + method + " on " + target.name);
+        }
+
+        /// <summary>The text converted to the type; false, with the error printed, when it can't be.</summary>
+        private bool TryConvert(string text, Type type, out object value)
+        {
+            try
+            {
+                value = Convert(text, type);
+                return true;
+            }
+            catch (Exception)
+            {
+                _out.WriteLine("cannot convert " + text + " to " + type.Name);
+                value = null;
+                return false;
+            }
         }
 
         private static object Convert(string text, Type type)
@@ -207,9 +282,20 @@ namespace LegionPlayer
             return System.Convert.ChangeType(text, type, System.Globalization.CultureInfo.InvariantCulture);
         }
 
+        /// <summary>The object's path from its root, "#n" marking the n-th (from the second) of same-named active siblings.</summary>
         public static string PathOf(Transform t)
         {
-            return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
+            if (t.parent == null)
+                return t.name;
+            int nth = 0;
+            foreach (Transform sibling in t.parent)
+            {
+                if (sibling.name == t.name && sibling.gameObject.activeInHierarchy)
+                    nth++;
+                if (sibling == t)
+                    break;
+            }
+            return PathOf(t.parent) + "/" + t.name + (nth > 1 ? "#" + nth : string.Empty);
         }
 
         /// <summary>What a person would see: every active Text with its text and every active Image with its sprite.</summary>

@@ -1,8 +1,8 @@
+using System.IO;
 using CaltaTix.Legion;
 using Legion.CustomizationUI;
 using LegionPlayer;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
@@ -14,11 +14,14 @@ namespace Legion.Tests
         private const string Fire = "Canvas/CustomizationUI/ScreenBounds/Fire(Clone)";
 
         private readonly ProgramFixture _program;
+        private readonly StringWriter _output = new StringWriter();
+        private readonly Commands _commands;
 
         public HudCustomizationTests(ProgramFixture program)
         {
             _program = program;
             _program.ResetEngine();
+            _commands = new Commands(_output, null);
         }
 
         /// <summary>Opens the editor through the settings screen and runs its first frames.</summary>
@@ -33,30 +36,19 @@ namespace Legion.Tests
             return GameObject.Find(Fire);
         }
 
-        /// <summary>Presses the control, drags it by the delta in one move and lets it go.</summary>
-        private static void Drag(GameObject control, float x, float y)
-        {
-            var data = new PointerEventData(EventSystem.current);
-            ExecuteEvents.Execute(control, data, ExecuteEvents.pointerDownHandler);
-            ExecuteEvents.Execute(control, data, ExecuteEvents.beginDragHandler);
-            data.delta = new Vector2(x, y);
-            data.position = (Vector2)control.transform.position + data.delta;
-            ExecuteEvents.Execute(control, data, ExecuteEvents.dragHandler);
-            ExecuteEvents.Execute(control, data, ExecuteEvents.endDragHandler);
-        }
-
         [Fact]
         public void ADraggedAndScaledControlIsKeptOnLeavingAndShownThereAgain()
         {
             Model model = _program.SignIn();
             GameObject fire = OpenEditor();
             Vector3 start = fire.transform.position;
-            Drag(fire, -100f, 50f);
-            UITemplate template = fire.GetComponentInChildren<UITemplate>();
-            Slider slider = template.GetComponentInChildren<Slider>(true);
+            // An argument that can't be converted is reported, and the commands go on.
+            _commands.Execute("send " + Fire + " OnDrag 100,0");
+            Assert.Contains("cannot convert 100,0 to PointerEventData", _output.ToString());
+            _commands.Execute("drag " + Fire + " -100,50");
+            Slider slider = fire.GetComponentInChildren<UITemplate>().GetComponentInChildren<Slider>(true);
             Assert.True(slider.gameObject.activeInHierarchy);
-            slider.value = 1.5f;
-            template.SendMessage("OnScaleChange", slider.value);
+            _commands.Execute("send " + Fire + "/Template(Clone) OnScaleChange 1.5");
             Assert.Equal(new Vector2(210f, 210f), ((RectTransform)fire.transform).sizeDelta);
 
             // Leaving the editor stores the layout in the game settings, not yet in PlayerPrefs:
@@ -93,12 +85,12 @@ namespace Legion.Tests
             Model model = _program.SignIn();
             GameObject fire = OpenEditor();
             Vector3 start = fire.transform.position;
-            Drag(fire, 200f, 0f);
+            _commands.Execute("drag " + Fire + " 200,0");
             Assert.Equal(start, fire.transform.position);
-            Drag(fire, 0f, 150f);
+            _commands.Execute("drag " + Fire + " 0,150");
             Assert.Equal(start, fire.transform.position);
 
-            Drag(fire, -300f, 0f);
+            _commands.Execute("drag " + Fire + " -300,0");
             Commands.Click(GameObject.Find("Canvas/PlayerPanel/Back"));
             Assert.True(model.GameSettings.CustomizeItems.ContainsKey("Fire"));
             EngineLoop.RunFrames(2);

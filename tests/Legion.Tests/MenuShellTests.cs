@@ -161,8 +161,9 @@ namespace Legion.Tests
             Assert.Equal(new[] { "<color=white>1</color> day1", "<color=white>7</color> day3" }, offers.Select(b => b.transform.Find("Days").GetComponent<Text>().text).ToArray());
             Assert.True(Find("Canvas/PremiumMenu/Premium/NotActivated").activeSelf);
 
-            // Clicking an offer asks to confirm the purchase; closing the box buys nothing.
-            Commands.Click(offers[1].gameObject);
+            // Clicking an offer (the second of the same-named rows, by its path) asks to confirm the
+            // purchase; closing the box buys nothing.
+            new Commands(System.IO.TextWriter.Null, null).Execute("click Canvas/PremiumMenu/Premium/Offers/Offer(Clone)#2");
             Assert.True(EngineLoop.RunUntil(() => Find("Canvas/MessageBox/Root/MessageChoose") != null, 10));
             Assert.Contains("<color=orange>50</color>", Text("Canvas/MessageBox/Root/MessageChoose/Message"));
             EngineLoop.RunFrame();
