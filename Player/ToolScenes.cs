@@ -31,8 +31,10 @@ namespace LegionPlayer
             GameObject root = Create("BalanceTool", null, typeof(RectTransform), typeof(Canvas));
             BalanceController controller = root.AddComponent<BalanceController>();
 
-            // The view data holder's Start needs the core beside it; the tool only reads its weapon views.
+            // The view data holder's Start needs the core beside it; the tool only reads its weapon views (the menu's).
             GameObject viewData = Create("ViewData", root.transform, typeof(ViewDataHolder));
+            AddViewData(viewData.GetComponent<ViewDataHolder>());
+            CompleteWeaponViews();
             viewData.SetActive(false);
 
             Transform weapons = Create("Weapons", root.transform, typeof(RectTransform)).transform;
@@ -45,8 +47,9 @@ namespace LegionPlayer
             SetField(weapon, "_killTimeGauge", Gauge("KillTime", weapon.transform, 2f));
 
             Transform armors = Create("Armors", root.transform, typeof(RectTransform)).transform;
-            ArmorBalanceElement armor = Create("Armor", armors, typeof(RectTransform), typeof(ArmorBalanceElement)).GetComponent<ArmorBalanceElement>();
+            ArmorBalanceElement armor = Create("Armor", armors, typeof(RectTransform), typeof(Image), typeof(Button), typeof(ArmorBalanceElement)).GetComponent<ArmorBalanceElement>();
             SetField(armor, "_text", Label("Text", armor.transform));
+            SocialListen(armor.gameObject, controller, "OnArmorSelectChanged", armor);
 
             Transform distance = Create("Distance", root.transform, typeof(RectTransform)).transform;
             Slider slider = Create("Slider", distance, typeof(RectTransform), typeof(Slider)).GetComponent<Slider>();
@@ -60,22 +63,19 @@ namespace LegionPlayer
             Label("Label", aiming.transform).text = "Aiming";
             aiming.onValueChanged.AddListener(controller.OnAimingChanged);
 
+            // A gadget field takes a number (the boost's field of its name); other text keeps the value and shows it again.
             GadgetBoost boost = Create("Gadgets", root.transform, typeof(RectTransform), typeof(GadgetBoost)).GetComponent<GadgetBoost>();
-            InputWithLabel("FireRate", boost.transform).onEndEdit.AddListener(text =>
+            foreach (string name in new[] { "FireRate", "Damage", "Accuracy" })
             {
-                boost.FireRate = Parse(text, boost.FireRate);
-                controller.OnGadgetsChanged(boost);
-            });
-            InputWithLabel("Damage", boost.transform).onEndEdit.AddListener(text =>
-            {
-                boost.Damage = Parse(text, boost.Damage);
-                controller.OnGadgetsChanged(boost);
-            });
-            InputWithLabel("Accuracy", boost.transform).onEndEdit.AddListener(text =>
-            {
-                boost.Accuracy = Parse(text, boost.Accuracy);
-                controller.OnGadgetsChanged(boost);
-            });
+                System.Reflection.FieldInfo value = typeof(GadgetBoost).GetField(name);
+                InputField gadget = InputWithLabel(name, boost.transform);
+                gadget.onEndEdit.AddListener(text =>
+                {
+                    value.SetValue(boost, Parse(text, (float)value.GetValue(boost)));
+                    gadget.text = ((float)value.GetValue(boost)).ToString(CultureInfo.InvariantCulture);
+                    controller.OnGadgetsChanged(boost);
+                });
+            }
 
             SetField(controller, "_viewDataHolder", viewData);
             SetField(controller, "_weaponListContainer", weapons);

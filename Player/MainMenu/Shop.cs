@@ -22,7 +22,7 @@ namespace LegionPlayer
 
         static partial void BuildShop(Transform canvas)
         {
-            AddViewData();
+            AddViewData(GameObject.Find("LegionCore").GetComponent<ViewDataHolder>());
             AddWeaponPrefabs();
 
             // The weapon on show: the customization controller turns the loaded weapon model before its camera.
@@ -39,9 +39,8 @@ namespace LegionPlayer
         }
 
         /// <summary>The view data holder's currency views and weapon view settings, where none are set yet.</summary>
-        private static void AddViewData()
+        private static void AddViewData(ViewDataHolder holder)
         {
-            ViewDataHolder holder = GameObject.Find("LegionCore").GetComponent<ViewDataHolder>();
             foreach (ShopCurrency currency in Enum.GetValues(typeof(ShopCurrency)))
             {
                 if (!holder._currencies.Exists(view => view._currency == currency))

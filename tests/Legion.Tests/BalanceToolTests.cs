@@ -53,6 +53,7 @@ namespace Legion.Tests
             Assert.Equal(new[] { "Armor 20%", "Armor 40%", "No armor" }, Texts("BalanceTool/Armors", "Text"));
             Assert.Equal(new[] { "UZI", "AK12", "M870", "SVD" }, Texts("BalanceTool/Weapons", "Name").Select(n => n.Substring("Weapons/WeaponName".Length)));
             Assert.Contains("dmg = 30 hp", Figure("AK12", "Parameters"));
+            Assert.Equal("AK12", Weapon("AK12").Find("Icon").GetComponent<Image>().sprite.name);
             Assert.Contains("spd = 600.0 spm", Figure("AK12", "Parameters"));
             Assert.Equal("300.0", Figure("AK12", "MaxDps"));
             Assert.Equal("0.30 sec (4 shots)", Figure("AK12", "KillTime/Value"));
@@ -62,6 +63,9 @@ namespace Legion.Tests
 
             _commands.Execute("send BalanceTool/Gadgets/Damage EndEdit 50");
             _commands.Execute("send BalanceTool/Gadgets/FireRate EndEdit 25");
+            // Text that does not parse keeps the boost and rewrites the field.
+            _commands.Execute("send BalanceTool/Gadgets/Damage EndEdit much");
+            Assert.Equal("50", GameObject.Find("BalanceTool/Gadgets/Damage").GetComponent<InputField>().text);
 
             Assert.Contains("dmg = 45 hp", Figure("AK12", "Parameters"));
             Assert.Contains("spd = 750.0 spm", Figure("AK12", "Parameters"));
@@ -87,9 +91,11 @@ namespace Legion.Tests
             Assert.Equal("300", GameObject.Find("BalanceTool/Distance/Field").GetComponent<InputField>().text);
             Assert.Contains("dmg = 18 hp", Figure("AK12", "Parameters"));
 
+            // A tap on an armor: 20% takes the AK12's 30 hp to 24, 40% to 18.
             _commands.Execute("send BalanceTool/Distance/Field EndEdit 20");
-            ArmorBalanceElement heavy = Object.FindObjectsOfType<ArmorBalanceElement>().Single(a => a.Armor.Name == "HeavyVest");
-            Object.FindObjectOfType<BalanceController>().OnArmorSelectChanged(heavy);
+            Commands.Click(Object.FindObjectsOfType<ArmorBalanceElement>().Single(a => a.Armor.Resist == 20).gameObject);
+            Assert.Contains("dmg = 24 hp", Figure("AK12", "Parameters"));
+            Commands.Click(Object.FindObjectsOfType<ArmorBalanceElement>().Single(a => a.Armor.Name == "HeavyVest").gameObject);
             Assert.Contains("dmg = 18 hp", Figure("AK12", "Parameters"));
 
             Assert.Contains("disp = 0.1°", Figure("M870", "Parameters"));
