@@ -198,9 +198,20 @@ namespace LegionPlayer
             controls._enableOnTutorialCompleted = new GameObject[0];
             ButtonWithLabel("Close", settingsPanel, () => hud.StateSettingsPanel(false), out label);
 
-            // The battle chat: its player list makes a row (PlayerChatElement) per player of the room.
+            // The battle chat: its button opens the window (hidden at start: the messages, the field and its
+            // send button) and counts the messages that come while it is shut; its player list makes a row
+            // (PlayerChatElement) per player of the room.
             Transform chat = Create("Chat", canvas, typeof(RectTransform), typeof(ChatUiPanel)).transform;
             hud.ChatPanel = chat.GetComponent<ChatUiPanel>();
+            ChatUi window = Create("Window", chat, typeof(RectTransform), typeof(ChatUi)).GetComponent<ChatUi>();
+            ScrollRect scroll = Create("Scroll", window.transform, typeof(RectTransform), typeof(ScrollRect)).GetComponent<ScrollRect>();
+            SetField(window, "_scrollRect", scroll);
+            SetField(window, "_text", Label("Text", scroll.transform));
+            SetField(window, "_field", InputWithLabel("Field", window.transform));
+            ButtonWithLabel("Send", window.transform, window.SendChatMessage, out label);
+            hud.ChatPanel._chatWindow = window;
+            ButtonWithLabel("Open", chat, hud.ChatPanel.ToggleChatWindow, out hud.ChatPanel._countMessagesField);
+            hud.ChatPanel._notifyObject = Create("Unread", chat, typeof(RectTransform), typeof(Image));
             ChatPlayerListUi players = Create("Players", chat, typeof(RectTransform), typeof(ChatPlayerListUi)).GetComponent<ChatPlayerListUi>();
             hud.ChatPanel._playersWindow = players;
             SetField(players, "_container", players.transform);

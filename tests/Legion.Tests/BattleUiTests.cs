@@ -192,5 +192,19 @@ namespace Legion.Tests
             Assert.True(camera.GetComponent<Camera>().enabled);
             Assert.Same(first.transform, camera.killerTarget);
         }
+
+        [Fact]
+        public void AChatMessageSentInBattleShowsInTheChatWindow()
+        {
+            Model model = EnterBattle();
+            Assert.Null(GameObject.Find("BattleCanvas/Chat/Window"));
+            Click("BattleCanvas/Chat/Open");
+            var commands = new Commands(System.IO.TextWriter.Null, null);
+            commands.Execute("send BattleCanvas/Chat/Window/Field EndEdit hello all");
+            Click("BattleCanvas/Chat/Window/Send");
+            Assert.True(EngineLoop.RunUntil(() => Text("BattleCanvas/Chat/Window/Scroll/Text").Contains("hello all"), 300));
+            Assert.Contains(model.Profile.Username, Text("BattleCanvas/Chat/Window/Scroll/Text"));
+            Assert.Equal("", GameObject.Find("BattleCanvas/Chat/Window/Field").GetComponent<InputField>().text);
+        }
     }
 }
