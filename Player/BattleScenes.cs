@@ -57,7 +57,7 @@ namespace LegionPlayer
             spawn.SecondTeamSpawnPoints = new[] { SpawnPoint("B1", spawn.transform, 20f, 0f), SpawnPoint("B2", spawn.transform, 20f, 5f) };
 
             Create("AudioSystem", null, typeof(PW_AudioSys));
-            Create("Advice", null, typeof(AdviceBehaviour));
+            BuildAdvice();
             Create("WeaponCustomizationController", null, typeof(WeaponCustomizationController));
             foreach (ObserverCameraType type in new[] { ObserverCameraType.STANDART, ObserverCameraType.ANIMATION, ObserverCameraType.KILLCAMERA })
             {
@@ -76,6 +76,15 @@ namespace LegionPlayer
             // The other battle areas place their own objects (Player/Battle/*.cs).
             BuildBattleModes();
             BuildBattleScoreAndObserver();
+        }
+
+        /// <summary>The tips (localization terms) that the pause menu picks from.</summary>
+        private static readonly string[] AdviceTerms = { "Advice1", "Advice2", "Advice3", "Advice4", "Advice5" };
+
+        /// <summary>The scene's advice controller with its tips, as PauseMenu finds it.</summary>
+        private static void BuildAdvice()
+        {
+            SetField(Create("Advice", null, typeof(AdviceBehaviour)).GetComponent<AdviceBehaviour>(), "_adviceTerms", AdviceTerms);
         }
 
         /// <summary>

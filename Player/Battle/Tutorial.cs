@@ -31,6 +31,7 @@ namespace LegionPlayer
         private static void BuildTutorial()
         {
             Create("AudioSystem", null, typeof(PW_AudioSys));
+            BuildAdvice();
             Create("WeaponCustomizationController", null, typeof(WeaponCustomizationController));
             CompleteWeaponViews();
             Create("InputHandler", null, typeof(InputHandler));

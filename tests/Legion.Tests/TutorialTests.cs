@@ -108,5 +108,14 @@ namespace Legion.Tests
             EngineLoop.RunFrames(30);
             Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
         }
+
+        [Fact]
+        public void ThePauseMenuShowsATip()
+        {
+            EnterTutorial();
+            Commands.Click(GameObject.Find("BattleCanvas/Pause"));
+            EngineLoop.RunFrame();
+            Assert.StartsWith("Advice", GameObject.Find("BattleCanvas/PauseMenu/Tip").GetComponent<Text>().text);
+        }
     }
 }
