@@ -82,9 +82,19 @@ namespace LegionPlayer
             throw new MissingFieldException(target.GetType().Name, name);
         }
 
+        /// <summary>
+        /// The preloader with its logo, whose ten taps keep the development console (the console
+        /// plug-in's object, which keeps itself across scenes) once the preloader goes.
+        /// </summary>
         private static void BuildPreloader()
         {
-            Create("Preloader", null, typeof(LegionPreloader));
+            LegionPreloader preloader = Create("Preloader", null, typeof(RectTransform), typeof(Canvas), typeof(LegionPreloader)).GetComponent<LegionPreloader>();
+            Text label;
+            ButtonWithLabel("Logo", preloader.transform, preloader.DevelopmentClick, out label);
+            GameObject console = Create("LunarConsole", null, typeof(RectTransform), typeof(Canvas));
+            Label("Text", console.transform).text = "Console";
+            UnityEngine.Object.DontDestroyOnLoad(console);
+            SetField(preloader, "_consoleObject", console);
         }
 
         private static void BuildMainMenu()

@@ -29,6 +29,20 @@ namespace Legion.Tests
             EngineLoop.LoadScene("Preloader");
             Assert.True(EngineLoop.RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu", 1000));
             Assert.Empty(AndroidMessage.Open);
+            EngineLoop.RunFrame();
+            Assert.Null(GameObject.Find("LunarConsole"));
+        }
+
+        [Fact]
+        public void TenTapsOnThePreloaderKeepTheConsole()
+        {
+            EngineLoop.LoadScene("Preloader");
+            EngineLoop.RunFrames(2);
+            for (int i = 0; i < 10; i++)
+                LegionPlayer.Commands.Click(GameObject.Find("Preloader/Logo"));
+            Assert.True(EngineLoop.RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu", 1000));
+            EngineLoop.RunFrame();
+            Assert.NotNull(GameObject.Find("LunarConsole"));
         }
 
         [Fact]
