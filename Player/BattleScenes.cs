@@ -261,6 +261,7 @@ namespace LegionPlayer
             mspFps.AxeArms = inventory;
             mspFps.FallImpactSounds = new List<AudioClip> { Resources.Load<AudioClip>("Sounds/FallImpact") };
             mspFps.JumpSound = new List<AudioClip> { Resources.Load<AudioClip>("Sounds/Jump") };
+            fps.AddComponent<FootstepManager>().m_FootstepSounds = new List<AudioClip> { Resources.Load<AudioClip>("Sounds/Footstep") };
 
             GameObject doll = Create("ThirdPerson", root.transform, typeof(Animator), typeof(AudioSource), typeof(BoxCollider),
                 typeof(RagdollController), typeof(SceneTitle), typeof(ThirdPersonController), typeof(ThirdPersonCustomizationBehaviour), typeof(TargetibleObject));

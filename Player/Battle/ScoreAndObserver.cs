@@ -181,6 +181,12 @@ namespace LegionPlayer
             ButtonWithLabel("NextPlayer", panel, observer.CallNextObserverPlayer, out label);
             ButtonWithLabel("NextCamera", panel, observer.CallNextObserveCamera, out label);
             ButtonWithLabel("PrevCamera", panel, observer.CallPrevObserveCamera, out label);
+            // The team choice (its change team panel, hidden): a button per team with the mark of the player's team.
+            ChangeTeamUiPanel changeTeam = Create("ChangeTeamPanel", panel, typeof(RectTransform), typeof(ChangeTeamUiPanel)).GetComponent<ChangeTeamUiPanel>();
+            changeTeam.gameObject.SetActive(false);
+            SetField(observer, "_changeTeamPanel", changeTeam.gameObject);
+            SetField(changeTeam, "_team1Selected", Create("Selected", ButtonWithLabel("Team1", changeTeam.transform, () => changeTeam.ChangeTeam(0), out label).transform, typeof(RectTransform), typeof(Image)));
+            SetField(changeTeam, "_team2Selected", Create("Selected", ButtonWithLabel("Team2", changeTeam.transform, () => changeTeam.ChangeTeam(1), out label).transform, typeof(RectTransform), typeof(Image)));
 
             Transform kit = observer.KitTemplate;
             ObserverUiCharacterSelection selection = kit.GetComponent<ObserverUiCharacterSelection>();

@@ -160,6 +160,7 @@ namespace LegionPlayer
             mspFps.AxeArms = inventory;
             mspFps.FallImpactSounds = new List<AudioClip> { Resources.Load<AudioClip>("Sounds/FallImpact") };
             mspFps.JumpSound = new List<AudioClip> { Resources.Load<AudioClip>("Sounds/Jump") };
+            fps.AddComponent<FootstepManager>().m_FootstepSounds = new List<AudioClip> { Resources.Load<AudioClip>("Sounds/Footstep") };
             return root;
         }
     }

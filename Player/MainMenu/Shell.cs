@@ -89,6 +89,28 @@ namespace LegionPlayer
             energy.PlayerRateText = Label("Rate", energy.transform);
             energy.PlayerEnergySlider = Create("Slider", energy.transform, typeof(RectTransform), typeof(Slider)).GetComponent<Slider>();
             energy.PlayerFillRectImage = Create("Fill", energy.PlayerEnergySlider.transform, typeof(RectTransform), typeof(Image)).GetComponent<Image>();
+
+            // The booster: its bonuses, and its time left (active) or till it is restored (spent), with the reset offer.
+            MainMenuUiBonusPanel bonus = Create("Bonus", panel, typeof(RectTransform), typeof(MainMenuUiBonusPanel)).GetComponent<MainMenuUiBonusPanel>();
+            GameObject active = Create("Active", bonus.transform, typeof(RectTransform));
+            SetField(bonus, "_activeBonusObject", active);
+            SetField(bonus, "_activeTimerGroup", Create("Timer", active.transform, typeof(RectTransform)));
+            SetField(bonus, "_activeTimerText", Label("Text", active.transform.Find("Timer")));
+            GameObject inactive = Create("Inactive", bonus.transform, typeof(RectTransform));
+            SetField(bonus, "_inactiveBonusObject", inactive);
+            SetField(bonus, "_inactiveTimerText", Label("Timer", inactive.transform));
+            SetField(bonus, "_expBonusGroup", Create("Exp", bonus.transform, typeof(RectTransform), typeof(CanvasGroup)).GetComponent<CanvasGroup>());
+            SetField(bonus, "_expBonusText", Label("Text", bonus.transform.Find("Exp")));
+            SetField(bonus, "_creditsBonusGroup", Create("Credits", bonus.transform, typeof(RectTransform), typeof(CanvasGroup)).GetComponent<CanvasGroup>());
+            SetField(bonus, "_creditsBonusText", Label("Text", bonus.transform.Find("Credits")));
+            ButtonWithLabel("Reset", inactive.transform, bonus.OnResetButton, out label);
+
+            // The offer of an item for gold that the player has not got (a new one every few seconds); a tap shows it in the shop.
+            MainMenuUiWeaponOffer offer = Create("WeaponOffer", panel, typeof(RectTransform), typeof(Image), typeof(Button), typeof(Animator), typeof(MainMenuUiWeaponOffer)).GetComponent<MainMenuUiWeaponOffer>();
+            offer.GetComponent<Button>().onClick.AddListener(offer.OnClick);
+            offer._animator = offer.GetComponent<Animator>();
+            offer._itemIcon = Create("Icon", offer.transform, typeof(RectTransform), typeof(Image)).GetComponent<Image>();
+            offer._itemNameText = Label("Name", offer.transform);
         }
 
         /// <summary>The profile screen: the player's statistics, the nickname field and its close button (it has no ReturnBack).</summary>

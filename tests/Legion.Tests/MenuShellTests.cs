@@ -217,5 +217,21 @@ namespace Legion.Tests
             EngineLoop.RunFrames(2);
             Assert.Null(Find("Canvas/MessageBox/Root"));
         }
+
+        [Fact]
+        public void TheBoosterPanelShowsItsBonusesAndTheTimeTillASpentBoosterIsRestored()
+        {
+            SignIn();
+            Assert.True(EngineLoop.RunUntil(() => Text("Canvas/MainMenu/Bonus/Exp/Text") == "+ 100%", 300));
+            Assert.Equal("+ 100%", Text("Canvas/MainMenu/Bonus/Credits/Text"));
+            Assert.NotNull(Find("Canvas/MainMenu/Bonus/Active"));
+
+            long now = System.DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+            Push("UpdateProfile", ProfileWith(p => p["timers"]["time_booster"] = new JsonObject { ["active_to"] = now - 60, ["restore_at"] = now + 3600 }, _program));
+            Assert.True(EngineLoop.RunUntil(() => Find("Canvas/MainMenu/Bonus/Inactive/Timer") != null, 300));
+            Assert.StartsWith("0:59:", Text("Canvas/MainMenu/Bonus/Inactive/Timer"));
+            Assert.Null(Find("Canvas/MainMenu/Bonus/Active"));
+            Assert.Equal(0.4f, Find("Canvas/MainMenu/Bonus/Exp").GetComponent<CanvasGroup>().alpha);
+        }
     }
 }
