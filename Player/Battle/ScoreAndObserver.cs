@@ -181,7 +181,7 @@ namespace LegionPlayer
             ButtonWithLabel("NextPlayer", panel, observer.CallNextObserverPlayer, out label);
             ButtonWithLabel("NextCamera", panel, observer.CallNextObserveCamera, out label);
             ButtonWithLabel("PrevCamera", panel, observer.CallPrevObserveCamera, out label);
-            // The team choice (its change team panel, hidden): a button per team with the mark of the player's team.
+            // The team choice (its change team panel, hidden: no script opens it): a button per team with the mark of the player's team.
             ChangeTeamUiPanel changeTeam = Create("ChangeTeamPanel", panel, typeof(RectTransform), typeof(ChangeTeamUiPanel)).GetComponent<ChangeTeamUiPanel>();
             changeTeam.gameObject.SetActive(false);
             SetField(observer, "_changeTeamPanel", changeTeam.gameObject);

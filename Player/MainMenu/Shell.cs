@@ -105,7 +105,8 @@ namespace LegionPlayer
             SetField(bonus, "_creditsBonusText", Label("Text", bonus.transform.Find("Credits")));
             ButtonWithLabel("Reset", inactive.transform, bonus.OnResetButton, out label);
 
-            // The offer of an item for gold that the player has not got (a new one every few seconds); a tap shows it in the shop.
+            // An item for hard currency that the player has not got (the next every few seconds, none while a special offer
+            // stands); a tap shows it in the shop.
             MainMenuUiWeaponOffer offer = Create("WeaponOffer", panel, typeof(RectTransform), typeof(Image), typeof(Button), typeof(Animator), typeof(MainMenuUiWeaponOffer)).GetComponent<MainMenuUiWeaponOffer>();
             offer.GetComponent<Button>().onClick.AddListener(offer.OnClick);
             offer._animator = offer.GetComponent<Animator>();
