@@ -57,7 +57,7 @@ namespace LegionPlayer
             spawn.SecondTeamSpawnPoints = new[] { SpawnPoint("B1", spawn.transform, 20f, 0f), SpawnPoint("B2", spawn.transform, 20f, 5f) };
 
             Create("AudioSystem", null, typeof(PW_AudioSys));
-            Create("Advice", null, typeof(AdviceBehaviour));
+            BuildAdvice();
             Create("WeaponCustomizationController", null, typeof(WeaponCustomizationController));
             foreach (ObserverCameraType type in new[] { ObserverCameraType.STANDART, ObserverCameraType.ANIMATION, ObserverCameraType.KILLCAMERA })
             {
@@ -76,6 +76,15 @@ namespace LegionPlayer
             // The other battle areas place their own objects (Player/Battle/*.cs).
             BuildBattleModes();
             BuildBattleScoreAndObserver();
+        }
+
+        /// <summary>The tips (localization terms) that the pause menu picks from.</summary>
+        private static readonly string[] AdviceTerms = { "Advice1", "Advice2", "Advice3", "Advice4", "Advice5" };
+
+        /// <summary>The scene's advice controller with its tips, as PauseMenu finds it.</summary>
+        private static void BuildAdvice()
+        {
+            SetField(Create("Advice", null, typeof(AdviceBehaviour)).GetComponent<AdviceBehaviour>(), "_adviceTerms", AdviceTerms);
         }
 
         /// <summary>
@@ -198,9 +207,20 @@ namespace LegionPlayer
             controls._enableOnTutorialCompleted = new GameObject[0];
             ButtonWithLabel("Close", settingsPanel, () => hud.StateSettingsPanel(false), out label);
 
-            // The battle chat: its player list makes a row (PlayerChatElement) per player of the room.
+            // The battle chat: its button opens the window (hidden at start: the messages, the field and its
+            // send button) and counts the messages that come while it is shut; its player list makes a row
+            // (PlayerChatElement) per player of the room.
             Transform chat = Create("Chat", canvas, typeof(RectTransform), typeof(ChatUiPanel)).transform;
             hud.ChatPanel = chat.GetComponent<ChatUiPanel>();
+            ChatUi window = Create("Window", chat, typeof(RectTransform), typeof(ChatUi)).GetComponent<ChatUi>();
+            ScrollRect scroll = Create("Scroll", window.transform, typeof(RectTransform), typeof(ScrollRect)).GetComponent<ScrollRect>();
+            SetField(window, "_scrollRect", scroll);
+            SetField(window, "_text", Label("Text", scroll.transform));
+            SetField(window, "_field", InputWithLabel("Field", window.transform));
+            ButtonWithLabel("Send", window.transform, window.SendChatMessage, out label);
+            hud.ChatPanel._chatWindow = window;
+            ButtonWithLabel("Open", chat, hud.ChatPanel.ToggleChatWindow, out hud.ChatPanel._countMessagesField);
+            hud.ChatPanel._notifyObject = Create("Unread", chat, typeof(RectTransform), typeof(Image));
             ChatPlayerListUi players = Create("Players", chat, typeof(RectTransform), typeof(ChatPlayerListUi)).GetComponent<ChatPlayerListUi>();
             hud.ChatPanel._playersWindow = players;
             SetField(players, "_container", players.transform);
@@ -241,6 +261,7 @@ namespace LegionPlayer
             mspFps.AxeArms = inventory;
             mspFps.FallImpactSounds = new List<AudioClip> { Resources.Load<AudioClip>("Sounds/FallImpact") };
             mspFps.JumpSound = new List<AudioClip> { Resources.Load<AudioClip>("Sounds/Jump") };
+            fps.AddComponent<FootstepManager>().m_FootstepSounds = new List<AudioClip> { Resources.Load<AudioClip>("Sounds/Footstep") };
 
             GameObject doll = Create("ThirdPerson", root.transform, typeof(Animator), typeof(AudioSource), typeof(BoxCollider),
                 typeof(RagdollController), typeof(SceneTitle), typeof(ThirdPersonController), typeof(ThirdPersonCustomizationBehaviour), typeof(TargetibleObject));

@@ -31,6 +31,7 @@ namespace LegionPlayer
         private static void BuildTutorial()
         {
             Create("AudioSystem", null, typeof(PW_AudioSys));
+            BuildAdvice();
             Create("WeaponCustomizationController", null, typeof(WeaponCustomizationController));
             CompleteWeaponViews();
             Create("InputHandler", null, typeof(InputHandler));
@@ -159,6 +160,7 @@ namespace LegionPlayer
             mspFps.AxeArms = inventory;
             mspFps.FallImpactSounds = new List<AudioClip> { Resources.Load<AudioClip>("Sounds/FallImpact") };
             mspFps.JumpSound = new List<AudioClip> { Resources.Load<AudioClip>("Sounds/Jump") };
+            fps.AddComponent<FootstepManager>().m_FootstepSounds = new List<AudioClip> { Resources.Load<AudioClip>("Sounds/Footstep") };
             return root;
         }
     }
