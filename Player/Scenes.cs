@@ -157,8 +157,30 @@ namespace LegionPlayer
                 Text closeLabel;
                 window._exitButton = ButtonWithLabel("Close", window.transform, window.OnCallClose, out closeLabel);
                 closeLabel.text = "X";
+                if (type == MainMenuUiMessageBoxType.MessageChests)
+                    ChestView(window.gameObject);
                 messageBox.MessageBoxesList.Add(window);
             }
+        }
+
+        /// <summary>The chest message's view: the chest, its price and what it may drop (rows cloned from a hidden template).</summary>
+        private static void ChestView(GameObject window)
+        {
+            MainMenuUiMessageBoxWindowChestView view = window.AddComponent<MainMenuUiMessageBoxWindowChestView>();
+            view._headerText = Label("Chest", window.transform);
+            view._headerCountText = Label("Count", window.transform);
+            view._chestIcon = Create("Icon", window.transform, typeof(RectTransform), typeof(Image)).GetComponent<Image>();
+            view._messageChangeDropTypeText = Label("DropChance", window.transform);
+            view._messageItemTypesText = Label("ItemTypes", window.transform);
+            view._priceText = Label("Price", window.transform);
+            view._currencyImage = Create("Currency", window.transform, typeof(RectTransform), typeof(Image)).GetComponent<Image>();
+            view._chestScroll = Create("Drops", window.transform, typeof(RectTransform)).GetComponent<RectTransform>();
+            GameObject drop = Create("Drop", window.transform, typeof(RectTransform), typeof(Image), typeof(MainMenuUIChestDropItem));
+            view._chestItemTemplate = drop.GetComponent<MainMenuUIChestDropItem>();
+            view._chestItemTemplate.SetField("_name", Label("Name", drop.transform));
+            view._chestItemTemplate.SetField("_icon", Create("Icon", drop.transform, typeof(RectTransform), typeof(Image)).GetComponent<Image>());
+            view._chestItemTemplate.SetField("_background", drop.GetComponent<Image>());
+            drop.SetActive(false);
         }
     }
 }

@@ -265,7 +265,10 @@ namespace LegionPlayer
             GameObject soft = Create("SoftShop", panel, typeof(RectTransform));
             SoftShopUI softShop = soft.AddComponent<SoftShopUI>();
             softShop._buttonsContainer = Create("Offers", soft.transform, typeof(RectTransform));
-            GameObject element = Create("Offer", soft.transform, typeof(RectTransform), typeof(Image), typeof(Button), typeof(Animator), typeof(InappElementUI));
+            // The template waits under an inactive holder: the code turns it on, and finds every InappElementUI.
+            Transform templates = Create("Templates", soft.transform, typeof(RectTransform)).transform;
+            templates.gameObject.SetActive(false);
+            GameObject element = Create("Offer", templates, typeof(RectTransform), typeof(Image), typeof(Button), typeof(Animator), typeof(InappElementUI));
             InappElementUI inapp = element.GetComponent<InappElementUI>();
             inapp._text = Label("Name", element.transform);
             inapp._softRoot = Create("Soft", element.transform, typeof(RectTransform)).GetComponent<RectTransform>();
@@ -274,7 +277,7 @@ namespace LegionPlayer
             inapp._goldValue = Label("Value", inapp._goldRoot);
             inapp._realPrice = Label("Price", element.transform);
             inapp._iconImage = element.GetComponent<Image>();
-            element.SetActive(false);
+            SocialListen(element, softShop, "HandleElementClicked", inapp);
             softShop._templateOptionButton = element;
 
             GameObject packs = Create("ItemPacks", panel, typeof(RectTransform), typeof(MainMenuUiShopBehaviour));

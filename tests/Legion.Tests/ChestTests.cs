@@ -52,12 +52,15 @@ namespace Legion.Tests
             return Object.FindObjectsOfType<ChestUiItem>().First(t => t._myRoadMap._limitedType == type);
         }
 
-        /// <summary>Clicks a chest tile, then the window's Open; returns once the drop is shown and the profile has changed.</summary>
+        /// <summary>Clicks a chest tile (unless the window is open already), then the window's Open; returns once the drop is shown and the profile has changed.</summary>
         private static void OpenFromWindow(Model model, ChestUiItem tile)
         {
             PlayerProfile before = model.Profile;
-            tile.gameObject.SendMessage("OnClick");
-            EngineLoop.RunFrames(2);
+            if (tile != null)
+            {
+                tile.gameObject.SendMessage("OnClick");
+                EngineLoop.RunFrames(2);
+            }
             string shown = Text("Canvas/ChestBonus/ChestWindow/ItemName");
             Click("Canvas/ChestBonus/ChestWindow/Open");
             Assert.True(EngineLoop.RunUntil(() => model.Profile != before && Text("Canvas/ChestBonus/ChestWindow/ItemName") != shown, 500));
@@ -95,6 +98,11 @@ namespace Legion.Tests
             ChestUiItem battle = Tile(ChestLimitedType.Limited);
             battle.gameObject.SendMessage("OnClick");
             Assert.True(EngineLoop.RunUntil(() => battle.Status == ChestStatus.OPENPROGRESS, 300));
+            // Its Skip offers to pay for the time left.
+            Commands.Click(battle.transform.Find("Opening/Skip").gameObject);
+            EngineLoop.RunFrames(5);
+            Assert.Equal("ConfirmOpenCase", Text("Canvas/MessageBox/Root/MessageChoose/Message"));
+            Click("Canvas/MessageBox/Root/MessageChoose/Close");
             EngineLoop.RealTime = true;
             try
             {
@@ -129,7 +137,7 @@ namespace Legion.Tests
 
             // Declining the double takes the plain bonus; asking again is refused.
             int soft = model.Profile.SoftMoney;
-            daily.gameObject.SendMessage("TryClaimRewardByItem", daily._scrollViewItems[2]);
+            Commands.Click(daily._scrollViewItems[2].gameObject);
             EngineLoop.RunFrames(5);
             Click("Canvas/MessageBox/Root/MessageChoose/Close");
             Assert.True(EngineLoop.RunUntil(() => model.Profile.SoftMoney != soft, 300));
@@ -148,6 +156,49 @@ namespace Legion.Tests
             Click("Canvas/MessageBox/Root/MessageChoose/Ok");
             Assert.True(EngineLoop.RunUntil(() => model.Profile.SoftMoney != soft + 1000, 300));
             Assert.Equal(soft + 3000, model.Profile.SoftMoney);
+        }
+
+        /// <summary>Opens the premium menu's chest shop and taps Buy on its first chest, the gold chest (40 gold).</summary>
+        private static void BuyTheGoldChest()
+        {
+            Open(MainMenuUiState.UserInterfaceState.PremiumMenu);
+            Click("Canvas/PremiumMenu/Tabs/ChestsTab");
+            EngineLoop.RunFrames(2);
+            Click("Canvas/PremiumMenu/ChestsPage/ChestScroll/ChestOffer(Clone)/Buy");
+            EngineLoop.RunFrames(5);
+        }
+
+        [Fact]
+        public void AChestBoughtInTheShopIsConfirmedWithItsDropsAndOpens()
+        {
+            Model model = _program.SignIn();
+            BuyTheGoldChest();
+            Assert.Equal("Chest_Gold", Text("Canvas/MessageBox/Root/MessageChests/Chest"));
+            Assert.Equal("40", Text("Canvas/MessageBox/Root/MessageChests/Price"));
+            Assert.Equal(5, GameObject.Find("Canvas/MessageBox/Root/MessageChests/Drops").transform.childCount);
+            Click("Canvas/MessageBox/Root/MessageChests/Ok");
+            Assert.True(EngineLoop.RunUntil(() => GameObject.Find("Canvas/ChestBonus/ChestWindow") != null, 500));
+            Assert.Equal(50 - 40, model.Profile.HardMoney);
+            OpenFromWindow(model, null);
+        }
+
+        [Fact]
+        public void TooLittleGoldForAChestOpensTheGoldPage()
+        {
+            ServerProfile(p => p["hard"] = 10);
+            _program.SignIn();
+            BuyTheGoldChest();
+            Click("Canvas/MessageBox/Root/MessageChests/Ok");
+            Assert.True(EngineLoop.RunUntil(() => GameObject.Find("Canvas/MessageBox/Root/AcceptCancel") != null, 300));
+            Assert.Equal("NoEnoughtMoney", Text("Canvas/MessageBox/Root/AcceptCancel/Header"));
+            EngineLoop.RunFrames(2);
+            var exceptions = new List<string>();
+            Application.logMessageReceived += (text, stack, type) => { if (type == LogType.Exception) exceptions.Add(text); };
+            // The gold page opens, and the pack that covers the price is looked for among the shops' tiles.
+            Click("Canvas/MessageBox/Root/AcceptCancel/Ok");
+            Assert.True(EngineLoop.RunUntil(() => GameObject.Find("Canvas/PremiumMenu/GoldPage/Inapp/Packs/Pack(Clone)") != null, 300));
+            EngineLoop.RunFrames(30);
+            Assert.Empty(exceptions);
         }
 
         [Fact]
@@ -223,7 +274,7 @@ namespace Legion.Tests
             Assert.Equal("USD 0.01", packs[0]._realPrice.text);
 
             int hard = model.Profile.HardMoney;
-            shop.gameObject.SendMessage("HandleElementClicked", packs[0]);
+            Commands.Click(packs[0].gameObject);
             Assert.True(EngineLoop.RunUntil(() => GameObject.Find("Canvas/MessageBox/Root/Message") != null, 300));
             Assert.Contains("PaymentDeclined", Text("Canvas/MessageBox/Root/Message/Message"));
             Assert.Equal(hard, model.Profile.HardMoney);

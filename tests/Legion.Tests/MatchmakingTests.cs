@@ -129,6 +129,9 @@ namespace Legion.Tests
             Assert.True(EngineLoop.RunUntil(() => (row = System.Array.Find(Object.FindObjectsOfType<FindGamesServerItem>(), r => r.Data.Id == created.RoomId)) != null, 300));
             Assert.Equal("1<color=white>/" + created.MaxUsersCount + "</color>", row.CountOfPlayers.text);
             Assert.True(row.HardcoreMod.activeSelf && !row.OnlyKnife.activeSelf);
+            // A tap on the row selects it, which enables the list's Join.
+            Commands.Click(row.gameObject);
+            Assert.True(GameObject.Find("Canvas/CustomGames/FindGames/Join").GetComponent<UnityEngine.UI.Button>().interactable);
 
             Type("Canvas/CustomGames/JoinGame/RoomId", created.RoomId.ToString());
             Click("Canvas/CustomGames/JoinGame/Join");

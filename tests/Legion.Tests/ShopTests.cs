@@ -224,7 +224,7 @@ namespace Legion.Tests
 
             InappElementUI[] offers = GameObject.Find("Canvas/PremiumMenu/SoftShop/Offers").GetComponentsInChildren<InappElementUI>();
             Assert.Equal(new[] { "+ 1 000", "+ 5 000", "+ 12 000" }, offers.Select(o => o._softValue.text.Replace(",", " ")));
-            GameObject.Find("Canvas/PremiumMenu/SoftShop").SendMessage("HandleElementClicked", offers[0]);
+            Commands.Click(offers[0].gameObject);
             // The store stand-in answers unpaid: the shop shows the payment's failure.
             Assert.True(EngineLoop.RunUntil(() => Message().StartsWith("payment_failed"), 300));
             Assert.Equal(3500, model.Profile.SoftMoney);
