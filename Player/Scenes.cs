@@ -95,6 +95,8 @@ namespace LegionPlayer
             holder.ProxyAddress = ProxyAddress;
             holder.ApiVersion = ApiVersion;
             core.AddComponent<ViewDataHolder>();
+            // Counts the achievements of the menu and the battles alike, so it lives across scenes with the Model.
+            core.AddComponent<AchievementsBehaviour>();
             Create("LegionStateMachine", null, typeof(LegionStateMachine));
             Create("AudioSystem", null, typeof(PW_AudioSys));
             Create("Main Camera", null, typeof(Camera), typeof(AudioListener)).tag = "MainCamera";

@@ -29,12 +29,8 @@ namespace LegionPlayer
             Create("ChatListener", canvas, typeof(ChatListener)).GetComponent<ChatListener>().SetField("_chatPanel", clanChat);
             BuildSignIn(canvas);
             BuildProfileSocial(canvas.Find("ProfileMenu"));
-            Create("Achievements", canvas, typeof(AchievementsBehaviour));
-            // The rate box asks on every start of the menu (no other condition) and would stand in
-            // front of every other box, so the checker waits inactive until activated.
-            GameObject rate = Create("RateChecker", canvas, typeof(RectTransform));
-            rate.SetActive(false);
-            rate.AddComponent<RateChecker>();
+            // The rate box asks on every start of the menu.
+            Create("RateChecker", canvas, typeof(RectTransform), typeof(RateChecker));
         }
 
         private static ChatUi BuildClans(Transform panel)
@@ -263,7 +259,17 @@ namespace LegionPlayer
             Transform main = canvas.Find("MainMenu");
             SocialSignUi social = Create("SocialSign", main, typeof(RectTransform), typeof(SocialSignUi)).GetComponent<SocialSignUi>();
             social.SetField("_signInButton", ButtonWithLabel("SignIn", social.transform, social.SignIn, out label).gameObject);
-            Create("SocialNetworks", main, typeof(RectTransform), typeof(MainMenuSocialNetworks));
+            MainMenuSocialNetworks networks = Create("SocialNetworks", main, typeof(RectTransform), typeof(MainMenuSocialNetworks)).GetComponent<MainMenuSocialNetworks>();
+            // The game's own pages are not known here: each network's home page, one button each.
+            foreach (string[] network in new[] { new[] { "Facebook", "https://www.facebook.com/" }, new[] { "VK", "https://vk.com/" } })
+            {
+                var reference = new SocialNetworkReference();
+                reference.Name = network[0];
+                reference.Url = network[1];
+                networks._socialNetworks.Add(reference);
+                ButtonWithLabel(network[0], networks.transform, () => networks.OpenSocialNetwork(reference.Name), out label);
+                label.text = network[0];
+            }
             ButtonWithLabel("ClansButton", main, () => Object.FindObjectOfType<MainMenuUiState>().ChangeState(MainMenuUiState.UserInterfaceState.Clans), out label);
             Transform clanBadge = main.Find("Clans");
             if (clanBadge != null)

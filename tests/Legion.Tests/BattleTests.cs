@@ -134,6 +134,8 @@ namespace Legion.Tests
             Input().SendMessage("OnFireUp");
             Assert.True(EngineLoop.RunUntil(() => GameObject.Find("BattleCanvas/KillLog/Kill(Clone)/Victim") != null, 100));
             Assert.Equal("Bob", GameObject.Find("BattleCanvas/KillLog/Kill(Clone)/Victim").GetComponent<Text>().text);
+            // The menu's achievements counter, which lives across scenes, counts the battle's kill.
+            Assert.Equal(1, PlayerPrefs.GetInt("ACHIEVEMENT_UNLOCK_ACHIEVEMENT_ID_FIRST_BLOOD"));
         }
 
         [Fact]

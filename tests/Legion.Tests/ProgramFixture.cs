@@ -52,16 +52,21 @@ namespace Legion.Tests
 
         /// <summary>
         /// Loads MainMenu as a returning guest and runs frames until the player is signed in and the
-        /// menu shows its main panel; returns the Model.
+        /// menu shows its main panel; answers the rate box that the menu's start shows; returns the Model.
         /// </summary>
         public CaltaTix.Legion.Model SignIn()
         {
             PlayerPrefs.SetInt("AUTHORIZATION_ACCEPTED", 1);
             EngineLoop.LoadScene("MainMenu");
             Xunit.Assert.True(EngineLoop.RunUntil(() => CoreModel() != null && CoreModel().IsDataLoadComplete
-                && UnityEngine.Object.FindObjectOfType<MainMenuUiState>().UiState == MainMenuUiState.UserInterfaceState.MainMenu, 3000));
+                && UnityEngine.Object.FindObjectOfType<MainMenuUiState>().UiState == MainMenuUiState.UserInterfaceState.MainMenu
+                && GameObject.Find(RateBoxOk) != null, 3000));
+            LegionPlayer.Commands.Click(GameObject.Find(RateBoxOk));
             return CoreModel();
         }
+
+        /// <summary>The Ok of the rate box (RateChecker), which asks at each start of the menu.</summary>
+        public const string RateBoxOk = "Canvas/MessageBox/Root/MessageChoose/Ok";
 
         /// <summary>
         /// Signs in and enters a Photon room alone, which loads Map_Dust with Quark's deathmatch room;

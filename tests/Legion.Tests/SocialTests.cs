@@ -227,16 +227,27 @@ namespace Legion.Tests
         }
 
         [Fact]
-        public void RateCheckerAsksOnceActiveAndOkOpensTheStorePage()
+        public void RateCheckerAsksAtTheMenuStartAndOkOpensTheStorePage()
+        {
+            var logs = new List<string>();
+            Application.logMessageReceived += (text, stack, type) => logs.Add(text);
+            PlayerPrefs.SetInt("AUTHORIZATION_ACCEPTED", 1);
+            EngineLoop.LoadScene("MainMenu");
+            Assert.True(Until(() => GameObject.Find("Canvas/MessageBox/Root/MessageChoose/Header") != null
+                && Text("Canvas/MessageBox/Root/MessageChoose/Header") == "Пожалуйста, оцените игру"));
+            Confirm("MessageChoose");
+            Assert.Contains("OpenURL: market://details?id=com.caltatix.legion", logs);
+        }
+
+        [Fact]
+        public void ASocialNetworkButtonOpensItsPage()
         {
             _program.SignIn();
             var logs = new List<string>();
             Application.logMessageReceived += (text, stack, type) => logs.Add(text);
-            Object.FindObjectsOfType<Transform>().First(t => t.name == "Canvas").Find("RateChecker").gameObject.SetActive(true);
-            Assert.True(Until(() => GameObject.Find("Canvas/MessageBox/Root/MessageChoose") != null));
-            Assert.Equal("Пожалуйста, оцените игру", Text("Canvas/MessageBox/Root/MessageChoose/Header"));
-            Confirm("MessageChoose");
-            Assert.Contains("OpenURL: market://details?id=com.caltatix.legion", logs);
+            Assert.True(Until(() => GameObject.Find("Canvas/MainMenu/SocialNetworks/VK") != null));
+            Click("Canvas/MainMenu/SocialNetworks/VK");
+            Assert.Contains("OpenURL: https://vk.com/", logs);
         }
 
         [Fact]
