@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Security;
 using System.Net.Sockets;
@@ -146,9 +147,10 @@ namespace LegionServers
                     case "/api/session/facebook":
                         return Session(Field(form, "code") != null && Field(form, "service_id") != null);
                     case "/api/session/account_linking":
-                        return _store.FindSession(Field(form, "auth_token")) != null && Field(form, "code") != null
-                            ? Success(null)
-                            : Failure(4, "Invalid authorization token");
+                        if (_store.FindSession(Field(form, "auth_token")) == null || Field(form, "code") == null)
+                            return Failure(4, "Invalid authorization token");
+                        LinkService(Field(form, "new_service"));
+                        return Success(null);
                     case "/api/advertising":
                         return _store.FindSession(Field(form, "auth_key")) != null
                             ? Success(new JsonObject { ["maximum_views"] = false })
@@ -162,6 +164,17 @@ namespace LegionServers
             }
             status = 404;
             return Failure(404, "Not found: " + method + " " + route);
+        }
+
+        /// <summary>The linked service goes into the profile's "services", which later profile reads send.</summary>
+        private void LinkService(string service)
+        {
+            _store.UpdateProfile(p =>
+            {
+                JsonArray services = p["services"].AsArray();
+                if (service != null && !services.Any(s => (string)s == service))
+                    services.Add(service);
+            });
         }
 
         private string Session(bool valid)

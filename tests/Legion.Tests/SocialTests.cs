@@ -224,6 +224,12 @@ namespace Legion.Tests
             Assert.True(model.Profile.IsPlayGamesLinked());
             Assert.Equal("AuthorizedAccount", Text("Canvas/LinkAccount/GooglePlay/Status"));
             Assert.Null(GameObject.Find("Canvas/MainMenu/SocialSign/SignIn"));
+
+            // The server keeps the link: a later profile read has it.
+            CaltaTix.Legion.Dom.PlayerProfile linked = model.Profile;
+            model.Quark.LoadProfile();
+            Assert.True(Until(() => model.Profile != linked));
+            Assert.True(model.Profile.IsPlayGamesLinked());
         }
 
         [Fact]
