@@ -33,7 +33,10 @@ namespace LegionServers
             return JsonNode.Parse(ReadText(name, tokensAndValues));
         }
 
-        /// <summary>The player profile, read once from data/profile.json and kept in memory.</summary>
+        /// <summary>
+        /// The player profile, read once from data/profile.json and kept in memory; with the setting
+        /// LEGION_NEW_PLAYER=1 it starts as a new player's.
+        /// </summary>
         public JsonObject Profile
         {
             get
@@ -41,10 +44,22 @@ namespace LegionServers
                 lock (_profileLock)
                 {
                     if (_profile == null)
+                    {
                         _profile = Read("profile.json").AsObject();
+                        if (Environment.GetEnvironmentVariable("LEGION_NEW_PLAYER") == "1")
+                            AsNewPlayer(_profile);
+                    }
                     return _profile;
                 }
             }
+        }
+
+        /// <summary>A new player's profile: the tutorial not begun and the calendar's day not taken.</summary>
+        public static void AsNewPlayer(JsonObject profile)
+        {
+            profile["tutorial_step"] = 0;
+            profile["progress_marker"] = 0;
+            profile["daily_bonus"]["taken"] = false;
         }
 
         public void UpdateProfile(Action<JsonObject> change)

@@ -23,11 +23,13 @@ namespace Legion.Tests
             _program.ResetEngine();
         }
 
-        /// <summary>A new player (tutorial step 0) signs in: the menu sends him to the tutorial; returns its player.</summary>
+        /// <summary>
+        /// A new player (the servers' profile as the setting LEGION_NEW_PLAYER makes it) signs in
+        /// from the start: the menu sends him to the tutorial; returns its player.
+        /// </summary>
         private MSPFps EnterTutorial()
         {
-            _program.Servers.Store.UpdateProfile(p => { p["tutorial_step"] = 0; p["progress_marker"] = 0; });
-            PlayerPrefs.SetInt("AUTHORIZATION_ACCEPTED", 1);
+            _program.Servers.Store.UpdateProfile(LegionServers.Store.AsNewPlayer);
             EngineLoop.LoadScene("MainMenu");
             Assert.True(EngineLoop.RunUntil(() => SceneManager.GetActiveScene().name == "Tutorial" && UnityEngine.Object.FindObjectOfType<MSPFps>() != null, 3000));
             return UnityEngine.Object.FindObjectOfType<MSPFps>();
