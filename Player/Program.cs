@@ -30,8 +30,13 @@ namespace LegionPlayer
             {
                 Scenes.ProxyAddress = Environment.GetEnvironmentVariable("LEGION_PROXY_ADDRESS");
             }
-            // The device's answer to the storage permission: LEGION_STORAGE_PERMISSION=denied refuses it.
-            AndroidPermissionsStandIn.Grant = Environment.GetEnvironmentVariable("LEGION_STORAGE_PERMISSION") != "denied";
+            // The device's answer to the storage permission: LEGION_STORAGE_PERMISSION=denied refuses it,
+            // =denied-for-good refuses it with "don't ask again".
+            string permission = Environment.GetEnvironmentVariable("LEGION_STORAGE_PERMISSION");
+            AndroidPermissionsStandIn.Grant = permission != "denied" && permission != "denied-for-good";
+            AndroidPermissionsStandIn.AskAgain = permission != "denied-for-good";
+            // LEGION_SIGN_IN=refused: the Google Play user refuses the sign-in dialog the start shows.
+            GooglePlayGames.PlayGamesPlatform.RefuseNextSignIn = Environment.GetEnvironmentVariable("LEGION_SIGN_IN") == "refused";
             try
             {
                 Scenes.RegisterAll();

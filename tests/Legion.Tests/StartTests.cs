@@ -55,14 +55,49 @@ namespace Legion.Tests
         }
 
         [Fact]
-        public void GuestSignInFillsTheProfileAndOpensTheMenu()
+        public void RefusedForGoodStorageOffersTheSettingsPage()
         {
-            // A player who accepted guest play before is signed in as a guest.
-            PlayerPrefs.SetInt("AUTHORIZATION_ACCEPTED", 1);
+            AndroidPermissionsStandIn.Grant = false;
+            AndroidPermissionsStandIn.AskAgain = false;
+            var logs = new List<string>();
+            Application.logMessageReceived += (text, stack, type) => logs.Add(text);
+            try
+            {
+                EngineLoop.LoadScene("Preloader");
+                EngineLoop.RunFrames(2);
+                AndroidMessage.Last.Answer(AndroidDialogResult.YES);
+                EngineLoop.RunFrames(2);
+                Assert.Equal(new[] { "Settings", "Close" }, AndroidMessage.Last.Buttons);
+                AndroidMessage.Last.Answer(AndroidDialogResult.YES);
+                Assert.Contains("[AndroidNativeUtility] settings page android.settings.APPLICATION_DETAILS_SETTINGS (not shown)", logs);
+                Assert.False(EngineLoop.QuitRequested);
+            }
+            finally
+            {
+                AndroidPermissionsStandIn.Grant = true;
+                AndroidPermissionsStandIn.AskAgain = true;
+            }
+        }
+
+        [Fact]
+        public void RefusedGoogleSignInLeadsToTheGuestSignIn()
+        {
+            // The Google Play user refuses the start's sign-in: the Authorization screen offers the guest's.
+            GooglePlayGames.PlayGamesPlatform.RefuseNextSignIn = true;
             EngineLoop.LoadScene("MainMenu");
             bool updated = false;
             EngineLoop.RunFrame();
             CoreModel().DataUpdated += () => updated = true;
+            try
+            {
+                Assert.True(EngineLoop.RunUntil(() => GameObject.Find("Canvas/Authorization/Guest") != null, 2000));
+            }
+            finally
+            {
+                GooglePlayGames.PlayGamesPlatform.RefuseNextSignIn = false;
+            }
+            Assert.False(Social.localUser.authenticated);
+            LegionPlayer.Commands.Click(GameObject.Find("Canvas/Authorization/Guest"));
 
             Assert.True(EngineLoop.RunUntil(() => CoreModel().IsDataLoadComplete, 2000));
             Assert.True(updated);

@@ -13,7 +13,7 @@ public class PermissionsManager : SA_Singleton<PermissionsManager>
 
     public static bool IsRequestPermissionRationale(AN_ManifestPermission permission)
     {
-        return !AndroidPermissionsStandIn.Grant;
+        return !AndroidPermissionsStandIn.Grant && AndroidPermissionsStandIn.AskAgain;
     }
 
     /// <summary>

@@ -59,11 +59,14 @@ namespace GooglePlayGames
         }
 
         /// <summary>
-        /// Signs the local user in and answers at once with success.
+        /// Set by the Player or a test: the local user refuses the next sign-in dialog (the one the
+        /// start shows), and accepts the ones after it.
         /// </summary>
+        public static bool RefuseNextSignIn;
+
         /// <summary>
         /// A silent sign-in succeeds only once the local user has signed in with the dialog before
-        /// (in this run); a sign-in with the dialog always succeeds.
+        /// (in this run); a sign-in with the dialog succeeds unless RefuseNextSignIn is set.
         /// </summary>
         public void Authenticate(Action<bool> callback, bool silent)
         {
@@ -72,6 +75,16 @@ namespace GooglePlayGames
 
         public void Authenticate(Action<bool, string> callback, bool silent)
         {
+            if (!silent && RefuseNextSignIn)
+            {
+                // The user closes the dialog: the sign-in state stays as it was.
+                RefuseNextSignIn = false;
+                if (callback != null)
+                {
+                    callback(false, "Sign-in refused");
+                }
+                return;
+            }
             if (!silent)
             {
                 _signedInBefore = true;
