@@ -109,6 +109,9 @@ namespace LegionPlayer
                 case "opponent":
                     AddOpponent(words.Length > 1 ? words[1] : "Opponent");
                     break;
+                case "opponent-fire":
+                    OpponentsFire();
+                    break;
                 default:
                     _out.WriteLine("unknown command: " + words[0]);
                     break;
@@ -116,10 +119,30 @@ namespace LegionPlayer
             return true;
         }
 
+        /// <summary>The spawned local player in the battle, or null.</summary>
+        private static NetworkPlayer LocalPlayer()
+        {
+            return UnityEngine.Object.FindObjectsOfType<NetworkPlayer>().FirstOrDefault(p => p.NetworkView.isMine && p.MspFps != null && p.MspFps.enabled);
+        }
+
+        /// <summary>Each opponent fires one shot at the spawned local player.</summary>
+        public void OpponentsFire()
+        {
+            NetworkPlayer local = LocalPlayer();
+            OpponentClient[] opponents = UnityEngine.Object.FindObjectsOfType<OpponentClient>();
+            if (local == null || opponents.Length == 0)
+            {
+                _out.WriteLine("no shot: no opponent or no spawned local player in the battle");
+                return;
+            }
+            foreach (OpponentClient opponent in opponents)
+                opponent.FireAt(local);
+        }
+
         /// <summary>Another client's player enters the battle and stands 3 m in front of the spawned local player.</summary>
         public void AddOpponent(string name)
         {
-            NetworkPlayer local = UnityEngine.Object.FindObjectsOfType<NetworkPlayer>().FirstOrDefault(p => p.NetworkView.isMine && p.MspFps != null && p.MspFps.enabled);
+            NetworkPlayer local = LocalPlayer();
             CaltaTix.Legion.LegionCoreHolder holder = UnityEngine.Object.FindObjectOfType<CaltaTix.Legion.LegionCoreHolder>();
             if (_servers == null || local == null || holder == null)
             {

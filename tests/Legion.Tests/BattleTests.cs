@@ -137,31 +137,26 @@ namespace Legion.Tests
         }
 
         [Fact]
-        public void AKillIsReportedToQuarkAndTheVictimsWeaponCanBePickedUp()
+        public void TheOpponentDropsHisWeaponAtHisDeathAndItIsPickedUp()
         {
             Model model;
             NetworkPlayer player = EnterBattle(out model);
             Spawn(player);
-            NetworkPlayer enemy = AddRemotePlayer(model, player, 2f);
-
-            // The enemy's client drops its UZI where the local player stands and reports its death by him.
-            GameObject prefab = Resources.Load<GameObject>("DroppedWeaponContainer");
-            prefab.SetActive(false);
-            GameObject drop = (GameObject)Object.Instantiate(prefab, player.MspFps.transform.position, Quaternion.identity);
-            prefab.SetActive(true);
-            drop.GetComponent<PhotonView>().viewID = enemy.NetworkView.ownerId * PhotonNetwork.MAX_VIEW_IDS + 2;
-            drop.SetActive(true);
-            drop.GetComponent<PhotonView>().RPC("SetupDrop", PhotonTargets.All, "drop-1", 3, -1, "Enemy");
-            enemy.NetworkView.RPC("OnDeath", PhotonTargets.All, 2, 30, player.transform.position, Vector3.forward,
-                PhotonNetwork.player.ID, false, new int[0], "drop-1", 3);
+            new Commands(System.IO.TextWriter.Null, _program.Servers).Execute("opponent Bob");
+            Input().SendMessage("OnFireDown");
             Assert.True(EngineLoop.RunUntil(() => model.LocalQuarkPlayer.KillCount == 1, 3000));
-            Assert.Equal(1, model.QuarkTournament.GetRoomPlayer(2).DeathCount);
+            Input().SendMessage("OnFireUp");
+            Assert.Equal(2, Object.FindObjectOfType<DroppedWeapon>().Weapon.Id);
 
-            Assert.True(EngineLoop.RunUntil(() => GameObject.Find("BattleCanvas/PlayerPanel/ItemDetection/WeaponDetect/PickUp") != null, 100));
-            Commands.Click(GameObject.Find("BattleCanvas/PlayerPanel/ItemDetection/WeaponDetect/PickUp"));
-            Assert.True(EngineLoop.RunUntil(() => player.MspFps.CurrentWeapon.Template.Id == 3, 3000));
+            // The player walks onto Bob's weapon and picks it up; Quark knows the drop from the kill.
+            const string pickUp = "BattleCanvas/PlayerPanel/ItemDetection/WeaponDetect/PickUp";
+            Input().SendMessage("SetMovement", new Vector2(0f, 1f));
+            Assert.True(EngineLoop.RunUntil(() => GameObject.Find(pickUp) != null, 200));
+            Input().SendMessage("SetMovement", Vector2.zero);
+            Assert.True(player.MspFps.ShooterBehaviour.GetBulletCount() < 30);
+            Commands.Click(GameObject.Find(pickUp));
+            Assert.True(EngineLoop.RunUntil(() => player.MspFps.ShooterBehaviour.GetBulletCount() == 30, 3000));
         }
-    
 
         [Fact]
         public void MoveCrouchAimAndZoomFollowTheInputHandler()
@@ -185,20 +180,25 @@ namespace Legion.Tests
         }
 
         [Fact]
-        public void TheNextWeaponButtonTakesTheKnifeWhichStrikesTheEnemy()
+        public void TheNextWeaponButtonTakesTheKnifeWhichKillsWithinItsReach()
         {
             Model model;
             NetworkPlayer player = EnterBattle(out model);
             Spawn(player);
-            NetworkPlayer enemy = AddRemotePlayer(model, player, 1f);
+            new Commands(System.IO.TextWriter.Null, _program.Servers).Execute("opponent Bob");
             Input().SendMessage("OnNextWeaponButton");
             Assert.True(EngineLoop.RunUntil(() => player.MspFps.CurrentWeapon.Template.Slot == WeaponSlot.Melee, 200));
             EngineLoop.RunFrames(60);
             Assert.Null(GameObject.Find("BattleCanvas/PlayerPanel/Ammo"));
 
+            // Bob stands 3 m ahead, beyond the knife's 2 m (project.json); a step closer, it kills.
             Input().SendMessage("OnFireDown");
-            Animator doll = enemy.ThirdPersonController.GetComponent<Animator>();
-            Assert.True(EngineLoop.RunUntil(() => doll.GetCurrentAnimatorStateInfo(3).IsName("Hit"), 200));
+            EngineLoop.RunFrames(100);
+            Assert.Equal(0, model.LocalQuarkPlayer.KillCount);
+            Input().SendMessage("SetMovement", new Vector2(0f, 1f));
+            EngineLoop.RunFrames(10);
+            Input().SendMessage("SetMovement", Vector2.zero);
+            Assert.True(EngineLoop.RunUntil(() => model.LocalQuarkPlayer.KillCount == 1, 500));
         }
 
         [Fact]

@@ -166,6 +166,30 @@ namespace Legion.Tests
         }
 
         [Fact]
+        public void TheOpponentShootsThePlayerDownWhoWatchesHimAndRespawns()
+        {
+            Model model = EnterBattle();
+            NetworkPlayer player = Object.FindObjectOfType<NetworkPlayer>();
+            Click("BattleCanvas/ObservePanel/Respawn");
+            Assert.True(EngineLoop.RunUntil(() => !player.IsSpectator && player.MspFps.CurrentWeapon != null && !player.IsInvincible, 3000));
+            var commands = new Commands(System.IO.TextWriter.Null, _program.Servers);
+            commands.Execute("opponent Bob");
+            Transform bob = Object.FindObjectOfType<OpponentClient>().transform;
+
+            for (int shot = 0; shot < 10 && !model.PlayerBattleState.IsDead; shot++)
+                commands.Execute("opponent-fire");
+            EngineLoop.RunFrames(2);
+            Assert.Equal("Bob", Text("BattleCanvas/DeathPanel/Killer"));
+            Assert.Same(bob, Object.FindObjectOfType<ObserverKillCameraBehaviour>().killerTarget);
+            // Bob's client reports the kill, which Quark brings back.
+            Assert.True(EngineLoop.RunUntil(() => model.LocalQuarkPlayer.DeathCount == 1, 300));
+            Assert.Equal("Bob", Text("BattleCanvas/KillLog/Kill(Clone)/Killer"));
+
+            Click("BattleCanvas/ObservePanel/Respawn");
+            Assert.True(EngineLoop.RunUntil(() => !player.IsSpectator && model.PlayerBattleState.Health == 100, 3000));
+        }
+
+        [Fact]
         public void TheObserverFollowsThePlayersInTurnAndTheKillCameraShowsTheKiller()
         {
             Model model = EnterBattle();

@@ -447,7 +447,7 @@ public static class PhotonNetwork
 
     /// <summary>
     /// Runs the RPC at once on the view's GameObject when the target includes the local client;
-    /// nothing else is there to receive it. Only in a room, as PUN.
+    /// when it includes the other clients, StandIn.ReceivedByOthers hears it. Only in a room, as PUN.
     /// </summary>
     public static void RPC(PhotonView view, string methodName, PhotonTargets target, bool encrypt, params object[] parameters)
     {
@@ -461,6 +461,10 @@ public static class PhotonNetwork
         if (local)
         {
             ExecuteRpc(view, methodName, parameters);
+        }
+        if ((target != PhotonTargets.MasterClient || !isMasterClient) && StandIn.ReceivedByOthers != null)
+        {
+            StandIn.ReceivedByOthers(view, methodName, parameters);
         }
     }
 
@@ -937,6 +941,12 @@ public static class PhotonNetwork
         public static DisconnectCause? FailNextConnect;
 
         /// <summary>
+        /// The other clients' side of an RPC sent to them (all or others): the view, the method and
+        /// its arguments, for the stand-ins of those clients.
+        /// </summary>
+        public static Action<PhotonView, string, object[]> ReceivedByOthers;
+
+        /// <summary>
         /// Another client enters the server's room now (OnPhotonPlayerConnected if the local player is in it).
         /// </summary>
         public static PhotonPlayer AddPlayer(string name)
@@ -983,6 +993,7 @@ public static class PhotonNetwork
             FailNextJoin = 0;
             FailNextCreate = 0;
             FailNextConnect = null;
+            ReceivedByOthers = null;
             if (handler != null)
             {
                 UnityEngine.Object.Destroy(handler.gameObject);

@@ -133,6 +133,23 @@ namespace LegionServers
             ShellCommands.Push(server, "RoomEvent", new JsonObject { ["event"] = PlayerJoined, ["data"] = player });
         }
 
+        /// <summary>
+        /// Another player's client reports his kill (standing in for its RoomKill): a dropped weapon
+        /// is kept for a pick, and the kill is pushed to the signed-in clients.
+        /// </summary>
+        public static void AddRoomKill(QuarkServer server, int killerId, int victimId, int weaponId, int killEvent, string droppedHash, int droppedId)
+        {
+            BattleRoom room = Room(server);
+            if (!string.IsNullOrEmpty(droppedHash))
+                lock (Rooms)
+                    room.Drops[droppedHash] = droppedId;
+            ShellCommands.Push(server, "RoomEvent", new JsonObject
+            {
+                ["event"] = PlayerKill,
+                ["data"] = new JsonObject { ["user_id"] = killerId, ["killed_user_id"] = victimId, ["weapon_id"] = weaponId, ["kill_event"] = killEvent }
+            });
+        }
+
         private static JsonObject RoomPlayer(int id, string name, int level, int team, int photonId)
         {
             return new JsonObject
