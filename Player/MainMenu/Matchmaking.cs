@@ -90,12 +90,13 @@ namespace LegionPlayer
             ButtonWithLabel("Start", settings, custom.OnTryStartGame, out label);
             label.text = "Start";
 
-            // The list: a hidden row copied for each game shown.
+            // The list: a hidden row copied for each game shown; a tap on a row selects it.
             MainMenuUiFindGamesBehaviour find = Create("FindGames", panel, typeof(RectTransform)).AddComponent<MainMenuUiFindGamesBehaviour>();
             find.ServerLoadingWidget = Create("Loading", find.transform, typeof(RectTransform), typeof(Image)).GetComponent<Image>();
             find.ScrollContent = Create("Content", find.transform, typeof(RectTransform)).GetComponent<RectTransform>();
-            GameObject row = Create("Game", find.transform, typeof(RectTransform), typeof(Image));
+            GameObject row = Create("Game", find.transform, typeof(RectTransform), typeof(Image), typeof(Button));
             FindGamesServerItem item = row.AddComponent<FindGamesServerItem>();
+            SocialListen(row, find, "SetSelected", item);
             item.Background = row.GetComponent<Image>();
             item.SelectedColor = Color.yellow;
             item.Name = Label("Name", row.transform);

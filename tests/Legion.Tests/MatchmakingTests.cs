@@ -139,6 +139,23 @@ namespace Legion.Tests
         }
 
         [Fact]
+        public void AnotherPlayersPublicGameIsListedAndJoinedFromTheList()
+        {
+            Model model = OpenMultiplayer();
+            Click("Canvas/Multiplayer/CustomGames");
+            // Hunter's team deathmatch of rooms.json, with him in it.
+            FindGamesServerItem row = null;
+            Assert.True(EngineLoop.RunUntil(() => (row = System.Array.Find(Object.FindObjectsOfType<FindGamesServerItem>(), r => r.Data.Id == 901)) != null, 300));
+            Assert.Equal("1<color=white>/8</color>", row.CountOfPlayers.text);
+
+            Commands.Click(row.gameObject);
+            Click("Canvas/CustomGames/FindGames/Join");
+            WaitForBattle(model);
+            Assert.Equal(901, model.QuarkTournament.RoomId);
+            Assert.Equal("Map_Harbor", SceneManager.GetActiveScene().name);
+        }
+
+        [Fact]
         public void SwitchingTeamInATeamGameMovesThePlayer()
         {
             Model model = OpenMultiplayer();

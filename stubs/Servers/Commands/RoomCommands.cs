@@ -7,8 +7,9 @@ using System.Text.Json.Nodes;
 namespace LegionServers
 {
     /// <summary>
-    /// Rooms on the maps of project.json. A client is put in a room (RoomJoin, RoomCreate, RoomJoinCustom:
-    /// "RoomJoined"; the first member creates the Photon room), gets the room when it has loaded the map
+    /// Rooms on the maps of project.json, and other players' custom games of rooms.json. A client is put
+    /// in a room (RoomJoin, RoomCreate, RoomJoinCustom: "RoomJoined"; the first member in the Photon room
+    /// creates it), gets the room when it has loaded the map
     /// (RoomLoaded: RoomData, then StateToRunning), and leaves it (RoomQuit); an empty room is gone.
     /// </summary>
     public static class RoomCommands
@@ -61,6 +62,13 @@ namespace LegionServers
             var rooms = new Rooms();
             lock (Servers)
                 Servers[server] = rooms;
+            // Other players' custom games (rooms.json), each with its creator in it, not in its map yet.
+            foreach (JsonNode game in store.Read("rooms.json")["custom_games"].AsArray())
+            {
+                Room room = NewRoom(rooms, (int)game["room_type"], true, game["settings"].DeepClone().AsObject(), (int)game["type_win_count"], (int)game["id"]);
+                JsonNode creator = game["creator"];
+                room.Members.Add(new Member { User = User(room, (int)creator["user_id"], (string)creator["username"], (int)creator["level"], 0) });
+            }
 
             // Matchmaking: an open room of that type (any type for All), else a new one on the next map.
             server.On("RoomJoin", (connection, parameters) =>
@@ -244,11 +252,14 @@ namespace LegionServers
             Enter(rooms, room, connection, store.Profile);
         }
 
-        private static Room NewRoom(Rooms rooms, int type, bool custom, JsonObject settings, int winCount)
+        private static Room NewRoom(Rooms rooms, int type, bool custom, JsonObject settings, int winCount, int id = 0)
         {
+            // A free id, unless a game of the data brings its own.
+            while (id == 0 || rooms.ById.ContainsKey(id))
+                id = ++rooms.LastId;
             var room = new Room
             {
-                Id = ++rooms.LastId, Type = type, Custom = custom, Settings = settings,
+                Id = id, Type = type, Custom = custom, Settings = settings,
                 MapId = (int)settings["map_id"], MaxUsers = (int)settings["max_users_count"]
             };
             // Deathmatch: the kills to win; team deathmatch: the kills to win and the teams' kills; squad: the teams' round wins.
@@ -261,7 +272,8 @@ namespace LegionServers
         private static void Enter(Rooms rooms, Room room, QuarkConnection connection, JsonObject profile)
         {
             Leave(rooms, connection);
-            bool isNew = room.Members.Count == 0;
+            // The first member in Photon's room creates it (a creator from the data is in none).
+            bool isNew = !room.Members.Any(m => m.Connection != null || m.Loaded);
             room.Members.Add(new Member
             {
                 Connection = connection,
