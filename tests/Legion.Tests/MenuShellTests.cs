@@ -230,7 +230,7 @@ namespace Legion.Tests
             long now = System.DateTimeOffset.UtcNow.ToUnixTimeSeconds();
             Push("UpdateProfile", ProfileWith(p => p["timers"]["time_booster"] = new JsonObject { ["active_to"] = now - 60, ["restore_at"] = now + 3600 }, _program));
             Assert.True(EngineLoop.RunUntil(() => Find("Canvas/MainMenu/Bonus/Inactive/Timer") != null, 300));
-            Assert.StartsWith("0:59:", Text("Canvas/MainMenu/Bonus/Inactive/Timer"));
+            Assert.Matches("^(1:00:00|0:59:[0-9][0-9])$", Text("Canvas/MainMenu/Bonus/Inactive/Timer"));
             Assert.Null(Find("Canvas/MainMenu/Bonus/Active"));
             Assert.Equal(0.4f, Find("Canvas/MainMenu/Bonus/Exp").GetComponent<CanvasGroup>().alpha);
         }
