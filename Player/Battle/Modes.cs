@@ -119,17 +119,25 @@ namespace LegionPlayer
             Resources.RegisterPrefab("NetworkFPSPlayer", () => AddModeHands(BuildPlayerPrefab()));
             Resources.RegisterPrefab("Weapon/F1", () => BuildThrowableHands("F1", "F1Grenade"));
             Resources.RegisterPrefab("Weapon/C4", () => BuildThrowableHands("C4", "C4Charge"));
+            Resources.RegisterPrefab("Weapon/Flashbang", () => BuildThrowableHands("Flashbang", "Flashbang"));
+            Resources.RegisterPrefab("Weapon/ContactGrenade", () => BuildThrowableHands("ContactGrenade", "ContactGrenade"));
             Resources.RegisterPrefab("F1Grenade", () => BuildThrown<Grenade>("F1Grenade", 2f));
             Resources.RegisterPrefab("Flashbang", () =>
             {
                 GameObject flashbang = BuildThrown<FlashbangGrenade>("Flashbang", 2f, typeof(GrenadeFlashbangEffectShare));
                 Explosible explosible = flashbang.GetComponent<Explosible>();
+                explosible._weaponName = "Flashbang";
                 explosible._isDestructible = false;
                 explosible._isDirtness = false;
                 explosible.ExplosionSfx = Resources.Load<GameObject>("Sfx/Flash");
                 return flashbang;
             });
-            Resources.RegisterPrefab("ContactGrenade", () => BuildThrown<ContactGrenade>("ContactGrenade", 0f));
+            Resources.RegisterPrefab("ContactGrenade", () =>
+            {
+                GameObject contact = BuildThrown<ContactGrenade>("ContactGrenade", 0f);
+                contact.GetComponent<Explosible>()._weaponName = "ContactGrenade";
+                return contact;
+            });
             Resources.RegisterPrefab("C4Charge", () =>
             {
                 GameObject charge = BuildThrown<C4>("C4Charge", 0f, typeof(TargetibleObject));

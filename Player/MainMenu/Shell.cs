@@ -67,7 +67,7 @@ namespace LegionPlayer
             levelUp.gameObject.SetActive(false);
         }
 
-        /// <summary>The main panel: play, inventory and shop buttons, the screens it opens, the gold and energy labels.</summary>
+        /// <summary>The main panel: play, inventory and shop buttons, the screens it opens, the gold and energy labels, the booster.</summary>
         private static void BuildShellMainPanel(Transform panel, MainMenuUiState uiState)
         {
             MainMenuUiMainPanelBehaviour main = panel.gameObject.AddComponent<MainMenuUiMainPanelBehaviour>();
@@ -89,6 +89,28 @@ namespace LegionPlayer
             energy.PlayerRateText = Label("Rate", energy.transform);
             energy.PlayerEnergySlider = Create("Slider", energy.transform, typeof(RectTransform), typeof(Slider)).GetComponent<Slider>();
             energy.PlayerFillRectImage = Create("Fill", energy.PlayerEnergySlider.transform, typeof(RectTransform), typeof(Image)).GetComponent<Image>();
+            BuildShellBonusPanel(panel);
+        }
+
+        /// <summary>The booster's panel: active (its timer) or spent (the time to its restore), its bonuses, the energy reset offer.</summary>
+        private static void BuildShellBonusPanel(Transform panel)
+        {
+            MainMenuUiBonusPanel bonus = Create("Bonus", panel, typeof(RectTransform), typeof(MainMenuUiShopBehaviour), typeof(MainMenuUiBonusPanel)).GetComponent<MainMenuUiBonusPanel>();
+            GameObject active = Create("Active", bonus.transform, typeof(RectTransform));
+            GameObject inactive = Create("Inactive", bonus.transform, typeof(RectTransform));
+            SetField(bonus, "_activeBonusObject", active);
+            SetField(bonus, "_activeTimerGroup", Create("Clock", active.transform, typeof(RectTransform), typeof(Image)));
+            SetField(bonus, "_activeTimerText", Label("Timer", active.transform));
+            SetField(bonus, "_inactiveBonusObject", inactive);
+            SetField(bonus, "_inactiveTimerText", Label("Timer", inactive.transform));
+            GameObject exp = Create("Experience", bonus.transform, typeof(RectTransform), typeof(CanvasGroup));
+            GameObject credits = Create("Credits", bonus.transform, typeof(RectTransform), typeof(CanvasGroup));
+            SetField(bonus, "_expBonusGroup", exp.GetComponent<CanvasGroup>());
+            SetField(bonus, "_expBonusText", Label("Text", exp.transform));
+            SetField(bonus, "_creditsBonusGroup", credits.GetComponent<CanvasGroup>());
+            SetField(bonus, "_creditsBonusText", Label("Text", credits.transform));
+            Text label;
+            ButtonWithLabel("Reset", bonus.transform, bonus.OnResetButton, out label);
         }
 
         /// <summary>The profile screen: the player's statistics, the nickname field and its close button (it has no ReturnBack).</summary>

@@ -16,7 +16,10 @@ namespace LegionPlayer
         static partial void BuildShop(Transform canvas);
 
         /// <summary>The weapons' view settings the scene lists (PrefabName = the static data's weapon name).</summary>
-        private static readonly string[] WeaponNames = { "Glock", "AK12", "UZI", "SVD", "M870", "Knife", "F1", "C4" };
+        private static readonly string[] WeaponNames = { "Glock", "AK12", "UZI", "SVD", "M870", "Knife", "F1", "C4", "Flashbang", "ContactGrenade" };
+
+        /// <summary>The throwables among them: their models throw, they do not shoot.</summary>
+        private static readonly string[] ThrowableNames = { "F1", "C4", "Flashbang", "ContactGrenade" };
 
         private static readonly string[] GadgetNames = { "CCO", "Grip", "Silencer", "ExtendedMag" };
 
@@ -69,7 +72,7 @@ namespace LegionPlayer
 
         /// <summary>
         /// The models the menu shows, unless a builder that gives them is registered already: the
-        /// weapons (Resources/Weapon/Name: the shooter with its customization points), the gadgets
+        /// weapons (Resources/Weapon/Name: the shooter or throwable with its customization points), the gadgets
         /// (Resources/Gadgets/Name) and the items, armors and personal items with their view settings.
         /// </summary>
         private static void AddWeaponPrefabs()
@@ -77,9 +80,10 @@ namespace LegionPlayer
             foreach (string name in WeaponNames)
             {
                 string weaponName = name;
+                Type behaviour = Array.IndexOf(ThrowableNames, name) >= 0 ? typeof(WeaponThrowableBehaviour) : typeof(WeaponShooterBehaviour);
                 AddPrefab("Weapon/" + name, typeof(WeaponCustomizationBehaviour), () =>
                 {
-                    GameObject weapon = new GameObject(weaponName, typeof(WeaponShooterBehaviour), typeof(WeaponCustomizationBehaviour));
+                    GameObject weapon = new GameObject(weaponName, behaviour, typeof(WeaponCustomizationBehaviour));
                     Transform points = Create("Customization", weapon.transform).transform;
                     foreach (GadgetSlot slot in new[] { GadgetSlot.Sight, GadgetSlot.Muzzle, GadgetSlot.Grip, GadgetSlot.Cage })
                     {

@@ -6,6 +6,7 @@ using CaltaTix.Legion.Dom;
 using CaltaTix.Legion.Quark;
 using CaltaTix.Legion.UI;
 using LegionPlayer;
+using LegionServers;
 using UnityEngine;
 using UnityEngine.Advertisements;
 using UnityEngine.UI;
@@ -69,6 +70,29 @@ namespace Legion.Tests
         public void ChestShopListsChestsAndFreePaidAndLimitedChestsDropIntoTheWindow()
         {
             ServerProfile(p => p["free_chest_date"] = 0);
+            // Each chest drops its first reward.
+            ChestCommands.Draw = new FirstDraw();
+            try
+            {
+                OpenChestsFromTheWindow();
+            }
+            finally
+            {
+                ChestCommands.Draw = new System.Random();
+            }
+        }
+
+        /// <summary>A draw that always comes out at its lowest value.</summary>
+        private sealed class FirstDraw : System.Random
+        {
+            public override int Next(int maxValue)
+            {
+                return 0;
+            }
+        }
+
+        private void OpenChestsFromTheWindow()
+        {
             Model model = _program.SignIn();
             Open(MainMenuUiState.UserInterfaceState.PremiumMenu);
             Click("Canvas/PremiumMenu/Tabs/ChestsTab");
@@ -108,6 +132,22 @@ namespace Legion.Tests
             OpenFromWindow(model, battle);
             Assert.Equal(soft + 300, model.Profile.SoftMoney);
             Assert.Empty(model.Profile.Chests.Limited);
+        }
+
+        [Fact]
+        public void ChestsOfOneKindDropDifferentRewardsByTheirRates()
+        {
+            ServerProfile(p => p["chests"]["unlimited"] = new JsonArray(new JsonObject { ["id"] = 3, ["count"] = 12, ["open_date"] = 0 }));
+            Model model = _program.SignIn();
+            var rewards = new List<UserRewardType>();
+            model.Quark.OpenChestSucces += (value, count, type) => rewards.Add((UserRewardType)type);
+            for (int i = 1; i <= 12; i++)
+            {
+                model.Quark.OpenChest(0, ChestLimitedType.Unlimited);
+                Assert.True(EngineLoop.RunUntil(() => rewards.Count == i, 300));
+            }
+            Assert.True(rewards.Distinct().Count() > 1, string.Join(", ", rewards));
+            Assert.Empty(model.Profile.Chests.Unlimited);
         }
 
         [Fact]

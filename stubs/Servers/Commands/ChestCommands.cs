@@ -1,12 +1,15 @@
 // Stand-in for the Quark server: the answers to the commands of chests, daily bonus, ads, offers and payments.
 //
-// A chest drops the first reward of its template (data/project.json "chests"). A battle chest first
+// A chest drops one reward of its template (data/project.json "chests"), drawn at random: its drop rate
+// (Low to Best: the chance of good rewards) weighs a good reward (gold, premium, armor, a weapon, a
+// personal item, a rented weapon) 1 + rate against 4 - rate for the others. A battle chest first
 // starts its opening timer (BattleChestOpenSeconds) and drops on the next open once that has run.
 // The daily bonus calendar is data/daily.json; the profile's "daily_bonus" keeps the day and whether
 // it was taken. CheckOffers answers the calendar (while today's bonus is not taken) and the special
 // offer of data/offer.json. No advert is seen by this server: AdvertStart pays the advertising reward
 // (data/reward.json, type Advertising) at once, AdvertChestStart readies the advertising chest.
 using System;
+using System.Linq;
 using System.Text.Json.Nodes;
 
 namespace LegionServers
@@ -19,7 +22,15 @@ namespace LegionServers
 
         // ChestType and UserRewardType values of the client.
         private const int ChestFree = 0, ChestBattle = 1, ChestEpicBattle = 2, ChestAds = 4;
-        private const int RewardSoft = 0, RewardHard = 1, RewardItem = 4, RewardGrenade = 5, RewardWeapon = 6, RewardExperience = 8;
+        private const int RewardSoft = 0, RewardHard = 1, RewardPremium = 2, RewardArmor = 3, RewardWeapon = 6,
+            RewardCustomizeItem = 7, RewardExperience = 8, RewardRentWeapon = 10;
+
+        /// <summary>The shop category that sells each reward type (ShopCommands.Grant gives it).</summary>
+        private static readonly string[] RewardCategories =
+            { null, null, "premium", "armor", "item", "grenade", "weapon", "customize_item", null, "chest", "weapon_rent" };
+
+        /// <summary>The draw of the chests' rewards (a test may set its own).</summary>
+        public static Random Draw = new Random();
         private const int SourceDailyBonus = 0, SourceAdvertisement = 2;
         private const int AdvertisingRewardKey = 7;
         private const int AdsGold = 0, AdsChest = 1;
@@ -51,7 +62,13 @@ namespace LegionServers
         /// <summary>A number of the data, however it is held (parsed or set here); the fallback when absent.</summary>
         private static long Number(JsonNode node, long fallback = 0)
         {
-            return node == null ? fallback : (long)double.Parse(node.ToJsonString(), System.Globalization.CultureInfo.InvariantCulture);
+            return node == null ? fallback : (long)Real(node);
+        }
+
+        /// <summary>A number of the data as a double, however it is held.</summary>
+        public static double Real(JsonNode node)
+        {
+            return double.Parse(node.ToJsonString(), System.Globalization.CultureInfo.InvariantCulture);
         }
 
         private static long Now()
@@ -154,10 +171,27 @@ namespace LegionServers
                 connection.Send("OpenChest", drop);
         }
 
-        /// <summary>Credits the template's first reward; the OpenChest data: money and experience by amount, the rest by id and count.</summary>
+        /// <summary>Credits a reward drawn by the template's drop rate; the OpenChest data: money and experience by amount, the rest by id and count.</summary>
         private static JsonObject Drop(JsonObject profile, JsonObject template)
         {
-            JsonObject item = template["items"].AsArray()[0].AsObject();
+            JsonArray items = template["items"].AsArray();
+            int rate = (int)Number(template["drop_rate"]);
+            int[] weights = new int[items.Count];
+            for (int i = 0; i < items.Count; i++)
+            {
+                int type = (int)Number(items[i]["reward_type"]);
+                bool good = type == RewardHard || type == RewardPremium || type == RewardArmor || type == RewardWeapon
+                    || type == RewardCustomizeItem || type == RewardRentWeapon;
+                weights[i] = good ? 1 + rate : 4 - rate;
+            }
+            Random draw = Draw;
+            int pick;
+            lock (draw)
+                pick = draw.Next(weights.Sum());
+            int drawn = 0;
+            while (pick >= weights[drawn])
+                pick -= weights[drawn++];
+            JsonObject item = items[drawn].AsObject();
             int rewardType = (int)Number(item["reward_type"]);
             int value = (int)Number(item["value"]);
             int count = (int)Number(item["count"]);
@@ -171,8 +205,8 @@ namespace LegionServers
             };
         }
 
-        /// <summary>Adds a reward to the profile: money and experience by amount, weapons and items by id.</summary>
-        private static void Credit(JsonObject profile, int rewardType, int value, int count)
+        /// <summary>Adds a reward to the profile: money and experience by amount, the rest as the shop sells it (by id and count).</summary>
+        public static void Credit(JsonObject profile, int rewardType, int value, int count)
         {
             switch (rewardType)
             {
@@ -185,33 +219,9 @@ namespace LegionServers
                 case RewardExperience:
                     profile["exp"] = (int)Number(profile["exp"]) + count;
                     break;
-                case RewardWeapon:
-                    JsonObject weapons = profile["weapons"].AsObject();
-                    if (!weapons.ContainsKey(value.ToString()))
-                    {
-                        weapons[value.ToString()] = new JsonObject
-                        {
-                            ["id"] = value, ["user_id"] = (int)Number(profile["id"]), ["durability"] = 1.0, ["kill_count"] = 0,
-                            ["expiration_date"] = 0, ["camouflage_id"] = -1, ["bought_camouflage"] = new JsonArray(),
-                            ["bought_gadgets"] = new JsonArray(), ["equipped_gadgets"] = new JsonArray()
-                        };
-                    }
-                    break;
-                case RewardItem:
-                case RewardGrenade:
-                    JsonObject items = profile["items"].AsObject();
-                    foreach (var entry in items)
-                    {
-                        if ((int)Number(entry.Value["item_id"]) == value)
-                        {
-                            entry.Value["count"] = (int)Number(entry.Value["count"]) + count;
-                            return;
-                        }
-                    }
-                    int next = items.Count + 1;
-                    while (items.ContainsKey(next.ToString()))
-                        next++;
-                    items[next.ToString()] = new JsonObject { ["id"] = next, ["item_id"] = value, ["equip_type"] = rewardType == RewardGrenade ? 2 : 4, ["count"] = count };
+                default:
+                    // Premium and armor by days, a rented weapon by minutes, items and throwables by count.
+                    ShopCommands.Grant(profile, RewardCategories[rewardType], value, count);
                     break;
             }
         }

@@ -24,8 +24,6 @@ namespace LegionServers
                 store.UpdateProfile(profile => profile["username"] = username);
                 connection.Send("UpdateProfile", store.Profile.DeepClone());
             });
-            // No special offer is due for the stand-in's player: nothing is pushed.
-            server.On("CheckOffers", (connection, parameters) => { });
         }
 
         /// <summary>

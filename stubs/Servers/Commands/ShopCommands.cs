@@ -12,6 +12,12 @@ namespace LegionServers
 
         private static readonly string[] Currencies = { "soft", "hard", "pvp" };
 
+        /// <summary>The client's OtherOfferType values.</summary>
+        private const int EnergyReset = 0, Clan = 1;
+
+        /// <summary>How long an energy reset keeps the booster active.</summary>
+        public const int BoosterSeconds = 3600;
+
         public static void Register(QuarkServer server, Store store)
         {
             server.On("ShopBuy", (connection, parameters) => Buy(connection, store, (int)parameters["id"]));
@@ -153,12 +159,16 @@ namespace LegionServers
             {
                 string currency = Currencies[(int)offer["price_type"]];
                 int price = (int)offer["price"];
+                JsonNode repaired = p["weapons"][((int)offer["item_id"]).ToString()];
+                // A repair costs the worn share of the price, rounded up in floats as the client shows it.
+                if (category == "repair" && repaired != null)
+                    price = (int)Math.Ceiling((1f - (float)ChestCommands.Real(repaired["durability"])) * price);
                 if ((int)p[currency] < price)
                 {
                     error = "Not enough " + currency;
                     return;
                 }
-                error = Grant(p, category, (int)offer["item_id"], (int)offer["second_item_id"]);
+                error = category == "item_pack" ? GrantPack(p, offer["items"] as JsonArray) : Grant(p, category, (int)offer["item_id"], (int)offer["second_item_id"]);
                 if (error == null)
                     p[currency] = (int)p[currency] - price;
             });
@@ -171,8 +181,11 @@ namespace LegionServers
             connection.Send("UpdateProfile", store.Profile.DeepClone());
         }
 
-        /// <summary>Gives what the offer sells; an error text when it can't be given.</summary>
-        private static string Grant(JsonObject p, string category, int itemId, int second)
+        /// <summary>
+        /// Gives what the offer of the category sells (a chest's reward too: ChestCommands.Credit); an
+        /// error text when it can't be given.
+        /// </summary>
+        public static string Grant(JsonObject p, string category, int itemId, int second)
         {
             long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
             JsonObject weapons = p["weapons"].AsObject();
@@ -183,13 +196,7 @@ namespace LegionServers
                 case "weapon_rent":
                     if (weapon == null)
                     {
-                        weapon = new JsonObject
-                        {
-                            ["id"] = itemId, ["user_id"] = (int)p["id"], ["durability"] = 1.0, ["kill_count"] = 0,
-                            ["expiration_date"] = 0L, ["camouflage_id"] = 0, ["bought_camouflage"] = new JsonArray(),
-                            ["bought_gadgets"] = new JsonArray(), ["equipped_gadgets"] = new JsonArray()
-                        };
-                        weapons[itemId.ToString()] = weapon;
+                        weapon = AddWeapon(p, itemId);
                         if (category == "weapon_rent")
                             weapon["expiration_date"] = now + second * 60L;
                     }
@@ -212,8 +219,13 @@ namespace LegionServers
                         weapon[list].AsArray().Add(itemId);
                     return null;
                 case "grenade":
+                    // The client reads an owned throwable as a weapon too (its kill count).
+                    if (weapon == null)
+                        AddWeapon(p, itemId);
+                    AddCount(p["items"].AsObject(), itemId, 2, second);
+                    return null;
                 case "item":
-                    AddCount(p["items"].AsObject(), itemId, category == "grenade" ? 2 : 4, second);
+                    AddCount(p["items"].AsObject(), itemId, 4, second);
                     return null;
                 case "customize_item":
                     // An inventory entry of the customize items (type 0).
@@ -248,13 +260,65 @@ namespace LegionServers
                     else
                         chest["count"] = (int)chest["count"] + 1;
                     return null;
-                default:
-                    // chest_open, other, item_pack: the price is all there is to it here.
+                case "chest_open":
+                    // Ends the opening time of a chest of that template: it opens on the next try.
+                    JsonNode opening = p["chests"].AsObject().SelectMany(list => list.Value.AsArray())
+                        .FirstOrDefault(c => (int)c["id"] == itemId && ChestCommands.Real(c["open_date"]) > now);
+                    if (opening == null)
+                        return "No chest " + itemId + " is opening";
+                    opening["open_date"] = now;
                     return null;
+                case "other":
+                    if (itemId == EnergyReset)
+                        return ResetEnergy(p, now);
+                    return itemId == Clan ? BuyClan(p) : "No other offer " + itemId;
+                default:
+                    return "Nothing is sold as " + category;
             }
         }
 
-        private static void AddCount(JsonObject items, int itemId, int slot, int count)
+        /// <summary>The booster (the energy) is active from now for its period, and restored when that ends.</summary>
+        private static string ResetEnergy(JsonObject p, long now)
+        {
+            JsonObject booster = p["timers"]["time_booster"].AsObject();
+            booster["active_to"] = now + BoosterSeconds;
+            booster["restore_at"] = now + BoosterSeconds;
+            return null;
+        }
+
+        /// <summary>A player in no clan (clan_id 0) may create one once bought (clan_id -1, Model.CanCreateClan).</summary>
+        private static string BuyClan(JsonObject p)
+        {
+            if ((int)p["clan_id"] != 0)
+                return (int)p["clan_id"] > 0 ? "Already in a clan" : "The clan is bought already";
+            p["clan_id"] = -1;
+            return null;
+        }
+
+        /// <summary>An item pack gives each of its items (the offer's "items", as a chest's rewards).</summary>
+        private static string GrantPack(JsonObject p, JsonArray items)
+        {
+            if (items == null || items.Count == 0)
+                return "An empty pack";
+            foreach (JsonNode item in items)
+                ChestCommands.Credit(p, (int)item["reward_type"], (int)item["value"], (int)item["count"]);
+            return null;
+        }
+
+        /// <summary>A new weapon of the profile, not worn, with no kills.</summary>
+        public static JsonObject AddWeapon(JsonObject p, int id)
+        {
+            JsonObject weapon = new JsonObject
+            {
+                ["id"] = id, ["user_id"] = (int)p["id"], ["durability"] = 1.0, ["kill_count"] = 0,
+                ["expiration_date"] = 0L, ["camouflage_id"] = 0, ["bought_camouflage"] = new JsonArray(),
+                ["bought_gadgets"] = new JsonArray(), ["equipped_gadgets"] = new JsonArray()
+            };
+            p["weapons"][id.ToString()] = weapon;
+            return weapon;
+        }
+
+        public static void AddCount(JsonObject items, int itemId, int slot, int count)
         {
             foreach (var item in items)
             {
