@@ -24,7 +24,8 @@ namespace LegionPlayer
         /// </summary>
         static partial void BuildSocial(Transform canvas)
         {
-            Create("ClanManager", canvas, typeof(ClanManager));
+            // The clan is bought through the shop behaviour beside it.
+            Create("ClanManager", canvas, typeof(MainMenuUiShopBehaviour), typeof(ClanManager));
             ChatUi clanChat = BuildClans(canvas.Find("Clans"));
             Create("ChatListener", canvas, typeof(ChatListener)).GetComponent<ChatListener>().SetField("_chatPanel", clanChat);
             BuildSignIn(canvas);

@@ -14,7 +14,7 @@ namespace Legion.Tests
     [Collection("Program")]
     public class ModeTests
     {
-        private const int F1 = 7, C4Id = 8, Medkit = 51;
+        private const int F1 = 7, C4Id = 8, FlashbangId = 9, Medkit = 51;
 
         private readonly ProgramFixture _program;
 
@@ -135,6 +135,24 @@ namespace Legion.Tests
             contact.SendMessage("OnCollisionEnter", Hit(GameObject.Find("Ground").GetComponent<Collider>()));
             EngineLoop.RunFrames(2);
             Assert.True(contact == null);
+        }
+
+        [Fact]
+        public void AFlashbangOfTheKitIsThrownAndBlinds()
+        {
+            EquipThrowable(FlashbangId);
+            Model model;
+            NetworkPlayer player = EnterBattle(out model);
+            Spawn(player);
+            int flashbangs = model.Profile.GetItemProfile(FlashbangId, WeaponSlot.Throwable).Count;
+
+            Click("BattleCanvas/Grenade");
+            Assert.True(EngineLoop.RunUntil(() => Object.FindObjectOfType<FlashbangGrenade>() != null, 200));
+            // The thrower steps back from where it lies (the physics does not fly it away), facing it.
+            player.MspFps.transform.position -= player.MspFps.transform.forward * 4f;
+            Image flash = Object.FindObjectOfType<UIBattleInterface>().PlayerFlashbangEffect.FlashbangEffect;
+            Assert.True(EngineLoop.RunUntil(() => flash.gameObject.activeSelf && flash.color.a > 0.5f, 300));
+            Assert.True(EngineLoop.RunUntil(() => model.Profile.GetItemProfile(FlashbangId, WeaponSlot.Throwable).Count == flashbangs - 1, 300));
         }
 
         /// <summary>A collision with the collider, as the physics engine reports it.</summary>

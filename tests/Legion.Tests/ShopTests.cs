@@ -219,8 +219,12 @@ namespace Legion.Tests
             EngineLoop.RunFrames(3);
             Assert.Equal(new[] { "25", "1500" }, GameObject.Find("Canvas/PremiumMenu/ItemPacks/List").GetComponentsInChildren<ItemPackElementUi>()
                 .Select(pack => pack.transform.Find("Cost").GetComponent<Text>().text));
+            int grenades = model.Profile.GetItemProfile(7, WeaponSlot.Throwable).Count;
             GameObject.Find("Canvas/PremiumMenu/ItemPacks").GetComponent<MainMenuUiShopBehaviour>().BuyItemRequest(model.Shop.GetItemPackOffer(2));
             Assert.True(EngineLoop.RunUntil(() => model.Profile.SoftMoney == 5000 - 1500, 300));
+            // The grenade pack gives three of each throwable it holds.
+            Assert.Equal(grenades + 3, model.Profile.GetItemProfile(7, WeaponSlot.Throwable).Count);
+            Assert.Equal(5, model.Profile.GetItemProfile(9, WeaponSlot.Throwable).Count);
 
             InappElementUI[] offers = GameObject.Find("Canvas/PremiumMenu/SoftShop/Offers").GetComponentsInChildren<InappElementUI>();
             Assert.Equal(new[] { "+ 1 000", "+ 5 000", "+ 12 000" }, offers.Select(o => o._softValue.text.Replace(",", " ")));
@@ -317,6 +321,68 @@ namespace Legion.Tests
             Assert.Equal(new[] { 11 }, model.Profile.GetWeapon(2).EquippedGatgets);
             Assert.Equal(5000, model.Profile.SoftMoney);
             Assert.Equal(new[] { 11 }, _program.Servers.Store.Profile["weapons"]["2"]["bought_gadgets"].AsArray().Select(g => (int)g));
+        }
+
+        [Fact]
+        public void TheGrenadeSlotListsTheOwnedThrowablesWithTheirKillsAndEquipsC4()
+        {
+            Model model = _program.SignIn();
+            OpenShopAt("Grenade");
+            Assert.Equal(new[] { "C4", "ContactGrenade", "F1", "Flashbang" }, Rows<MainMenuUiWeaponShopScrollItem>("WeaponShop").Select(r => r.Item.GetName()).OrderBy(n => n));
+            Assert.Equal("2", Label("Canvas/WeaponShop/Kills/Count").text);
+            Assert.Equal(string.Empty, Message());
+
+            SelectRow("C4");
+            Click("Canvas/WeaponShop/Equip");
+            Assert.True(EngineLoop.RunUntil(() => model.Profile.GetKitWeapon(0, WeaponSlot.Throwable) == 8, 300));
+            Assert.Equal(8, (int)_program.Servers.Store.Profile["kits"][0]["weapons"][2]);
+            EngineLoop.RunFrames(3);
+            Assert.Equal("Weapons/WeaponNameC4", Label("Canvas/Inventory/Grenade/Name").text);
+        }
+
+        [Fact]
+        public void ARepairChargesTheWornSharePriceItShowed()
+        {
+            Model model = _program.SignIn();
+            OpenShopAt("Primary");
+            SelectRow("AK12");
+            Click("Canvas/WeaponShop/Repair");
+            // Durability 0.9 of a 200 credit repair: ceil(0.1 x 200) in floats.
+            Assert.Contains("<size=40>21</size>", Label("Canvas/MessageBox/Root/MessageChoose/Message").text);
+            Click("Canvas/MessageBox/Root/MessageChoose/Ok");
+            Assert.True(EngineLoop.RunUntil(() => model.Profile.GetWeapon(2).Durability == 1f, 300));
+            Assert.Equal(5000 - 21, model.Profile.SoftMoney);
+        }
+
+        [Fact]
+        public void TheEnergyResetAndTheClanGrantWhatTheySell()
+        {
+            ChangeStoredProfile(p =>
+            {
+                p["clan_id"] = 0;
+                p["soft"] = 12000;
+            });
+            Model model = _program.SignIn();
+
+            // The booster panel's reset (5 gold): the booster runs from now.
+            Click("Canvas/MainMenu/Bonus/Reset");
+            Click("Canvas/MessageBox/Root/MessageChoose/Ok");
+            Assert.True(EngineLoop.RunUntil(() => model.Profile.Timers.TimeBooster.IsActive, 300));
+            Assert.Equal(45, model.Profile.HardMoney);
+            EngineLoop.RunFrames(3);
+            Assert.Matches(@"^0:59:\d\d$", Label("Canvas/MainMenu/Bonus/Active/Timer").text);
+
+            // Creating a clan buys it first (10 000 credits), then creates it.
+            Open(MainMenuUiState.UserInterfaceState.Clans);
+            // The clan list comes first (any data update would count as the purchase's end).
+            Assert.True(EngineLoop.RunUntil(() => GameObject.Find("Canvas/Clans/ClanList/List/Clan(Clone)") != null, 300));
+            Click("Canvas/Clans/Tabs/CreateClanTab");
+            GameObject.Find("Canvas/Clans/CreateClan/Name").GetComponent<InputField>().EndEdit("Buyers");
+            GameObject.Find("Canvas/Clans/CreateClan/Tag").GetComponent<InputField>().EndEdit("BY");
+            Click("Canvas/Clans/CreateClan/Create");
+            Click("Canvas/MessageBox/Root/MessageChoose/Ok");
+            Assert.True(EngineLoop.RunUntil(() => model.IsInClan(), 300));
+            Assert.Equal(2000, model.Profile.SoftMoney);
         }
 
         [Fact]
