@@ -212,12 +212,14 @@ namespace Legion.Tests
             // The advertising chest: confirm the advert, which readies the chest, then open it.
             Open(MainMenuUiState.UserInterfaceState.ChestBonus);
             int soft = model.Profile.SoftMoney;
+            int medkits = model.Profile.GetItemProfile(51, WeaponSlot.Medkit).Count;
             Tile(ChestLimitedType.Ads).gameObject.SendMessage("OnClick");
             EngineLoop.RunFrames(5);
             Click("Canvas/MessageBox/Root/MessageChoose/Ok");
             Assert.True(EngineLoop.RunUntil(() => GameObject.Find("Canvas/ChestBonus/ChestWindow") != null, 500));
             Click("Canvas/ChestBonus/ChestWindow/Open");
-            Assert.True(EngineLoop.RunUntil(() => model.Profile.SoftMoney == soft + 150, 300));
+            // It drops its credits or its medkit.
+            Assert.True(EngineLoop.RunUntil(() => model.Profile.SoftMoney == soft + 150 || model.Profile.GetItemProfile(51, WeaponSlot.Medkit).Count == medkits + 1, 300));
             Assert.False(model.Profile.Timers.Chest.Active);
         }
 

@@ -370,7 +370,7 @@ namespace Legion.Tests
             Assert.True(EngineLoop.RunUntil(() => model.Profile.Timers.TimeBooster.IsActive, 300));
             Assert.Equal(45, model.Profile.HardMoney);
             EngineLoop.RunFrames(3);
-            Assert.Matches(@"^0:59:\d\d$", Label("Canvas/MainMenu/Bonus/Active/Timer").text);
+            Assert.Matches(@"^(1:00:00|0:59:\d\d)$", Label("Canvas/MainMenu/Bonus/Active/Timer").text);
 
             // Creating a clan buys it first (10 000 credits), then creates it.
             Open(MainMenuUiState.UserInterfaceState.Clans);

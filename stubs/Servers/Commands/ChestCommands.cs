@@ -28,12 +28,12 @@ namespace LegionServers
         /// <summary>The shop category that sells each reward type (ShopCommands.Grant gives it).</summary>
         private static readonly string[] RewardCategories =
             { null, null, "premium", "armor", "item", "grenade", "weapon", "customize_item", null, "chest", "weapon_rent" };
-
-        /// <summary>The draw of the chests' rewards (a test may set its own).</summary>
-        public static Random Draw = new Random();
         private const int SourceDailyBonus = 0, SourceAdvertisement = 2;
         private const int AdvertisingRewardKey = 7;
         private const int AdsGold = 0, AdsChest = 1;
+
+        /// <summary>The draw of the chests' rewards (a test may set its own).</summary>
+        public static Random Draw = new Random();
 
         public const int BattleChestOpenSeconds = 3;
         public const int FreeChestPeriodSeconds = 24 * 3600;

@@ -16,7 +16,7 @@ namespace LegionServers
         private const int EnergyReset = 0, Clan = 1;
 
         /// <summary>How long an energy reset keeps the booster active.</summary>
-        public const int BoosterSeconds = 3600;
+        private const int BoosterSeconds = 3600;
 
         public static void Register(QuarkServer server, Store store)
         {
@@ -306,7 +306,7 @@ namespace LegionServers
         }
 
         /// <summary>A new weapon of the profile, not worn, with no kills.</summary>
-        public static JsonObject AddWeapon(JsonObject p, int id)
+        private static JsonObject AddWeapon(JsonObject p, int id)
         {
             JsonObject weapon = new JsonObject
             {
@@ -318,7 +318,7 @@ namespace LegionServers
             return weapon;
         }
 
-        public static void AddCount(JsonObject items, int itemId, int slot, int count)
+        private static void AddCount(JsonObject items, int itemId, int slot, int count)
         {
             foreach (var item in items)
             {
