@@ -85,6 +85,7 @@ public class MainMenuUiBonusPanel : LegionBehaviour
             // diff.Hours drops whole days, so a period of 24 hours or more shows only the
             // remainder of hours.
             _activeTimerText.text = diff.Hours + ":" + diff.Minutes.ToString("d2") + ":" + diff.Seconds.ToString("d2");
+            _activeTimerGroup.SetActive(true);
 
             _expBonusGroup.alpha = _alphaActive;
             _creditsBonusGroup.alpha = _alphaActive;

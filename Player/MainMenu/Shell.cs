@@ -67,7 +67,7 @@ namespace LegionPlayer
             levelUp.gameObject.SetActive(false);
         }
 
-        /// <summary>The main panel: play, inventory and shop buttons, the screens it opens, the gold and energy labels.</summary>
+        /// <summary>The main panel: play, inventory and shop buttons, the screens it opens, the gold and energy labels, the booster.</summary>
         private static void BuildShellMainPanel(Transform panel, MainMenuUiState uiState)
         {
             MainMenuUiMainPanelBehaviour main = panel.gameObject.AddComponent<MainMenuUiMainPanelBehaviour>();
@@ -91,7 +91,7 @@ namespace LegionPlayer
             energy.PlayerFillRectImage = Create("Fill", energy.PlayerEnergySlider.transform, typeof(RectTransform), typeof(Image)).GetComponent<Image>();
 
             // The booster: its bonuses, and its time left (active) or till it is restored (spent), with the reset offer.
-            MainMenuUiBonusPanel bonus = Create("Bonus", panel, typeof(RectTransform), typeof(MainMenuUiBonusPanel)).GetComponent<MainMenuUiBonusPanel>();
+            MainMenuUiBonusPanel bonus = Create("Bonus", panel, typeof(RectTransform), typeof(MainMenuUiShopBehaviour), typeof(MainMenuUiBonusPanel)).GetComponent<MainMenuUiBonusPanel>();
             GameObject active = Create("Active", bonus.transform, typeof(RectTransform));
             SetField(bonus, "_activeBonusObject", active);
             SetField(bonus, "_activeTimerGroup", Create("Timer", active.transform, typeof(RectTransform)));
@@ -103,7 +103,7 @@ namespace LegionPlayer
             SetField(bonus, "_expBonusText", Label("Text", bonus.transform.Find("Exp")));
             SetField(bonus, "_creditsBonusGroup", Create("Credits", bonus.transform, typeof(RectTransform), typeof(CanvasGroup)).GetComponent<CanvasGroup>());
             SetField(bonus, "_creditsBonusText", Label("Text", bonus.transform.Find("Credits")));
-            ButtonWithLabel("Reset", inactive.transform, bonus.OnResetButton, out label);
+            ButtonWithLabel("Reset", bonus.transform, bonus.OnResetButton, out label);
 
             // An item for hard currency that the player has not got (the next every few seconds, none while a special offer
             // stands); a tap shows it in the shop.
