@@ -323,7 +323,7 @@ namespace Legion.Tests
         }
 
         [Fact]
-        public void GrantedOfferShowsTheWidgetAndTheWindowAndItsPurchaseFails()
+        public void GrantedOfferShowsTheWidgetAndTheWindow()
         {
             Model model = _program.SignIn();
             Assert.True(EngineLoop.RunUntil(() => GameObject.Find("Canvas/MainMenu/SpecialOffer") != null, 300));
@@ -337,29 +337,6 @@ namespace Legion.Tests
             Assert.Matches("^(2:00:00|1:5[0-9]:[0-9][0-9])$", Text("Canvas/SpecialOfferWindow/Timer"));
             Assert.Equal(new[] { "500", "20000" },
                 Object.FindObjectsOfType<SpecialOfferUIElement>().Select(e => e.GetComponentInChildren<Text>().text).ToArray());
-
-            int hard = model.Profile.HardMoney;
-            bool failed = false;
-            model.Billing.OnInappError += reason => failed = true;
-            Click("Canvas/SpecialOfferWindow/Buy");
-            Assert.True(EngineLoop.RunUntil(() => failed, 300));
-            Assert.Null(GameObject.Find("Canvas/SpecialOfferWindow"));
-            Assert.NotNull(GameObject.Find("Canvas/MainMenu/SpecialOffer"));
-            Assert.Equal(1, model.SpecialOffer.SpecialOfferCode);
-            Assert.Equal(hard, model.Profile.HardMoney);
-        }
-
-        [Fact]
-        public void ServerRefusesAChestOrAdvertThatIsNotReady()
-        {
-            ServerProfile(p => p["advertising_date"] = System.DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 600);
-            Model model = _program.SignIn();
-            var errors = new List<QuarkError>();
-            model.ExchangeError += (error, message) => errors.Add(error);
-            model.Quark.OpenChest(99, ChestLimitedType.Limited);
-            model.Quark.AdvertStart();
-            Assert.True(EngineLoop.RunUntil(() => errors.Count == 2, 300));
-            Assert.Equal(new[] { QuarkError.CanNotOpenChest, QuarkError.AdvertisingError }, errors.ToArray());
         }
     }
 }

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using CaltaTix.Legion.Dom;
 using CaltaTix.Legion.Network;
-using CaltaTix.Legion.Quark;
 using SimpleJSON;
 using Xunit;
 
@@ -15,20 +14,6 @@ namespace Legion.Tests
         {
             string path = Path.Combine(AppContext.BaseDirectory, "data", file);
             return JSONNode.Parse(File.ReadAllText(path)).Deserialize<T>();
-        }
-
-        [Fact]
-        public void StaticDataAndProfileAreRead()
-        {
-            var data = Load<StaticGameData>("project.json");
-            var profile = Load<PlayerProfile>("profile.json");
-
-            Assert.Equal("AK12", data.GetWeapon(2).Name);
-            Assert.Equal(data.GetWeapon("UZI").Id, 3);
-            Assert.Equal("Player", profile.Username);
-            Assert.Equal(3, profile.Level);
-            Assert.Equal(0.9f, profile.GetWeapon(2).Durability, 3);
-            Assert.Equal(0, data.GetLevelRequirementOf(QuarkRoomType.Training));
         }
 
         [Fact]

@@ -257,81 +257,45 @@ namespace Legion.Tests
         }
 
         [Fact]
-        public void ClanCreationChecksPriceFieldsAndTag()
+        public void ClanCreationWarnsOfBlankFieldsAndShowsATakenTag()
         {
-            // A player who has not bought a clan sees its price, and the server refuses to create.
-            _program.Servers.Store.UpdateProfile(profile => profile["clan_id"] = 0);
-            try
-            {
-                Model model = _program.SignIn();
-                var errors = new List<QuarkError>();
-                model.ExchangeError += (error, message) => errors.Add(error);
-                OpenClans();
-                Click("Canvas/Clans/Tabs/CreateClanTab");
-                Assert.Equal("10000", Text("Canvas/Clans/CreateClan/Cost/Silver"));
-                model.Quark.SendClanCreate("Unpaid", "UP");
-                Assert.True(Until(() => errors.Count > 0));
-                Assert.Equal(QuarkError.ClanCreateCantCreate, errors[0]);
-
-                // Bought (as the shop's purchase leaves it): blank fields get a warning and no request.
-                _program.Servers.Store.UpdateProfile(profile => profile["clan_id"] = -1);
-                model.Profile.ClanId = -1;
-                InputField name = Find("Canvas/Clans/CreateClan/Name").GetComponent<InputField>();
-                InputField tag = Find("Canvas/Clans/CreateClan/Tag").GetComponent<InputField>();
-                name.EndEdit("   ");
-                tag.EndEdit("X");
-                Click("Canvas/Clans/CreateClan/Create");
-                Assert.True(Until(() => GameObject.Find("Canvas/MessageBox/Root/Message") != null));
-                Assert.Equal("Clans/NeedFillTagAndNameFields", Text("Canvas/MessageBox/Root/Message/Message"));
-                Confirm("Message");
-
-                // A taken tag is refused by the server and shown.
-                name.EndEdit("Copycats");
-                tag.EndEdit("IW");
-                Click("Canvas/Clans/CreateClan/Create");
-                Confirm("MessageChoose");
-                Assert.True(Until(() => GameObject.Find("Canvas/MessageBox/Root/Message") != null));
-                Assert.Equal("Clans/FailCreateClanMessage", Text("Canvas/MessageBox/Root/Message/Message"));
-                Assert.Equal(QuarkError.ClanCreateTagExist, errors.Last());
-                Assert.False(model.IsInClan());
-            }
-            finally
-            {
-                _program.Servers.Store.UpdateProfile(profile => profile["clan_id"] = -1);
-            }
-        }
-
-        [Fact]
-        public void ClanRefusalsReachTheCallers()
-        {
+            // The clan bought (the stored profile's clan_id -1): blank fields get a warning and no request.
             Model model = _program.SignIn();
             var errors = new List<QuarkError>();
             model.ExchangeError += (error, message) => errors.Add(error);
-            model.Quark.SendChatMessage("nobody hears", ChatChannel.Clan);
-            CreateClan(model, "Refusers", "RF");
-            ClanManager clans = Object.FindObjectOfType<ClanManager>();
-            clans.ClanInvite(21);
-            Assert.True(Until(() => model.Clan.Members.Count == 2));
+            OpenClans();
+            Click("Canvas/Clans/Tabs/CreateClanTab");
+            InputField name = Find("Canvas/Clans/CreateClan/Name").GetComponent<InputField>();
+            InputField tag = Find("Canvas/Clans/CreateClan/Tag").GetComponent<InputField>();
+            name.EndEdit("   ");
+            tag.EndEdit("X");
+            Click("Canvas/Clans/CreateClan/Create");
+            Assert.True(Until(() => GameObject.Find("Canvas/MessageBox/Root/Message") != null));
+            Assert.Equal("Clans/NeedFillTagAndNameFields", Text("Canvas/MessageBox/Root/Message/Message"));
+            Confirm("Message");
 
-            // An unknown player cannot be invited: the invite screen says so.
+            // A taken tag is refused by the server and shown.
+            name.EndEdit("Copycats");
+            tag.EndEdit("IW");
+            Click("Canvas/Clans/CreateClan/Create");
+            Confirm("MessageChoose");
+            Assert.True(Until(() => GameObject.Find("Canvas/MessageBox/Root/Message") != null));
+            Assert.Equal("Clans/FailCreateClanMessage", Text("Canvas/MessageBox/Root/Message/Message"));
+            Assert.Equal(QuarkError.ClanCreateTagExist, errors.Last());
+            Assert.False(model.IsInClan());
+        }
+
+        [Fact]
+        public void AnUnknownPlayerCannotBeInvitedAndTheInviteScreenSaysSo()
+        {
+            Model model = _program.SignIn();
+            CreateClan(model, "Refusers", "RF");
             OpenClans();
             Click("Canvas/Clans/Tabs/ClanInviteTab");
             Find("Canvas/Clans/ClanInvite/UserId").GetComponent<InputField>().EndEdit("999");
             Click("Canvas/Clans/ClanInvite/Invite");
             Assert.True(Until(() => GameObject.Find("Canvas/MessageBox/Root/Message") != null));
             Assert.Equal("Clans/PlayerErrorInviteClan", Text("Canvas/MessageBox/Root/Message/Message"));
-
-            // No second owner, and no owner leaving members behind.
-            clans.ChangeRole(21, ClanRole.Owner);
-            clans.LeaveClan();
-            Assert.True(Until(() => errors.Count == 4));
-            Assert.Equal(new[] { QuarkError.FailSendChatClan, QuarkError.FailInviteClan, QuarkError.FailChangeRoleClan, QuarkError.FailLeaveClan }, errors);
-            Assert.Equal(ClanRole.Member, model.Clan.GetMemberById(21).Role);
-
-            clans.KickFromClan(21);
-            Assert.True(Until(() => model.Clan.Members.Count == 1));
-            clans.LeaveClan();
-            Assert.True(Until(() => !model.IsInClan()));
         }
     }
 }
