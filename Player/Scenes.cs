@@ -104,7 +104,7 @@ namespace LegionPlayer
             LegionCoreHolder holder = core.AddComponent<LegionCoreHolder>();
             holder.ProxyAddress = ProxyAddress;
             holder.ApiVersion = ApiVersion;
-            core.AddComponent<ViewDataHolder>();
+            AddViewData(core.AddComponent<ViewDataHolder>());
             // Counts the achievements of the menu and the battles alike, so it lives across scenes with the Model.
             core.AddComponent<AchievementsBehaviour>();
             Create("LegionStateMachine", null, typeof(LegionStateMachine));

@@ -25,7 +25,6 @@ namespace LegionPlayer
 
         static partial void BuildShop(Transform canvas)
         {
-            AddViewData(GameObject.Find("LegionCore").GetComponent<ViewDataHolder>());
             AddWeaponPrefabs();
 
             // The weapon on show: the customization controller turns the loaded weapon model before its camera.
