@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using CaltaTix.Legion;
+using CaltaTix.Legion.Dom;
 using CaltaTix.Legion.Quark;
 using CaltaTix.Legion.UI;
 using I2.Loc;
@@ -132,7 +134,7 @@ namespace LegionPlayer
             return table;
         }
 
-        /// <summary>Waiting for players, the round's end and the round's result.</summary>
+        /// <summary>Waiting for players, the round's end and the round's result, then the rewards window.</summary>
         private static void BuildRoundStatus(RoundStatusUiBehaviour status)
         {
             Transform panel = status.transform;
@@ -151,6 +153,87 @@ namespace LegionPlayer
             status.RoundCompleteMenuNextRoundLabel = Label("NextRound", menu);
             status.RoundCompleteMenuBeginningTimer = Label("Timer", menu);
             status.RoundCompleteBonusLabel = Label("Bonus", menu);
+
+            // The result's tabs, switched on in turn: the result, then (3 s on) the rewards window.
+            Transform tabs = Create("Tabs", menu, typeof(RectTransform), typeof(ToggleGroup)).transform;
+            status.RewardsUi = BuildRewards(menu);
+            status.Tabs = new[] { ResultTab("ResultTab", tabs, null), ResultTab("RewardsTab", tabs, status.RewardsUi.gameObject) };
+            status.TabsTime = new[] { 3f };
+        }
+
+        /// <summary>A tab of the result's toggle group that shows its page while it is on.</summary>
+        private static Toggle ResultTab(string name, Transform group, GameObject page)
+        {
+            Toggle tab = Create(name, group, typeof(RectTransform), typeof(Image), typeof(Toggle)).GetComponent<Toggle>();
+            tab.group = group.GetComponent<ToggleGroup>();
+            if (page != null)
+                tab.onValueChanged.AddListener(page.SetActive);
+            return tab;
+        }
+
+        /// <summary>The battle's rewards: the level and its experience, a row per kind of reward, the columns' totals.</summary>
+        private static RewardsUi BuildRewards(Transform menu)
+        {
+            RewardsUi rewards = Create("Rewards", menu, typeof(RectTransform), typeof(RewardsUi)).GetComponent<RewardsUi>();
+            Transform window = rewards.transform;
+            rewards.SetField("_currentLevelLabel", Label("Level", window));
+            rewards.SetField("_currentLevelImage", Create("LevelIcon", window, typeof(RectTransform), typeof(Image)).GetComponent<Image>());
+            rewards.SetField("_nextLevelLabel", Label("NextLevel", window));
+            rewards.SetField("_nextLevelImage", Create("NextLevelIcon", window, typeof(RectTransform), typeof(Image)).GetComponent<Image>());
+            rewards.SetField("_experienceLabel", Label("Experience", window));
+            rewards.SetField("_experienceSlider", Create("ExperienceBar", window, typeof(RectTransform), typeof(Slider)).GetComponent<Slider>());
+            rewards.SetField("_amountExperienceLabel", Label("RoundExperience", window));
+            rewards.SetField("_amountMoneyLabel", Label("RoundMoney", window));
+
+            Transform rows = Create("Rows", window, typeof(RectTransform)).transform;
+            rewards.SetField("_rewardsContainer", rows);
+            GameObject row = Create("Row", rows, typeof(RectTransform), typeof(LayoutElement), typeof(RewardUiElement));
+            RewardUiElement element = row.GetComponent<RewardUiElement>();
+            element.SetField("_icon", Create("Icon", row.transform, typeof(RectTransform), typeof(Image)).GetComponent<Image>());
+            element.SetField("_titleText", Label("Title", row.transform));
+            element.SetField("_expTitle", Label("ExpTitle", row.transform));
+            element.SetField("_expText", Label("Exp", row.transform));
+            element.SetField("_moneyImage", Create("MoneyIcon", row.transform, typeof(RectTransform), typeof(Image)).GetComponent<Image>());
+            element.SetField("_moneyText", Label("Money", row.transform));
+            rewards.SetField("_rewardTemplate", row);
+            GameObject chest = Create("Chest", rows, typeof(RectTransform), typeof(LayoutElement), typeof(ChestElement));
+            chest.GetComponent<ChestElement>().SetField("_playerName", Label("Player", chest.transform));
+            chest.GetComponent<ChestElement>().SetField("_chestIcon", Create("Icon", chest.transform, typeof(RectTransform), typeof(Image)).GetComponent<Image>());
+            chest.GetComponent<ChestElement>().SetField("_chestName", Label("Name", chest.transform));
+            rewards.SetField("_chestTemplate", chest);
+
+            // The columns: standard, premium and energy bonus, and the totals without and with premium.
+            string[] columns = { "Standard", "Premium", "Energy" };
+            string[] fields = { "StandartReward", "PremiumReweward", "EnergyReweward" };
+            for (int i = 0; i < columns.Length; i++)
+            {
+                Transform column = Create(columns[i], window, typeof(RectTransform), typeof(CanvasGroup)).transform;
+                rewards.SetField(fields[i] + "Expiriences", Label("Exp", column));
+                rewards.SetField(fields[i].Replace("Reweward", "Reward") + "Soft", Label("Soft", column));
+                if (i < 2)
+                {
+                    rewards.SetField(i == 0 ? "StandartRewardCanvas" : "PremiumRewardCanvas", column.GetComponent<CanvasGroup>());
+                    rewards.SetField(i == 0 ? "TotalStandartReward" : "TotalPremiumReward", RewardLine("Total", column));
+                }
+            }
+            rewards.SetField("_ratedGameObject", Create("Rated", window, typeof(RectTransform)));
+            rewards.SetField("_notRatedGameObject", Create("NotRated", window, typeof(RectTransform)));
+            return rewards;
+        }
+
+        /// <summary>A line of two counting figures: experience and money.</summary>
+        private static RewardUiLine RewardLine(string name, Transform parent)
+        {
+            RewardUiLine line = Create(name, parent, typeof(RectTransform), typeof(RewardUiLine)).GetComponent<RewardUiLine>();
+            var values = new List<RewardUiLineValue>();
+            foreach (string figure in new[] { "Exp", "Soft" })
+            {
+                var value = new RewardUiLineValue();
+                value.SetField("_valueText", Label(figure, line.transform));
+                values.Add(value);
+            }
+            line.SetField("_rewardValues", values);
+            return line;
         }
 
         /// <summary>The killer: name, id, weapon and its gadgets, health and armour.</summary>
@@ -196,8 +279,8 @@ namespace LegionPlayer
 
     /// <summary>
     /// The round's course as the battle scene plays it: once the room resets (the round is over)
-    /// the local player leaves the map and the round's end and result are shown; they go when the
-    /// next round runs.
+    /// the local player leaves the map and the round's end and result are shown, then the rewards
+    /// window with the battle's rewards (RoomFinalStatistics); they go when the next round runs.
     /// </summary>
     public sealed class BattleRoundFlow : LegionBehaviour
     {
@@ -206,12 +289,21 @@ namespace LegionPlayer
         private void Start()
         {
             CoreModel.QuarkTournament.StateUpdated += OnStateUpdated;
+            CoreModel.QuarkTournament.RoundFinished += OnRoundFinished;
         }
 
         private void OnDestroy()
         {
             if (CoreModel != null)
+            {
                 CoreModel.QuarkTournament.StateUpdated -= OnStateUpdated;
+                CoreModel.QuarkTournament.RoundFinished -= OnRoundFinished;
+            }
+        }
+
+        private void OnRoundFinished(List<Reward> rewards)
+        {
+            UIBattleInterface.instance.RoundStatusPanel.RewardsUi.OnRoundFinished(rewards);
         }
 
         private void OnStateUpdated(QuarkRoomState state)

@@ -127,6 +127,9 @@ namespace LegionServers
 
         public byte[] CryptoKey { get; set; }
 
+        /// <summary>The client's socket is closed.</summary>
+        public bool Closed { get; private set; }
+
         public QuarkConnection(TcpClient client, QuarkServer server)
         {
             _client = client;
@@ -162,6 +165,7 @@ namespace LegionServers
                 }
                 catch (IOException) { }
                 catch (ObjectDisposedException) { }
+                finally { Closed = true; }
             }
         }
 

@@ -31,7 +31,7 @@ namespace Legion.Tests
 
         /// <summary>
         /// Starts a custom team deathmatch from the menu; "Other" joins the other team and kills the
-        /// local player (the room's events as the servers' stand-in pushes them).
+        /// local player (his client's RoomKill, as the servers' stand-in takes it).
         /// </summary>
         private Model EnterTeamGameKilledByOther()
         {
@@ -57,14 +57,10 @@ namespace Legion.Tests
             return _program.AddRemotePlayer(model, id, name, position);
         }
 
-        /// <summary>The server's PlayerKill, as another client's RoomKill brings it.</summary>
+        /// <summary>Another client's RoomKill: the stand-in counts it and pushes PlayerKill.</summary>
         private void Kill(int killer, int victim, int weapon, int killEvent)
         {
-            ShellCommands.Push(_program.Servers.Quark, "RoomEvent", new JsonObject
-            {
-                ["event"] = (int)RoomEvent.PlayerKill,
-                ["data"] = new JsonObject { ["user_id"] = killer, ["killed_user_id"] = victim, ["weapon_id"] = weapon, ["kill_event"] = killEvent }
-            });
+            RoomRounds.KillByOther(_program.Servers.Quark, killer, victim, weapon, killEvent);
         }
 
         private static string Text(string path)
@@ -96,7 +92,7 @@ namespace Legion.Tests
         }
 
         [Fact]
-        public void TheRoundStatusShowsTimeAndTeamScoresAndTheRoundsEndItsResult()
+        public void TheRoundStatusShowsTimeAndTeamScores()
         {
             Model model = EnterTeamGameKilledByOther();
             NetworkPlayer player = Object.FindObjectOfType<NetworkPlayer>();
@@ -106,16 +102,44 @@ namespace Legion.Tests
             Assert.InRange(shown[0] * 60 + shown[1] - model.QuarkTournament.RemainingSeconds, 0, 1);
             Assert.Equal("0", Text("BattleCanvas/ScorePanel/TeamDeathMatch/Team1Score"));
             Assert.Equal("1", Text("BattleCanvas/ScorePanel/TeamDeathMatch/Team2Score"));
+        }
 
-            // The round is over: the player leaves the map and the other team's win is shown with the wait for the next round.
-            ShellCommands.Push(_program.Servers.Quark, "RoomEvent", new JsonObject
+        [Fact]
+        public void ATeamDeathmatchToItsWinScoreEndsWithTheResultAndRewardsAndTheMenuOpensTheLevelUp()
+        {
+            Model model = _program.SignIn();
+            foreach (string path in new[] { "Canvas/MainMenu/Multiplayer", "Canvas/Multiplayer/Modes/TeamDeathMatch", "Canvas/Multiplayer/Play" })
+                Click(path);
+            Assert.True(EngineLoop.RunUntil(() => model.QuarkTournament.IsRoomReady && Object.FindObjectOfType<NetworkPlayer>() != null, 2000));
+            Assert.Equal(QuarkRoomLogic.TeamDeathMatch, model.QuarkTournament.GameLogic);
+            NetworkPlayer player = Object.FindObjectOfType<NetworkPlayer>();
+            Click("BattleCanvas/ObservePanel/Respawn");
+            Assert.True(EngineLoop.RunUntil(() => !player.IsSpectator, 3000));
+
+            // Three players of the other team, each reporting his death by the local player (the win score of battle.json).
+            for (int id = 2; id <= 4; id++)
             {
-                ["event"] = (int)RoomEvent.StateToReset, ["data"] = new JsonObject { ["seconds"] = 300, ["map_id"] = 2 }
-            });
-            Assert.True(EngineLoop.RunUntil(() => Text("BattleCanvas/RoundStatus/RoundComplete/TeamResult") == "TeamLose", 300));
+                NetworkPlayer enemy = AddRemotePlayer(model, id, "Enemy" + id, new Vector3(id * 3f, 1f, 5f));
+                enemy.NetworkView.RPC("OnDeath", PhotonTargets.All, 2, 30, player.transform.position, Vector3.forward,
+                    PhotonNetwork.player.ID, false, new int[0], string.Empty, 0);
+                int kills = id - 1;
+                Assert.True(EngineLoop.RunUntil(() => model.LocalQuarkPlayer.KillCount == kills, 300));
+            }
+
+            // The game is won: the result, then the rewards window with the kills and the victory; a level was crossed.
+            Assert.True(EngineLoop.RunUntil(() => Text("BattleCanvas/RoundStatus/RoundComplete/TeamResult") == "TeamWin", 300));
             Assert.True(player.IsSpectator);
-            Assert.NotNull(GameObject.Find("BattleCanvas/RoundStatus/RoundEnded"));
-            Assert.Contains(Text("BattleCanvas/RoundStatus/RoundComplete/Timer"), new[] { "0:10", "0:09" });
+            const string rows = "BattleCanvas/RoundStatus/RoundComplete/Rewards/Rows/";
+            Assert.True(EngineLoop.RunUntil(() => GameObject.Find(rows + "Row(Clone)") != null, 300));
+            string[] titles = GameObject.Find(rows.TrimEnd('/')).GetComponentsInChildren<RewardUiElement>().Where(r => r.gameObject.activeSelf)
+                .Select(r => r.transform.Find("Title").GetComponent<Text>().text).ToArray();
+            Assert.Equal(new[] { "3Battle/FinalScoreKills", "Battle/FinalScoreVictory" }, titles);
+            Assert.Equal(4, model.Profile.Level);
+            Assert.Equal(4, (int)_program.Servers.Store.Profile["level"]);
+
+            Click("BattleCanvas/Pause");
+            Click("BattleCanvas/PauseMenu/Exit");
+            Assert.True(EngineLoop.RunUntil(() => Text("Canvas/LevelUp/Level") == "4", 3000));
         }
 
         [Fact]

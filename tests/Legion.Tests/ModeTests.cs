@@ -194,11 +194,11 @@ namespace Legion.Tests
         }
 
         [Fact]
-        public void TheBombIsPickedPlantedAndExplodesWhenItsTimeIsUp()
+        public void TheRoundStartsOnItsOwnTheBombIsPickedPlantedAndExplodesWinningTheRoundForTheTerrorists()
         {
             Model model;
             NetworkPlayer player = EnterBombMode(out model, 0);
-            ModeCommands.BeginRound(_program.Servers.Quark);
+            // The stand-in starts the round once the room is loaded: everyone spawns.
             WaitAlive(player);
             player.MspFps.transform.position = Scenes.BombSpawnPosition;
             Assert.True(EngineLoop.RunUntil(() => player.HasBomb, 300));
@@ -219,14 +219,24 @@ namespace Legion.Tests
             Assert.True(EngineLoop.RunUntil(() => model.PlayerBattleState.IsDead && bomb == null
                 && System.Array.Exists(Object.FindObjectsOfType<SfxPool>(), sfx => sfx.name.StartsWith("BombExplosion")), 300));
             Assert.Equal(Color.white, time.color);
+
+            // The round is the terrorists'; after a break the next one starts, the bomb back at its spawn point.
+            Assert.True(EngineLoop.RunUntil(() => TeamScore(1) == "1" && TeamScore(2) == "0", 300));
+            WaitAlive(player);
+            Assert.True(EngineLoop.RunUntil(() => Object.FindObjectOfType<BombOnGroundBehaviour>() != null, 100));
+        }
+
+        /// <summary>The rounds won by the local player's team (1) and the other (2).</summary>
+        private static string TeamScore(int team)
+        {
+            return GameObject.Find("BattleCanvas/ScorePanel/TeamSquad/Team" + team + "Score").GetComponent<Text>().text;
         }
 
         [Fact]
-        public void ACounterDefusesTheBombAndItsTimerStops()
+        public void ACounterDefusesTheBombItsTimerStopsAndTheRoundIsTheCounters()
         {
             Model model;
             NetworkPlayer player = EnterBombMode(out model, 1);
-            ModeCommands.BeginRound(_program.Servers.Quark);
             WaitAlive(player);
             NetworkPlayer enemy = AddRemotePlayer(model, player, 3f);
             ModeCommands.PlantByOther(_program.Servers.Quark, 2, 1);
@@ -238,6 +248,7 @@ namespace Legion.Tests
             Assert.True(EngineLoop.RunUntil(() => Popup() == "BombDiffused", 600));
             Assert.Null(Object.FindObjectOfType<BombOnGroundBehaviour>());
             Assert.Equal(Color.white, Object.FindObjectOfType<ScoreUiBehaviour>()._gameTimeField.color);
+            Assert.True(EngineLoop.RunUntil(() => TeamScore(1) == "1", 300));
 
             ModeCommands.EndBombTimers(_program.Servers.Quark);
             EngineLoop.RunFrames(100);

@@ -7,14 +7,13 @@ namespace LegionServers
     public static class BattleCommands
     {
         /// <summary>The client's RoomEvent codes that these answers push.</summary>
-        public const int PlayerJoined = 7, PlayerKill = 9, RoomData = 10, PlayerRespawn = 12, RespawnAllowed = 13;
+        public const int PlayerRespawn = 12, RespawnAllowed = 13;
 
         /// <summary>The client's QuarkError codes of the refusals.</summary>
         public const int CannotRoomAction = 27, CannotUseItem = 28, WeaponPickFailed = 33;
 
         private sealed class BattleRoom
         {
-            public JsonObject Room;
             public readonly Dictionary<string, int> Drops = new Dictionary<string, int>();
         }
 
@@ -22,44 +21,28 @@ namespace LegionServers
 
         public static void Register(QuarkServer server, Store store)
         {
-            // The map is loaded: the room as it stands (the player in it, active, running), respawn allowed.
+            // The map is loaded: the room as it stands (RoomCommands: the player in it, its rounds running), respawn allowed.
             server.On("RoomLoaded", (connection, parameters) =>
             {
-                // The room the player was matched into (RoomCommands); a player who joined the
-                // Photon room alone gets a plain deathmatch room.
-                JsonObject room = RoomCommands.Loaded(server, connection, (int)parameters["photon_id"]);
-                JsonObject profile = store.Profile;
-                int id = (int)profile["id"];
-                room = room ?? new JsonObject
-                {
-                    ["id"] = 1, ["room_type"] = 1, ["room_logic"] = 1, ["state"] = 1, ["current_second"] = 0,
-                    ["respawn_seconds"] = 10, ["is_team_required"] = false, ["room_type_data"] = new JsonArray(50),
-                    ["custom"] = false,
-                    ["settings"] = new JsonObject
-                    {
-                        ["map_id"] = 1, ["round_seconds"] = 600, ["hardcore"] = false, ["handshoot"] = false,
-                        ["public"] = true, ["map_changable"] = false, ["knife_only"] = false
-                    },
-                    ["users"] = new JsonObject { [id.ToString()] = RoomPlayer(id, (string)profile["username"], (int)profile["level"], 0, (int)parameters["photon_id"]) }
-                };
+                RoomCommands.Loaded(server, connection, (int?)parameters["photon_id"] ?? 0);
                 lock (Rooms)
-                    Rooms[server] = new BattleRoom { Room = room };
-                SendEvent(connection, RoomData, room.DeepClone());
+                    Rooms[server] = new BattleRoom();
                 SendEvent(connection, RespawnAllowed, new JsonObject());
             });
             // Action 1 is a respawn: the player is back in the room's play.
             server.On("RoomAction", (connection, parameters) =>
             {
-                if ((int?)parameters["Action"] != 1 || Room(server) == null)
+                int id = (int?)parameters["Action"] != 1 ? -1 : RoomRounds.Respawned(server, connection);
+                if (id < 0)
                 {
                     connection.SendError(CannotRoomAction, "Cannot do this room action");
                     return;
                 }
-                SendEvent(connection, PlayerRespawn, new JsonObject { ["id"] = (int)store.Profile["id"], ["invincible_expire_at"] = 0 });
+                SendEvent(connection, PlayerRespawn, new JsonObject { ["id"] = id, ["invincible_expire_at"] = 0 });
                 // The next life may be asked for once this one ends.
                 SendEvent(connection, RespawnAllowed, new JsonObject());
             });
-            // The sender killed User_id: the kill is pushed; a dropped weapon is kept for a pick.
+            // The sender killed User_id: the kill counts (RoomRounds); a dropped weapon is kept for a pick.
             server.On("RoomKill", (connection, parameters) =>
             {
                 BattleRoom room = Room(server);
@@ -72,11 +55,7 @@ namespace LegionServers
                 if (!string.IsNullOrEmpty(hash))
                     lock (Rooms)
                         room.Drops[hash] = (int)parameters["Dropped_weapon_id"];
-                SendEvent(connection, PlayerKill, new JsonObject
-                {
-                    ["user_id"] = (int)store.Profile["id"], ["killed_user_id"] = (int)parameters["User_id"],
-                    ["weapon_id"] = (int)parameters["Weapon_id"], ["kill_event"] = (int)parameters["Kill_event"]
-                });
+                RoomRounds.Kill(server, connection, (int)parameters["User_id"], (int)parameters["Weapon_id"], (int)parameters["Kill_event"]);
             });
             // A dropped weapon is picked once: the weapon's profile (the dropper's copy) is pushed.
             server.On("RoomWeaponPick", (connection, parameters) =>
@@ -122,24 +101,11 @@ namespace LegionServers
 
         /// <summary>
         /// Another player enters the room of the loaded map (standing in for another client's
-        /// RoomJoin): PlayerJoined is pushed to the signed-in clients.
+        /// RoomJoin): PlayerJoined is pushed to the room's clients.
         /// </summary>
         public static void AddRoomPlayer(QuarkServer server, int id, string name, int team, int photonId)
         {
-            BattleRoom room = Room(server);
-            JsonObject player = RoomPlayer(id, name, 1, team, photonId);
-            lock (Rooms)
-                ((JsonObject)room.Room["users"])[id.ToString()] = player.DeepClone();
-            ShellCommands.Push(server, "RoomEvent", new JsonObject { ["event"] = PlayerJoined, ["data"] = player });
-        }
-
-        private static JsonObject RoomPlayer(int id, string name, int level, int team, int photonId)
-        {
-            return new JsonObject
-            {
-                ["id"] = id, ["username"] = name, ["level"] = level, ["kill_count"] = 0, ["death_count"] = 0,
-                ["team"] = team, ["photon_id"] = photonId, ["active"] = true
-            };
+            RoomCommands.AddToLoadedRoom(server, id, name, team, photonId);
         }
 
         private static BattleRoom Room(QuarkServer server)

@@ -216,6 +216,13 @@ namespace LegionServers
             }
         }
 
+        /// <summary>A reward as the calendar and the levels count it: money and experience by value, the rest by count.</summary>
+        internal static void CreditByValue(JsonObject profile, int rewardType, int value, int count)
+        {
+            bool byValue = rewardType == RewardSoft || rewardType == RewardHard || rewardType == RewardExperience;
+            Credit(profile, rewardType, value, byValue ? value : count);
+        }
+
         /// <summary>Today's calendar reward, times the multiplier, once a day.</summary>
         private static void GiveDailyBonus(QuarkConnection connection, Store store, int multiplier, int errorCode)
         {
@@ -238,7 +245,7 @@ namespace LegionServers
                     value *= multiplier;
                 else
                     count *= multiplier;
-                Credit(p, rewardType, value, byValue ? value : count);
+                CreditByValue(p, rewardType, value, count);
                 reward = new JsonObject { ["reward_type"] = rewardType, ["action_type"] = SourceDailyBonus, ["value"] = value, ["count"] = count };
             });
             if (reward == null)

@@ -1,19 +1,23 @@
 // Stand-in for the Quark server: the answers to the bomb mode's room events (pick, plant, defuse) and the bomb's timer.
-using System.Collections.Generic;
+using System;
 using System.Text.Json.Nodes;
-using System.Threading;
+using Member = LegionServers.RoomCommands.Member;
+using Room = LegionServers.RoomCommands.Room;
+using Rooms = LegionServers.RoomCommands.Rooms;
 
 namespace LegionServers
 {
     /// <summary>
-    /// The bomb of a client's bomb-mode round: lying on the ground, carried, planted (its timer
-    /// running) or gone. A RoomEvent with a bomb action (BombActionType) is answered with the
-    /// BombAction room event; the planted bomb explodes when its seconds are up unless defused.
+    /// The bomb of a squad room's round (RoomRounds begins it lying at its spawn point): carried,
+    /// planted (its timer running) or gone. A RoomEvent with a bomb action (BombActionType) of the
+    /// sender's player is answered with the BombAction room event to the room's clients; a defused
+    /// bomb wins the round for the counters, an exploded one (its room's bomb_seconds up) for the
+    /// terrorists.
     /// </summary>
     public static class ModeCommands
     {
-        /// <summary>The client's RoomEvent codes: a round's start, everyone's spawn, a bomb action.</summary>
-        public const int StartRound = 6, TotalRespawn = 17, BombAction = 22;
+        /// <summary>The client's RoomEvent code of a bomb action.</summary>
+        public const int BombAction = 22;
 
         /// <summary>The client's BombActionType codes.</summary>
         public const int PlantBomb = 0, DiffuseBomb = 1, PickBomb = 2, ExplodeBomb = 4;
@@ -21,43 +25,30 @@ namespace LegionServers
         /// <summary>The client's QuarkError code of a refused room event.</summary>
         public const int CannotCallRoomEvent = 25;
 
-        /// <summary>The seconds a planted bomb runs (the bomb_seconds the rooms are made with).</summary>
-        public const int BombSeconds = 30;
-
-        private sealed class Bomb
-        {
-            public int Holder = -1;
-            public bool Planted;
-            public Timer Timer;
-        }
-
-        private static readonly Dictionary<QuarkConnection, Bomb> Bombs = new Dictionary<QuarkConnection, Bomb>();
-
         public static void Register(QuarkServer server, Store store)
         {
             server.On("RoomEvent", (connection, parameters) =>
             {
                 int action = (int?)parameters["event"] ?? -1;
-                int userId = (int)store.Profile["id"];
-                lock (Bombs)
+                lock (RoomCommands.RoomsOf(server))
                 {
-                    Bomb bomb;
-                    if (!Bombs.TryGetValue(connection, out bomb))
-                        Bombs[connection] = bomb = new Bomb();
-                    if (action == PickBomb && bomb.Holder < 0 && !bomb.Planted)
+                    Member member;
+                    Room room = RoomCommands.RoomOf(server, connection, out member);
+                    int userId = member != null ? (int)member.User["id"] : -1;
+                    if (room == null || !room.RoundRunning)
+                        connection.SendError(CannotCallRoomEvent, "No round runs for bomb action " + action);
+                    else if (action == PickBomb && room.BombHolder < 0 && !room.BombPlanted)
                     {
-                        bomb.Holder = userId;
-                        Send(connection, PickBomb, new JsonObject { ["user_id"] = userId });
+                        room.BombHolder = userId;
+                        Send(room, PickBomb, new JsonObject { ["user_id"] = userId });
                     }
-                    else if (action == PlantBomb && bomb.Holder == userId && parameters["user_params"]?["position"] != null)
+                    else if (action == PlantBomb && room.BombHolder == userId && parameters["user_params"]?["position"] != null)
+                        Plant(room, (int)parameters["user_params"]["position"]);
+                    else if (action == DiffuseBomb && room.BombPlanted)
                     {
-                        bomb.Holder = -1;
-                        Plant(connection, bomb, (int)parameters["user_params"]["position"]);
-                    }
-                    else if (action == DiffuseBomb && bomb.Planted)
-                    {
-                        Stop(bomb);
-                        Send(connection, DiffuseBomb, new JsonObject());
+                        room.BombPlanted = false;
+                        Send(room, DiffuseBomb, new JsonObject());
+                        RoomRounds.EndRound(room, RoomRounds.Counters);
                     }
                     else
                         connection.SendError(CannotCallRoomEvent, "Cannot do bomb action " + action);
@@ -66,99 +57,55 @@ namespace LegionServers
         }
 
         /// <summary>
-        /// A round of the squad rooms (bomb mode among them) begins: its start and everyone's spawn
-        /// are pushed, and each client's bomb lies on the ground again.
-        /// </summary>
-        public static void BeginRound(QuarkServer server)
-        {
-            lock (Bombs)
-                foreach (QuarkConnection connection in Connections(server))
-                {
-                    Bomb bomb;
-                    if (Bombs.TryGetValue(connection, out bomb))
-                        Stop(bomb);
-                    Bombs[connection] = new Bomb();
-                    Push(connection, StartRound, new JsonObject());
-                    Push(connection, TotalRespawn, new JsonObject { ["invincible_expire_at"] = 0 });
-                }
-        }
-
-        /// <summary>
-        /// Another player of the room planted the bomb at the set point (standing in for that
-        /// client's pick and plant): the pick is pushed with the planter's id, then the plant.
+        /// Another player of the room loaded last planted the bomb at the set point (standing in for
+        /// that client's pick and plant): the pick is pushed with the planter's id, then the plant.
         /// </summary>
         public static void PlantByOther(QuarkServer server, int userId, int position)
         {
-            lock (Bombs)
-                foreach (QuarkConnection connection in Connections(server))
-                {
-                    var bomb = new Bomb();
-                    Bombs[connection] = bomb;
-                    Send(connection, PickBomb, new JsonObject { ["user_id"] = userId });
-                    Plant(connection, bomb, position);
-                }
+            Rooms rooms = RoomCommands.RoomsOf(server);
+            lock (rooms)
+            {
+                Room room = rooms.Current;
+                if (room == null || !room.RoundRunning)
+                    return;
+                Send(room, PickBomb, new JsonObject { ["user_id"] = userId });
+                Plant(room, position);
+            }
         }
 
-        /// <summary>The planted bombs' seconds are up now (standing in for the timer's end).</summary>
+        /// <summary>The planted bomb's seconds are up now in the room loaded last (standing in for the timer's end).</summary>
         public static void EndBombTimers(QuarkServer server)
         {
-            lock (Bombs)
-                foreach (QuarkConnection connection in Connections(server))
-                {
-                    Bomb bomb;
-                    if (Bombs.TryGetValue(connection, out bomb))
-                        Explode(connection, bomb);
-                }
-        }
-
-        private static void Plant(QuarkConnection connection, Bomb bomb, int position)
-        {
-            bomb.Planted = true;
-            Send(connection, PlantBomb, new JsonObject { ["position"] = position, ["seconds"] = BombSeconds });
-            bomb.Timer = new Timer(state =>
+            Rooms rooms = RoomCommands.RoomsOf(server);
+            lock (rooms)
             {
-                lock (Bombs)
-                    Explode(connection, bomb);
-            }, null, BombSeconds * 1000, Timeout.Infinite);
-        }
-
-        private static void Explode(QuarkConnection connection, Bomb bomb)
-        {
-            if (!bomb.Planted)
-                return;
-            Stop(bomb);
-            Send(connection, ExplodeBomb, new JsonObject());
-        }
-
-        private static void Stop(Bomb bomb)
-        {
-            bomb.Planted = false;
-            if (bomb.Timer != null)
-                bomb.Timer.Dispose();
-            bomb.Timer = null;
-        }
-
-        private static List<QuarkConnection> Connections(QuarkServer server)
-        {
-            lock (server.Connections)
-                return new List<QuarkConnection>(server.Connections);
-        }
-
-        private static void Send(QuarkConnection connection, int action, JsonObject parameters)
-        {
-            Push(connection, BombAction, new JsonObject { ["bomb_event"] = action, ["params"] = parameters });
-        }
-
-        private static void Push(QuarkConnection connection, int roomEvent, JsonObject data)
-        {
-            try
-            {
-                connection.Send("RoomEvent", new JsonObject { ["event"] = roomEvent, ["data"] = data });
+                if (rooms.Current != null && rooms.Current.BombPlanted)
+                    Explode(rooms.Current);
             }
-            catch (System.Exception)
-            {
-                // A closed client's socket: nothing to tell it.
-            }
+        }
+
+        private static void Plant(Room room, int position)
+        {
+            int seconds = (int?)room.Settings["bomb_seconds"] ?? 0;
+            if (seconds <= 0)
+                seconds = (int)RoomCommands.Figure(room.Owner.Store, "bomb_seconds");
+            room.BombHolder = -1;
+            room.BombPlanted = true;
+            room.BombEnd = DateTime.UtcNow.AddSeconds(seconds);
+            Send(room, PlantBomb, new JsonObject { ["position"] = position, ["seconds"] = seconds });
+        }
+
+        /// <summary>The planted bomb explodes: the terrorists win the round.</summary>
+        internal static void Explode(Room room)
+        {
+            room.BombPlanted = false;
+            Send(room, ExplodeBomb, new JsonObject());
+            RoomRounds.EndRound(room, RoomRounds.Terrorists);
+        }
+
+        private static void Send(Room room, int action, JsonObject parameters)
+        {
+            RoomCommands.Broadcast(room, null, BombAction, new JsonObject { ["bomb_event"] = action, ["params"] = parameters });
         }
     }
 }

@@ -3,13 +3,15 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json.Nodes;
+using System.Threading;
 
 namespace LegionServers
 {
     /// <summary>
     /// Rooms on the maps of project.json. A client is put in a room (RoomJoin, RoomCreate, RoomJoinCustom:
     /// "RoomJoined"; the first member creates the Photon room), gets the room when it has loaded the map
-    /// (RoomLoaded: RoomData, then StateToRunning), and leaves it (RoomQuit); an empty room is gone.
+    /// (BattleCommands' RoomLoaded: RoomData, then StateToRunning), and leaves it (RoomQuit); an empty
+    /// room is gone. RoomRounds drives a loaded room's rounds.
     /// </summary>
     public static class RoomCommands
     {
@@ -24,41 +26,67 @@ namespace LegionServers
 
         private const int DeathMatch = 1, HardcoreSquad = 4, BombMode = 6;
 
-        private sealed class Member
+        internal sealed class Member
         {
             public QuarkConnection Connection;
             public JsonObject User;
             public bool Loaded;
+            /// <summary>Out of the squad round under way.</summary>
+            public bool Wasted;
+            /// <summary>The rewards of the game under way (RoomFinalStatistics).</summary>
+            public readonly JsonArray Rewards = new JsonArray();
         }
 
-        private sealed class Room
+        internal sealed class Room
         {
-            public int Id, Type, MapId, MaxUsers;
-            public bool Custom, Running;
-            public DateTime Started;
+            public int Id, Type, MapId, MaxUsers, WinCount;
+            public bool Custom;
+            /// <summary>0 waiting for its first member, 1 running, 2 reset (a game over, the next one due).</summary>
+            public int State;
+            /// <summary>When the game (a squad room: the round) under way started, and when the game did.</summary>
+            public DateTime Started, GameStarted;
             public JsonArray Scores;
             public JsonObject Settings;
             public readonly List<Member> Members = new List<Member>();
+            /// <summary>The server's rooms, which every change of a room is made under.</summary>
+            public Rooms Owner;
+            /// <summary>The room's clock (RoomRounds), from its first load on.</summary>
+            public Timer Clock;
+            /// <summary>A squad round is under way.</summary>
+            public bool RoundRunning;
+            /// <summary>Running: the end of the game (a squad room: of the round); otherwise the next game or round.</summary>
+            public DateTime Deadline;
+            public int BombHolder = -1;
+            public bool BombPlanted;
+            public DateTime BombEnd;
 
             /// <summary>1 deathmatch, 2 team deathmatch, 3 squad (QuarkRoomLogic).</summary>
             public int Logic
             {
-                get { return Type == 2 || Type == 5 ? 2 : Type == 3 || Type == 4 || Type == 6 ? 3 : 1; }
+                get { return LogicOf(Type); }
             }
         }
 
-        private sealed class Rooms
+        internal sealed class Rooms
         {
             public readonly Dictionary<int, Room> ById = new Dictionary<int, Room>();
             public readonly Dictionary<QuarkConnection, Room> ByConnection = new Dictionary<QuarkConnection, Room>();
             public int LastId;
+            public Store Store;
+            /// <summary>The room a client loaded last (the one another client's stand-in enters).</summary>
+            public Room Current;
+        }
+
+        private static int LogicOf(int type)
+        {
+            return type == 2 || type == 5 ? 2 : type == 3 || type == 4 || type == 6 ? 3 : 1;
         }
 
         private static readonly Dictionary<QuarkServer, Rooms> Servers = new Dictionary<QuarkServer, Rooms>();
 
         public static void Register(QuarkServer server, Store store)
         {
-            var rooms = new Rooms();
+            var rooms = new Rooms { Store = store };
             lock (Servers)
                 Servers[server] = rooms;
 
@@ -126,18 +154,6 @@ namespace LegionServers
                 }
                 connection.Send("RoomList", new JsonObject { ["list"] = list, ["rooms_count"] = count, ["list_count"] = PageSize, ["page"] = page });
             });
-            // The map is loaded: the room as it stands, running.
-            server.On("RoomLoaded", (connection, parameters) =>
-            {
-                JsonObject room = Loaded(server, connection, (int?)parameters["photon_id"] ?? 0);
-                if (room == null)
-                {
-                    connection.SendError(CannotConnectRoom, "Not in a room");
-                    return;
-                }
-                SendEvent(connection, RoomData, room);
-                SendEvent(connection, StateToRunning, new JsonObject());
-            });
             // The player leaves the room (always answered, so the client can leave without one).
             server.On("RoomQuit", (connection, parameters) =>
             {
@@ -173,7 +189,7 @@ namespace LegionServers
                     Leave(rooms, connection);
                     Room failed;
                     if (rooms.ById.TryGetValue((int?)parameters["room_id"] ?? 0, out failed) && !failed.Custom)
-                        rooms.ById.Remove(failed.Id);
+                        Remove(rooms, failed);
                     Matchmake(rooms, store, connection, (int?)parameters["room_type"] ?? 0);
                 }
             });
@@ -185,43 +201,106 @@ namespace LegionServers
         /// </summary>
         public static void AddOtherPlayer(QuarkServer server, int roomId, int userId, string name, int photonId)
         {
-            Rooms rooms;
-            lock (Servers)
-                rooms = Servers[server];
+            Rooms rooms = RoomsOf(server);
             lock (rooms)
             {
                 Room room = rooms.ById[roomId];
-                var member = new Member { User = User(room, userId, name, 1, photonId), Loaded = true };
-                room.Members.Add(member);
-                Broadcast(room, null, PlayerJoined, member.User);
+                AddOther(room, User(room, userId, name, 1, photonId));
             }
         }
 
         /// <summary>
-        /// The client has loaded the map of its room (its round runs from the first member on): the room
-        /// as QuarkRoom reads it, or null when the client is in no room. PlayerJoined goes to the others.
+        /// Another client is in the room a client loaded last, on that team (standing in for its join
+        /// and RoomLoaded); false when no room is loaded.
         /// </summary>
-        public static JsonObject Loaded(QuarkServer server, QuarkConnection connection, int photonId)
+        public static bool AddToLoadedRoom(QuarkServer server, int userId, string name, int team, int photonId)
         {
-            Rooms rooms;
-            lock (Servers)
-                rooms = Servers[server];
+            Rooms rooms = RoomsOf(server);
+            lock (rooms)
+            {
+                Room room = rooms.Current;
+                if (room == null)
+                    return false;
+                JsonObject user = User(room, userId, name, 1, photonId);
+                user["team"] = team;
+                AddOther(room, user);
+                return true;
+            }
+        }
+
+        private static void AddOther(Room room, JsonObject user)
+        {
+            var member = new Member { User = user, Loaded = true };
+            room.Members.Add(member);
+            Broadcast(room, null, PlayerJoined, member.User);
+        }
+
+        /// <summary>
+        /// The client has loaded the map of its room: the room as QuarkRoom reads it (RoomData) and its
+        /// state go to the client, PlayerJoined to the others; the first load starts the room's rounds.
+        /// A client that entered its Photon room without matchmaking plays a deathmatch room of its own
+        /// on the first map.
+        /// </summary>
+        public static void Loaded(QuarkServer server, QuarkConnection connection, int photonId)
+        {
+            Rooms rooms = RoomsOf(server);
             lock (rooms)
             {
                 Member member;
                 Room room = RoomOf(rooms, connection, out member);
                 if (room == null)
-                    return null;
+                {
+                    room = NewRoom(rooms, DeathMatch, false, MatchSettings(rooms.Store, 0, DeathMatch), WinCount(rooms.Store, 1));
+                    member = Add(rooms, room, connection, rooms.Store.Profile);
+                }
                 member.User["photon_id"] = photonId;
                 member.Loaded = true;
-                if (!room.Running)
-                {
-                    room.Running = true;
-                    room.Started = DateTime.UtcNow;
-                }
+                rooms.Current = room;
+                if (room.State == 0)
+                    RoomRounds.Begin(room);
                 Broadcast(room, connection, PlayerJoined, member.User);
-                return Data(room);
+                SendEvent(connection, RoomData, Data(room));
+                if (room.State == 1)
+                    SendEvent(connection, StateToRunning, new JsonObject());
             }
+        }
+
+        /// <summary>The rooms of the server, which RoomRounds' calls are made under.</summary>
+        internal static Rooms RoomsOf(QuarkServer server)
+        {
+            lock (Servers)
+                return Servers[server];
+        }
+
+        /// <summary>The client's room and its place in it, or null.</summary>
+        internal static Room RoomOf(QuarkServer server, QuarkConnection connection, out Member member)
+        {
+            return RoomOf(RoomsOf(server), connection, out member);
+        }
+
+        /// <summary>A figure of the rooms (data/battle.json).</summary>
+        internal static JsonNode Figure(Store store, string name)
+        {
+            return store.Read("battle.json")[name];
+        }
+
+        private static int WinCount(Store store, int logic)
+        {
+            return (int)Figure(store, "win_count")[logic.ToString()];
+        }
+
+        /// <summary>A matchmaking room's settings on the map at that place in project.json.</summary>
+        private static JsonObject MatchSettings(Store store, int mapIndex, int roomType)
+        {
+            JsonObject maps = store.Read("project.json")["maps"].AsObject();
+            JsonNode map = maps.ElementAt(mapIndex % maps.Count).Value;
+            return new JsonObject
+            {
+                ["map_id"] = (int)map["id"], ["round_seconds"] = (int)Figure(store, "round_seconds"), ["hardcore"] = roomType == HardcoreSquad,
+                ["handshoot"] = false, ["public"] = false, ["map_changable"] = true, ["knife_only"] = false,
+                ["max_users_count"] = (int)map["max_players_count"] * 2, ["bomb"] = roomType == BombMode,
+                ["bomb_seconds"] = (int)Figure(store, "bomb_seconds")
+            };
         }
 
         private static void Matchmake(Rooms rooms, Store store, QuarkConnection connection, int type)
@@ -230,16 +309,8 @@ namespace LegionServers
             if (room == null)
             {
                 // Maps in turn, by room id.
-                JsonObject maps = store.Read("project.json")["maps"].AsObject();
-                JsonNode map = maps.ElementAt(rooms.LastId % maps.Count).Value;
                 int roomType = type == 0 ? DeathMatch : type;
-                var settings = new JsonObject
-                {
-                    ["map_id"] = (int)map["id"], ["round_seconds"] = 480, ["hardcore"] = roomType == HardcoreSquad,
-                    ["handshoot"] = false, ["public"] = false, ["map_changable"] = true, ["knife_only"] = false,
-                    ["max_users_count"] = (int)map["max_players_count"] * 2, ["bomb"] = roomType == BombMode, ["bomb_seconds"] = 30
-                };
-                room = NewRoom(rooms, roomType, false, settings, 30);
+                room = NewRoom(rooms, roomType, false, MatchSettings(store, rooms.LastId, roomType), WinCount(store, LogicOf(roomType)));
             }
             Enter(rooms, room, connection, store.Profile);
         }
@@ -248,7 +319,7 @@ namespace LegionServers
         {
             var room = new Room
             {
-                Id = ++rooms.LastId, Type = type, Custom = custom, Settings = settings,
+                Id = ++rooms.LastId, Type = type, Custom = custom, Settings = settings, Owner = rooms, WinCount = winCount,
                 MapId = (int)settings["map_id"], MaxUsers = (int)settings["max_users_count"]
             };
             // Deathmatch: the kills to win; team deathmatch: the kills to win and the teams' kills; squad: the teams' round wins.
@@ -262,12 +333,7 @@ namespace LegionServers
         {
             Leave(rooms, connection);
             bool isNew = room.Members.Count == 0;
-            room.Members.Add(new Member
-            {
-                Connection = connection,
-                User = User(room, (int)profile["id"], (string)profile["username"], (int)profile["level"], 0)
-            });
-            rooms.ByConnection[connection] = room;
+            Add(rooms, room, connection, profile);
             connection.Send("RoomJoined", new JsonObject
             {
                 ["id"] = room.Id, ["map_id"] = room.MapId, ["is_new"] = isNew, ["custom"] = room.Custom,
@@ -275,7 +341,19 @@ namespace LegionServers
             });
         }
 
-        private static void Leave(Rooms rooms, QuarkConnection connection)
+        private static Member Add(Rooms rooms, Room room, QuarkConnection connection, JsonObject profile)
+        {
+            var member = new Member
+            {
+                Connection = connection,
+                User = User(room, (int)profile["id"], (string)profile["username"], (int)profile["level"], 0)
+            };
+            room.Members.Add(member);
+            rooms.ByConnection[connection] = room;
+            return member;
+        }
+
+        internal static void Leave(Rooms rooms, QuarkConnection connection)
         {
             Member member;
             Room room = RoomOf(rooms, connection, out member);
@@ -286,7 +364,18 @@ namespace LegionServers
             if (member.Loaded)
                 Broadcast(room, connection, PlayerLeft, new JsonObject { ["id"] = member.User["id"].DeepClone() });
             if (room.Members.Count == 0)
-                rooms.ById.Remove(room.Id);
+                Remove(rooms, room);
+        }
+
+        /// <summary>The room is gone, its clock stopped.</summary>
+        internal static void Remove(Rooms rooms, Room room)
+        {
+            rooms.ById.Remove(room.Id);
+            if (room.Clock != null)
+                room.Clock.Dispose();
+            room.Clock = null;
+            if (rooms.Current == room)
+                rooms.Current = null;
         }
 
         private static Room RoomOf(Rooms rooms, QuarkConnection connection, out Member member)
@@ -313,7 +402,7 @@ namespace LegionServers
         }
 
         /// <summary>The room as QuarkRoom reads it: its loaded members.</summary>
-        private static JsonObject Data(Room room)
+        internal static JsonObject Data(Room room)
         {
             var users = new JsonObject();
             foreach (Member member in room.Members.Where(m => m.Loaded))
@@ -321,8 +410,8 @@ namespace LegionServers
             return new JsonObject
             {
                 ["id"] = room.Id, ["room_type"] = room.Type, ["room_logic"] = room.Logic, ["users"] = users,
-                ["state"] = room.Running ? 1 : 0, ["current_second"] = room.Running ? (int)(DateTime.UtcNow - room.Started).TotalSeconds : 0,
-                ["respawn_seconds"] = 10, ["is_team_required"] = room.Logic != 1, ["room_type_data"] = room.Scores.DeepClone(),
+                ["state"] = room.State, ["current_second"] = room.State == 1 ? (int)(DateTime.UtcNow - room.Started).TotalSeconds : 0,
+                ["respawn_seconds"] = (int)Figure(room.Owner.Store, "respawn_seconds"), ["is_team_required"] = room.Logic != 1, ["room_type_data"] = room.Scores.DeepClone(),
                 ["custom"] = room.Custom, ["settings"] = room.Settings.DeepClone()
             };
         }
@@ -333,16 +422,31 @@ namespace LegionServers
         }
 
         /// <summary>A room event to the room's other loaded clients.</summary>
-        private static void Broadcast(Room room, QuarkConnection except, int roomEvent, JsonNode data)
+        internal static void Broadcast(Room room, QuarkConnection except, int roomEvent, JsonNode data)
         {
             foreach (Member member in room.Members)
                 if (member.Loaded && member.Connection != null && member.Connection != except)
                     SendEvent(member.Connection, roomEvent, data.DeepClone());
         }
 
-        private static void SendEvent(QuarkConnection connection, int roomEvent, JsonNode data)
+        internal static void SendEvent(QuarkConnection connection, int roomEvent, JsonNode data)
         {
-            connection.Send("RoomEvent", new JsonObject { ["event"] = roomEvent, ["data"] = data });
+            Send(connection, "RoomEvent", new JsonObject { ["event"] = roomEvent, ["data"] = data });
+        }
+
+        /// <summary>A message to the client (one whose socket is closed gets none).</summary>
+        internal static void Send(QuarkConnection connection, string action, JsonNode data)
+        {
+            try
+            {
+                connection.Send(action, data);
+            }
+            catch (System.IO.IOException)
+            {
+            }
+            catch (ObjectDisposedException)
+            {
+            }
         }
     }
 }
