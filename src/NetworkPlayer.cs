@@ -377,8 +377,8 @@ public class NetworkPlayer : LegionBehaviour, IPunObservable
 
     private void UpdatePing()
     {
-        NetworkView.owner.SetPing(PhotonNetwork.GetPing());
-        NetworkView.owner.Flush();
+        PhotonNetwork.player.SetPing(PhotonNetwork.GetPing());
+        PhotonNetwork.player.Flush();
     }
 
     void OnEnable()

@@ -208,9 +208,16 @@ namespace Legion.Tests
             NetworkPlayer player = EnterBattle(out model);
             Commands.Click(GameObject.Find("BattleCanvas/Pause"));
             EngineLoop.RunFrames(1);
+            // The player's ping (every 5 s) falls due in the frame the room is left.
+            var exceptions = new System.Collections.Generic.List<string>();
+            Application.LogCallback log = (message, trace, type) => { if (type == LogType.Exception) exceptions.Add(message + trace); };
+            Application.logMessageReceived += log;
+            player.Invoke("UpdatePing", 0f);
             Commands.Click(GameObject.Find("BattleCanvas/PauseMenu/Exit"));
             Assert.True(EngineLoop.RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "MainMenu", 3000));
+            Application.logMessageReceived -= log;
             Assert.False(model.QuarkTournament.IsRoomReady);
+            Assert.DoesNotContain(exceptions, e => e.Contains("UpdatePing"));
         }
 
         [Fact]
