@@ -233,6 +233,20 @@ namespace Legion.Tests
         }
 
         [Fact]
+        public void ATeamOutLosesTheRoundAndTheKillCountsForTheKillerItsClientNames()
+        {
+            Model model;
+            NetworkPlayer player = EnterBombMode(out model, 0);
+            WaitAlive(player);
+            AddRemotePlayer(model, player, 3f);
+            // The counter's client reports that he killed the only terrorist.
+            RoomRounds.KillByOther(_program.Servers.Quark, 2, model.LocalQuarkPlayer.Id, 2, 0);
+            Assert.True(EngineLoop.RunUntil(() => TeamScore(2) == "1" && TeamScore(1) == "0", 300));
+            Assert.Equal(1, model.QuarkTournament.GetRoomPlayer(2).KillCount);
+            Assert.Equal(0, model.LocalQuarkPlayer.KillCount);
+        }
+
+        [Fact]
         public void ACounterDefusesTheBombItsTimerStopsAndTheRoundIsTheCounters()
         {
             Model model;
