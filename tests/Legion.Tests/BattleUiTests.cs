@@ -137,6 +137,11 @@ namespace Legion.Tests
             Assert.Equal(4, model.Profile.Level);
             Assert.Equal(4, (int)_program.Servers.Store.Profile["level"]);
 
+            // After the intermission the next game runs, its counts at zero, everyone spawned.
+            Assert.True(EngineLoop.RunUntil(() => model.QuarkTournament.IsStarted && !player.IsSpectator, 10000));
+            Assert.Equal(0, model.LocalQuarkPlayer.KillCount);
+            Assert.Null(GameObject.Find("BattleCanvas/RoundStatus/RoundComplete"));
+
             Click("BattleCanvas/Pause");
             Click("BattleCanvas/PauseMenu/Exit");
             Assert.True(EngineLoop.RunUntil(() => Text("Canvas/LevelUp/Level") == "4", 3000));

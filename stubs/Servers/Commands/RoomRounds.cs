@@ -196,7 +196,7 @@ namespace LegionServers
             }
         }
 
-        /// <summary>After the intermission: a new game on the same map, its counts at zero (a squad room's first round at once).</summary>
+        /// <summary>After the intermission: a new game on the same map, its counts at zero, everyone spawned (a squad room's first round at once).</summary>
         private static void NewGame(Room room)
         {
             room.State = 1;
@@ -213,8 +213,11 @@ namespace LegionServers
             RoomCommands.Broadcast(room, null, RoomData, RoomCommands.Data(room));
             RoomCommands.Broadcast(room, null, StateToRunning, new JsonObject());
             RoomCommands.Broadcast(room, null, RespawnAllowed, new JsonObject());
+            // Everyone spawns for the new game (a squad room: for its first round).
             if (room.Logic == 3)
                 BeginRound(room);
+            else
+                RoomCommands.Broadcast(room, null, TotalRespawn, new JsonObject { ["invincible_expire_at"] = 0 });
         }
 
         /// <summary>A squad round begins: its clock runs from now, everyone spawns, the bomb lies at its spawn point again.</summary>
