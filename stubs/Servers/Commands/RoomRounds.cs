@@ -24,7 +24,7 @@ namespace LegionServers
     public static class RoomRounds
     {
         /// <summary>The client's RoomEvent codes.</summary>
-        public const int StateToRunning = 2, StateToReset = 3, RoundFinished = 5, StartRound = 6, PlayerKill = 9, RoomData = 10,
+        public const int StateToRunning = 2, StateToReset = 3, GameFinished = 4, RoundFinished = 5, StartRound = 6, PlayerKill = 9, RoomData = 10,
             RoomFinalStatistics = 11, RespawnAllowed = 13, TotalRespawn = 17;
 
         /// <summary>The client's RewardType codes (a game's loss is its win's code plus one).</summary>
@@ -160,13 +160,14 @@ namespace LegionServers
                 room.Deadline = DateTime.UtcNow.AddSeconds(Seconds(room, "round_break_seconds"));
         }
 
-        /// <summary>The game is over: the room resets, and each client gets its win or loss reward and the game's rewards.</summary>
+        /// <summary>The game is over (GameFinished): the room resets, and each client gets its win or loss reward and the game's rewards.</summary>
         private static void EndGame(Room room)
         {
             room.State = 2;
             room.RoundRunning = false;
             room.BombPlanted = false;
             room.Deadline = DateTime.UtcNow.AddSeconds(Seconds(room, "respawn_seconds"));
+            RoomCommands.Broadcast(room, null, GameFinished, new JsonObject());
             RoomCommands.Broadcast(room, null, StateToReset, new JsonObject
             {
                 ["seconds"] = (int)(DateTime.UtcNow - room.GameStarted).TotalSeconds, ["map_id"] = room.MapId
