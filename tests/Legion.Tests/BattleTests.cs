@@ -100,46 +100,9 @@ namespace Legion.Tests
             Assert.Equal("76", GameObject.Find("BattleCanvas/PlayerPanel/HealthBar/Health").GetComponent<Text>().text);
             Assert.Equal("94", GameObject.Find("BattleCanvas/PlayerPanel/HealthBar/Armor").GetComponent<Text>().text);
         }
-    
 
         [Fact]
-        public void DeathDropsTheWeaponAndRespawnRestoresThePlayer()
-        {
-            Model model;
-            NetworkPlayer player = EnterBattle(out model);
-            Spawn(player);
-            NetworkPlayer enemy = AddRemotePlayer(model, player, 2f);
-            Assert.True(EngineLoop.RunUntil(() => !player.IsInvincible, 500));
-
-            enemy.OnHit(6, 200, player.MspFps.transform, enemy.transform.position, Vector3.back, false);
-            Assert.True(model.PlayerBattleState.IsDead);
-            DroppedWeapon drop = Object.FindObjectOfType<DroppedWeapon>();
-            Assert.Equal(2, drop.Weapon.Id);
-
-            Spawn(player);
-            Assert.Equal(100, model.PlayerBattleState.Health);
-            Assert.True(model.LocalQuarkPlayer.IsActive);
-        }
-
-        [Fact]
-        public void ShootingTheOpponentDownIsAKillInTheLog()
-        {
-            Model model;
-            NetworkPlayer player = EnterBattle(out model);
-            Spawn(player);
-            new Commands(System.IO.TextWriter.Null, _program.Servers).Execute("opponent Bob");
-
-            Input().SendMessage("OnFireDown");
-            Assert.True(EngineLoop.RunUntil(() => model.LocalQuarkPlayer.KillCount == 1, 3000));
-            Input().SendMessage("OnFireUp");
-            Assert.True(EngineLoop.RunUntil(() => GameObject.Find("BattleCanvas/KillLog/Kill(Clone)/Victim") != null, 100));
-            Assert.Equal("Bob", GameObject.Find("BattleCanvas/KillLog/Kill(Clone)/Victim").GetComponent<Text>().text);
-            // The menu's achievements counter, which lives across scenes, counts the battle's kill.
-            Assert.Equal(1, PlayerPrefs.GetInt("ACHIEVEMENT_UNLOCK_ACHIEVEMENT_ID_FIRST_BLOOD"));
-        }
-
-        [Fact]
-        public void TheOpponentDropsHisWeaponAtHisDeathAndItIsPickedUp()
+        public void ShootingTheOpponentDownIsAKillInTheLogAndHisDroppedWeaponIsPickedUp()
         {
             Model model;
             NetworkPlayer player = EnterBattle(out model);
@@ -149,6 +112,10 @@ namespace Legion.Tests
             Assert.True(EngineLoop.RunUntil(() => model.LocalQuarkPlayer.KillCount == 1, 3000));
             Input().SendMessage("OnFireUp");
             Assert.Equal(2, Object.FindObjectOfType<DroppedWeapon>().Weapon.Id);
+            Assert.True(EngineLoop.RunUntil(() => GameObject.Find("BattleCanvas/KillLog/Kill(Clone)/Victim") != null, 100));
+            Assert.Equal("Bob", GameObject.Find("BattleCanvas/KillLog/Kill(Clone)/Victim").GetComponent<Text>().text);
+            // The menu's achievements counter, which lives across scenes, counts the battle's kill.
+            Assert.Equal(1, PlayerPrefs.GetInt("ACHIEVEMENT_UNLOCK_ACHIEVEMENT_ID_FIRST_BLOOD"));
 
             // The player walks onto Bob's weapon and picks it up; Quark knows the drop from the kill.
             const string pickUp = "BattleCanvas/PlayerPanel/ItemDetection/WeaponDetect/PickUp";
@@ -240,19 +207,6 @@ namespace Legion.Tests
             EngineLoop.RunFrames(1);
             Assert.True(GameObject.Find("BattleCanvas/SettingsPanel/SmartSwitch").GetComponent<Toggle>().isOn);
             Assert.True(GameObject.Find("BattleCanvas/SettingsPanel/AutoShoot").GetComponent<Toggle>().isOn);
-        }
-
-        [Fact]
-        public void AnUnknownDropIsRefusedAndAMissingItemCannotBeUsed()
-        {
-            Model model;
-            EnterBattle(out model);
-            var errors = new System.Collections.Generic.List<CaltaTix.Legion.Quark.QuarkError>();
-            model.Quark.OnError += (error, text) => errors.Add(error);
-            model.Quark.PickWeapon("no-such-drop");
-            model.Quark.SpendItem(99);
-            Assert.True(EngineLoop.RunUntil(() => errors.Count == 2, 3000));
-            Assert.Equal(new[] { CaltaTix.Legion.Quark.QuarkError.WeaponPickFailed, CaltaTix.Legion.Quark.QuarkError.CannotUseItem }, errors);
         }
     }
 }

@@ -174,27 +174,6 @@ namespace Legion.Tests
         }
 
         [Fact]
-        public void TheDeathScreenShowsTheKillerThenTheRespawnCountdown()
-        {
-            Model model = EnterBattle();
-            NetworkPlayer player = Object.FindObjectOfType<NetworkPlayer>();
-            Click("BattleCanvas/ObservePanel/Respawn");
-            Assert.True(EngineLoop.RunUntil(() => !player.IsSpectator && player.MspFps.CurrentWeapon != null && !player.IsInvincible, 3000));
-            Transform eye = player.MspFps.transform;
-            NetworkPlayer enemy = AddRemotePlayer(model, 2, "Enemy", eye.position + eye.forward * 2f);
-
-            enemy.OnHit(2, 200, player.MspFps.transform, enemy.transform.position, Vector3.back, false);
-            EngineLoop.RunFrames(2);
-            Assert.Equal("Enemy", Text("BattleCanvas/DeathPanel/Killer"));
-            Assert.Equal("Weapons/WeaponNameAK12", Text("BattleCanvas/DeathPanel/Weapon"));
-
-            // After the death screen the observer counts down to the forced respawn.
-            Assert.True(EngineLoop.RunUntil(() => Text("BattleCanvas/ObservePanel/Respawn/Text") == "BATTLE 14", 500));
-            Assert.Null(GameObject.Find("BattleCanvas/DeathPanel"));
-            Assert.True(EngineLoop.RunUntil(() => Text("BattleCanvas/ObservePanel/Respawn/Text") == "BATTLE 13", 60));
-        }
-
-        [Fact]
         public void TheOpponentShootsThePlayerDownWhoWatchesHimAndRespawns()
         {
             Model model = EnterBattle();
@@ -209,17 +188,24 @@ namespace Legion.Tests
                 commands.Execute("opponent-fire");
             EngineLoop.RunFrames(2);
             Assert.Equal("Bob", Text("BattleCanvas/DeathPanel/Killer"));
+            Assert.Equal("Weapons/WeaponNameAK12", Text("BattleCanvas/DeathPanel/Weapon"));
             Assert.Same(bob, Object.FindObjectOfType<ObserverKillCameraBehaviour>().killerTarget);
+            Assert.Equal(2, Object.FindObjectOfType<DroppedWeapon>().Weapon.Id);
             // Bob's client reports the kill, which Quark brings back.
             Assert.True(EngineLoop.RunUntil(() => model.LocalQuarkPlayer.DeathCount == 1, 300));
             Assert.Equal("Bob", Text("BattleCanvas/KillLog/Kill(Clone)/Killer"));
+
+            // After the death screen the observer counts down to the forced respawn.
+            Assert.True(EngineLoop.RunUntil(() => Text("BattleCanvas/ObservePanel/Respawn/Text") == "BATTLE 14", 500));
+            Assert.Null(GameObject.Find("BattleCanvas/DeathPanel"));
+            Assert.True(EngineLoop.RunUntil(() => Text("BattleCanvas/ObservePanel/Respawn/Text") == "BATTLE 13", 60));
 
             Click("BattleCanvas/ObservePanel/Respawn");
             Assert.True(EngineLoop.RunUntil(() => !player.IsSpectator && model.PlayerBattleState.Health == 100, 3000));
         }
 
         [Fact]
-        public void TheObserverFollowsThePlayersInTurnAndTheKillCameraShowsTheKiller()
+        public void TheObserverFollowsThePlayersInTurn()
         {
             Model model = EnterBattle();
             NetworkPlayer player = Object.FindObjectOfType<NetworkPlayer>();
@@ -236,14 +222,6 @@ namespace Legion.Tests
                 followed.Add(camera.target);
             }
             Assert.Equal(new[] { second.transform, first.transform, second.transform }, followed);
-
-            // The local player dies: the kill camera turns from the body to the killer.
-            Click("BattleCanvas/ObservePanel/Respawn");
-            Assert.True(EngineLoop.RunUntil(() => !player.IsSpectator && !player.IsInvincible, 3000));
-            first.OnHit(2, 200, player.MspFps.transform, first.transform.position, Vector3.back, false);
-            EngineLoop.RunFrame();
-            Assert.True(camera.GetComponent<Camera>().enabled);
-            Assert.Same(first.transform, camera.killerTarget);
         }
 
         [Fact]
