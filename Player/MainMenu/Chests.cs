@@ -160,8 +160,9 @@ namespace LegionPlayer
             chests._chestScroll = Create("ChestScroll", panel, typeof(RectTransform)).GetComponent<RectTransform>();
             chests._scrollBar = Create("Scrollbar", panel, typeof(RectTransform), typeof(Scrollbar)).GetComponent<Scrollbar>();
 
-            GameObject tile = Create("Chest", templates, typeof(RectTransform), typeof(Image), typeof(Animator), typeof(ChestUiItem));
+            GameObject tile = Create("Chest", templates, typeof(RectTransform), typeof(Image), typeof(Button), typeof(Animator), typeof(ChestUiItem));
             ChestUiItem item = tile.GetComponent<ChestUiItem>();
+            SocialListen(tile, item, "OnClick", null);
             item._chestNameText = Label("Name", tile.transform);
             item._chestCountText = Label("Count", tile.transform);
             item._chestIcon = Create("Icon", tile.transform, typeof(RectTransform), typeof(Image)).GetComponent<Image>();

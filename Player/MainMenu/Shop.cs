@@ -342,8 +342,8 @@ namespace LegionPlayer
 
         /// <summary>
         /// A scroll list on the panel: "ScrollView/Content" holds the rows, copies of the hidden row
-        /// template (an image button with icon, name and lock) that the list makes. A row's button
-        /// calls the row's OnClick (a persistent call, which copies keep: send the row OnClick).
+        /// template (an image button with icon, name and lock) that the list makes. A tap on a row's
+        /// button calls the row's OnClick (the template's persistent call, which copies keep).
         /// </summary>
         private static T ScrollList<T>(MainMenuUiScrollViewBehaviour list, Transform panel) where T : MainMenuUiScrollViewItem
         {
@@ -352,6 +352,7 @@ namespace LegionPlayer
             view.GetComponent<ScrollRect>().content = content.GetComponent<RectTransform>();
             GameObject row = Create("Item", content.transform, typeof(RectTransform), typeof(Image), typeof(Button), typeof(T));
             T item = row.GetComponent<T>();
+            SocialListen(row, item, "OnClick", null);
             SetField(item, "_background", row.GetComponent<Image>());
             SetField(item, "_icon", Create("Icon", row.transform, typeof(RectTransform), typeof(Image)).GetComponent<Image>());
             SetField(item, "_text", Label("Name", row.transform));

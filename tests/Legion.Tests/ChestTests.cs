@@ -58,7 +58,7 @@ namespace Legion.Tests
             PlayerProfile before = model.Profile;
             if (tile != null)
             {
-                tile.gameObject.SendMessage("OnClick");
+                Commands.Click(tile.gameObject);
                 EngineLoop.RunFrames(2);
             }
             string shown = Text("Canvas/ChestBonus/ChestWindow/ItemName");

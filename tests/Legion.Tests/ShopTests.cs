@@ -46,7 +46,7 @@ namespace Legion.Tests
         private static void SelectRow(string name)
         {
             MainMenuUiWeaponShopScrollItem row = Rows<MainMenuUiWeaponShopScrollItem>("WeaponShop").Single(r => r.Item.GetName() == name);
-            row.SendMessage("OnClick");
+            Commands.Click(row.gameObject);
             EngineLoop.RunFrames(3);
         }
 
@@ -87,7 +87,7 @@ namespace Legion.Tests
 
         private static void SelectCustomization(Func<MainMenuUiWeaponCustomizationScrollViewItem, bool> which)
         {
-            Rows<MainMenuUiWeaponCustomizationScrollViewItem>("WeaponCustomization").Single(which).SendMessage("OnClick");
+            Commands.Click(Rows<MainMenuUiWeaponCustomizationScrollViewItem>("WeaponCustomization").Single(which).gameObject);
             EngineLoop.RunFrames(3);
         }
 
