@@ -94,7 +94,9 @@ namespace LegionPlayer
                 case "quit":
                     return false;
                 case "wait":
-                    EngineLoop.RunFrames(words.Length > 1 ? int.Parse(words[1]) : 1);
+                    object frames = 1;
+                    if (words.Length < 2 || TryConvert(words[1], typeof(int), out frames))
+                        EngineLoop.RunFrames((int)frames);
                     break;
                 case "screen":
                     _out.Write(Screen());

@@ -7,7 +7,7 @@ namespace LegionServers
     public static class Program
     {
         // Usage: Servers [leptonPort] [quarkPort]; the ports default to LEGION_LEPTON_PORT and
-        // LEGION_QUARK_PORT, else 8443 and 9443. Runs until stdin closes or Ctrl+C.
+        // LEGION_QUARK_PORT, else 8443 and 9443. Runs until Ctrl+C.
         public static int Main(string[] args)
         {
             int leptonPort = args.Length > 0 ? int.Parse(args[0]) : EnvPort("LEGION_LEPTON_PORT", 8443);

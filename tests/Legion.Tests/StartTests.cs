@@ -123,6 +123,14 @@ namespace Legion.Tests
         }
 
         [Fact]
+        public void AWaitForNoNumberIsReportedAndTheRunGoesOn()
+        {
+            var output = new System.IO.StringWriter();
+            Assert.True(new LegionPlayer.Commands(output, null).Execute("wait abc"));
+            Assert.Contains("cannot convert abc to Int32", output.ToString());
+        }
+
+        [Fact]
         public void FirstStartSignsInWithGooglePlay()
         {
             EngineLoop.LoadScene("MainMenu");
