@@ -169,7 +169,9 @@ namespace LegionPlayer
             shop._chestButton = ButtonWithLabel("Chest", panel, shop.OnCallChestButton, out label);
             shop._continueRentButton = ButtonWithLabel("ContinueRent", panel, shop.OnCallBuyWeapon, out label);
             shop._additionalBuy = ButtonWithLabel("BuyMore", panel, shop.OnCallBuyWeapon, out shop._weaponAdditionalBuyText);
-            shop.WeaponRepairButton = ButtonWithLabel("Repair", panel, shop.OnWeaponRepairButtonClick, out label).gameObject;
+            // The repair button sits in the group shown for an owned breakable weapon.
+            shop.WeaponBreakableGroup = Create("Breakable", panel, typeof(RectTransform));
+            shop.WeaponRepairButton = ButtonWithLabel("Repair", shop.WeaponBreakableGroup.transform, shop.OnWeaponRepairButtonClick, out label).gameObject;
             ButtonWithLabel("Back", panel, shop.ReturnBack, out label);
             shop._informationWindow = Create("InformationWindow", panel, typeof(RectTransform));
             shop._informationWindow.SetActive(false);
@@ -346,7 +348,7 @@ namespace LegionPlayer
         /// <summary>
         /// A scroll list on the panel: "ScrollView/Content" holds the rows, copies of the hidden row
         /// template (an image button with icon, name and lock) that the list makes. A row's button
-        /// calls the row's OnClick (a persistent call, which copies keep: send the row OnClick).
+        /// calls the row's OnClick (a persistent call, which copies keep).
         /// </summary>
         private static T ScrollList<T>(MainMenuUiScrollViewBehaviour list, Transform panel) where T : MainMenuUiScrollViewItem
         {
@@ -363,6 +365,7 @@ namespace LegionPlayer
             SetField(item, "_discountRoot", discount.transform);
             SetField(item, "_discountText", Label("Text", discount.transform));
             SetField(item, "_equipedMark", Create("Equipped", row.transform, typeof(RectTransform)));
+            SocialListen(row, item, "OnClick", item);
             row.SetActive(false);
             SetField(list, "_scrollViewItem", item);
             SetField(list, "_scrollView", content);

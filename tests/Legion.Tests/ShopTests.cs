@@ -46,7 +46,7 @@ namespace Legion.Tests
         private static void SelectRow(string name)
         {
             MainMenuUiWeaponShopScrollItem row = Rows<MainMenuUiWeaponShopScrollItem>("WeaponShop").Single(r => r.Item.GetName() == name);
-            row.SendMessage("OnClick");
+            Commands.Click(row.gameObject);
             EngineLoop.RunFrames(3);
         }
 
@@ -345,8 +345,10 @@ namespace Legion.Tests
         {
             Model model = _program.SignIn();
             OpenShopAt("Primary");
+            SelectRow("SVD");
+            Assert.Null(GameObject.Find("Canvas/WeaponShop/Breakable/Repair"));
             SelectRow("AK12");
-            Click("Canvas/WeaponShop/Repair");
+            Click("Canvas/WeaponShop/Breakable/Repair");
             // Durability 0.9 of a 200 credit repair: ceil(0.1 x 200) in floats.
             Assert.Contains("<size=40>21</size>", Label("Canvas/MessageBox/Root/MessageChoose/Message").text);
             Click("Canvas/MessageBox/Root/MessageChoose/Ok");
