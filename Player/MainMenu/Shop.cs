@@ -231,6 +231,8 @@ namespace LegionPlayer
             MainMenuUiInventoryBehaviour inventory = go.AddComponent<MainMenuUiInventoryBehaviour>();
             MainMenuUiWeaponInventoryScrollItem kit = ScrollList<MainMenuUiWeaponInventoryScrollItem>(kits, panel);
             kit._weaponImage = kit.transform.Find("Icon").GetComponent<Image>();
+            // A blocked kit is bought through the shop behaviour on its own row.
+            kit.gameObject.AddComponent<MainMenuUiShopBehaviour>();
 
             inventory.PrimarySlot = Slot("Primary", panel, WeaponSlot.Primary);
             inventory.SecondarySlot = Slot("Secondary", panel, WeaponSlot.Secondary);

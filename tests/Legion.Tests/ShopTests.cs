@@ -186,6 +186,18 @@ namespace Legion.Tests
         }
 
         [Fact]
+        public void ATapOnABlockedKitBuysItForGold()
+        {
+            Model model = _program.SignIn();
+            Open(MainMenuUiState.UserInterfaceState.Inventory);
+            Assert.False(model.Profile.HaveKit(2));
+            Commands.Click(Rows<MainMenuUiWeaponInventoryScrollItem>("Inventory")[2].gameObject);
+            Click("Canvas/MessageBox/Root/MessageChoose/Ok");
+            Assert.True(EngineLoop.RunUntil(() => model.Profile.HaveKit(2), 300));
+            Assert.Equal(50 - 50, model.Profile.HardMoney);
+        }
+
+        [Fact]
         public void GadgetAndCamouflageFollowThePreviewAndAreSaved()
         {
             ChangeStoredProfile(p => p["weapons"]["2"]["bought_camouflage"].AsArray().Add(22));
