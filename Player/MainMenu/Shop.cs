@@ -169,7 +169,9 @@ namespace LegionPlayer
             shop._chestButton = ButtonWithLabel("Chest", panel, shop.OnCallChestButton, out label);
             shop._continueRentButton = ButtonWithLabel("ContinueRent", panel, shop.OnCallBuyWeapon, out label);
             shop._additionalBuy = ButtonWithLabel("BuyMore", panel, shop.OnCallBuyWeapon, out shop._weaponAdditionalBuyText);
-            shop.WeaponRepairButton = ButtonWithLabel("Repair", panel, shop.OnWeaponRepairButtonClick, out label).gameObject;
+            // The repair button sits in the group shown for an owned breakable weapon.
+            shop.WeaponBreakableGroup = Create("Breakable", panel, typeof(RectTransform));
+            shop.WeaponRepairButton = ButtonWithLabel("Repair", shop.WeaponBreakableGroup.transform, shop.OnWeaponRepairButtonClick, out label).gameObject;
             ButtonWithLabel("Back", panel, shop.ReturnBack, out label);
             shop._informationWindow = Create("InformationWindow", panel, typeof(RectTransform));
             shop._informationWindow.SetActive(false);
@@ -229,6 +231,8 @@ namespace LegionPlayer
             MainMenuUiInventoryBehaviour inventory = go.AddComponent<MainMenuUiInventoryBehaviour>();
             MainMenuUiWeaponInventoryScrollItem kit = ScrollList<MainMenuUiWeaponInventoryScrollItem>(kits, panel);
             kit._weaponImage = kit.transform.Find("Icon").GetComponent<Image>();
+            // A blocked kit is bought through the shop behaviour on its own row.
+            kit.gameObject.AddComponent<MainMenuUiShopBehaviour>();
 
             inventory.PrimarySlot = Slot("Primary", panel, WeaponSlot.Primary);
             inventory.SecondarySlot = Slot("Secondary", panel, WeaponSlot.Secondary);

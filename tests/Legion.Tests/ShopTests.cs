@@ -186,6 +186,18 @@ namespace Legion.Tests
         }
 
         [Fact]
+        public void ATapOnABlockedKitBuysItForGold()
+        {
+            Model model = _program.SignIn();
+            Open(MainMenuUiState.UserInterfaceState.Inventory);
+            Assert.False(model.Profile.HaveKit(2));
+            Commands.Click(Rows<MainMenuUiWeaponInventoryScrollItem>("Inventory")[2].gameObject);
+            Click("Canvas/MessageBox/Root/MessageChoose/Ok");
+            Assert.True(EngineLoop.RunUntil(() => model.Profile.HaveKit(2), 300));
+            Assert.Equal(50 - 50, model.Profile.HardMoney);
+        }
+
+        [Fact]
         public void GadgetAndCamouflageFollowThePreviewAndAreSaved()
         {
             ChangeStoredProfile(p => p["weapons"]["2"]["bought_camouflage"].AsArray().Add(22));
@@ -345,8 +357,10 @@ namespace Legion.Tests
         {
             Model model = _program.SignIn();
             OpenShopAt("Primary");
+            SelectRow("SVD");
+            Assert.Null(GameObject.Find("Canvas/WeaponShop/Breakable/Repair"));
             SelectRow("AK12");
-            Click("Canvas/WeaponShop/Repair");
+            Click("Canvas/WeaponShop/Breakable/Repair");
             // Durability 0.9 of a 200 credit repair: ceil(0.1 x 200) in floats.
             Assert.Contains("<size=40>21</size>", Label("Canvas/MessageBox/Root/MessageChoose/Message").text);
             Click("Canvas/MessageBox/Root/MessageChoose/Ok");
