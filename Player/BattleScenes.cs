@@ -234,18 +234,17 @@ namespace LegionPlayer
 
 
         /// <summary>
-        /// The networked player: the root (NetworkPlayer, PhotonView) with its first-person
-        /// controller (MSPFps and what it asks for) and its third-person doll.
+        /// The first-person controller (MSPFps and what it asks for) with its camera, the weapon
+        /// camera and the arms' inventory, its fall, jump and footstep sounds.
         /// </summary>
-        private static GameObject BuildPlayerPrefab()
+        private static GameObject FirstPersonController(string name, Transform parent, string cameraName)
         {
-            GameObject root = Create("NetworkFPSPlayer", null, typeof(PhotonView));
-            GameObject fps = Create("FPSController", root.transform, typeof(CharacterController), typeof(AudioSource),
+            GameObject fps = Create(name, parent, typeof(CharacterController), typeof(AudioSource),
                 typeof(CrouchingController), typeof(AimingControl), typeof(MedKitController), typeof(PlayerMinimap),
                 typeof(ItemDetector), typeof(AudioEffectsListener), typeof(PainHUD), typeof(SimpleCrosshair), typeof(ModelLmLight));
             Transform cameraPoint = Create("CameraPoint", fps.transform).transform;
             cameraPoint.localPosition = new Vector3(0f, 0.7f, 0f);
-            Camera fpsCamera = Create("FPSCamera", cameraPoint, typeof(Camera), typeof(AudioListener)).GetComponent<Camera>();
+            Camera fpsCamera = Create(cameraName, cameraPoint, typeof(Camera), typeof(AudioListener)).GetComponent<Camera>();
             fpsCamera.gameObject.tag = "MainCamera";
             Camera weaponCamera = Create("WeaponCamera", fpsCamera.transform, typeof(Camera)).GetComponent<Camera>();
             Animation shake = Create("WeaponShake", weaponCamera.transform, typeof(Animation)).GetComponent<Animation>();
@@ -262,6 +261,17 @@ namespace LegionPlayer
             mspFps.FallImpactSounds = new List<AudioClip> { Resources.Load<AudioClip>("Sounds/FallImpact") };
             mspFps.JumpSound = new List<AudioClip> { Resources.Load<AudioClip>("Sounds/Jump") };
             fps.AddComponent<FootstepManager>().m_FootstepSounds = new List<AudioClip> { Resources.Load<AudioClip>("Sounds/Footstep") };
+            return fps;
+        }
+
+        /// <summary>
+        /// The networked player: the root (NetworkPlayer, PhotonView) with its first-person
+        /// controller (MSPFps and what it asks for) and its third-person doll.
+        /// </summary>
+        private static GameObject BuildPlayerPrefab()
+        {
+            GameObject root = Create("NetworkFPSPlayer", null, typeof(PhotonView));
+            GameObject fps = FirstPersonController("FPSController", root.transform, "FPSCamera");
 
             GameObject doll = Create("ThirdPerson", root.transform, typeof(Animator), typeof(AudioSource), typeof(BoxCollider),
                 typeof(RagdollController), typeof(SceneTitle), typeof(ThirdPersonController), typeof(ThirdPersonCustomizationBehaviour), typeof(TargetibleObject));

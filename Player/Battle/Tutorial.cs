@@ -139,28 +139,8 @@ namespace LegionPlayer
         private static GameObject BuildTutorialPlayerPrefab()
         {
             GameObject root = Create("TutorialPlayer", null);
-            GameObject fps = Create("FPSCamera", root.transform, typeof(CharacterController), typeof(AudioSource),
-                typeof(CrouchingController), typeof(AimingControl), typeof(MedKitController), typeof(PlayerMinimap),
-                typeof(ItemDetector), typeof(AudioEffectsListener), typeof(PainHUD), typeof(SimpleCrosshair), typeof(ModelLmLight));
+            GameObject fps = FirstPersonController("FPSCamera", root.transform, "Camera");
             fps.tag = "Player";
-            Transform cameraPoint = Create("CameraPoint", fps.transform).transform;
-            cameraPoint.localPosition = new Vector3(0f, 0.7f, 0f);
-            Camera camera = Create("Camera", cameraPoint, typeof(Camera), typeof(AudioListener)).GetComponent<Camera>();
-            camera.gameObject.tag = "MainCamera";
-            Camera weaponCamera = Create("WeaponCamera", camera.transform, typeof(Camera)).GetComponent<Camera>();
-            Animation shake = Create("WeaponShake", weaponCamera.transform, typeof(Animation)).GetComponent<Animation>();
-            Transform inventory = Create("Inventory", shake.transform).transform;
-            fps.AddComponent<InventoryBehaviour>()._inventoryRoot = inventory;
-            MSPFps mspFps = fps.AddComponent<MSPFps>();
-            mspFps.CameraPoint = cameraPoint;
-            mspFps.PlayerCam = cameraPoint;
-            mspFps.FPSCamera = camera;
-            mspFps.WeaponCamera = weaponCamera;
-            mspFps.WeaponShakeAnimRoot = shake;
-            mspFps.AxeArms = inventory;
-            mspFps.FallImpactSounds = new List<AudioClip> { Resources.Load<AudioClip>("Sounds/FallImpact") };
-            mspFps.JumpSound = new List<AudioClip> { Resources.Load<AudioClip>("Sounds/Jump") };
-            fps.AddComponent<FootstepManager>().m_FootstepSounds = new List<AudioClip> { Resources.Load<AudioClip>("Sounds/Footstep") };
             return root;
         }
     }
