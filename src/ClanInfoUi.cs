@@ -87,8 +87,8 @@ public class ClanInfoUi : LegionBehaviour
         _clanMembersCount.text = I2.Loc.ScriptLocalization.Get("Clans/CLANMEMBERS") + ": <color=orange>" + clan.Members.Count + "/" + clan.MaxMembers + "</color>";
         _clanName.text = clan.ColoredTagBrackets + " " + clan.Name;
         _clanStatusMessage.text = clan.Message;
-        // Only Admin may edit the status message; for every other role the field is read-only.
-        _clanStatusMessage.interactable = CoreModel.ClanRole == ClanRole.Admin;
+        // A rank at or above Admin may edit the status message; for every other role the field is read-only.
+        _clanStatusMessage.interactable = CoreModel.ClanRole <= ClanRole.Admin;
     }
 
     /// <summary>

@@ -109,8 +109,8 @@ public class ClanMemberInfoUi : LegionBehaviour
         // Sets the box index from the role value, following the index and ClanRole match above.
         _selectionBox.SetSelectedIndex((int)role);
         UpdateActiveButtons();
-        // The role column is shown only to Admins.
-        _roleColumnObject.SetActive(CoreModel.ClanRole == ClanRole.Admin);
+        // The role column is shown to a rank at or above Admin.
+        _roleColumnObject.SetActive(CoreModel.ClanRole <= ClanRole.Admin);
     }
 
     /// <summary>

@@ -147,7 +147,7 @@ public class LeaderboardPanel : MonoBehaviour
             _scoreElements.Add(score.userID, element);
             // The user id is a placeholder until OnLoadedUsers replaces it with the display name.
             element.Nickname.text = score.userID;
-            if (_leaderboardId == "CgkI6sCsorsXEAIQSw")
+            if (_leaderboardId == "LEADERBOARD_KD_ID")
             {
                 // This board stores the value times ten, so 15 is shown as 1.5; values below 1 are
                 // drawn red.
@@ -157,7 +157,7 @@ public class LeaderboardPanel : MonoBehaviour
                 element.Score.text = $"{dd:F1}";
                 element.Score.color = dd < 1 ? Color.red : Color.green;
             }
-            else if (_leaderboardId == "CgkI6sCsorsXEAIQTg")
+            else if (_leaderboardId == "LEADERBOARD_TIME_ONLINE_ID")
             {
                 // This board stores milliseconds; 3723000 shows as 1:2:3, with minutes and seconds
                 // not zero-padded.

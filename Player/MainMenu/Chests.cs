@@ -51,8 +51,8 @@ namespace LegionPlayer
         }
 
         /// <summary>
-        /// The premium menu's tab row. Pages: gold packs with free gold, credits, premium, chest shop with the ad chest;
-        /// the credits and premium pages are empty (the shell's premium screen and the shop's soft shop stay where they placed them).
+        /// The premium menu's tab row. Pages: gold packs with free gold, credits (the shop's soft shop, moved in), premium,
+        /// chest shop with the ad chest; the premium page is empty (the shell's premium screen stays where it placed it).
         /// No page is open until a tab is chosen (or MainMenuUiTransferManager opens one).
         /// </summary>
         private static void BuildPremiumTabs(Transform panel, Transform templates)
@@ -73,6 +73,8 @@ namespace LegionPlayer
             }
             SetField(panel.gameObject.AddComponent<TabPanel>(), "_tabs", tabs);
 
+            // Only the open page's shop answers the billing's error.
+            panel.Find("SoftShop").SetParent(tabs[1].Page.transform, false);
             BuildInappShop(tabs[0].Page.transform, templates);
             BuildChestShop(tabs[3].Page.transform, templates);
         }

@@ -12,7 +12,7 @@ namespace LegionPlayer
         static partial void BuildSocial(Transform canvas);
 
         /// <summary>The Google Play leaderboards the Model reports to, each with a panel on the profile screen.</summary>
-        public static readonly string[] Leaderboards = { "LEADERBOARD_KILLS_ID", "LEADERBOARD_KD_ID" };
+        public static readonly string[] Leaderboards = { "LEADERBOARD_KILLS_ID", "LEADERBOARD_KD_ID", "LEADERBOARD_PLAY_COUNT_ID", "LEADERBOARD_HEADSHOTS_ID", "LEADERBOARD_TIME_ONLINE_ID" };
 
         /// <summary>
         /// The clan manager and the chat listener beside the panels; the "Clans" panel with its six

@@ -114,6 +114,10 @@ namespace Legion.Tests
             Assert.Equal(2, Object.FindObjectOfType<DroppedWeapon>().Weapon.Id);
             Assert.True(EngineLoop.RunUntil(() => GameObject.Find("BattleCanvas/KillLog/Kill(Clone)/Victim") != null, 100));
             Assert.Equal("Bob", GameObject.Find("BattleCanvas/KillLog/Kill(Clone)/Victim").GetComponent<Text>().text);
+            // The kill's reward shows with its icon.
+            var hud = Object.FindObjectOfType<CaltaTix.Legion.UI.UIBattleInterface>();
+            Assert.True(EngineLoop.RunUntil(() => hud.KillReward.IconImage.sprite != null, 300));
+            Assert.Equal("RewardKill", hud.KillReward.IconImage.sprite.name);
             // The menu's achievements counter, which lives across scenes, counts the battle's kill.
             Assert.Equal(1, PlayerPrefs.GetInt("ACHIEVEMENT_UNLOCK_ACHIEVEMENT_ID_FIRST_BLOOD"));
 

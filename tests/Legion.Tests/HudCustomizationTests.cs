@@ -71,6 +71,7 @@ namespace Legion.Tests
             fire = OpenEditor();
             Assert.Equal(new Vector2(saved.x, saved.y), (Vector2)fire.transform.position);
             Assert.Equal(new Vector2(210f, 210f), ((RectTransform)fire.transform).sizeDelta);
+            Assert.Equal(1.5f, fire.GetComponentInChildren<UITemplate>().GetComponentInChildren<Slider>(true).value);
 
             // The battle's touch controls are laid out the same way.
             EngineLoop.LoadScene("Map_Dust");

@@ -195,6 +195,13 @@ namespace Legion.Tests
             Click("Canvas/MessageBox/Root/MessageChoose/Ok");
             Assert.True(EngineLoop.RunUntil(() => model.Profile.HaveKit(2), 300));
             Assert.Equal(50 - 50, model.Profile.HardMoney);
+            // The bought offer leaves the list: the next kit is offered at its own price.
+            EngineLoop.RunFrames(3);
+            Assert.Equal(4, Rows<MainMenuUiWeaponInventoryScrollItem>("Inventory").Length);
+            Commands.Click(Rows<MainMenuUiWeaponInventoryScrollItem>("Inventory")[3].gameObject);
+            const string ask = "Canvas/MessageBox/Root/MessageChoose/Message";
+            Assert.True(EngineLoop.RunUntil(() => GameObject.Find(ask) != null, 100));
+            Assert.Contains("100", GameObject.Find(ask).GetComponent<Text>().text);
         }
 
         [Fact]
@@ -238,7 +245,8 @@ namespace Legion.Tests
             Assert.Equal(grenades + 3, model.Profile.GetItemProfile(7, WeaponSlot.Throwable).Count);
             Assert.Equal(5, model.Profile.GetItemProfile(9, WeaponSlot.Throwable).Count);
 
-            InappElementUI[] offers = GameObject.Find("Canvas/PremiumMenu/SoftShop/Offers").GetComponentsInChildren<InappElementUI>();
+            Click("Canvas/PremiumMenu/Tabs/CreditsTab");
+            InappElementUI[] offers = GameObject.Find("Canvas/PremiumMenu/CreditsPage/SoftShop/Offers").GetComponentsInChildren<InappElementUI>();
             Assert.Equal(new[] { "+ 1 000", "+ 5 000", "+ 12 000" }, offers.Select(o => o._softValue.text.Replace(",", " ")));
             Commands.Click(offers[0].gameObject);
             // The store stand-in answers unpaid: the shop shows the payment's failure.

@@ -110,17 +110,15 @@ namespace Legion.Tests
             Click("Canvas/Clans/ClanInvite/Invite");
             Confirm("Message");
             Assert.True(Until(() => model.Clan.Members.Count == 2));
-            ClanManager clans = Object.FindObjectOfType<ClanManager>();
-            clans.ChangeRole(21, ClanRole.Moderator);
-            Assert.True(Until(() => model.Clan.GetMemberById(21).Role == ClanRole.Moderator));
-            clans.ClanSetMessage("Meet at nine");
-            Assert.True(Until(() => model.Clan.Message == "Meet at nine"));
             Click("Canvas/Clans/Tabs/ClanInfoTab");
-            Assert.Equal("Meet at nine", Find("Canvas/Clans/ClanInfo/Status").GetComponent<InputField>().text);
+            Find("Canvas/Clans/ClanInfo/Status").GetComponent<InputField>().EndEdit("Meet at nine");
+            Assert.True(Until(() => model.Clan.Message == "Meet at nine"));
             Assert.Equal("Rookie", Text("Canvas/Clans/ClanInfo/Members/Member(Clone)/Name"));
+            Click("Canvas/Clans/ClanInfo/Members/Member(Clone)");
+            new Commands(System.IO.TextWriter.Null, null).Execute("click Canvas/Clans/ClanInfo/MemberWindow/Roles/RoleBox/Scroll/Viewport/Options/Option(Clone)#3");
+            Assert.True(Until(() => model.Clan.GetMemberById(21).Role == ClanRole.Moderator));
 
             // Kick the moderator from their member window, then delete the clan as its last member.
-            Click("Canvas/Clans/ClanInfo/Members/Member(Clone)");
             Click("Canvas/Clans/ClanInfo/MemberWindow/Kick");
             Confirm("MessageChoose");
             Assert.True(Until(() => model.Clan.Members.Count == 1));
@@ -207,6 +205,9 @@ namespace Legion.Tests
             Assert.Equal(new[] { "Friend One", "Friend Two" },
                 Object.FindObjectsOfType<FriendElement>().Select(f => f.Nickname.text).OrderBy(n => n).ToArray());
             Assert.Equal(GooglePlayGames.PlayGamesLocalUser.LocalName, Text("Canvas/ProfileMenu/LEADERBOARD_KILLS_ID/List/Score(Clone)/Nickname"));
+            // 55 kills over 40 deaths; 5400 s online.
+            Assert.Equal("1.3", Text("Canvas/ProfileMenu/LEADERBOARD_KD_ID/List/Score(Clone)/Score"));
+            Assert.Equal("1:30:0", Text("Canvas/ProfileMenu/LEADERBOARD_TIME_ONLINE_ID/List/Score(Clone)/Score"));
         }
 
         [Fact]

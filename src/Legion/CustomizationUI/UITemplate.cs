@@ -53,8 +53,8 @@ namespace Legion.CustomizationUI
 
         private void Start()
         {
-            _scaleBar.Value = CustomizeItem.ScaleMultiplier;
             _scaleBar.SetRangeValues(CustomizeItem.MinScale, CustomizeItem.MaxScale);
+            _scaleBar.Value = CustomizeItem.ScaleMultiplier;
             _scaleBar.gameObject.SetActive(false);
             UpdateTextScaleBar();
 

@@ -149,7 +149,7 @@ namespace UnityEngine
             return (T[])LoadAll(path, typeof(T));
         }
 
-        /// <summary>The registered prefabs under the folder that are (or carry) the type; no blank ones.</summary>
+        /// <summary>The registered prefabs under the folder that are (or carry) the type, and the blank assets of the type given under it.</summary>
         public static Object[] LoadAll(string path, Type systemTypeInstance)
         {
             string folder = Normalize(path);
@@ -166,6 +166,13 @@ namespace UnityEngine
                     {
                         found.Add(asset);
                     }
+                }
+            }
+            foreach (KeyValuePair<string, Object> asset in s_Assets)
+            {
+                if (asset.Key.StartsWith(prefix, StringComparison.OrdinalIgnoreCase) && systemTypeInstance.IsInstanceOfType(asset.Value))
+                {
+                    found.Add(asset.Value);
                 }
             }
             Object[] result = (Object[])Array.CreateInstance(systemTypeInstance, found.Count);
