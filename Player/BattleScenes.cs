@@ -42,9 +42,8 @@ namespace LegionPlayer
             foreach (string weapon in new[] { "Glock", "AK12", "UZI", "SVD", "M870" })
                 Resources.RegisterPrefab("Weapon/" + weapon, () => BuildWeaponPrefab(weapon, typeof(WeaponShooterBehaviour)));
             Resources.RegisterPrefab("Weapon/Knife", () => BuildWeaponPrefab("Knife", typeof(WeaponMeleeBehaviour)));
-            // The kill reward's icons (Resources/RewardIco/Reward<type>): a blank sprite for each reward the battle shows.
-            foreach (RewardType reward in new[] { RewardType.Sucide, RewardType.Kill, RewardType.Assist, RewardType.DoubleKill, RewardType.TripleKill,
-                RewardType.Headshot, RewardType.LongShot, RewardType.GrenadeKill, RewardType.MeleeKill })
+            // The kill reward's icons (Resources/RewardIco/Reward<type>): a blank sprite for each reward type, which LoadAll then lists.
+            foreach (RewardType reward in Enum.GetValues(typeof(RewardType)))
                 Resources.Load<Sprite>("RewardIco/Reward" + reward);
             RegisterTutorialScene();
         }

@@ -170,10 +170,12 @@ namespace LegionServers
                 }
                 error = category == "item_pack" ? GrantPack(p, offer["items"] as JsonArray) : Grant(p, category, (int)offer["item_id"], (int)offer["second_item_id"]);
                 if (error == null)
+                {
                     p[currency] = (int)p[currency] - price;
-                // The client skips the kit offers the profile has bought.
-                if (error == null && category == "kit")
-                    p["additional_kits"].AsArray().Add(offerId);
+                    // The client skips the kit offers the profile has bought.
+                    if (category == "kit")
+                        p["additional_kits"].AsArray().Add(offerId);
+                }
             });
             if (error != null)
             {
