@@ -18,15 +18,17 @@ public class AchievementsManager
 
     public static void Unlock(string achievementId, string achievementName = "")
     {
-        // A local flag means it was already handled; it is set even when the user was not signed
-        // in, so the unlock is then never resent.
+        // A local flag means it was already handled; it is set only when the user was signed in
+        // and the unlock was sent.
         if(PlayerPrefs.HasKey(ACHIEVEMENT_UNLOCKED_NAME + achievementId))
             return;
 
         if (Social.localUser.authenticated)
+        {
             Social.ReportProgress(achievementId, 100.0, null);
 
-        PlayerPrefs.SetInt(ACHIEVEMENT_UNLOCKED_NAME + achievementId, 1);
+            PlayerPrefs.SetInt(ACHIEVEMENT_UNLOCKED_NAME + achievementId, 1);
+        }
     }
 
     /// <summary>

@@ -108,6 +108,8 @@ namespace Legion.Tests
             NetworkPlayer player = EnterBattle(out model);
             Spawn(player);
             new Commands(System.IO.TextWriter.Null, _program.Servers).Execute("opponent Bob");
+            // Signed in to the play service, so the first kill's achievement is reported and recorded.
+            GooglePlayGames.PlayGamesPlatform.Instance.Authenticate((bool signedIn) => { }, false);
             Input().SendMessage("OnFireDown");
             Assert.True(EngineLoop.RunUntil(() => model.LocalQuarkPlayer.KillCount == 1, 3000));
             Input().SendMessage("OnFireUp");
