@@ -42,6 +42,7 @@ public class AchievementsPanel : MonoBehaviour
       return;
     }
 
+    _noAuthorizedPanel.SetActive(false);
     SetLoadingState(true);
     Social.LoadAchievements(OnAchievementsLoaded);
   }
@@ -57,6 +58,11 @@ public class AchievementsPanel : MonoBehaviour
     // the game thread.
     PlayGamesHelperObject.RunOnGameThread(() =>
     {
+      if (!isActiveAndEnabled || _achievementElements.Count > 0)
+      {
+        return;
+      }
+
       GenerateAchievementList(achievements);
       // Descriptions are requested only after the rows exist, because FillAchievementsList skips
       // ids that have no row.
@@ -68,6 +74,11 @@ public class AchievementsPanel : MonoBehaviour
   {
     PlayGamesHelperObject.RunOnGameThread(() =>
     {
+      if (!isActiveAndEnabled)
+      {
+        return;
+      }
+
       StartCoroutine(FillAchievementsList(achievementDescriptions));
     });
   }

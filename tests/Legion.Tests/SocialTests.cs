@@ -215,6 +215,13 @@ namespace Legion.Tests
         {
             Model model = _program.SignIn();
             Assert.False(model.Profile.IsPlayGamesLinked());
+            // Signed out of Google Play, the profile's achievements and friends say so.
+            MainMenuUiState state = Object.FindObjectOfType<MainMenuUiState>();
+            state.ChangeState(MainMenuUiState.UserInterfaceState.Statistics);
+            EngineLoop.RunFrames(10);
+            Assert.NotNull(GameObject.Find("Canvas/ProfileMenu/Achievements/NoAuthorized"));
+            Assert.NotNull(GameObject.Find("Canvas/ProfileMenu/Friends/NoAuthorized"));
+            state.ChangeState(MainMenuUiState.UserInterfaceState.MainMenu);
             Assert.True(Until(() => GameObject.Find("Canvas/MainMenu/SocialSign/SignIn") != null));
             Click("Canvas/MainMenu/SocialSign/SignIn");
             Assert.Equal(MainMenuUiState.UserInterfaceState.LinkAccount, Object.FindObjectOfType<MainMenuUiState>().UiState);
@@ -225,6 +232,11 @@ namespace Legion.Tests
             Assert.True(model.Profile.IsPlayGamesLinked());
             Assert.Equal("AuthorizedAccount", Text("Canvas/LinkAccount/GooglePlay/Status"));
             Assert.Null(GameObject.Find("Canvas/MainMenu/SocialSign/SignIn"));
+            // Signed in now, the profile shows no notice over the lists.
+            state.ChangeState(MainMenuUiState.UserInterfaceState.Statistics);
+            EngineLoop.RunFrames(10);
+            Assert.Null(GameObject.Find("Canvas/ProfileMenu/Achievements/NoAuthorized"));
+            Assert.Null(GameObject.Find("Canvas/ProfileMenu/Friends/NoAuthorized"));
 
             // The server keeps the link: a later profile read has it.
             CaltaTix.Legion.Dom.PlayerProfile linked = model.Profile;
