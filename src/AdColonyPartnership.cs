@@ -280,9 +280,8 @@ public class AdColonyPartnership : AdPartnership
     {
         base.ShowAds(typeOfAd, onCompletedEvent);
 
-        // Called with the default argument, so it always uses the first STANDART zone whatever
-        // typeOfAd asks for.
-        var zone = GetVideoZoneByAdType();
+        // Uses the first zone registered for the requested typeOfAd.
+        var zone = GetVideoZoneByAdType(typeOfAd);
 
         if(zone == null)
         {
@@ -296,8 +295,8 @@ public class AdColonyPartnership : AdPartnership
 
         Debug.Log("Show Ad colony ads: " + zone.zoneId);
 
-        // Looks up the key by the same default type so it points at the zone checked above.
-        var returnedValue = ShowVideoAdByZoneKey(GetVideoZoneKeyByAdType());
+        // Looks up the key by the same type so it points at the zone checked above.
+        var returnedValue = ShowVideoAdByZoneKey(GetVideoZoneKeyByAdType(typeOfAd));
         return returnedValue;
     }
 

@@ -33,7 +33,7 @@ namespace LegionPlayer
             ButtonWithLabel("Open", offerChests.transform, offerChests.OpenChests, out offerChests._chestValueText);
         }
 
-        /// <summary>The ad mediation with its two networks: Unity Ads and AdColony (one standard video zone).</summary>
+        /// <summary>The ad mediation with its two networks: Unity Ads and AdColony (a standard and a rewarded video zone).</summary>
         private static void BuildAdNetworks()
         {
             GameObject ads = Create("Ads", null, typeof(AdsMediationBehaviour), typeof(AdsMediationDelayTimer));
@@ -47,7 +47,11 @@ namespace LegionPlayer
             var zone = new AdColonyVideoZone();
             zone.zoneName = "video";
             zone.zoneId = "vz-standin";
-            colony._androidAdZonesList = new List<AdColonyVideoZone> { zone };
+            var rewarded = new AdColonyVideoZone();
+            rewarded.zoneName = "rewardedVideo";
+            rewarded.zoneId = "vz-rewarded-standin";
+            rewarded.adType = AdType.REWARDED;
+            colony._androidAdZonesList = new List<AdColonyVideoZone> { zone, rewarded };
         }
 
         /// <summary>
