@@ -36,7 +36,10 @@ namespace CaltaTix.Legion.Analytics
 
 		private void OnDestroy()
 		{
-			FinishSession();
+			if (_instance == this)
+			{
+				FinishSession();
+			}
 		}
 
 		private void FinishSession()
