@@ -24,6 +24,6 @@ public class ItemPackElementUi : LegionBehaviour
         _offer = CoreModel.Shop.GetItemPackOffer(itemPack.Key);
         // Each title key is "Packs/" plus the pack name.
         _titleText.text = I2.Loc.ScriptLocalization.Get("Packs/" + itemPack.Name);
-        _costText.text = _offer.Price.ToString();
+        _costText.text = _offer != null ? _offer.Price.ToString() : string.Empty;
     }
 }

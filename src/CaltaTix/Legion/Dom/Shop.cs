@@ -98,8 +98,12 @@ namespace CaltaTix.Legion.Dom
 
         public ShopOffer GetItemPackOffer(int itemId)
         {
-            // ItemPacks is optional in the JSON and may be null when absent, which makes this call
-            // throw.
+            // ItemPacks is optional in the JSON and may be null when absent; then there is no
+            // offer.
+            if (ItemPacks == null)
+            {
+                return null;
+            }
             return GetOfferIn(itemId, -1, ItemPacks.Values);
         }
 
@@ -269,9 +273,7 @@ namespace CaltaTix.Legion.Dom
             {
                 return ShopCategory.Special;
             }
-            // May throw on a null ItemPacks when the optional field was absent and no earlier
-            // dictionary matched.
-            if (ItemPacks.ContainsKey(offerId))
+            if (ItemPacks != null && ItemPacks.ContainsKey(offerId))
             {
                 return ShopCategory.ItemPack;
             }
