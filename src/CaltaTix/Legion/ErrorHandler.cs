@@ -24,6 +24,11 @@ namespace CaltaTix.Legion
             {
                 _isNotBusy = false;
                 MainMenuUiMessageBox msgBox = GameObject.FindObjectOfType<MainMenuUiMessageBox>();
+                if (msgBox == null)
+                {
+                    _isNotBusy = true;
+                    return;
+                }
                 string errorDesc = ScriptLocalization.Get("ErrorUnknownDesc", false) + " " + message;
   
                 msgBox.ShowMessageBox(
