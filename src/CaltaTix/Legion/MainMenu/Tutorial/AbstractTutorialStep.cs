@@ -48,8 +48,7 @@ namespace CaltaTix.Legion.MainMenu.Tutorial
 			for (int i = 0; i < n; i++)
 			{
 				GameObject go = Data.DisableWindows[i];
-				// The original active state is recorded but never restored: UnhideUi activates
-				// every listed window whatever its earlier state was.
+				// The original active state is recorded so that UnhideUi can restore it.
 				_originalStatus[i] = go.activeSelf;
 				go.SetActive(false);
 			}
@@ -111,7 +110,7 @@ namespace CaltaTix.Legion.MainMenu.Tutorial
 			for (int i = 0; i < n; i++)
 			{
 				GameObject go = Data.DisableWindows[i];
-				go.SetActive(true);
+				go.SetActive(_originalStatus[i]);
 			}
 
 			for (int i = 0; i < Data.DisableButtons.Length; i++)
