@@ -195,6 +195,7 @@ namespace CaltaTix.Legion.Quark
 
         public void SendSpeedTick()
         {
+            if (!IsConnected) return;
             // Sends a bare header with zero length and no payload.
             var header = new Header(2);
 
@@ -225,9 +226,9 @@ namespace CaltaTix.Legion.Quark
         /// <param name="message"></param>
         public void Send(string message, bool encrypted)
         {
-            // Does not return when disconnected; the write below still runs and fails on a null or
-            // closed socket.
+            // Reports a dropped connection; the write below is skipped when disconnected.
             CheckConnection();
+            if (!IsConnected) return;
 
             // А потом отправляем
             try
