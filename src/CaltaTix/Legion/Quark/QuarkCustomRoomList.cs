@@ -67,8 +67,10 @@ namespace CaltaTix.Legion.Quark
         {
             get
             {
-                // Throws DivideByZeroException while PageRoomCount is 0, which is the case until
+                // Returns 0 while PageRoomCount is 0, which is the case until
                 // the first reply sets it. Example: 25 rooms at 10 per page gives 3 pages.
+                if (PageRoomCount == 0)
+                    return 0;
                 var pages = TotalRoomCount/PageRoomCount;
                 var rest = TotalRoomCount%PageRoomCount;
                 if (rest > 0)
