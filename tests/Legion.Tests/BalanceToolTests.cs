@@ -72,6 +72,10 @@ namespace Legion.Tests
             Assert.Equal("0.16 sec (3 shots)", Figure("AK12", "KillTime/Value"));
             // SVD and M870 now kill with one shot (no time): the lower damage rate comes first.
             Assert.Equal(new[] { "SVD", "M870", "AK12", "UZI" }, Texts("BalanceTool/Weapons", "Name").Select(n => n.Substring("Weapons/WeaponName".Length)));
+
+            // A boost that takes all damage away leaves shots that never kill.
+            _commands.Execute("send BalanceTool/Gadgets/Damage EndEdit -100");
+            Assert.Contains("dmg = 0 hp", Figure("AK12", "Parameters"));
         }
 
         [Fact]

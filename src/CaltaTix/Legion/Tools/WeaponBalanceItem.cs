@@ -84,9 +84,9 @@ namespace CaltaTix.Legion.Tools
             float totalAngle = 0f;
             int shotCount = 0;
 
-            // Fires virtual shots until 100 hp of expected damage is dealt; zero damage or zero
-            // hit chance never ends this loop.
-            while (totalHp < 100f)
+            // Fires virtual shots until 100 hp of expected damage is dealt; with no damage per shot
+            // it stops after one shot, and zero hit chance never ends this loop.
+            while (totalHp < 100f && (shotCount == 0 || AlphaDamage > 0f))
             {
                 float angle = CalculateCurrentAngle(shotCount);
                 float probability = CalculateProbability(distance, angle);
