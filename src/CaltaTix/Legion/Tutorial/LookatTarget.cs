@@ -31,7 +31,7 @@ namespace CaltaTix.Legion.Tutorial
 
         void Update()
         {
-            for (int i = 0; i < TargetibleManager.TargetList.Count; i++)
+            for (int i = TargetList.Count - 1; i >= 0; i--)
             {
                 var screenPos = Camera.main.WorldToScreenPoint(TargetList[i].transform.position + Pivot);
                 // Non-positive z is behind the camera, where projected x and y are mirrored and
