@@ -183,7 +183,8 @@ namespace LegionPlayer
             rent._itemName = Label("Name", rentForm.transform);
             rent._itemType = Label("Type", rentForm.transform);
             rent._offerListContainer = Create("Offers", rentForm.transform, typeof(RectTransform)).transform;
-            WeaponRentElement offer = Create("Offer", rentForm.transform, typeof(RectTransform), typeof(Image), typeof(Button), typeof(WeaponRentElement)).GetComponent<WeaponRentElement>();
+            // The row template is the list's first child, which SetListElementCount counts as a row.
+            WeaponRentElement offer = Create("Offer", rent._offerListContainer, typeof(RectTransform), typeof(Image), typeof(Button), typeof(WeaponRentElement)).GetComponent<WeaponRentElement>();
             offer._background = offer.GetComponent<Image>();
             offer._annotation = Label("Annotation", offer.transform);
             offer._price = Label("Price", offer.transform);

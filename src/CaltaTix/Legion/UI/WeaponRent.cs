@@ -56,10 +56,11 @@ namespace CaltaTix.Legion.UI
                 offerCount++;
             }
 
-            // With no offers it returns before resizing the list, so existing rows keep whatever
-            // they showed before.
+            // With no offers it empties the list and returns, so no rows from a previous item
+            // remain.
             if (offerCount == 0)
             {
+                GameObjectUtils.SetListElementCount(0, _offerListContainer, _listElementTemplate);
                 return;
             }
             GameObjectUtils.SetListElementCount(offerCount, _offerListContainer, _listElementTemplate);
