@@ -51,7 +51,9 @@ public class ChatPlayerListUi : LegionBehaviour
     private IEnumerator Start() {
         _template.gameObject.SetActive(false);
 
-        yield return !CoreModel.QuarkTournament.IsRoomReady;
+        while (!CoreModel.QuarkTournament.IsRoomReady) {
+            yield return null;
+        }
         _elements.Clear();
         QuarkRoomPlayer[] players = CoreModel.QuarkTournament.Players;
         GameObjectUtils.SetListElementCount(CoreModel.QuarkTournament.Players.Length, _container, _template.gameObject);
