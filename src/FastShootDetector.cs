@@ -124,6 +124,7 @@ public class FastShootDetector : CheatDetectorBase, IDisposable
     private void ResetValues(WeaponTemplate weaponTemplate = null)
     {
         _currentWeaponTemplate = (weaponTemplate != null) ? weaponTemplate : _currentWeaponTemplate;
+        if (_currentWeaponTemplate == null) return;
         _currentTime = 0.0f;
         // A full magazine has capacity minus one intervals between shots. For example, 30 rounds
         // at 0.1 s with a multiplier of 1 gives 29 × 0.1 = 2.9 s.
