@@ -52,6 +52,7 @@ public class FriendsPanel : MonoBehaviour
       // Rows from a previous load are removed before loading again.
       Clear();
       _noFriendsPanel.SetActive(false);
+      _noAuthorizedPanel.SetActive(false);
       SetLoadingState(true);
 
       Social.localUser.LoadFriends(OnFriendsLoaded);
@@ -66,6 +67,7 @@ public class FriendsPanel : MonoBehaviour
 
       Clear();
       _noFriendsPanel.SetActive(false);
+      _noAuthorizedPanel.SetActive(false);
       SetLoadingState(true);
 
       // Handled by the FBResult overload of OnFriendsLoaded.
@@ -81,6 +83,12 @@ public class FriendsPanel : MonoBehaviour
   {
     // Expects a "data" array of objects with name and id. The name is shown at once; each avatar
     // arrives later.
+    if (!string.IsNullOrEmpty(result.Error))
+    {
+      SetLoadingState(false);
+      return;
+    }
+
     var json = JSONNode.Parse(result.Text);
     var users = json["data"].Deserialize<List<FacebookUser>>();
     foreach (var user in users)

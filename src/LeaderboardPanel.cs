@@ -86,6 +86,11 @@ public class LeaderboardPanel : MonoBehaviour
         // in an inactive list.
         if (!gameObject.activeSelf)
             return;
+        if (!string.IsNullOrEmpty(result.Error))
+        {
+            SetLoadingState(false);
+            return;
+        }
         var data = JSONNode.Parse(result.Text);
         var scores = data["data"].Deserialize<List<FacebookScore>>();
         // Facebook returns scores unsorted, so they are ordered highest first before rows are
