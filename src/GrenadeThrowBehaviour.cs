@@ -11,6 +11,8 @@ public class GrenadeThrowBehaviour : MonoBehaviour
 
     public bool IsRunnning { get; private set; }
 
+    private bool launchPending;
+
     private void Awake()
     {
         animator = GetComponent<Animator>();
@@ -18,7 +20,13 @@ public class GrenadeThrowBehaviour : MonoBehaviour
 
     private void Update()
     {
-        IsRunnning = animator.GetCurrentAnimatorStateInfo(0).IsName("Throw");
+        bool inThrow = animator.GetCurrentAnimatorStateInfo(0).IsName("Throw")
+            || animator.GetNextAnimatorStateInfo(0).IsName("Throw");
+        if (inThrow)
+        {
+            launchPending = false;
+        }
+        IsRunnning = inThrow || launchPending;
     }
 
     public void Launch()
@@ -26,6 +34,7 @@ public class GrenadeThrowBehaviour : MonoBehaviour
         // Set immediately because the Animator state changes only on a later frame; Update would
         // otherwise report false until then.
         IsRunnning = true;
+        launchPending = true;
         ThrowGrenade = false;
         animator.SetTrigger("throw_trigger");
     }

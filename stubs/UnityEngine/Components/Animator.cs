@@ -175,6 +175,12 @@ namespace UnityEngine
             return new AnimatorStateInfo(StringToHash(state.Name), StringToHash(LayerName(layerIndex) + "." + state.Name), normalized, StateLength, m_Speed, false);
         }
 
+        /// <summary>No transitions are modelled: a state is entered at once, so there is never a next state.</summary>
+        public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex)
+        {
+            return new AnimatorStateInfo(0, 0, 0f, StateLength, m_Speed, false);
+        }
+
         public void Stop()
         {
         }
