@@ -286,10 +286,10 @@ public class InventoryBehaviour : LegionBehaviour
             if (currentKit.ContainsSlot(WeaponSlot.Secondary))
             {
                 var secondaryId = currentKit.GetIdAt(WeaponSlot.Secondary);
-                WeaponProfile profile = CoreModel.Profile.GetWeapon(secondaryId);
+                WeaponProfile profile = CoreModel.Profile.HaveWeapon(secondaryId) ? CoreModel.Profile.GetWeapon(secondaryId) : null;
 
                 // The secondary only checks durability, not expiry.
-                if (profile.Durability > 0f &&
+                if (profile != null && profile.Durability > 0f &&
                     _weaponsBehaviours.ContainsKey(currentKit.GetIdAt(WeaponSlot.Secondary)))
                 {
                     _wieldedWeaponsBehaviours[WeaponSlot.Secondary] =
