@@ -194,6 +194,20 @@ public class LegionPreloader : MonoBehaviour
 
         if (www.error != null)
         {
+            Debug.LogError(www.error);
+            AndroidMessage errorMsg = AndroidMessage.Create(string.Empty, www.error,
+                                ScriptLocalization.Get("Retry"), ScriptLocalization.Get("Close"));
+            errorMsg.ActionComplete += result =>
+            {
+                if (result == AndroidDialogResult.YES)
+                {
+                    StartCoroutine(FetchExtensionAndProceed(levelName));
+                }
+                else
+                {
+                    Application.Quit();
+                }
+            };
         }
         else
         {
