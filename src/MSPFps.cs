@@ -290,6 +290,7 @@ public partial class MSPFps : LegionBehaviour
     private DeadCollider        _deadCollider;
     private float               _lastSuccessTargetTimestamp;
     private Coroutine           _applyDamageRoutine;
+    private Coroutine           _reloadCoroutine;
     private WeaponGadgetAimSight _currentAimSight;
 
     protected bool              _isRun                      = false;
@@ -2028,7 +2029,7 @@ public partial class MSPFps : LegionBehaviour
     private void OthersPlayerControl()
     {
         bool searchTargetState = false; //  Indicate if no nearby enemy
-        if (_currentWeaponBehaviour == null 
+        if (_currentWeaponBehaviour != null 
             && _currentItemShooter != null
             && _inputHandler.WindowFireBtnPressed 
             && _currentItemShooter.GetBulletCount() <= 0 
@@ -2383,7 +2384,7 @@ public partial class MSPFps : LegionBehaviour
         }
 
         SetAiming(false);
-        StartCoroutine(Reload());
+        _reloadCoroutine = StartCoroutine(Reload());
     }
 
     public void DisableMenu()
@@ -2910,7 +2911,7 @@ public partial class MSPFps : LegionBehaviour
             if (weapon != null)
             {
                 WeaponShooterBehaviour shooter = weapon.GetComponent<WeaponShooterBehaviour>();
-                if (shooter.GetBulletCount() > 0)
+                if (shooter != null && shooter.GetBulletCount() > 0)
                 {
                     SwtichByWeapon(weapon);
                     break;
@@ -2942,7 +2943,11 @@ public partial class MSPFps : LegionBehaviour
     //reloading
     private void CancleReloading()
     {
-        StopCoroutine(Reload());
+        if (_reloadCoroutine != null)
+        {
+            StopCoroutine(_reloadCoroutine);
+            _reloadCoroutine = null;
+        }
         IsReloading = false;
     }
 
@@ -3079,7 +3084,7 @@ public partial class MSPFps : LegionBehaviour
         WeaponSlot ns = cs;
         // Backward cycle: Primary, then Melee, then Secondary, then Primary. Slots without a
         // weapon are skipped.
-        if (cs == WeaponSlot.Primary && InventoryBehaviour.HasWeapon(WeaponSlot.Melee))
+        if (cs == WeaponSlot.Primary && WearsWeaponIn(WeaponSlot.Melee))
         {
             ns = WeaponSlot.Melee;
         }
@@ -3091,7 +3096,7 @@ public partial class MSPFps : LegionBehaviour
         {
             ns = WeaponSlot.Primary;
         }
-        else if (cs == WeaponSlot.Secondary && !InventoryBehaviour.HasWeapon(WeaponSlot.Primary) && InventoryBehaviour.HasWeapon(WeaponSlot.Secondary))
+        else if (cs == WeaponSlot.Secondary && !InventoryBehaviour.HasWeapon(WeaponSlot.Primary) && WearsWeaponIn(WeaponSlot.Melee))
         {
             ns = WeaponSlot.Melee;
         }
@@ -3113,11 +3118,11 @@ public partial class MSPFps : LegionBehaviour
         {
             ns = WeaponSlot.Secondary;
         }
-        else if (cs == WeaponSlot.Primary && !InventoryBehaviour.HasWeapon(WeaponSlot.Secondary))
+        else if (cs == WeaponSlot.Primary && !InventoryBehaviour.HasWeapon(WeaponSlot.Secondary) && WearsWeaponIn(WeaponSlot.Melee))
         {
             ns = WeaponSlot.Melee;
         }
-        else if (cs == WeaponSlot.Secondary && InventoryBehaviour.HasWeapon(WeaponSlot.Melee))
+        else if (cs == WeaponSlot.Secondary && WearsWeaponIn(WeaponSlot.Melee))
         {
             ns = WeaponSlot.Melee;
         }
