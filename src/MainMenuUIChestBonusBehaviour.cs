@@ -541,8 +541,8 @@ public class MainMenuUIChestBonusBehaviour : MainMenuUiPanelBase
                     if (!(ViewSettings == null) && CoreModel != null && CoreModel.StaticGameData != null)
                     {
                         PersonalViewData viewData4 = ViewSettings.GetPersonalViewDataById(value);
-                        PersonCustomizeTemplate template4 = CoreModel.StaticGameData.GetPersonalItem(value);
-                        if (viewData4 != null)
+                        PersonCustomizeTemplate template4 = (!CoreModel.StaticGameData.PersonCustomizeTemplates.ContainsKey(value)) ? null : CoreModel.StaticGameData.GetPersonalItem(value);
+                        if (viewData4 != null && template4 != null)
                         {
                             nameString = ScriptLocalization.Get("Helmet/" + template4.Name);
                         }

@@ -132,8 +132,8 @@ public class MainMenuUIChestDropItem : LegionBehaviour
                     if (!(ViewSettings == null) && CoreModel != null && CoreModel.StaticGameData != null)
                     {
                         PersonalViewData viewData4 = ViewSettings.GetPersonalViewDataById(template.Id);
-                        PersonCustomizeTemplate personTemplate = CoreModel.StaticGameData.GetPersonalItem(template.Id);
-                        if (viewData4 != null)
+                        PersonCustomizeTemplate personTemplate = (!CoreModel.StaticGameData.PersonCustomizeTemplates.ContainsKey(template.Id)) ? null : CoreModel.StaticGameData.GetPersonalItem(template.Id);
+                        if (viewData4 != null && personTemplate != null)
                         {
                             nameString = ScriptLocalization.Get("Helmet/" + personTemplate.Name);
                         }
