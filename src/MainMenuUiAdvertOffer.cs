@@ -31,9 +31,12 @@ public class MainMenuUiAdvertOffer : LegionBehaviour
     // Update is called once per frame
     void Update()
     {
+        // Reads CoreModel.Profile every frame, so nothing is updated until the data has loaded.
+        if (!CoreModel.IsDataLoadComplete)
+        {
+            return;
+        }
         TimeSpan timeSpan = new TimeSpan();
-        // Reads CoreModel.Profile every frame with no null check, so the profile must exist before
-        // this component updates.
         timeSpan = CoreModel.Profile.AdvertisingDateExpiredDate - ServerUtcTime.Now;
         bool isAdsAvailable = CoreModel.Profile.AdvertisingDateExpiredDate > ServerUtcTime.Now;
 
