@@ -242,7 +242,7 @@ public class MainMenuUiDailyBonusBehaviour : MainMenuUiPanelBase
 
                         break;
                     }
-                } else
+                } else if (scrollItem == item)
                 {
                     TryGetReward();
                 }
