@@ -109,6 +109,12 @@ public class MainMenuUiFindGamesBehaviour : LegionBehaviour
         {
             var roomShort = roomList[i];
             var server = _serverItems[i];
+            if (server == _selectedItem && server.Data.Id != roomShort.Id)
+            {
+                _selectedItem.Select(false);
+                _selectedItem = null;
+                JoinButton.interactable = false;
+            }
             server.Data = roomShort;
             server.UpdateData();
             server.gameObject.SetActive(true);
