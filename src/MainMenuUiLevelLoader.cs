@@ -29,7 +29,10 @@ public class MainMenuUiLevelLoader : LegionBehaviour
 	
 	private IEnumerator Start()
 	{
-		yield return !CoreModel.Gateways.IsGatewayInitialized;
+		while (!CoreModel.Gateways.IsGatewayInitialized)
+		{
+			yield return null;
+		}
 		if (_versionText != null)
 		{
 			_versionText.text = CoreModel.ApiVersion + " <color=green>" + ScriptLocalization.Get(CoreModel.Gateways.Current.Code) + "</color>";
