@@ -40,7 +40,10 @@ public class MainMenuUiMainLoadingBehaviour : LegionBehaviour
 	
 	private IEnumerator Start()
 	{
-		yield return !CoreModel.Gateways.IsGatewayInitialized;
+		while (!CoreModel.Gateways.IsGatewayInitialized)
+		{
+			yield return null;
+		}
 		this._loadingCompleted = false;
 		this._versionText.text = CoreModel.ApiVersion;
 		this._serverText.text = "<color=green>" + ScriptLocalization.Get(CoreModel.Gateways.Current.Code) + "</color>";
