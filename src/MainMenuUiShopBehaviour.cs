@@ -112,9 +112,8 @@ public class MainMenuUiShopBehaviour : LegionBehaviour
         {
             OnTransactionFailed();
         }
-        // The check is on the start clip while the failed clip is played, and PW_AudioSys.instance
-        // is not checked for null here.
-        if (OnTransactionStartAudioClip != null)
+        // The failed clip is played only when it is set.
+        if (OnTransactionFailedAudioClip != null)
             PW_AudioSys.instance.Play(OnTransactionFailedAudioClip, transform);
     }
 
@@ -124,7 +123,7 @@ public class MainMenuUiShopBehaviour : LegionBehaviour
         {
             OnTransactionSucces(_currentOffer);
         }
-        if (OnTransactionStartAudioClip != null)
+        if (OnTransactionSuccesAudioClip != null)
             PW_AudioSys.instance.Play(OnTransactionSuccesAudioClip, transform);
     }
 
