@@ -1109,8 +1109,8 @@ public class MainMenuUiWeaponShopBehaviour : MainMenuUiPanelBase
         }
     }
     /// <summary>
-    /// A pending required selection takes priority over selecting the first entry; selectFirst
-    /// matters only when none is set.
+    /// A pending required selection is tried first; it stays for the later rebuilds of the same
+    /// purchase. selectFirst falls back to the first entry when nothing ends up selected.
     /// </summary>
     private void ResetShop(bool selectFirst = true)
     {
@@ -1120,7 +1120,7 @@ public class MainMenuUiWeaponShopBehaviour : MainMenuUiPanelBase
         {
            SelectItem(_requaredForSelectWeapon);
         }
-       else if (selectFirst)
+       if (selectFirst)
        {
            WeaponShopScrollView.SelectFirstScrollViewIteIfEmpty();
        }
