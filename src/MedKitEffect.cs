@@ -44,10 +44,12 @@ public class MedKitEffect {
     float healSpeedPerSecond = _healingMax / (float) _healingSeconds;
     int healedTotal = 0;
     int rounded = 0;
+    float lastTime = Time.time;
     while( _reloadTimeStart + _healingMax > Time.time ) {
       yield return null;
 
-      healed = healed + healSpeedPerSecond * Time.deltaTime;
+      healed = healed + healSpeedPerSecond * ( Time.time - lastTime );
+      lastTime = Time.time;
 
       // Only whole points are applied; the fraction carries over in healed until it adds up to a
       // full point.

@@ -205,6 +205,9 @@ namespace Legion.Tests
             Click("BattleCanvas/PlayerPanel/Medkit/Use");
             Assert.True(EngineLoop.RunUntil(() => model.PlayerBattleState.Health > 52, 200));
             Assert.True(model.PlayerBattleState.Health < 70);
+            // 80 points over six seconds: three seconds on, 40 more have come.
+            EngineLoop.RunFrames(150);
+            Assert.True(model.PlayerBattleState.Health >= 88);
             Assert.Equal(medkits - 1, model.PlayerBattleState.MedkitCount);
             Assert.True(EngineLoop.RunUntil(() => GameObject.Find("BattleCanvas/PlayerPanel/Medkit/CooldownSeconds") != null, 50));
             Assert.True(EngineLoop.RunUntil(() => model.Profile.GetItemProfile(Medkit, WeaponSlot.Medkit).Count == medkits - 1, 300));
