@@ -1089,29 +1089,31 @@ public class NetworkPlayer : LegionBehaviour, IPunObservable
         stream.Serialize(ref _isSpectatorValue);
         if (stream.isWriting)
         {
+            Vector3 position = ControllerScript.transform.position;
+            Quaternion rotation = ControllerScript.transform.rotation;
+            Vector2 movement = Vector2.zero;
+            int health = CoreModel.PlayerBattleState.Health;
+            int armor = CoreModel.PlayerBattleState.Armor;
+            Vector3 velocity = Vector3.zero;
             if (_isSyncTransform)
             {
-                Vector3 position = ControllerScript.transform.position;
-                Quaternion rotation = ControllerScript.transform.rotation;
-                Vector2 movement = _fps.Movement;
-                int health = CoreModel.PlayerBattleState.Health;
-                int armor = CoreModel.PlayerBattleState.Armor;
-                Vector3 velocity = ControllerScript.velocity;
+                movement = _fps.Movement;
+                velocity = ControllerScript.velocity;
 
                 // Scewing for ThirdPersonCharacter
                 if (Camera.main != null)
                 {
                     rotation.eulerAngles = new Vector3(Camera.main.transform.eulerAngles.x, rotation.eulerAngles.y, rotation.eulerAngles.z);
                 }
-                stream.Serialize(ref position);
-                stream.Serialize(ref rotation);
-                stream.Serialize(ref movement);
-                stream.Serialize(ref health);
-                stream.Serialize(ref armor);
-                stream.Serialize(ref _isCrouching);
-                stream.Serialize(ref velocity);
-                stream.Serialize(ref _isInvincible);
             }
+            stream.Serialize(ref position);
+            stream.Serialize(ref rotation);
+            stream.Serialize(ref movement);
+            stream.Serialize(ref health);
+            stream.Serialize(ref armor);
+            stream.Serialize(ref _isCrouching);
+            stream.Serialize(ref velocity);
+            stream.Serialize(ref _isInvincible);
         }
         else
         {
