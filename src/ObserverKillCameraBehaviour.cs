@@ -241,9 +241,8 @@ public class ObserverKillCameraBehaviour : ObserverCamera
 
         Quaternion rotation = Quaternion.Euler(y, x, 0);
 
-        // localPosition is in parent space, so this equals the world position only when the
-        // target's parent sits at the origin unrotated.
-        targetpos = target.localPosition + offset3;
+        // The orbit pivot is the target's world position plus the offset.
+        targetpos = target.position + offset3;
 
         Vector3 negDistance = new Vector3(0.0f, 0.0f, -distance);
         Vector3 position = rotation * negDistance + targetpos;
