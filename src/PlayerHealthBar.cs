@@ -139,7 +139,7 @@ public class PlayerHealthBar : LegionBehaviour {
 
         if (hasArmor) {
             var armor = CoreModel.PlayerBattleState.Armor;
-            _armorText.text = _healthString.Clear().Append(armor, 0).ToString();
+            _armorText.text = _ammoString.Clear().Append(armor, 0).ToString();
         }
     }
 }
