@@ -62,6 +62,7 @@ public class PlayerUiItemDetection : LegionBehaviour
     public void ShowBombAction()
     {
         IsBombActionEnable = true;
+        _profile = null;
         WeaponImage.sprite = _bombSprite;
         WeaponName.text = string.Empty;
         WeaponDetectPanel.SetActive(true);

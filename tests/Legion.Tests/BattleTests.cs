@@ -128,6 +128,12 @@ namespace Legion.Tests
             Input().SendMessage("SetMovement", new Vector2(0f, 1f));
             Assert.True(EngineLoop.RunUntil(() => GameObject.Find(pickUp) != null, 200));
             Input().SendMessage("SetMovement", Vector2.zero);
+            // The bomb's prompt, shown and hidden over the found weapon, gives the weapon's prompt back.
+            PlayerUiItemDetection detection = Object.FindObjectOfType<PlayerUiItemDetection>();
+            detection.ShowBombAction();
+            detection.HideBombAction();
+            EngineLoop.RunFrames(1);
+            Assert.Contains("Bob", detection.WeaponName.text);
             Assert.True(player.MspFps.ShooterBehaviour.GetBulletCount() < 30);
             Commands.Click(GameObject.Find(pickUp));
             Assert.True(EngineLoop.RunUntil(() => player.MspFps.ShooterBehaviour.GetBulletCount() == 30, 3000));
