@@ -10,6 +10,7 @@ public class SfxController : MonoBehaviour
     public Light light;
     private float lightBrightnessStep;
     private float lightBrightness;
+    private float lightOriginalBrightness;
     [SerializeField]
     private float timeToLive;
     // Use this for initialization
@@ -17,7 +18,8 @@ public class SfxController : MonoBehaviour
     {
         if (light != null)
         {
-            lightBrightness = light.intensity;
+            lightOriginalBrightness = light.intensity;
+            lightBrightness = lightOriginalBrightness;
         }
 
         Setup();
@@ -37,11 +39,12 @@ public class SfxController : MonoBehaviour
         {
             timeToLive = destroyScript.TimeToLife;
         }
+        lightBrightness = lightOriginalBrightness;
         if (lightBrightness > 0)
         {
-            // Fade rate for the light, e.g. a life of 1 s and intensity 2 gives a step of 25 per
+            // Fade rate for the light, e.g. a life of 1 s and intensity 2 gives a step of 2 per
             // second.
-            lightBrightnessStep = timeToLive / lightBrightness * 50;
+            lightBrightnessStep = lightBrightness / timeToLive;
         }
     }
 
