@@ -193,8 +193,8 @@ public abstract class Explosible : LegionBehaviour
     float num = (int) this.GrenadeTemplate.Damage;
     if ((double) magnitude <= this.fullDamageRadius)
       return num;
-    // Past full + falloff the base goes negative, and Math.Pow with a fractional exponent then
-    // returns NaN.
+    if ((double) magnitude > this.fullDamageRadius + this.faloffRadius)
+      return 0.0f;
     return num * (float) Math.Pow(1.0 - (magnitude - this.fullDamageRadius) / this.faloffRadius, this.nonlinearEffect);
   }
 

@@ -125,6 +125,11 @@ public class SfxDamageShare : LegionBehaviour
             return maxDamage;
         }
 
+        if (distance > fullDamageRadius + faloffRadius)
+        {
+            return 0f;
+        }
+
         // Example: radius 2, falloff 3, distance 3.5 and exponent 1 gives (1 - 0.5) = 50% of max.
         return maxDamage * (float)Math.Pow((1f - (distance - fullDamageRadius) / faloffRadius), nonlinearEffect);
     }
