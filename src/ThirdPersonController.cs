@@ -703,7 +703,10 @@ public class ThirdPersonController : LegionBehaviour {
         {
             StartCoroutine(FixInvisible());
         }
-        _ligtmapLighter.UpdateRenderList();
+        if (_ligtmapLighter != null)
+        {
+            _ligtmapLighter.UpdateRenderList();
+        }
 	}
 
     /// <summary>
