@@ -246,8 +246,11 @@ public class WeaponBehaviour : LegionBehaviour
             }
         }
 
-        // Assumes a WeaponCustomizationBehaviour is present; this line does not check for null.
-        WeaponCustomizationBehaviour.EnableInvincibleEffect(state);
+        // Forwards the effect to the customization behaviour when one is present.
+        if (WeaponCustomizationBehaviour != null)
+        {
+            WeaponCustomizationBehaviour.EnableInvincibleEffect(state);
+        }
     }
 
     public virtual void Reset()
