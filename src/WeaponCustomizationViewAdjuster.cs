@@ -103,7 +103,7 @@ public class WeaponCustomizationViewAdjuster : MonoBehaviour
         }
 
         // Meshes stay visible for a show action, a gadget without a prefab, or an empty stub.
-        var state = _action == ViewAction.ShowMesh || (_gadget != null && _gadget.Prefab == null) || _gadget.IsEmptyStub;
+        var state = _action == ViewAction.ShowMesh || (_gadget != null && (_gadget.Prefab == null || _gadget.IsEmptyStub));
         
         StateMeshRenders(state);
 
