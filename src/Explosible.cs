@@ -40,12 +40,11 @@ public abstract class Explosible : LegionBehaviour
     AudioSystem = PW_AudioSys.instance;
     this.Rigidbody = this.GetComponent<Rigidbody>();
     this.GrenadeTemplate = this.CoreModel.StaticGameData.GetWeapon(this._weaponName);
-    // Non-owners make the body kinematic so only the owner simulates physics. The state value 4 is
-    // compared as an int.
-    if (!this.PhotonView.isMine && (int) PhotonNetwork.connectionStateDetailed > 4)
+    // Non-owners make the body kinematic so only the owner simulates physics.
+    if (!this.PhotonView.isMine && PhotonNetwork.connectionStateDetailed > PeerState.JoinedLobby)
       this.Rigidbody.isKinematic = true;
     // DetonateTime of zero or less means no fuse; the subclass must detonate.
-    if ((double) this.DetonateTime > 0.0)
+    if (this.DetonateTime > 0f)
     {
       yield return new WaitForSeconds(this.DetonateTime);
       this.OnDetonate();
@@ -62,10 +61,10 @@ public abstract class Explosible : LegionBehaviour
     }
     // The same state threshold selects the offline path, which uses tutorial targets and a local
     // Destroy.
-    if ((int) PhotonNetwork.connectionStateDetailed <= 4)
+    if (PhotonNetwork.connectionStateDetailed <= PeerState.JoinedLobby)
     {
       this.DoDamageLocal();
-      UnityEngine.Object.Destroy((UnityEngine.Object) this.gameObject);
+      UnityEngine.Object.Destroy(this.gameObject);
     }
   }
 
@@ -93,11 +92,11 @@ public abstract class Explosible : LegionBehaviour
     {
       AudioClip clip = this.BounceSounds[UnityEngine.Random.Range(0, this.BounceSounds.Count)];
       AudioSource component = this.GetComponent<AudioSource>();
-      float num = Mathf.Clamp(collision.relativeVelocity.magnitude / 4f, 0.0f, 1f);
+      float volume = Mathf.Clamp(collision.relativeVelocity.magnitude / 4f, 0.0f, 1f);
       if (component != null)
       {
         component.clip = clip;
-        component.volume = num * AudioSystem.GetEffectsVolume();
+        component.volume = volume * AudioSystem.GetEffectsVolume();
         component.Play();
       }
     }
@@ -115,28 +114,28 @@ public abstract class Explosible : LegionBehaviour
       if (this._isDirtness)
       {
         PhotonView photonView = player.NetworkView;
-        if (photonView.isMine && (UnityEngine.Object) player._fps != (UnityEngine.Object) null)
+        if (photonView.isMine && player._fps != null)
           player._fps.SetDirtness(10f);
       }
     }
     foreach (C4 c4 in C4.C4List)
     {
-      if ((UnityEngine.Object) c4 == (UnityEngine.Object) this)
+      if (c4 == this)
         continue;
       // Other charges within range detonate in a chain. The request goes to each charge's owner,
       // because only the owner can destroy it.
-      float num = this.CalculateDamage(c4.transform);
-      if ((double) num > 0.100000001490116)
+      float damage = this.CalculateDamage(c4.transform);
+      if (damage > 0.1f)
         c4.PhotonView.RPC("Detonate", c4.PhotonView.owner);
     }
     if (!this._isDestructible)
       return;
     foreach (DestructibleBaseBehaviour destructibleBaseBehaviour in DestructibleBaseBehaviour.DestructibleList)
     {
-      float num = this.CalculateDamage(destructibleBaseBehaviour.transform);
+      float damage = this.CalculateDamage(destructibleBaseBehaviour.transform);
       // Anything scoring 0.1 or less is ignored.
-      if ((double) num > 0.100000001490116)
-        destructibleBaseBehaviour.DamagEvent(num);
+      if (damage > 0.1f)
+        destructibleBaseBehaviour.DamagEvent(damage);
     }
   }
 
@@ -144,12 +143,12 @@ public abstract class Explosible : LegionBehaviour
   {
     foreach (TutorialTarget tutorialTarget in TutorialTarget.TargetList)
     {
-      float num = this.CalculateDamage(tutorialTarget.transform);
-      if ((double) num > 0.100000001490116)
+      float damage = this.CalculateDamage(tutorialTarget.transform);
+      if (damage > 0.1f)
         (tutorialTarget).SendMessage("Damage", new object[2]
         {
           (tutorialTarget.transform.position - this.transform.position),
-          ((int) num)
+          ((int) damage)
         }, SendMessageOptions.DontRequireReceiver);
     }
   }
@@ -170,19 +169,18 @@ public abstract class Explosible : LegionBehaviour
     // The outer range is fullDamageRadius + faloffRadius: 5 units with the defaults.
     if ((target.position - this.transform.position).magnitude > this.faloffRadius + this.fullDamageRadius)
       return true;
-    Vector3 vector3 = this.transform.position;
+    Vector3 origin = this.transform.position;
     // Targets not tagged "Player" are aimed one unit higher, so their pivot is not hidden behind
     // the floor.
-    Vector3 direction = target.position - vector3 + (target.tag.Equals("Player") ? Vector3.zero : Vector3.up);
+    Vector3 direction = target.position - origin + (target.tag.Equals("Player") ? Vector3.zero : Vector3.up);
     RaycastHit hitInfo = new RaycastHit();
-    Physics.Raycast(vector3, direction, out hitInfo, 1000f, (int) this._checkCollidersLayerMask);
+    Physics.Raycast(origin, direction, out hitInfo, 1000f, this._checkCollidersLayerMask);
     Collider collider = hitInfo.collider;
     // A ray that hits nothing counts as in range; only a different collider in between blocks
     // damage.
     if (collider == null)
       return false;
-    bool flag = !(collider.transform.IsChildOf(target) || (UnityEngine.Object) collider == (UnityEngine.Object) target);
-    return flag;
+    return !(collider.transform.IsChildOf(target) || collider == target);
   }
 
   protected float CalculateDamage(Transform target)
@@ -190,12 +188,12 @@ public abstract class Explosible : LegionBehaviour
     float magnitude = (target.position - this.transform.position).magnitude;
     // Damage is cut to an integer. Beyond fullDamageRadius, 1 - (d - full)/falloff is raised to
     // nonlinearEffect: with d = 3.5, full 2 and falloff 3, that is 0.5 of the damage.
-    float num = (int) this.GrenadeTemplate.Damage;
-    if ((double) magnitude <= this.fullDamageRadius)
-      return num;
-    if ((double) magnitude > this.fullDamageRadius + this.faloffRadius)
+    float damage = (int) this.GrenadeTemplate.Damage;
+    if (magnitude <= this.fullDamageRadius)
+      return damage;
+    if (magnitude > this.fullDamageRadius + this.faloffRadius)
       return 0.0f;
-    return num * (float) Math.Pow(1.0 - (magnitude - this.fullDamageRadius) / this.faloffRadius, this.nonlinearEffect);
+    return damage * (float) Math.Pow(1.0 - (magnitude - this.fullDamageRadius) / this.faloffRadius, this.nonlinearEffect);
   }
 
   protected abstract void OnDamagePlayer(NetworkPlayer player, Transform playerBody);
@@ -232,7 +230,7 @@ public abstract class Explosible : LegionBehaviour
     if (this.PhotonView.isMine)
       return;
     // A negative fraction means no network update has arrived yet.
-    if ((double) this._fraction < 0.0)
+    if (this._fraction < 0f)
       return;
     // Reaches the target in about 0.11 s (1 / 9); afterwards Lerp clamps, so the transform stays
     // there.
