@@ -80,16 +80,16 @@ public class C4 : Grenade
     if (_isSnapped)
       return;
     // Probes 0.1 units along forward each frame until a surface is found.
-    Vector3 vector3 = transform.forward * 0.1f;
-    Debug.DrawRay(transform.position, vector3);
+    Vector3 probe = transform.forward * 0.1f;
+    Debug.DrawRay(transform.position, probe);
     RaycastHit hit;
-    if (!Physics.Raycast(new Ray(transform.position, vector3), out hit, vector3.magnitude, ~(int) IgnoreLayerRaycast))
+    if (!Physics.Raycast(new Ray(transform.position, probe), out hit, probe.magnitude, ~(int) IgnoreLayerRaycast))
       return;
     // Sticks to the surface: physics stops, it faces into the normal and keeps its own roll.
     Rigidbody.isKinematic = true;
     transform.position = hit.point;
-    Quaternion quaternion = Quaternion.LookRotation(-hit.normal, Vector3.up);
-    transform.rotation = Quaternion.Euler(quaternion.eulerAngles.x, quaternion.eulerAngles.y,
+    Quaternion facing = Quaternion.LookRotation(-hit.normal, Vector3.up);
+    transform.rotation = Quaternion.Euler(facing.eulerAngles.x, facing.eulerAngles.y,
         transform.rotation.eulerAngles.z);
     IgnoreCollisions(false);
     _isSnapped = true;

@@ -444,7 +444,7 @@ public class MainMenuUIChestBonusBehaviour : MainMenuUiPanelBase
                 {
                     nameString = ScriptLocalization.Get("PREMIUM", false);
                     sprite = Resources.Load<Sprite>("Premium/PremiumIco");
-                    valueString = Utilities.MinutsToShortTimeStringNoColor(count).ToString(CultureInfo.InvariantCulture);
+                    valueString = Utilities.MinutsToShortTimeStringNoColor(count);
                     break;
                 }
             case UserRewardType.Grenade:
@@ -493,8 +493,7 @@ public class MainMenuUIChestBonusBehaviour : MainMenuUiPanelBase
                         }
                         else if (bonusType == UserRewardType.RentWeapon)
                         {
-                            string tims = Utilities.MinutsToShortTimeStringNoColorNoSize(count);
-                            valueString = valueString + " " + tims.ToString(CultureInfo.InvariantCulture);
+                            valueString = valueString + " " + Utilities.MinutsToShortTimeStringNoColorNoSize(count);
                         }
                     }
                     break;
@@ -532,7 +531,7 @@ public class MainMenuUIChestBonusBehaviour : MainMenuUiPanelBase
                         {
                             sprite = viewData3.ViewSettings.WeaponShopSprite;
                         }
-                        valueString = Utilities.MinutsToShortTimeStringNoColor(count).ToString(CultureInfo.InvariantCulture);
+                        valueString = Utilities.MinutsToShortTimeStringNoColor(count);
                     }
                     break;
                 }

@@ -139,36 +139,36 @@ public class MainMenuUiBehaviour : LegionBehaviour
                 throw new NullReferenceException("Currend panel by ID: " + panelId + " is null");
             }
 
-            foreach (var Upanel in PanelsList)
+            foreach (var panel in PanelsList)
             {
 
-                if (Upanel.GetPanelId() != panelId && closeAllOtherPanels)
+                if (panel.GetPanelId() != panelId && closeAllOtherPanels)
                 {
                     bool isAdditionWindow = false;
 
                     foreach (var item in panelToOpen.AdditionPanels)
                     {
-                        if(item.gameObject == Upanel.Panel.gameObject)
+                        if(item.gameObject == panel.Panel.gameObject)
                         {
-                            Upanel.OpenPanel(force);
+                            panel.OpenPanel(force);
                             isAdditionWindow = true;
                         }
                     }
 
                     if(!isAdditionWindow)
-                        Upanel.ClosePanel(force);
+                        panel.ClosePanel(force);
                 }
                 else
                 {
 
                     // Fades only when the target panel is currently closed, so the per-frame call
                     // does not fade again while it stays open.
-                    if (fadeOut && !Upanel.GetPanelState())
+                    if (fadeOut && !panel.GetPanelState())
                     {
                         ScreenFade.FadeOut(FADEOUTSPEED);
                     }
 
-                    Upanel.OpenPanel(force);
+                    panel.OpenPanel(force);
                 }
             }
 

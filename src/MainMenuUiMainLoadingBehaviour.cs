@@ -143,41 +143,41 @@ public class MainMenuUiMainLoadingBehaviour : LegionBehaviour
 	{
 		// Only the error kinds listed in the switch raise a box, and accepting it reloads the
 		// application. Any other kind is ignored here.
-		bool flag = false;
+		bool showMessageBox = false;
 		MainMenuUiMessageBox mainMenuUiMessageBox = UnityEngine.Object.FindObjectOfType<MainMenuUiMessageBox>();
 		string translatedMessage = string.Empty;
 		switch (error)
 		{
 		case CaltaTix.Legion.Quark.QuarkError.ConnectionError:
-			flag = true;
+			showMessageBox = true;
 			translatedMessage = ScriptLocalization.Get("QuarkErrorConnection");
 			break;
 		case CaltaTix.Legion.Quark.QuarkError.InvalidEncryption:
-			flag = true;
+			showMessageBox = true;
 			translatedMessage = "Invalid Encryption";
 			break;
 		case CaltaTix.Legion.Quark.QuarkError.InvalidMessageFormat:
-			flag = true;
+			showMessageBox = true;
 			translatedMessage = ScriptLocalization.Get("QuarkErrorValidation");
 			break;
 		case CaltaTix.Legion.Quark.QuarkError.InvalidCommand:
-			flag = true;
+			showMessageBox = true;
 			translatedMessage = ScriptLocalization.Get("QuarkErrorInvalidCommand");
 			break;
 		case CaltaTix.Legion.Quark.QuarkError.InvalidAuthorizationToken:
-			flag = true;
+			showMessageBox = true;
 			translatedMessage = ScriptLocalization.Get("QuarkErrorInvalidToken");
 			break;
 		case CaltaTix.Legion.Quark.QuarkError.UserDoesNotExist:
-			flag = true;
+			showMessageBox = true;
 			translatedMessage = ScriptLocalization.Get("QuarkErrorUserDoesNotExist");
 			break;
 		}
 		// The raw server message is appended only for ReadWriteError.
-		string text = (error != CaltaTix.Legion.Quark.QuarkError.ReadWriteError) ? string.Empty : (": " + message);
-		if (flag)
+		string serverMessage = (error != CaltaTix.Legion.Quark.QuarkError.ReadWriteError) ? string.Empty : (": " + message);
+		if (showMessageBox)
 		{
-			mainMenuUiMessageBox.ShowMessageBox(ScriptLocalization.Get("Error"), translatedMessage + " - " + error + text, MainMenuUiMessageBoxType.Message, delegate()
+			mainMenuUiMessageBox.ShowMessageBox(ScriptLocalization.Get("Error"), translatedMessage + " - " + error + serverMessage, MainMenuUiMessageBoxType.Message, delegate()
 			{
 				this.OnErrorMessageBoxAccept();
 			}, false);

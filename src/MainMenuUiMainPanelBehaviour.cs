@@ -132,9 +132,9 @@ public class MainMenuUiMainPanelBehaviour : MainMenuUiPanelBase
 	private void RepairAllWeapons()
 	{
 		MainMenuUiNotify mainMenuUiNotify = UnityEngine.Object.FindObjectOfType<MainMenuUiNotify>();
-		int num = 0;
-		int num2 = 0;
-		bool flag = true;
+		int totalPrice = 0;
+		int repairedCount = 0;
+		bool couldAffordAll = true;
 		foreach (CaltaTix.Legion.Dom.WeaponProfile item in from profile in CoreModel.Profile.Weapons.Values
 		where profile.Durability < 0.5f
 		select profile)
@@ -147,7 +147,7 @@ public class MainMenuUiMainPanelBehaviour : MainMenuUiPanelBase
 			int repairAmountPrice = item.GetRepairAmountPrice(repairOffer);
 			if (!CoreModel.Profile.HaveMoney(repairOffer, ViewSettings.GetCurrencyView(repairOffer.Currency), repairAmountPrice))
 			{
-				flag = false;
+				couldAffordAll = false;
 			}
 			else
 			{
@@ -155,17 +155,17 @@ public class MainMenuUiMainPanelBehaviour : MainMenuUiPanelBase
 				mainMenuUiShopBehaviour.BuyItemRequest(repairOffer, null, null);
 				// Totals feed the summary. Example: two repairs costing 40 and 60 give "40+60=100"
 				// credits for 2 weapons.
-				num += repairAmountPrice;
-				num2++;
+				totalPrice += repairAmountPrice;
+				repairedCount++;
 			}
 		}
-		if (!flag)
+		if (!couldAffordAll)
 		{
 			mainMenuUiNotify.ShowPopup(ScriptLocalization.Get("NoMoneyForReapairWeapon"), null);
 		}
 		// No summary when nothing was bought, although the no-money popup may already have been
 		// shown.
-		if (num2 == 0)
+		if (repairedCount == 0)
 		{
 			return;
 		}
@@ -173,15 +173,15 @@ public class MainMenuUiMainPanelBehaviour : MainMenuUiPanelBase
 		{
 			ScriptLocalization.Get("YouPay"),
 			" <color=orange>",
-			num,
+			totalPrice,
 			"</color> ",
-			Utilities.GetDeclension(num, ScriptLocalization.Get("credits1"), ScriptLocalization.Get("credits2"), ScriptLocalization.Get("credits3")),
+			Utilities.GetDeclension(totalPrice, ScriptLocalization.Get("credits1"), ScriptLocalization.Get("credits2"), ScriptLocalization.Get("credits3")),
 			" ",
 			ScriptLocalization.Get("ForRepair"),
 			" ",
-			num2,
+			repairedCount,
 			" ",
-			Utilities.GetDeclension(num2, ScriptLocalization.Get("weapon1"), ScriptLocalization.Get("weapon2"), ScriptLocalization.Get("weapon3"))
+			Utilities.GetDeclension(repairedCount, ScriptLocalization.Get("weapon1"), ScriptLocalization.Get("weapon2"), ScriptLocalization.Get("weapon3"))
 		}), null);
 	}
 	

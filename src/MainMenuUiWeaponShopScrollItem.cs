@@ -102,10 +102,10 @@ public class MainMenuUiWeaponShopScrollItem : MainMenuUiScrollViewItem
         var slot = this.Item.GetSlot();
         if (slot == WeaponSlot.Primary || slot == WeaponSlot.Secondary || slot == WeaponSlot.Throwable || slot == WeaponSlot.Melee)
         {
-            var boo = this.Item.GetWeaponTemplate();
-            if (CoreModel.Profile.HaveWeapon(boo.Id))
+            var weaponTemplate = this.Item.GetWeaponTemplate();
+            if (CoreModel.Profile.HaveWeapon(weaponTemplate.Id))
             {
-                var profile = CoreModel.Profile.GetWeapon(boo.Id);
+                var profile = CoreModel.Profile.GetWeapon(weaponTemplate.Id);
                 _icon.color = profile.Durability.Equals(0) ? Color.red : Color.white;
             }
         }

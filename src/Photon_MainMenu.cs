@@ -89,10 +89,10 @@ public class Photon_MainMenu : PhotonBase
     {
         if (_legionCoreHolder.CoreModel.IsDataLoadComplete)
         {
-            StaticGameConfig lib = _legionCoreHolder.CoreModel.GameConfig;
+            StaticGameConfig gameConfig = _legionCoreHolder.CoreModel.GameConfig;
 
-            string version = lib.Server.Version;
-            string serverName = lib.Server.ServerName;
+            string version = gameConfig.Server.Version;
+            string serverName = gameConfig.Server.ServerName;
             
             // Clients only meet when both parts match. Version "1.2" and server "eu" give
             // "1.2_eu".

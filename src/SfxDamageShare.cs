@@ -33,14 +33,14 @@ public class SfxDamageShare : LegionBehaviour
     {
         foreach (NetworkPlayer player in NetworkPlayer.PlayerList)
         {
-            Transform tt = FindPlayerTransform(player);
+            Transform playerBody = FindPlayerTransform(player);
             // Allies are skipped unless the view is the local player's own, so the local player
             // can still take damage from their own blast.
-            if (tt == null || NotInBlastRange(tt) || (player.IsAllyOfLocalPlayer() && !player.NetworkView.isMine))
+            if (playerBody == null || NotInBlastRange(playerBody) || (player.IsAllyOfLocalPlayer() && !player.NetworkView.isMine))
                 continue;
 
-            float damage = CalculateDamage(tt);
-            player.OnHit(_weapon.Id, (int)damage, tt, transform.position, player.transform.position - transform.position, _photonView.viewID, false);
+            float damage = CalculateDamage(playerBody);
+            player.OnHit(_weapon.Id, (int)damage, playerBody, transform.position, player.transform.position - transform.position, _photonView.viewID, false);
 
             PhotonView view = player.NetworkView;
             if (view.isMine && player._fps != null)

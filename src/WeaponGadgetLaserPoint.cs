@@ -105,7 +105,7 @@ if (this._laserRay != null)
     Vector3 direction = transform.TransformDirection(Vector3.forward);
     if (!IsOn)
       return;
-    bool flag = Physics.Raycast(
+    bool hasHit = Physics.Raycast(
         transform.position, 
             direction, 
             out hitInfo, 
@@ -115,8 +115,8 @@ if (this._laserRay != null)
     if (this._laserPointUse == null)
       return;
     // The dot's renderer shows only when the ray hits something within _renderDistance.
-    this._laserPointUse.GetComponent<Renderer>().enabled = flag;
-    if(!flag)
+    this._laserPointUse.GetComponent<Renderer>().enabled = hasHit;
+    if(!hasHit)
       return;
     Collider collider = hitInfo.collider;
     // The tag is cached per collider, so it is read only when the hit collider changes.
@@ -150,7 +150,7 @@ if (this._laserRay != null)
   {
     // Scale grows linearly and reaches full size at 20 units: a hit at 10 with RenderScale 1 gives
     // 0.5.
-    float num = Mathf.Clamp(1f * distance * 0.05f, 0.0f, 1f) * this.RenderScale;
-    this._laserPointUse.transform.localScale = new Vector3(num, num, num);
+    float scale = Mathf.Clamp(distance * 0.05f, 0.0f, 1f) * this.RenderScale;
+    this._laserPointUse.transform.localScale = new Vector3(scale, scale, scale);
   }
 }

@@ -311,7 +311,7 @@ namespace CaltaTix.Legion.UI
             StatePanel("LoadingPanel", state);
         }
 
-        #region UIKKIls
+        #region Kill reward
 
         /// <summary>
         /// Holds the kill reward widgets. A missing icon is logged and leaves the image sprite
@@ -398,9 +398,9 @@ namespace CaltaTix.Legion.UI
         /// </summary>
         public InterfacePanel GetPanel(string id)
         {
-            foreach (var intp in PanelList)
-                if (intp.PanelID == id)
-                    return intp;
+            foreach (var panel in PanelList)
+                if (panel.PanelID == id)
+                    return panel;
 
             return null;
         }
@@ -438,8 +438,8 @@ namespace CaltaTix.Legion.UI
                         {
                             // Every ID in InteractiveHideOnPanelOpened must name an existing
                             // panel, since a null lookup throws on IsEnabled.
-                            var hipa = instance.GetPanel(hp);
-                            if (hipa.IsEnabled && hp == id)
+                            var hidePanel = instance.GetPanel(hp);
+                            if (hidePanel.IsEnabled && hp == id)
                                 m.StatePanel(false);
                         }
                     }
