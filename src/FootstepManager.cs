@@ -39,9 +39,9 @@ public class FootstepManager : MonoBehaviour
     if (!m_CharacterController.isGrounded || FPSController.IsDead || _crouchingController.IsCrouched)
       return;
     float playerSpeed = FPSController.PlayerSpeed;
-    if ((double) playerSpeed > 0.0)
+    if (playerSpeed > 0f)
       m_StepCycle += m_StepTime * (FPSController.IsRun ? RunStepCycle : 1.1f) * playerSpeed * Time.fixedDeltaTime;
-    if ((double) m_StepCycle <= (double) m_NextStep)
+    if (m_StepCycle <= m_NextStep)
       return;
     // The next step is scheduled m_StepInterval ahead. With the default 4 and the walking rate
     // above, that is about 37 ticks between steps.

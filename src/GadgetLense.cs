@@ -39,7 +39,7 @@ public class GadgetLense : MonoBehaviour
   {
     // Easing stops once within 0.1 of the target, so the final value can differ from the target by
     // up to 0.1.
-    if ((double) Mathf.Abs(LensFactor - _targetLensFactor) <= 0.100000001490116)
+    if (Mathf.Abs(LensFactor - _targetLensFactor) <= 0.1f)
       return;
     LensFactor = Mathf.SmoothDamp(LensFactor, _targetLensFactor, ref _lensFactorRef, 0.1f);
   }

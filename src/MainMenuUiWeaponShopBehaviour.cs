@@ -624,11 +624,10 @@ public class MainMenuUiWeaponShopBehaviour : MainMenuUiPanelBase
         _weaponTypeText.text = itemDisplayDescription;
         _weaponInformationText.text = ParseDescription(itemDisplayLongDescription);
         _weaponRatingText.text = ((int) DpsFactor).ToString();
-        float mlty = 1f;
-        UpdateSlider(_weaponFirepoweSlider, ((int)_weaponCustomization.GetDisplayFirepower(true, false)).ToString(), _weaponCustomization.GetDisplayFirepower(false, true), _weaponCustomization.GetDisplayFirepower(true, true) * mlty);
-        UpdateSlider(_weaponAccuracySlider, _weaponCustomization.GetRealAccuracy().ToString("f1") + "°", _weaponCustomization.GetDisplayAccuracy(false, true), _weaponCustomization.GetDisplayAccuracy(true, true) * mlty);
-        UpdateSlider(_weaponFireRateSlider, _weaponCustomization.GetFireRatePerMinute(true).ToString("f1") + " <color=white>" + ScriptLocalization.Get("FirePerMin") + "</color>", _weaponCustomization.GetDisplayFireRate(false, true), _weaponCustomization.GetDisplayFireRate(true, true) * mlty, true);
-        UpdateSlider(_armorResistSlider, ((int) (itemTemplate.GetPower()*100)).ToString(), _weaponCustomization.GetDisplayFirepower(false, true), _weaponCustomization.GetDisplayFirepower(true, true) * mlty);
+        UpdateSlider(_weaponFirepoweSlider, ((int)_weaponCustomization.GetDisplayFirepower(true, false)).ToString(), _weaponCustomization.GetDisplayFirepower(false, true), _weaponCustomization.GetDisplayFirepower(true, true));
+        UpdateSlider(_weaponAccuracySlider, _weaponCustomization.GetRealAccuracy().ToString("f1") + "°", _weaponCustomization.GetDisplayAccuracy(false, true), _weaponCustomization.GetDisplayAccuracy(true, true));
+        UpdateSlider(_weaponFireRateSlider, _weaponCustomization.GetFireRatePerMinute(true).ToString("f1") + " <color=white>" + ScriptLocalization.Get("FirePerMin") + "</color>", _weaponCustomization.GetDisplayFireRate(false, true), _weaponCustomization.GetDisplayFireRate(true, true), true);
+        UpdateSlider(_armorResistSlider, ((int) (itemTemplate.GetPower()*100)).ToString(), _weaponCustomization.GetDisplayFirepower(false, true), _weaponCustomization.GetDisplayFirepower(true, true));
         bool isItemBreakableState = itemTemplate.IsBreakable();
         WeaponBreakableGroup.gameObject.SetActiveFast(isItemBreakableState && haveItem && itemTemplate.GetSlot() != WeaponSlot.Throwable && itemTemplate.GetSlot() != WeaponSlot.Armor && itemTemplate.GetSlot() != WeaponSlot.Medkit && itemTemplate.GetSlot() != WeaponSlot.Helmet);
         WeaponNotBreakableGroup.gameObject.SetActiveFast(!isItemBreakableState && itemTemplate.GetSlot() != WeaponSlot.Throwable && itemTemplate.GetSlot() != WeaponSlot.Armor && itemTemplate.GetSlot() != WeaponSlot.Medkit && itemTemplate.GetSlot() != WeaponSlot.Helmet);
@@ -939,12 +938,11 @@ public class MainMenuUiWeaponShopBehaviour : MainMenuUiPanelBase
         // other, so the sibling index decides which bar is visible in front. inverse flips which
         // direction counts as better and is used for fire rate.
         Slider slider = sliderGroup.GetSlider(0);
-        float val = value2;
-        sliderGroup.SetSliderValue(displayValue, 0, val, inverse ? value1 > val : value1 < val);
-        sliderGroup.SetSliderValue(displayValue, 1, value1, inverse ? value1 > val : value1 < val);
-        slider.transform.SetSiblingIndex(value1 >= val ? 2 : 1);
-        slider.fillRect.GetComponent<Image>().color = value1 >= val ? _dpsDefaultColor : Color.green;
-        sliderGroup.GetSlider(1).fillRect.GetComponent<Image>().color = value1 > val ? (inverse ? Color.green : Color.red) : _dpsDefaultColor;
+        sliderGroup.SetSliderValue(displayValue, 0, value2, inverse ? value1 > value2 : value1 < value2);
+        sliderGroup.SetSliderValue(displayValue, 1, value1, inverse ? value1 > value2 : value1 < value2);
+        slider.transform.SetSiblingIndex(value1 >= value2 ? 2 : 1);
+        slider.fillRect.GetComponent<Image>().color = value1 >= value2 ? _dpsDefaultColor : Color.green;
+        sliderGroup.GetSlider(1).fillRect.GetComponent<Image>().color = value1 > value2 ? (inverse ? Color.green : Color.red) : _dpsDefaultColor;
     }
 
     public void OnCallEquipItem()

@@ -104,7 +104,7 @@ public class PlayerHealthBar : LegionBehaviour {
         if (Time.time - _lastDamageTime < 3f) {
             return;
         }
-        SliderAlpha -= 1f * Time.deltaTime;
+        SliderAlpha -= Time.deltaTime;
     }
 
 

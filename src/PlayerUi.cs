@@ -166,7 +166,7 @@ public class PlayerUi : LegionBehaviour
             return;
         }
 
-        this.DirtnessTime -= 1f * Time.deltaTime;
+        this.DirtnessTime -= Time.deltaTime;
         this.UpdateDirtness();
     }
 

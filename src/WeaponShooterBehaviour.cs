@@ -567,7 +567,7 @@ public class WeaponShooterBehaviour : WeaponBehaviour
         int bulletsToLoad = (addAmmo == -1 ? (int)GetClipsCount() : addAmmo) + lastAmmo;
 
         /* normal reload */
-        int toInsert = Mathf.Clamp(bulletsToLoad, 0, (int)GetBulletPerClip());
+        int toInsert = Mathf.Clamp(bulletsToLoad, 0, GetBulletPerClip());
 
         SetBulletCount(toInsert);
 
@@ -615,9 +615,9 @@ public class WeaponShooterBehaviour : WeaponBehaviour
         // True when the magazine is full, the reserve is empty, or (the same test written another
         // way) capacity minus reserve equals capacity, meaning reserve is zero.
         return
-            GetBulletCount() >= (int)GetBulletPerClip()
+            GetBulletCount() >= GetBulletPerClip()
             || GetClipsCount() == 0
-            || (GetBulletPerClip() - (int)GetClipsCount()) == (int)GetBulletPerClip();
+            || (GetBulletPerClip() - (int)GetClipsCount()) == GetBulletPerClip();
     }
 
     /// <summary>
@@ -626,7 +626,7 @@ public class WeaponShooterBehaviour : WeaponBehaviour
     /// <returns>The <see cref="bool"/>.</returns>
     public bool IsWeaponFullClip()
     {
-        return GetBulletCount() >= (int)GetBulletPerClip();
+        return GetBulletCount() >= GetBulletPerClip();
     }
 
     /// <summary>
