@@ -49,7 +49,7 @@ namespace LegionPlayer
             Transform armors = Create("Armors", root.transform, typeof(RectTransform)).transform;
             ArmorBalanceElement armor = Create("Armor", armors, typeof(RectTransform), typeof(Image), typeof(Button), typeof(ArmorBalanceElement)).GetComponent<ArmorBalanceElement>();
             SetField(armor, "_text", Label("Text", armor.transform));
-            SocialListen(armor.gameObject, controller, "OnArmorSelectChanged", armor);
+            RowListen(armor.gameObject, controller, "OnArmorSelectChanged", armor);
 
             Transform distance = Create("Distance", root.transform, typeof(RectTransform)).transform;
             Slider slider = Create("Slider", distance, typeof(RectTransform), typeof(Slider)).GetComponent<Slider>();

@@ -111,7 +111,7 @@ namespace LegionPlayer
             element._saleOldValue = Label("OldValue", element._saleGroup);
             element._freeGroup = TextGroup("Free", pack.transform, out element._freeValue);
             element._hitGroup = Create("Hit", pack.transform, typeof(RectTransform)).GetComponent<RectTransform>();
-            SocialListen(pack, shop, "HandleElementClicked", element);
+            RowListen(pack, shop, "HandleElementClicked", element);
             shop._templateOptionButton = pack;
 
             // The gold-for-ads offer: the advert button while adverts may be watched, else the time left.
@@ -141,7 +141,7 @@ namespace LegionPlayer
             SetField(element, "_goldGroup", TextGroup("Gold", row.transform, out gold));
             SetField(element, "_softText", soft);
             SetField(element, "_goldText", gold);
-            SocialRowButton("Buy", row.transform, element, "OnChestOpen", element);
+            RowButton("Buy", row.transform, element, "OnChestOpen", element);
             SetField(shop, "_chestItemTemplate", element);
 
             AdsChestBehaviour adsChest = Create("AdsChest", page, typeof(RectTransform), typeof(AdsChestBehaviour)).GetComponent<AdsChestBehaviour>();
@@ -168,7 +168,7 @@ namespace LegionPlayer
 
             GameObject tile = Create("Chest", templates, typeof(RectTransform), typeof(Image), typeof(Button), typeof(Animator), typeof(ChestUiItem));
             ChestUiItem item = tile.GetComponent<ChestUiItem>();
-            SocialListen(tile, item, "OnClick", null);
+            RowListen(tile, item, "OnClick", null);
             item._chestNameText = Label("Name", tile.transform);
             item._chestCountText = Label("Count", tile.transform);
             item._chestIcon = Create("Icon", tile.transform, typeof(RectTransform), typeof(Image)).GetComponent<Image>();
@@ -176,7 +176,7 @@ namespace LegionPlayer
             item._disabledGroup = Create("Disabled", tile.transform, typeof(RectTransform), typeof(CanvasGroup)).GetComponent<CanvasGroup>();
             item._openingGroup = Create("Opening", tile.transform, typeof(RectTransform), typeof(CanvasGroup)).GetComponent<CanvasGroup>();
             item._chestOpenTimer = Label("Timer", item._openingGroup.transform);
-            SocialListen(ButtonWithLabel("Skip", item._openingGroup.transform, null, out item._chestOpenCost).gameObject, item, "TrySkipOpenTime", item);
+            RowListen(ButtonWithLabel("Skip", item._openingGroup.transform, null, out item._chestOpenCost).gameObject, item, "TrySkipOpenTime", item);
             item._chestOpenCostImage = Create("CostIcon", item._openingGroup.transform, typeof(RectTransform), typeof(Image)).GetComponent<Image>();
             chests._chestItemTemplate = item;
 
@@ -206,7 +206,7 @@ namespace LegionPlayer
 
             GameObject tile = Create("Day", templates, typeof(RectTransform), typeof(Image), typeof(Button), typeof(Animator), typeof(MainMenuUiDailyBonusScrollItem));
             MainMenuUiDailyBonusScrollItem item = tile.GetComponent<MainMenuUiDailyBonusScrollItem>();
-            SocialListen(tile, daily, "TryClaimRewardByItem", item);
+            RowListen(tile, daily, "TryClaimRewardByItem", item);
             item._background = tile.GetComponent<Image>();
             item._itemImage = Create("Icon", tile.transform, typeof(RectTransform), typeof(Image)).GetComponent<Image>();
             item._dayText = Label("Day", tile.transform);

@@ -96,7 +96,7 @@ namespace LegionPlayer
             find.ScrollContent = Create("Content", find.transform, typeof(RectTransform)).GetComponent<RectTransform>();
             GameObject row = Create("Game", find.transform, typeof(RectTransform), typeof(Image), typeof(Button));
             FindGamesServerItem item = row.AddComponent<FindGamesServerItem>();
-            SocialListen(row, find, "SetSelected", item);
+            RowListen(row, find, "SetSelected", item);
             item.Background = row.GetComponent<Image>();
             item.SelectedColor = Color.yellow;
             item.Name = Label("Name", row.transform);

@@ -192,7 +192,7 @@ namespace LegionPlayer
             offer._nameText = Label("Name", offer.transform);
             offer._discountRedLine = Create("DiscountLine", offer.transform, typeof(RectTransform));
             offer.gameObject.SetActive(false);
-            SocialListen(offer.gameObject, rent, "OnBuy", offer);
+            RowListen(offer.gameObject, rent, "OnBuy", offer);
             rent._listElementTemplate = offer.gameObject;
             ButtonWithLabel("Close", rentForm.transform, rent.OnClose, out label);
             shop._weaponRentForm = rent;
@@ -284,7 +284,7 @@ namespace LegionPlayer
             inapp._goldValue = Label("Value", inapp._goldRoot);
             inapp._realPrice = Label("Price", element.transform);
             inapp._iconImage = element.GetComponent<Image>();
-            SocialListen(element, softShop, "HandleElementClicked", inapp);
+            RowListen(element, softShop, "HandleElementClicked", inapp);
             softShop._templateOptionButton = element;
 
             GameObject packs = Create("ItemPacks", panel, typeof(RectTransform), typeof(MainMenuUiShopBehaviour));
@@ -360,7 +360,7 @@ namespace LegionPlayer
             view.GetComponent<ScrollRect>().content = content.GetComponent<RectTransform>();
             GameObject row = Create("Item", content.transform, typeof(RectTransform), typeof(Image), typeof(Button), typeof(T));
             T item = row.GetComponent<T>();
-            SocialListen(row, item, "OnClick", null);
+            RowListen(row, item, "OnClick", null);
             SetField(item, "_background", row.GetComponent<Image>());
             SetField(item, "_icon", Create("Icon", row.transform, typeof(RectTransform), typeof(Image)).GetComponent<Image>());
             SetField(item, "_text", Label("Name", row.transform));

@@ -82,7 +82,7 @@ namespace LegionPlayer
             clan.SetField("_membersText", Label("Members", clan.transform));
             clan.SetField("_scoreText", Label("Score", clan.transform));
             clan.SetField("_isMyClanImage", Create("MyClan", clan.transform, typeof(RectTransform), typeof(Image)).GetComponent<Image>());
-            SocialRowButton("Info", clan.transform, list, "OnClickClanInfoButton", clan);
+            RowButton("Info", clan.transform, list, "OnClickClanInfoButton", clan);
             list.SetField("_container", container);
             list.SetField("_template", clan.gameObject);
             list.SetField("_loading", Create("Loading", page, typeof(RectTransform)));
@@ -109,7 +109,7 @@ namespace LegionPlayer
             member.SetField("_onlineText", Label("Online", member.transform));
             member.SetField("_isMeImage", Create("IsMe", member.transform, typeof(RectTransform), typeof(Image)).GetComponent<Image>());
             if (info != null)
-                SocialListen(member.gameObject, info, "OnClanMemberSelected", member);
+                RowListen(member.gameObject, info, "OnClanMemberSelected", member);
             return member;
         }
 
@@ -120,8 +120,8 @@ namespace LegionPlayer
             InviteClanElementUi invite = Create("Invite", container, typeof(RectTransform), typeof(InviteClanElementUi)).GetComponent<InviteClanElementUi>();
             invite.SetField("_clanName", Label("ClanName", invite.transform));
             invite.SetField("_descText", Label("Description", invite.transform));
-            SocialRowButton("Accept", invite.transform, invite, "AcceptInvite", invite);
-            SocialRowButton("Reject", invite.transform, invite, "RejectInvite", invite);
+            RowButton("Accept", invite.transform, invite, "AcceptInvite", invite);
+            RowButton("Reject", invite.transform, invite, "RejectInvite", invite);
             invites.SetField("_container", container);
             invites.SetField("_template", invite.gameObject);
             invites.SetField("_loading", Create("Loading", page, typeof(RectTransform)));
@@ -163,7 +163,7 @@ namespace LegionPlayer
             PlayerChatElement player = Create("Player", container, typeof(RectTransform), typeof(PlayerChatElement)).GetComponent<PlayerChatElement>();
             player.SetField("_nicknameField", Label("Nickname", player.transform));
             player.SetField("_rankIcon", Create("Rank", player.transform, typeof(RectTransform), typeof(Image)).GetComponent<Image>());
-            Button mute = SocialRowButton("Mute", player.transform, player, "MuteToggle", player);
+            Button mute = RowButton("Mute", player.transform, player, "MuteToggle", player);
             player.SetField("_buttonMute", mute.gameObject);
             player.SetField("_buttonMuteImage", mute.GetComponent<Image>());
             player.SetField("_iconMute", SocialSprite("Muted"));
@@ -218,7 +218,7 @@ namespace LegionPlayer
             option._textField = Label("Text", option.transform);
             option._background = option.GetComponent<Image>();
             option._checkmark = Create("Checkmark", option.transform, typeof(RectTransform), typeof(Image)).GetComponent<Image>();
-            SocialListen(option.gameObject, box, "OnElementClick", option);
+            RowListen(option.gameObject, box, "OnElementClick", option);
             box._optionElementDefault = option.gameObject;
             Text label;
             box._upScrollButton = ButtonWithLabel("Up", box.transform, () => box.ScrollUp(true), out label).gameObject;
@@ -298,7 +298,7 @@ namespace LegionPlayer
             element.SetField("_progressText", Label("Progress", element.transform));
             element.SetField("_progressSlider", Create("Slider", element.transform, typeof(RectTransform), typeof(Slider)).GetComponent<Slider>());
             element.GetComponent<Toggle>().isOn = false;
-            SocialListen(element.gameObject, element, "OnSelectedItem", element);
+            RowListen(element.gameObject, element, "OnSelectedItem", element);
             achievements.SetField("_achievementTemplate", element.GetComponent<RectTransform>());
             AchievementView view = Create("View", achievements.transform, typeof(RectTransform), typeof(AchievementView)).GetComponent<AchievementView>();
             view.Title = Label("Title", view.transform);
@@ -348,17 +348,17 @@ namespace LegionPlayer
         }
 
         /// <summary>A row's button whose click calls target.method(argument), as the row prefab's persistent listener would.</summary>
-        private static Button SocialRowButton(string name, Transform row, Component target, string method, Component argument)
+        private static Button RowButton(string name, Transform row, Component target, string method, Component argument)
         {
             Button button = Create(name, row, typeof(RectTransform), typeof(Image), typeof(Button)).GetComponent<Button>();
             Label("Text", button.transform).text = name;
-            SocialListen(button.gameObject, target, method, argument);
+            RowListen(button.gameObject, target, method, argument);
             return button;
         }
 
-        private static void SocialListen(GameObject clickable, Component target, string method, Component argument)
+        private static void RowListen(GameObject clickable, Component target, string method, Component argument)
         {
-            SocialRowCall call = clickable.AddComponent<SocialRowCall>();
+            RowCall call = clickable.AddComponent<RowCall>();
             call.Target = target;
             call.Method = method;
             call.Argument = argument;

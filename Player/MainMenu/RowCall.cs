@@ -10,7 +10,7 @@ namespace LegionPlayer
     /// on): calls Target's Method with Argument (or its GameObject) when the method takes one.
     /// Instantiate copies it with its references pointing into the copy, so each row calls its own.
     /// </summary>
-    public class SocialRowCall : MonoBehaviour
+    public class RowCall : MonoBehaviour
     {
         public Component Target;
         public string Method;
