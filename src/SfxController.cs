@@ -19,7 +19,6 @@ public class SfxController : MonoBehaviour
         if (light != null)
         {
             lightOriginalBrightness = light.intensity;
-            lightBrightness = lightOriginalBrightness;
         }
 
         Setup();
