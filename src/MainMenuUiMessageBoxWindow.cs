@@ -84,10 +84,12 @@ public class MainMenuUiMessageBoxWindow : LegionBehaviour
             OkButtonText.text = buttonName;
         }
 
-        // Replaces earlier plain callbacks; checkbox callbacks from a previous setup are left in
-        // place.
+        // Replaces earlier callbacks; the checkbox ones are cleared with their hidden panel, so a
+        // checkbox callback left from a previous window can't fire on this one.
         OnButtonMessageAction = onButtonMessage;
         OnButtonMessageActionNo = onButtonMessageNo;
+        OnButtonMessageActionWithCheckbox = null;
+        OnButtonMessageActionNoWithCheckbox = null;
 
         // Set Typewrite on message text
         var typewriteEffect = MessageText.GetComponent<UiTypewriteEffect>();
