@@ -19,9 +19,9 @@ public class AchievementsBehaviour : LegionBehaviour
     {
         get
         {
-            // Found lazily because the menu state object may not exist yet when an event arrives;
-            // stays null until one is in the scene.
-            return _uiState ?? (_uiState = FindObjectOfType<MainMenuUiState>());
+            // Found lazily because the menu state object may not exist yet when an event arrives,
+            // or was destroyed with its scene; stays null until one is in the scene.
+            return _uiState != null ? _uiState : (_uiState = FindObjectOfType<MainMenuUiState>());
         }
     }
 
@@ -62,8 +62,9 @@ public class AchievementsBehaviour : LegionBehaviour
 
     private IEnumerator WaitForLoadingMenu()
     {
-        // Relies on the State enum being ordered so that every loading stage compares below Menu.
-        while (UiState.UiState < MainMenuUiState.UserInterfaceState.MainMenu)
+        // Relies on the State enum being ordered so that every loading stage compares below Menu;
+        // outside the menu scene there is no state object, and the checks wait for one.
+        while (UiState == null || UiState.UiState < MainMenuUiState.UserInterfaceState.MainMenu)
             yield return null;
 
         CheckGoogleAgent();
