@@ -17,9 +17,9 @@ namespace CaltaTix.Legion.Dom
             Rewards = _defaultList;
         }
 
-        public static SpecialOffer Default = new SpecialOffer();
-
         private static List<UserReward> _defaultList = new List<UserReward>(0);
+
+        public static SpecialOffer Default = new SpecialOffer();
         /// <summary>
         /// Shown codes are static and kept only in memory, so all instances share them and they
         /// reset on restart.
