@@ -133,7 +133,10 @@ namespace Legion.CustomizationUI
         public void SetSelected(bool state)
         {
             _isSelected = state;
-            _image.color = state ? _currentColor.SelectedColor : _currentColor.NormalColor;
+            if (_currentColor != null)
+            {
+                _image.color = state ? _currentColor.SelectedColor : _currentColor.NormalColor;
+            }
             transform.localScale = transform.parent.localScale;
             UpdateScaleBar();
             UpdateTitleObject();
@@ -141,7 +144,10 @@ namespace Legion.CustomizationUI
 
         public void HighlightBlocker()
         {
-            _image.color = _blockerColor.SelectedColor;
+            if (_blockerColor != null)
+            {
+                _image.color = _blockerColor.SelectedColor;
+            }
         }
 
         public void ResetTransform()
