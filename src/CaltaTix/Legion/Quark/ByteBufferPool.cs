@@ -87,7 +87,7 @@ namespace CaltaTix.Legion.Quark
 		}
 
 		// освободить буфер
-		private void Unallocate(ByteBuffer buffer)
+		public void Unallocate(ByteBuffer buffer)
 		{
 			if (!_allocatedBuffers.Contains(buffer))
 				throw new InvalidOperationException("This buffer was not allocated from current pool.");
