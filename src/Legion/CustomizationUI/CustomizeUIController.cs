@@ -169,7 +169,7 @@ namespace Legion.CustomizationUI
             BattleItem socle = null;
             foreach (KeyValuePair<string, BattleItem> item in _items)
             {
-                // Only Base controls and the socle are stored.
+                // Only InteractibleControl items and the socle are stored.
                 if (item.Value.Type != CustomizationUIType.InteractibleControl && !item.Value.IsSocle)
                 {
                     continue;

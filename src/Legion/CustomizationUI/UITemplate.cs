@@ -104,7 +104,7 @@ namespace Legion.CustomizationUI
         {
             if (_isSelected)
             {
-                // Shown only for a selected Base control that can scale and is not being dragged.
+                // Shown only for a selected InteractibleControl that can scale and is not being dragged.
                 _scaleBar.gameObject.SetActive(CustomizeItem.Type == CustomizationUIType.InteractibleControl && CustomizeItem.CanScale && !CustomizeItem.IsDragProcess);
             }
             else
